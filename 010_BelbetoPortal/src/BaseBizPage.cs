@@ -1,0 +1,10 @@
+namespace Belbeto.Portal
+{
+    public class BaseBizPage : BaseBusinessPage
+    {
+        protected override void RegisterStyle()
+        {
+            this.RegisterPageStyle();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Web;
+using System.Security.Principal;
+using System.Security.AccessControl;
+using System.Xml.Serialization;
+using Belbeto.FileStorage;
+using Belbeto.Portal.ACL;
+using Belbeto.Organization.Standard;
+using System.Xml.Schema;
+
+namespace Belbeto.WebDavStorage
+{
+    public class DavFile : DavResourceBase
+    {
+        public string IsCollection
+        {
+            get
+            {
+                return "0";
+            }
+        }
+
+        public string IsHidden
+        {
+            get;
+            set;
+        }
+
+        public string DisplayName
+        {
+            get;
+            set;
+        }
+
+        public ResourceType DavType
+        {
+            get {
+                return ResourceType.Resource;
+            }
+        }
+    }
+}

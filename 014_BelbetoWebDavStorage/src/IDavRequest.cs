@@ -1,0 +1,7 @@
+namespace Belbeto.WebDavStorage
+{
+    interface IDavRequest
+    {
+        int ProcessRequest();
+    }
+}
