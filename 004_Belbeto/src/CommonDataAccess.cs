@@ -3,7 +3,7 @@ namespace Belbeto
     using System.Data;
     using System.Web.UI.WebControls;
     using Belbeto.XFormControls;
-    using Belbeto.XFormControls.XFormControlDataBase;
+    using static Belbeto.XFormControls.XFormControlDataBase;
 
     public class CommonDataAccess
     {

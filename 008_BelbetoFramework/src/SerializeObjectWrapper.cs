@@ -240,7 +240,7 @@ namespace Belbeto.Framework
         /// </summary>
         /// <param name="o"></param>
         /// <returns></returns>
-        public static string SerializeToXml(object o, System.Type t, System.Type[] extraTypes)
+        public static string SerializeToXml(object o, System.Type t, params System.Type[] extraTypes)
         {
             Encoding encoding = new UTF8Encoding(false);
             return SerializeToXml(o, t, extraTypes, encoding);
@@ -276,7 +276,7 @@ namespace Belbeto.Framework
         /// <param name="t"></param>
         /// <param name="extraTypes"></param>
         /// <returns></returns>
-        public static object DesializeFromXml(string oStr, System.Type t, System.Type[] extraTypes)
+        public static object DesializeFromXml(string oStr, System.Type t, params System.Type[] extraTypes)
         {
             Encoding encoding = new UTF8Encoding(false);
              return DesializeFromXml(oStr, t, extraTypes, encoding);
