@@ -118,6 +118,12 @@ namespace Belbeto.Configuration
                         OPEN :cur_param FOR  SELECT * FROM PortalParam WHERE ParamId={1};
                         OPEN :cur_item FOR  SELECT * FROM PortalParamItem WHERE ParamId={1};END;";
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                sql = @"SELECT COUNT(*) FROM PortalParam WHERE ParamId<>{1} AND ParamName={0};
+                        SELECT * FROM PortalParam WHERE ParamId={1};
+                        SELECT * FROM PortalParamItem WHERE ParamId={1};";
+            }
             else
             {
                 sql = @"BEGIN  SELECT COUNT(*) FROM PortalParam WHERE ParamId<>{1} AND ParamName={0};
@@ -264,6 +270,11 @@ namespace Belbeto.Configuration
                      OPEN :cur_param FOR SELECT * FROM PortalParam WHERE ParamId={0};
                      OPEN :cur_item FOR SELECT * FROM PortalParamItem WHERE ParamId={0} AND Flag=1 ORDER BY Sort;END;";
                 }
+                else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = @"SELECT * FROM PortalParam WHERE ParamId={0};
+                            SELECT * FROM PortalParamItem WHERE ParamId={0} AND Flag=1 ORDER BY Sort;";
+                }
                 else
                 {
                     sql = @"BEGIN
@@ -284,6 +295,11 @@ namespace Belbeto.Configuration
                     sql = @"BEGIN
                     OPEN :cur_param FOR SELECT * FROM PortalParam WHERE ParamName={0};
                     OPEN :cur_item FOR SELECT * FROM PortalParamItem WHERE ParamId IN (SELECT ParamId FROM PortalParam WHERE ParamName={0}) AND Flag=1 ORDER BY Sort;END;";
+                }
+                else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = @"SELECT * FROM PortalParam WHERE ParamName={0};
+                     SELECT * FROM PortalParamItem WHERE ParamId IN (SELECT ParamId FROM PortalParam WHERE ParamName={0}) AND Flag=1 ORDER BY Sort;";
                 }
                 else
                 {
@@ -325,9 +341,15 @@ namespace Belbeto.Configuration
             // pointing at a removed parameter.
             if (this.Id != Guid.Empty)
             {
-                sql = String.Format(@"BEGIN
+                sql = @"BEGIN
                                                DELETE FROM PORTALPARAMITEM WHERE ParamId={0};
-                                               DELETE FROM PORTALPARAM WHERE ParamId={0};END;", SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                                               DELETE FROM PORTALPARAM WHERE ParamId={0};END;";
+                if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = @"DELETE FROM PORTALPARAMITEM WHERE ParamId={0};
+                            DELETE FROM PORTALPARAM WHERE ParamId={0};";
+                }
+                sql = String.Format(sql, SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
                 command = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(command, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, SqlDialectFactory.ConvertGuidToId(this.Id));
             }
@@ -335,9 +357,15 @@ namespace Belbeto.Configuration
             {
                 // Deleting by name removes every parameter carrying that name, together with their
                 // items.
-                sql = String.Format(@"BEGIN
+                sql = @"BEGIN
                                                DELETE FROM PORTALPARAMITEM WHERE PARAMID IN(SELECT PARAMID FROM PORTALPARAM WHERE PARAMNAME={0});
-                                               DELETE FROM PORTALPARAM WHERE ParamName={0};END;", SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                                               DELETE FROM PORTALPARAM WHERE ParamName={0};END;";
+                if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = @"DELETE FROM PORTALPARAMITEM WHERE PARAMID IN(SELECT PARAMID FROM PORTALPARAM WHERE PARAMNAME={0});
+                            DELETE FROM PORTALPARAM WHERE ParamName={0};";
+                }
+                sql = String.Format(sql, SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
                 command = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(command, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, this.Name);
             }

@@ -10,17 +10,21 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 {
     public static class DatabaseFactory
     {
+        // The configuration is read once, by the type initializer: reading it from several threads at
+        // once is not safe on every runtime.
+        private static readonly DatabaseSettings Settings = ConfigurationManager.GetSection(DatabaseSettings.SectionName) as DatabaseSettings;
+        private static readonly ConnectionStringSettingsCollection ConnectionStrings = ConfigurationManager.ConnectionStrings;
+
         public static Database CreateDatabase()
         {
-            DatabaseSettings settings = ConfigurationManager.GetSection(DatabaseSettings.SectionName) as DatabaseSettings;
-            if (settings == null || string.IsNullOrEmpty(settings.DefaultDatabase))
+            if (Settings == null || string.IsNullOrEmpty(Settings.DefaultDatabase))
                 throw new ConfigurationErrorsException("The dataConfiguration section with a defaultDatabase is missing.");
-            return CreateDatabase(settings.DefaultDatabase);
+            return CreateDatabase(Settings.DefaultDatabase);
         }
 
         public static Database CreateDatabase(string name)
         {
-            ConnectionStringSettings connection = ConfigurationManager.ConnectionStrings[name];
+            ConnectionStringSettings connection = ConnectionStrings[name];
             if (connection == null)
                 throw new ConfigurationErrorsException("No connection string named '" + name + "'.");
             switch (connection.ProviderName)

@@ -1,0 +1,85 @@
+#!/usr/bin/env bash
+# Starts the portal: builds Belbeto into web/bin, starts MariaDB (data folder .data/, 127.0.0.1 only),
+# loads db/, then serves web/ with fastcgi-mono-server4 behind nginx on http://127.0.0.1:8080/.
+# Stays in the foreground; with --background it returns once the home page answers (test.sh uses that),
+# with --stop it stops the web host and MariaDB.
+set -euo pipefail
+cd "$(dirname "$0")"
+ROOT=$PWD
+RUN=$ROOT/.run
+DATA=$ROOT/.data
+DB_PORT=3316
+FCGI_PORT=9016
+WEB_PORT=8080
+SOCK=$RUN/mysqld.sock
+mkdir -p "$RUN"
+
+stop_pid() { [ -f "$1" ] && kill "$(cat "$1")" 2>/dev/null; rm -f "$1"; return 0; }
+stop_host() { stop_pid "$RUN/nginx.pid"; stop_pid "$RUN/fastcgi.pid"; }
+if [ "${1:-}" = "--stop" ]; then
+  stop_host
+  stop_pid "$RUN/mysqld.pid"
+  exit 0
+fi
+
+dotnet build Belbeto.csproj -nologo -v q
+
+# MariaDB, started only when it is not running yet
+if ! mariadb-admin --socket="$SOCK" -uroot ping >/dev/null 2>&1; then
+  if [ ! -d "$DATA/mysql" ]; then
+    mariadb-install-db --datadir="$DATA" --user=root --auth-root-authentication-method=socket >"$RUN/mysql-install.log" 2>&1
+  fi
+  mariadbd --datadir="$DATA" --socket="$SOCK" --port=$DB_PORT --bind-address=127.0.0.1 --lower_case_table_names=1 \
+    --pid-file="$RUN/mysqld.pid" --log-error="$RUN/mysqld.log" --user=root --skip-name-resolve \
+    --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci &
+  for _ in $(seq 60); do mariadb-admin --socket="$SOCK" -uroot ping >/dev/null 2>&1 && break; sleep 0.5; done
+fi
+mariadb --socket="$SOCK" -uroot <<SQL
+CREATE DATABASE IF NOT EXISTS belbeto CHARACTER SET utf8mb4;
+CREATE USER IF NOT EXISTS 'belbeto'@'127.0.0.1' IDENTIFIED BY 'belbeto';
+GRANT ALL ON belbeto.* TO 'belbeto'@'127.0.0.1';
+SQL
+mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
+{ echo "SET @webroot='$ROOT/web';"; cat db/seed.sql; } | mariadb --socket="$SOCK" -uroot belbeto
+
+# The web host: fastcgi-mono-server4 behind nginx
+mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage
+stop_host
+cat > "$RUN/nginx.conf" <<CONF
+daemon off;
+user root;
+worker_processes 1;
+pid $RUN/nginx.pid;
+error_log $RUN/nginx-error.log;
+events { worker_connections 64; }
+http {
+  access_log $RUN/nginx-access.log;
+  client_body_temp_path $RUN/nginx-body;
+  fastcgi_temp_path $RUN/nginx-fastcgi;
+  proxy_temp_path $RUN/nginx-proxy;
+  uwsgi_temp_path $RUN/nginx-uwsgi;
+  scgi_temp_path $RUN/nginx-scgi;
+  server {
+    listen 127.0.0.1:$WEB_PORT;
+    root $ROOT/web;
+    index Default.aspx;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_param PATH_INFO "";
+      fastcgi_pass 127.0.0.1:$FCGI_PORT;
+    }
+  }
+}
+CONF
+export MONO_IOMAP=all
+fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT /logfile="$RUN/fastcgi.log" /printlog=false >"$RUN/fastcgi.out" 2>&1 &
+echo $! > "$RUN/fastcgi.pid"
+nginx -c "$RUN/nginx.conf" >"$RUN/nginx.out" 2>&1 &
+
+for _ in $(seq 120); do curl -fs -o /dev/null "http://127.0.0.1:$WEB_PORT/" && break; sleep 1; done
+echo "Portal: http://127.0.0.1:$WEB_PORT/"
+if [ "${1:-}" != "--background" ]; then
+  trap '"$ROOT/run.sh" --stop' EXIT
+  wait
+fi
