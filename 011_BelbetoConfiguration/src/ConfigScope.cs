@@ -18,5 +18,11 @@ namespace Belbeto.Configuration
         /// </summary>
         [Description("模块")]
         Module,
+
+        /// <summary>
+        /// 表示基础配置。
+        /// </summary>
+        [Description("基础")]
+        Basic,
     }
 }

@@ -18,6 +18,11 @@ namespace Belbeto.Configuration
         /// <summary>
         /// 表示为项目存储类别。
         /// </summary>
-        Project
+        Project,
+
+        /// <summary>
+        /// 表示为数据库存储类别。
+        /// </summary>
+        Database
     }
 }
