@@ -43,3 +43,30 @@ CREATE TABLE IF NOT EXISTS PortalLog (
   DealOpinion varchar(2000),
   Flag int
 );
+
+-- 004 XForm data (connection XFormDB): the tables a form is bound to, registered with their key field
+CREATE TABLE IF NOT EXISTS BusinessDictionary (
+  USTableName varchar(100) NOT NULL PRIMARY KEY,
+  KeyField varchar(100) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS XFormCategory (
+  CategoryCode varchar(20) NOT NULL PRIMARY KEY,
+  CategoryName varchar(100),
+  Flag int
+);
+
+CREATE TABLE IF NOT EXISTS XFormExpense (
+  ExpenseId varchar(36) NOT NULL PRIMARY KEY,
+  Title varchar(200),
+  Category varchar(20),
+  ExpenseDate datetime,
+  Amount int
+);
+
+CREATE TABLE IF NOT EXISTS XFormExpenseItem (
+  ItemId varchar(36) NOT NULL PRIMARY KEY,
+  ExpenseId varchar(36) NOT NULL,
+  ItemText varchar(200),
+  Amount int
+);
