@@ -25,7 +25,7 @@ namespace Belbeto.Tests
             string html = PortalDb.Get("XForm.aspx?mode=design");
 
             Assert.Contains("class=\"cfd_newtablenewtable\"", html);
-            Assert.Contains("ControlAttribute(this,'XFormDropdownList');", html);
+            Assert.Contains("onmousedown=\"ControlAttribute(this,&#39;XFormDropdownList&#39;);\"", html);
             Assert.DoesNotContain("上海出差", html);
         }
     }
