@@ -58,6 +58,11 @@ namespace Belbeto.Organization.Standard
     public enum UnitType
     {
         /// <summary>
+        /// 基准组织：流程的基准单位本身（不是存储的组织类型）
+        /// </summary>
+        [Description("基准组织")]
+        Base = -1,
+        /// <summary>
         /// 所有组织单位类型
         /// </summary>
         [Description("所有组织")]

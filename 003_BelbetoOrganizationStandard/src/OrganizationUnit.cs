@@ -133,8 +133,7 @@ namespace Belbeto.Organization.Standard
             //申明用户列表
             List<User> result = null;
 
-            // Only SQL Server and Oracle are handled. For any other dialect result stays null, so
-            // the Distinct call below throws NullReferenceException.
+            // SQL Server takes all pairs in one call; Oracle and MySql call the procedure per pair.
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
             {
                 // SQL Server takes every (unit, role) pair in one call as a flat XML fragment,
@@ -158,7 +157,7 @@ namespace Belbeto.Organization.Standard
                 string xml = roleXml.ToString();
                 result = database.Query<User>("P_OU_GETUSERSBYROLEXML", new { Xml = xml }, CommandType.StoredProcedure).ToList();
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 // Unlike the SQL Server branch, only an empty dictionary is rejected here. Keys
                 // with empty role lists pass and simply add no users.

@@ -325,6 +325,24 @@ namespace Belbeto.Organization.Standard
             }
         }
 
+        private Users members = null;
+
+        /// <summary>
+        /// Active users holding this role (looked up by role name), loaded on first access and
+        /// then kept for this instance.
+        /// </summary>
+        public Users Members
+        {
+            get
+            {
+                if (members == null)
+                {
+                    members = new UserFactory().GetUsersForRoles(new System.Collections.Generic.List<string> { Name });
+                }
+                return members;
+            }
+        }
+
         #endregion
     }
 }

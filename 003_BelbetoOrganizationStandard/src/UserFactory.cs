@@ -267,6 +267,10 @@ namespace Belbeto.Organization.Standard
             {
                 cmdText = "SELECT * FROM V_OU_SELECTORGUSERS WHERE 1=1 {0}";
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                cmdText = "SELECT * FROM V_OU_SELECTORGUSERS WHERE 1=1 {0}";
+            }
             else
             {
                 throw new NotImplementedException("数据库类型未实现。");

@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Data;
 using Belbeto.XPDL.Common;
-using Belbeto.XPDL.Common.WorkflowData;
+using static Belbeto.XPDL.Common.WorkflowData;
 
 namespace Belbeto.XPDL.Standard
 {
@@ -51,7 +51,7 @@ namespace Belbeto.XPDL.Standard
 
 		private Assignments assignmentsField;
 
-		private XPDL.Common.Object objectField;
+		private XPDLObject objectField;
 
 		private NodeGraphicsInfos nodeGraphicsInfosField;
 
@@ -511,7 +511,7 @@ namespace Belbeto.XPDL.Standard
 		}
 
 		/// <remarks/>
-		public Belbeto.XPDL.Common.Object Object
+		public XPDLObject Object
 		{
 			get{return this.objectField;}
 			set{this.objectField = value;}

@@ -35,7 +35,7 @@ namespace Belbeto.XPDL.Standard
         private Transitions transitionsField;
         private Assignments assignmentsField;
         private PartnerLinks partnerLinksField;
-        private Belbeto.XPDL.Standard.Object objectField;
+        private Belbeto.XPDL.Standard.XPDLObject objectField;
         private object[] items1Field;
         private ProcessTypeAccessLevel accessLevelField;
         private ProcessTypeProcessType processType1Field;
@@ -214,7 +214,7 @@ namespace Belbeto.XPDL.Standard
             }
         }
 
-        public Belbeto.XPDL.Standard.Object Object
+        public Belbeto.XPDL.Standard.XPDLObject Object
         {
             get
             {
