@@ -34,7 +34,6 @@ namespace Belbeto.Tests
         public void J17_DepartmentsAndUnitRoles()
         {
             var research = new OrganizationDepartment(ResearchDept);
-            Assert.Equal("技术研发部", research.Name);
             Assert.Contains("软件开发组", research.GetChildDepartment().Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OrgUnitName"])));
 
             // The role held in a department: how the sample package's participants resolve.

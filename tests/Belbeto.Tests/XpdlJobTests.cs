@@ -43,6 +43,9 @@ namespace Belbeto.Tests
         public void J07_SamplePackageLoadsAndNavigates()
         {
             WorkflowProcess process = LoadSampleProcess();
+            WorkflowProcess copy = process.Clone();
+            copy.FindActivity("Apply").Name = "changed";
+            Assert.NotEqual("changed", process.FindActivity("Apply").Name);
 
             Assert.Equal("ExpenseClaim", process.Id);
             Assert.Equal("Apply", Assert.Single(process.GetStartActivity().Cast<Activity>()).Id);
@@ -54,10 +57,6 @@ namespace Belbeto.Tests
             Assert.Equal("Director", director.Id);
             Assert.Equal(ParticipantTypeType.DEPARTMENT_ASSIGN_POST, director.ParticipantType.Type);
             Assert.Equal("Director", director.ExtendedAttributes.GetExtendedAttributeByName("UnitName")[0].Text[0]);
-
-            WorkflowProcess copy = process.Clone();
-            copy.FindActivity("Apply").Name = "changed";
-            Assert.NotEqual("changed", process.FindActivity("Apply").Name);
         }
 
         [Fact]
