@@ -44,6 +44,7 @@ mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
 
 # The web host: fastcgi-mono-server4 behind nginx
 mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage
+for res in web/App_Data/Resource/*.txt; do resgen "$res" "${res%.txt}.resources" >/dev/null; done
 stop_host
 cat > "$RUN/nginx.conf" <<CONF
 daemon off;

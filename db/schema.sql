@@ -296,3 +296,796 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- ==== 010/002 portal and access control ====
+-- Portal (part 010, Belbeto.Portal) and its access control (part 002, Belbeto.Portal.ACL) for MariaDB 10.11,
+-- lower_case_table_names=1. Tables, the ACL function and the P_ACL_* procedures, with the columns the SQL of
+-- 010/002 reads and writes. Ids are upper-case GUID text (SqlDialectFactory.ConvertGuidToId), hence varchar(36).
+-- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP ... IF EXISTS. Load after schema.sql and org.sql (the ACL reads
+-- the organisation tables of org.sql, now part of schema.sql) with the mariadb client (the procedures use DELIMITER).
+
+-- Modules: pages belong to a module (AccessController.GetUserPageACL joins MODULENAME; the extra actions of
+-- PORTALEXACTION are configured per module). ISPUBLIC 1 = everybody may use it.
+CREATE TABLE IF NOT EXISTS PORTALMODULE (
+  MODULEID varchar(36) NOT NULL PRIMARY KEY,
+  MODULENAME varchar(200) NOT NULL,
+  ISPUBLIC tinyint NOT NULL DEFAULT 0,
+  SORT int NOT NULL DEFAULT 0
+);
+
+-- Pages (PortalApp.AllPages, AccessController page queries, AclPageExpFactory). PAGEID is the secid of the page
+-- URL. ISPUBLIC/ACTIONISPUBLIC 1 = open: BasePage checks no permission when both are 1. DICTCODE binds the page
+-- to a business dictionary (BasePage.DictCode). ACLPAGEEXP holds the XML of AclPageExp.
+CREATE TABLE IF NOT EXISTS PORTALPAGES (
+  PAGEID varchar(36) NOT NULL PRIMARY KEY,
+  PARENTPAGEID varchar(36) NULL,
+  MODULEID varchar(36) NULL,
+  PAGENAME varchar(200) NOT NULL,
+  PAGEURL varchar(500) NULL,
+  DICTCODE varchar(100) NULL,
+  ISPUBLIC tinyint NOT NULL DEFAULT 0,
+  ACTIONISPUBLIC tinyint NOT NULL DEFAULT 0,
+  SORT int NOT NULL DEFAULT 0,
+  ACLPAGEEXP longtext NULL,
+  KEY IX_PORTALPAGES_PARENTPAGEID (PARENTPAGEID),
+  KEY IX_PORTALPAGES_MODULEID (MODULEID)
+);
+
+-- Access rules. SECURITYOBJECTID: a page, module, form, extra action, metro/group/tile ...; SECURITYOBJECTTYPE
+-- an ObjectSecurityType (0 module, 1 page, 2 form, 3 row, 4 field, 5 web part, 6 data entity; AddObjectACL
+-- without type leaves it NULL). ACCESSLEVEL an AccessLevel (0 = denied, 1 read, 2 create, 3 update, 4 delete,
+-- 5 control, 6 version). OPERATORTYPE an OperatorType: 0 user (OPERATORID = USERID), 1 role (ROLEID), 2 unit
+-- (ORGUNITID), 3 unit+role post (ORGANIZATIONPOSTID). A rule with EXPIRETIME in the past no longer counts.
+CREATE TABLE IF NOT EXISTS PORTALACL (
+  RULEID varchar(36) NOT NULL PRIMARY KEY,
+  SECURITYOBJECTID varchar(36) NOT NULL,
+  SECURITYOBJECTTYPE smallint NULL,
+  ACCESSLEVEL smallint NOT NULL DEFAULT 0,
+  OPERATORID varchar(36) NOT NULL,
+  OPERATORNAME varchar(200) NULL,
+  OPERATORTYPE smallint NOT NULL DEFAULT 0,
+  EXTENDACLLEVEL smallint NULL,
+  EXPIRETIME datetime NULL,
+  KEY IX_PORTALACL_OBJECT (SECURITYOBJECTID, OPERATORTYPE),
+  KEY IX_PORTALACL_OPERATORID (OPERATORID)
+);
+
+-- Data filters (FilterController): SECURITYOBJECTTYPE 3 row filter, 4 field filter. OPERATOREXP is the XML of a
+-- ConditionExp on the operator (User/Role/Unit); EXTENDEDATTRIBUTE is <Fields IsVisible=..><Field name=../></Fields>
+-- or <Expression Level=..>condition XML</Expression>. CREATEDATE orders the list (never written by the code).
+CREATE TABLE IF NOT EXISTS PORTALACLFILTER (
+  FILTERID varchar(36) NOT NULL PRIMARY KEY,
+  SECURITYOBJECTID varchar(36) NOT NULL,
+  SECURITYOBJECTTYPE smallint NOT NULL,
+  OPERATOREXP longtext NULL,
+  EXTENDEDATTRIBUTE longtext NULL,
+  REMARK varchar(500) NULL,
+  CREATEDATE datetime NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  KEY IX_PORTALACLFILTER_OBJECT (SECURITYOBJECTID, SECURITYOBJECTTYPE)
+);
+
+-- Extra actions (buttons with an ExAction attribute) of a module; granted per ACTIONID in PORTALACL.
+CREATE TABLE IF NOT EXISTS PORTALEXACTION (
+  ACTIONID varchar(36) NOT NULL PRIMARY KEY,
+  MODULEID varchar(36) NOT NULL,
+  ACTIONNAME varchar(100) NOT NULL,
+  SORT int NOT NULL DEFAULT 0,
+  KEY IX_PORTALEXACTION_MODULEID (MODULEID)
+);
+
+-- Ribbon (RibbonHelper.AllGroups, RibbonGroup): groups, a child group names its parent in PARENTID (NULL = a
+-- top group, one ribbon tab). SCOPE is an ActionScope, by name or number (Global/0, List/1, Editor/2).
+CREATE TABLE IF NOT EXISTS PORTALRIBBONGROUP (
+  GROUPID varchar(36) NOT NULL PRIMARY KEY,
+  PARENTID varchar(36) NULL,
+  LABEL varchar(100) NOT NULL,
+  ICON varchar(200) NULL,
+  SCOPE varchar(20) NOT NULL DEFAULT '0',
+  SORT int NOT NULL DEFAULT 0,
+  KEY IX_PORTALRIBBONGROUP_PARENTID (PARENTID)
+);
+
+-- Ribbon items: the actions (UIAction) of a business dictionary placed in a ribbon group. RibbonHelper refuses to
+-- delete a group that still has rows here; BDDict.DeleteDict deletes a dictionary's rows.
+CREATE TABLE IF NOT EXISTS BD_DICTACTION (
+  ACTIONID varchar(36) NOT NULL PRIMARY KEY,
+  GROUPID varchar(36) NOT NULL,
+  DICTID varchar(36) NULL,
+  LABEL varchar(100) NOT NULL,
+  ICON varchar(200) NULL,
+  SCOPE varchar(20) NOT NULL DEFAULT '0',
+  SORT int NOT NULL DEFAULT 0,
+  KEY IX_BD_DICTACTION_GROUPID (GROUPID),
+  KEY IX_BD_DICTACTION_DICTID (DICTID)
+);
+
+-- Metro views (MetroView, mapped by name with Dapper). CONTENTTYPE a MetroContentType (0 MetroView,
+-- 1 UndragMetroView, 2 Page). FLAG 1 = shown. ISPUBLIC 1 = everybody sees it. MODULEADMINIDS/NAMES: users
+-- (ids, comma separated) who administer the item and always see it.
+CREATE TABLE IF NOT EXISTS PORTALMETRO (
+  METROID varchar(36) NOT NULL PRIMARY KEY,
+  METRONAME varchar(200) NOT NULL,
+  CONTENTTYPE int NOT NULL DEFAULT 0,
+  ICON varchar(200) NULL,
+  URL varchar(500) NULL,
+  SORT int NOT NULL DEFAULT 0,
+  FLAG int NOT NULL DEFAULT 1,
+  ISPUBLIC int NOT NULL DEFAULT 0,
+  MODULEADMINIDS varchar(2000) NULL,
+  MODULEADMINNAMES varchar(2000) NULL
+);
+
+-- Groups of a metro view (MetroGroup; ICONALIGN a MetroGroupIconAlign, 0 left, 1 right).
+CREATE TABLE IF NOT EXISTS PORTALMETROGROUP (
+  GROUPID varchar(36) NOT NULL PRIMARY KEY,
+  METROID varchar(36) NOT NULL,
+  GROUPNAME varchar(200) NOT NULL,
+  ICON varchar(200) NULL,
+  ICONALIGN int NOT NULL DEFAULT 0,
+  `ROWNUM` int NOT NULL DEFAULT 1,
+  COLNUM int NOT NULL DEFAULT 1,
+  ISPUBLIC int NOT NULL DEFAULT 0,
+  SORT int NOT NULL DEFAULT 0,
+  HEIGHT int NOT NULL DEFAULT 0,
+  WIDTH int NOT NULL DEFAULT 0,
+  CELLPADDING int NOT NULL DEFAULT 0,
+  FLAG int NOT NULL DEFAULT 1,
+  MODULEADMINIDS varchar(2000) NULL,
+  MODULEADMINNAMES varchar(2000) NULL,
+  KEY IX_PORTALMETROGROUP_METROID (METROID)
+);
+
+-- Tiles of a group (MetroTile; TILETYPE a MetroTileType: 0 Webpart, 1 BDList, 2 BDChart, 3 PortalPage,
+-- 4 UserPage).
+CREATE TABLE IF NOT EXISTS PORTALMETROTILE (
+  TILEID varchar(36) NOT NULL PRIMARY KEY,
+  TILENAME varchar(200) NOT NULL,
+  GROUPID varchar(36) NOT NULL,
+  TILEICON varchar(200) NULL,
+  ICON varchar(200) NULL,
+  TILETYPE int NOT NULL DEFAULT 3,
+  URL varchar(500) NULL,
+  ROWSPAN int NOT NULL DEFAULT 1,
+  COLSPAN int NOT NULL DEFAULT 1,
+  SORT int NOT NULL DEFAULT 0,
+  TARGET varchar(50) NULL,
+  FLAG int NOT NULL DEFAULT 1,
+  ISPUBLIC int NOT NULL DEFAULT 0,
+  XVIEWID varchar(36) NULL,
+  MODULEADMINIDS varchar(2000) NULL,
+  MODULEADMINNAMES varchar(2000) NULL,
+  PROJECTCODE varchar(50) NULL,
+  KEY IX_PORTALMETROTILE_GROUPID (GROUPID)
+);
+
+-- Per-user settings (UserConfig): the XML of the whole UserConfig object. (UserProfiles keeps its values in
+-- cookies and needs no table.)
+CREATE TABLE IF NOT EXISTS PORTALUSERCONFIG (
+  USERID varchar(36) NOT NULL PRIMARY KEY,
+  EXPRESSION longtext NULL
+);
+
+-- Sample business table for a BaseBusinessPage (load/save/delete): the column conventions the page base
+-- fills (CreateDate/CreateUserID/CreateUserName and Flag on create, LastModify* on save; Flag 0 normal,
+-- 1 disabled/ended, 2 deleted (logical delete), 5 temporary).
+CREATE TABLE IF NOT EXISTS PORTALNOTICE (
+  NOTICEID varchar(36) NOT NULL PRIMARY KEY,
+  TITLE varchar(200) NOT NULL,
+  CONTENT text NULL,
+  ISTOP tinyint NOT NULL DEFAULT 0,
+  PUBLISHDATE datetime NULL,
+  CREATEDATE datetime NULL,
+  CREATEUSERID varchar(36) NULL,
+  CREATEUSERNAME varchar(100) NULL,
+  LASTMODIFYUSERID varchar(36) NULL,
+  LASTMODIFYUSERNAME varchar(100) NULL,
+  LASTMODIFYDATE datetime NULL,
+  FLAG int NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+-- The access level a user has on one security object, tiered: the user's own rules first; if there is none,
+-- the rules of the user's units (ORGANIZATIONUSERS.ORGANIZATIONID and ORGANIZATIONUSERSEXTEND, with all their
+-- parent units); if none, the rules of the user's roles (OPERATORTYPE 1) and unit+role posts (3). Within a tier
+-- a denial (level 0) beats every grant, else the highest level counts. NULL when no tier has a rule.
+-- Expired rules are left out.
+DROP FUNCTION IF EXISTS F_ACL_USERLEVEL //
+CREATE FUNCTION F_ACL_USERLEVEL(p_objectId varchar(36), p_userId varchar(36)) RETURNS smallint
+READS SQL DATA
+BEGIN
+  DECLARE v_level smallint DEFAULT NULL;
+
+  SELECT CASE WHEN MIN(ACCESSLEVEL) = 0 THEN 0 ELSE MAX(ACCESSLEVEL) END INTO v_level
+  FROM PORTALACL
+  WHERE SECURITYOBJECTID = p_objectId AND OPERATORTYPE = 0 AND OPERATORID = p_userId
+    AND (EXPIRETIME IS NULL OR EXPIRETIME > NOW());
+  IF v_level IS NOT NULL THEN
+    RETURN v_level;
+  END IF;
+
+  WITH RECURSIVE UNITS (ORGUNITID, PARENTID, DEPTH) AS (
+    SELECT O.ORGUNITID, O.PARENTID, 0 FROM ORGANIZATIONOFFICIAL O
+    WHERE O.ORGUNITID IN (SELECT ORGANIZATIONID FROM ORGANIZATIONUSERS WHERE USERID = p_userId
+                          UNION SELECT UNITID FROM ORGANIZATIONUSERSEXTEND WHERE USERID = p_userId)
+    UNION ALL
+    SELECT P.ORGUNITID, P.PARENTID, U.DEPTH + 1
+    FROM UNITS U JOIN ORGANIZATIONOFFICIAL P ON P.ORGUNITID = U.PARENTID
+    WHERE U.DEPTH < 32
+  )
+  SELECT CASE WHEN MIN(A.ACCESSLEVEL) = 0 THEN 0 ELSE MAX(A.ACCESSLEVEL) END INTO v_level
+  FROM PORTALACL A
+  WHERE A.SECURITYOBJECTID = p_objectId AND A.OPERATORTYPE = 2
+    AND A.OPERATORID IN (SELECT ORGUNITID FROM UNITS)
+    AND (A.EXPIRETIME IS NULL OR A.EXPIRETIME > NOW());
+  IF v_level IS NOT NULL THEN
+    RETURN v_level;
+  END IF;
+
+  SELECT CASE WHEN MIN(A.ACCESSLEVEL) = 0 THEN 0 ELSE MAX(A.ACCESSLEVEL) END INTO v_level
+  FROM PORTALACL A
+  WHERE A.SECURITYOBJECTID = p_objectId
+    AND ((A.OPERATORTYPE = 1 AND A.OPERATORID IN
+           (SELECT ROLEID FROM ORGANIZATIONUSERSINROLES WHERE USERID = p_userId AND FLAG = 1))
+      OR (A.OPERATORTYPE = 3 AND A.OPERATORID IN
+           (SELECT ORGANIZATIONPOSTID FROM ORGANIZATIONUSERSINROLES
+            WHERE USERID = p_userId AND FLAG = 1 AND ORGANIZATIONPOSTID IS NOT NULL)))
+    AND (A.EXPIRETIME IS NULL OR A.EXPIRETIME > NOW());
+  RETURN v_level;
+END //
+
+-- Page access check (AccessController.GetActionAccessLevel, called by BasePage.OnInit with the page's secid as
+-- p_moduleId): the user's tiered level on the page (or module). Without any rule, a public page or module gives
+-- 1 (read); otherwise p_returnValue is NULL, which the caller reads as AccessLevel.None (denied).
+DROP PROCEDURE IF EXISTS P_ACL_CHECKACTIONRULE //
+CREATE PROCEDURE P_ACL_CHECKACTIONRULE(IN p_userId varchar(36), IN p_moduleId varchar(36), OUT p_returnValue smallint)
+READS SQL DATA
+BEGIN
+  SET p_returnValue = F_ACL_USERLEVEL(p_moduleId, p_userId);
+  IF p_returnValue IS NULL
+     AND (EXISTS (SELECT 1 FROM PORTALPAGES WHERE PAGEID = p_moduleId AND ISPUBLIC = 1)
+          OR EXISTS (SELECT 1 FROM PORTALMODULE WHERE MODULEID = p_moduleId AND ISPUBLIC = 1)) THEN
+    SET p_returnValue = 1;
+  END IF;
+END //
+
+-- The extra actions of a module the user may perform (AccessController.GetRuleAction reads ActionName): each
+-- action of PORTALEXACTION on which the user's tiered level is above 0, in SORT order.
+DROP PROCEDURE IF EXISTS P_ACL_CHECKEXRULE //
+CREATE PROCEDURE P_ACL_CHECKEXRULE(IN p_moduleId varchar(36), IN p_userId varchar(36))
+READS SQL DATA
+BEGIN
+  SELECT E.ACTIONID AS ActionId, E.ACTIONNAME AS ActionName
+  FROM PORTALEXACTION E
+  WHERE E.MODULEID = p_moduleId AND IFNULL(F_ACL_USERLEVEL(E.ACTIONID, p_userId), 0) > 0
+  ORDER BY E.SORT;
+END //
+
+-- Field rules at or above a level (AccessController.CheckFieldsSecurityRule): the field-type rules
+-- (SECURITYOBJECTTYPE 4) whose object the user reaches at accessLevel or higher, with the user's level.
+DROP PROCEDURE IF EXISTS P_ACL_CHECKSECURITYFIELDRULE //
+CREATE PROCEDURE P_ACL_CHECKSECURITYFIELDRULE(IN userId varchar(36), IN accessLevel smallint)
+READS SQL DATA
+BEGIN
+  SELECT T.SECURITYOBJECTID AS SecurityObjectId, T.USERLEVEL AS AccessLevel
+  FROM (SELECT D.SECURITYOBJECTID, F_ACL_USERLEVEL(D.SECURITYOBJECTID, userId) AS USERLEVEL
+        FROM (SELECT DISTINCT SECURITYOBJECTID FROM PORTALACL WHERE SECURITYOBJECTTYPE = 4) D) T
+  WHERE T.USERLEVEL >= accessLevel AND T.USERLEVEL > 0;
+END //
+
+-- Metro items the user sees (MetroHelper.GetMetroData; p_type is the class name MetroAcl, GroupAcl or TileAcl,
+-- p_parentid the metro id for groups and the group id for tiles). An item is listed when shown (FLAG 1) and
+-- public, or the user is one of its MODULEADMINIDS, or the user's tiered level on it is at least p_accesslevel
+-- (and not a denial).
+DROP PROCEDURE IF EXISTS P_ACL_METROACL //
+CREATE PROCEDURE P_ACL_METROACL(IN p_type varchar(20), IN p_userid varchar(36), IN p_accesslevel int, IN p_parentid varchar(36))
+READS SQL DATA
+BEGIN
+  IF p_type = 'MetroAcl' THEN
+    SELECT M.METROID FROM PORTALMETRO M
+    WHERE M.FLAG = 1
+      AND (M.ISPUBLIC = 1 OR INSTR(UPPER(IFNULL(M.MODULEADMINIDS, '')), UPPER(p_userid)) > 0
+           OR IFNULL(F_ACL_USERLEVEL(M.METROID, p_userid), 0) >= GREATEST(p_accesslevel, 1))
+    ORDER BY M.SORT;
+  ELSEIF p_type = 'GroupAcl' THEN
+    SELECT G.GROUPID FROM PORTALMETROGROUP G
+    WHERE G.METROID = p_parentid AND G.FLAG = 1
+      AND (G.ISPUBLIC = 1 OR INSTR(UPPER(IFNULL(G.MODULEADMINIDS, '')), UPPER(p_userid)) > 0
+           OR IFNULL(F_ACL_USERLEVEL(G.GROUPID, p_userid), 0) >= GREATEST(p_accesslevel, 1))
+    ORDER BY G.SORT;
+  ELSEIF p_type = 'TileAcl' THEN
+    SELECT T.TILEID FROM PORTALMETROTILE T
+    WHERE T.GROUPID = p_parentid AND T.FLAG = 1
+      AND (T.ISPUBLIC = 1 OR INSTR(UPPER(IFNULL(T.MODULEADMINIDS, '')), UPPER(p_userid)) > 0
+           OR IFNULL(F_ACL_USERLEVEL(T.TILEID, p_userid), 0) >= GREATEST(p_accesslevel, 1))
+    ORDER BY T.SORT;
+  ELSE
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'P_ACL_METROACL: p_type must be MetroAcl, GroupAcl or TileAcl';
+  END IF;
+END //
+
+DELIMITER ;
+
+-- ==== 007 workflow ====
+-- SOA / workflow (part 007, Belbeto.SOA) for MariaDB 10.11, lower_case_table_names=1.
+-- Portal tables (AppConfig.PortalDataBase): rules, rule mappings, triggers, notifications, plugins,
+-- form definitions and their scopes. Workflow tables (AppConfig.WorkflowDataBase, "WorkflowTrackingData";
+-- the same database here): process and activity instances, extensions, forwards, consigns, attention,
+-- object tracking, alert settings, and the procedures P_WF_FORCEPROCESSFINISH and P_WF_ACTIVITYDELIVER.
+-- The four instance tables are saved through DataAdapter/CommandBuilder from the typed DataSet
+-- Belbeto.XPDL.Common.WorkflowData, so their column names are spelt as that DataSet spells them and each
+-- has a primary key. Ids are upper-case GUID text (SqlDialectFactory.ConvertGuidToId), hence varchar(36).
+-- Status values: ActivityStatus (1 to-do, 2 open not running, 3 suspended, 5 forward, 7 completed,
+-- 16 delivered, 20 aborted), ProcessTypeStatus (0 created, 1 running, 2 active, 3 deleted, 7 completed).
+-- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP PROCEDURE IF EXISTS. Load with the mariadb client.
+
+-- ---------------------------------------------------------------------------------------------
+-- Portal: business rules (BusinessRule): EventRuleType holds the enum name, EventRuleExp the XML of
+-- EventRuleExp (expression and/or plugin id).
+CREATE TABLE IF NOT EXISTS PortalRule (
+  RuleId varchar(36) NOT NULL PRIMARY KEY,
+  RuleCode varchar(100),
+  RuleName varchar(200),
+  EventRuleType varchar(50) NOT NULL,
+  EventRuleExp longtext,
+  Memo varchar(1000),
+  ModuleId varchar(36),
+  KEY IX_PortalRule_RuleCode (RuleCode)
+);
+
+-- Rule mappings (RuleMapping): ObjectId is the dotted key, e.g. "processId", "processId.activityId",
+-- "processId.transitionId", "processId.participantId", "triggerId.Condition"; MatchFlag is XML.
+CREATE TABLE IF NOT EXISTS PortalRuleMapping (
+  MappingId varchar(36) NOT NULL PRIMARY KEY,
+  ObjectId varchar(300) NOT NULL,
+  RuleId varchar(36) NOT NULL,
+  MatchFlag longtext,
+  IsASync tinyint(1) NOT NULL DEFAULT 0,
+  Flag int NOT NULL DEFAULT 0,
+  KEY IX_PortalRuleMapping_ObjectId (ObjectId)
+);
+
+-- Form triggers (TriggerFeature): Expression is the XML of the feature; FeatureType is a
+-- TriggerFeature.SOAFeatureType value, FeatureObjectType a FeatureObjectType value.
+CREATE TABLE IF NOT EXISTS PortalTrigger (
+  TriggerFeatureId varchar(36) NOT NULL PRIMARY KEY,
+  FeatureType smallint NOT NULL,
+  FeatureObjectType smallint NOT NULL,
+  FeatureObjectId varchar(36),
+  TriggerParam varchar(4000),
+  Expression longtext,
+  Flag int NOT NULL DEFAULT 1,
+  TriggerCode varchar(100),
+  TriggerName varchar(200),
+  KEY IX_PortalTrigger_Object (FeatureObjectId)
+);
+
+-- Pushed notices (NotificationMgr, read into the Message struct): flag 1 active, 2 switched off;
+-- receiver is an upper-case user id; ExtendedProps is JSON.
+CREATE TABLE IF NOT EXISTS PortalNotifications (
+  msgId varchar(36) NOT NULL PRIMARY KEY,
+  title varchar(500),
+  content text,
+  sender varchar(36),
+  receiver varchar(36),
+  source varchar(100),
+  prilevel smallint NOT NULL DEFAULT 0,
+  flag int NOT NULL DEFAULT 1,
+  ExtendedProps longtext,
+  CreateDate datetime,
+  EventFlag varchar(50),
+  KEY IX_PortalNotifications_Receiver (receiver, flag)
+);
+
+-- Plugin tables, read by PluginFactory (PluginInfo): an assembly (Name = file in the Plugins folder or a
+-- loaded assembly's name, FullName = assembly full name) and the plugins in it. PluginType is a
+-- PluginType value (0 message, 1 workflow); IsGlobal plugins run for every process and activity event;
+-- Flag 2 (PortalDataFlag.Failure) switches a plugin off. The id is the PluginInfoId of a rule.
+CREATE TABLE IF NOT EXISTS PortalAssembly (
+  AssemblyId varchar(36) NOT NULL PRIMARY KEY,
+  Name varchar(200) NOT NULL,
+  FullName varchar(500),
+  Memo varchar(1000),
+  Flag int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS PortalPlugin (
+  PluginId varchar(36) NOT NULL PRIMARY KEY,
+  PluginName varchar(200) NOT NULL,
+  PluginType smallint NOT NULL DEFAULT 1,
+  AssemblyId varchar(36),
+  ClassName varchar(500) NOT NULL,
+  IsGlobal tinyint(1) NOT NULL DEFAULT 0,
+  Memo varchar(1000),
+  Flag int NOT NULL DEFAULT 0,
+  KEY IX_PortalPlugin_Assembly (AssemblyId)
+);
+
+-- Form definitions (WorkflowForm, WorkflowFactory): FormID is numeric text (next = MAX+1);
+-- FORMCREATEEXP is the XML of FormCreateExp.
+CREATE TABLE IF NOT EXISTS WorkflowFormDefinition (
+  ObjectId varchar(36) NOT NULL PRIMARY KEY,
+  FormID varchar(20) NOT NULL,
+  FormName varchar(200),
+  FormCode varchar(100),
+  PackageName varchar(200),
+  XPDLID varchar(100),
+  FormType varchar(50),
+  FormURI varchar(500),
+  FormCover varchar(500),
+  Sort int,
+  IsXForm smallint,
+  BDDataSource longtext,
+  IsPublic smallint NOT NULL DEFAULT 0,
+  AppAcl smallint,
+  ModuleId varchar(36),
+  PrimaryVersion varchar(20),
+  MinorVersion varchar(20),
+  Flag smallint,
+  IsDirectCreate smallint,
+  StartMode smallint,
+  VersionState smallint,
+  VersionId varchar(36),
+  FormIcon varchar(200),
+  AppFlag varchar(100),
+  FORMCREATEEXP longtext,
+  KEY IX_WorkflowFormDefinition_FormID (FormID)
+);
+
+-- Business scopes of forms (a menu tree per module and label) and the form-scope relation.
+CREATE TABLE IF NOT EXISTS WorkFlowFormScope (
+  ScopeId varchar(36) NOT NULL PRIMARY KEY,
+  ScopeName varchar(200) NOT NULL,
+  Sort int NOT NULL DEFAULT 0,
+  Label varchar(100),
+  ParentId varchar(36),
+  ScopeIcon varchar(200)
+);
+
+CREATE TABLE IF NOT EXISTS WorkflowScopeRelation (
+  FormObjectId varchar(36) NOT NULL,
+  ScopeId varchar(36) NOT NULL,
+  PRIMARY KEY (FormObjectId, ScopeId)
+);
+
+-- ---------------------------------------------------------------------------------------------
+-- Workflow: process instances (WorkflowData.WorkflowProcessInstance; DOCUMENTURL only in SQL).
+CREATE TABLE IF NOT EXISTS WORKFLOWPROCESSINSTANCE (
+  PROCESSINSTANCEID varchar(36) NOT NULL PRIMARY KEY,
+  PROCESSINSTANCENAME varchar(500),
+  PARENTPROCESSINSTANCEID varchar(36),
+  PARENTACTIVITYINSTANCEID varchar(36),
+  PACKAGENAME varchar(200),
+  PROCESSID varchar(100),
+  PROCESSNAME varchar(200),
+  FORMID varchar(36),
+  PRIORITYLEVEL int,
+  SECRETLEVEL int,
+  CREATORID varchar(36),
+  CREATORNAME varchar(100),
+  CREATORORGANIZATIONID varchar(36),
+  CREATORORGANIZATIONNAME varchar(200),
+  STARTDATETIME datetime,
+  FINISHDATETIME datetime,
+  BUSINESSID varchar(36),
+  DOCUMENTURL varchar(500),
+  PROCESSSTATUS int NOT NULL DEFAULT 0,
+  LASTRUNDATE datetime,
+  PROCESSMODE varchar(50),
+  KEY IX_WFPI_BUSINESSID (BUSINESSID),
+  KEY IX_WFPI_PARENT (PARENTPROCESSINSTANCEID),
+  KEY IX_WFPI_STATUS (PROCESSSTATUS)
+);
+
+-- Activity instances (WorkflowData.ProcessActivityInstance). READDATETIME, DIGITALSIGNATURE, DEADLINE,
+-- ALERTINTERVAL (-1 = alerts off), OPINIONCONTENT/OPINIONTITLE (opinions when ExtendIsOn is false) and
+-- SENDTYPE/SENDTYPEID (stamped by the manager when present) are used by the SQL only.
+CREATE TABLE IF NOT EXISTS PROCESSACTIVITYINSTANCE (
+  ACTIVITYINSTANCEID varchar(36) NOT NULL PRIMARY KEY,
+  ACTIVITYSEQUENCEID varchar(36),
+  PROCESSINSTANCEID varchar(36) NOT NULL,
+  PARENTINSTANCEID varchar(36),
+  ACTIVITYID varchar(100),
+  ACTIVITYNAME varchar(200),
+  PARTICIPANTNAME varchar(200),
+  ACTIVITYSTATUS int NOT NULL DEFAULT 1,
+  ACTIVITYSETID varchar(100),
+  ACTIVITYSETINSTANCEID varchar(36),
+  ACTIVITYLEVELCODE varchar(200),
+  ACTIVITYTYPE varchar(50),
+  PARTID varchar(36),
+  PARTNAME varchar(100),
+  PARTORGANIZATIONID varchar(36),
+  PARTORGANIZATIONNAME varchar(200),
+  DEPUTYID varchar(36),
+  DEPUTYNAME varchar(100),
+  RECEIVEDATETIME datetime,
+  READDATETIME datetime,
+  FINISHDATETIME datetime,
+  BASEORGANIZATIONID varchar(36),
+  DIGITALSIGNATURE text,
+  DEADLINE datetime,
+  ALERTDATETIME datetime,
+  ALERTTIMES int,
+  ALERTINTERVAL int,
+  WORKTIME decimal(18,2),
+  PREALERT decimal(18,2),
+  EXTENDEDATTRIBUTE longtext,
+  PROCESSMODE varchar(50),
+  OPINIONCONTENT text,
+  OPINIONTITLE varchar(500),
+  SENDTYPE varchar(50),
+  SENDTYPEID varchar(36),
+  KEY IX_PAI_PROCESS (PROCESSINSTANCEID),
+  KEY IX_PAI_PART (PARTID, ACTIVITYSTATUS),
+  KEY IX_PAI_DEPUTY (DEPUTYID),
+  KEY IX_PAI_SEQUENCE (ACTIVITYSEQUENCEID),
+  KEY IX_PAI_PARENT (PARENTINSTANCEID)
+);
+
+-- Activity extension (opinions when ExtendIsOn, delivery link): PREACTIVITYINSTANCEID is the activity
+-- a delivered task came from; DELIVERSTATUS 0 = delivered away, 1 = received by delivery (RollbackTask
+-- does not re-create rows with 0 or 2).
+CREATE TABLE IF NOT EXISTS ACTIVITYINSTANCEEXTEND (
+  ACTIVITYINSTANCEID varchar(36) NOT NULL PRIMARY KEY,
+  PROCESSINSTANCEID varchar(36) NOT NULL,
+  PREACTIVITYINSTANCEID varchar(36),
+  DIGITALSIGNSTRING text,
+  OPINIONCONTENT text,
+  APPROVERESULT varchar(100),
+  DELIVERSTATUS smallint,
+  KEY IX_AIE_PROCESS (PROCESSINSTANCEID),
+  KEY IX_AIE_PRE (PREACTIVITYINSTANCEID)
+);
+
+-- Forwards to readers (WorkflowData.ActivityInstanceForward; READDATETIME set by SetForwardRead).
+CREATE TABLE IF NOT EXISTS ACTIVITYINSTANCEFORWARD (
+  FORWARDID varchar(36) NOT NULL PRIMARY KEY,
+  FORMID varchar(36),
+  PROCESSINSTANCEID varchar(36) NOT NULL,
+  ACTIVITYINSTANCEID varchar(36),
+  SENDUSERID varchar(36),
+  SENDUSERNAME varchar(100),
+  RECEIVEUSERID varchar(36),
+  RECEIVEUSERNAME varchar(100),
+  PROCESSINSTANCENAME varchar(500),
+  RECEIVEDATETIME datetime,
+  READDATETIME datetime,
+  EXTENDID varchar(36),
+  KEY IX_AIF_RECEIVE (RECEIVEUSERID),
+  KEY IX_AIF_PROCESS (PROCESSINSTANCEID)
+);
+
+-- Supplementary opinions (read only: WorkflowTaskManager.GetExtenOpinion).
+CREATE TABLE IF NOT EXISTS ActivityInstanceExtendOpinion (
+  OpinionId varchar(36) NOT NULL PRIMARY KEY,
+  ProcessInstanceId varchar(36) NOT NULL,
+  ActivityInstanceId varchar(36),
+  UserId varchar(36),
+  UserName varchar(100),
+  OpinionContent text,
+  FillDate datetime,
+  KEY IX_AIEO_PROCESS (ProcessInstanceId)
+);
+
+-- Work consigns (delegation): UserId hands the forms FormId to ConsignUserId between StartDate and EndDate.
+CREATE TABLE IF NOT EXISTS ACTIVITYWORKCONSIGN (
+  FLAGID varchar(36) NOT NULL PRIMARY KEY,
+  FORMID varchar(36),
+  FORMNAME varchar(200),
+  USERID varchar(36) NOT NULL,
+  USERNAME varchar(100),
+  CONSIGNUSERID varchar(36) NOT NULL,
+  CONSIGNUSERNAME varchar(100),
+  STARTDATE datetime,
+  ENDDATE datetime,
+  CREATEDATE datetime,
+  ACCESSLEVEL smallint,
+  KEY IX_AWC_USER (USERID),
+  KEY IX_AWC_CONSIGNUSER (CONSIGNUSERID)
+);
+
+-- Processes a user follows (WorkflowAttentionManager, the Attention column of the to-do list).
+CREATE TABLE IF NOT EXISTS WorkflowAttentionMapping (
+  ProcessInstanceId varchar(36) NOT NULL,
+  UserId varchar(36) NOT NULL,
+  CreateDate datetime,
+  PRIMARY KEY (ProcessInstanceId, UserId)
+);
+
+-- Objects a user tracks (ObjectTrackManager; TRACKTYPE 0 = RecycleProcess, shown in done/recycle lists).
+CREATE TABLE IF NOT EXISTS PORTALOBJECTTRACK (
+  USERID varchar(36) NOT NULL,
+  OBJECTID varchar(36) NOT NULL,
+  TRACKTYPE int NOT NULL DEFAULT 0,
+  PRIMARY KEY (USERID, OBJECTID, TRACKTYPE)
+);
+
+-- Deadline and alert settings per process, form and activity (WorkflowFactory.SetAlertCfg; Flag is an
+-- ActivityYjSet value, 1 = work-time alert).
+CREATE TABLE IF NOT EXISTS ActivityExCfg (
+  ProcessId varchar(100) NOT NULL,
+  ActivityId varchar(100) NOT NULL,
+  FormId varchar(36) NOT NULL,
+  WorkTime decimal(18,2),
+  PreAlert decimal(18,2),
+  Flag int NOT NULL DEFAULT 1,
+  PRIMARY KEY (ProcessId, FormId, ActivityId)
+);
+
+-- Process log and to-do users, kept by P_WF_FORCEPROCESSFINISH (see its caller's comment).
+CREATE TABLE IF NOT EXISTS WORKFLOWPROCESSLOG (
+  LOGID varchar(36) NOT NULL PRIMARY KEY,
+  PROCESSINSTANCEID varchar(36) NOT NULL,
+  ACTIVITYINSTANCEID varchar(36),
+  ACTIVITYID varchar(100),
+  ACTIVITYNAME varchar(200),
+  ACTION varchar(50) NOT NULL,
+  REMARK varchar(1000),
+  CREATEDATE datetime NOT NULL,
+  KEY IX_WFPL_PROCESS (PROCESSINSTANCEID)
+);
+
+CREATE TABLE IF NOT EXISTS USERWORKINGON (
+  USERID varchar(36) NOT NULL,
+  PROCESSINSTANCEID varchar(36) NOT NULL,
+  ACTIVITYINSTANCEID varchar(36) NOT NULL,
+  PRIMARY KEY (USERID, ACTIVITYINSTANCEID),
+  KEY IX_UWO_PROCESS (PROCESSINSTANCEID)
+);
+
+-- ---------------------------------------------------------------------------------------------
+DELIMITER //
+
+-- Force-finish a process (WorkflowProcessManager.ForceProcessFinish, called with the values
+-- prcInstId, id and name of the process's end activity): every open activity instance is completed and
+-- logged, the end activity gets a completed instance, the to-do users are removed and the process is
+-- marked completed.
+DROP PROCEDURE IF EXISTS P_WF_FORCEPROCESSFINISH //
+CREATE PROCEDURE P_WF_FORCEPROCESSFINISH(
+  IN p_prcInstId varchar(36),
+  IN p_actId varchar(100),
+  IN p_actName varchar(200))
+BEGIN
+  DECLARE v_now datetime DEFAULT NOW();
+
+  INSERT INTO WORKFLOWPROCESSLOG (LOGID, PROCESSINSTANCEID, ACTIVITYINSTANCEID, ACTIVITYID, ACTIVITYNAME, ACTION, REMARK, CREATEDATE)
+  SELECT UPPER(UUID()), PROCESSINSTANCEID, ACTIVITYINSTANCEID, ACTIVITYID, ACTIVITYNAME, 'ForceFinish',
+         CONCAT('强制结束：', IFNULL(PARTNAME, '')), v_now
+    FROM PROCESSACTIVITYINSTANCE
+   WHERE PROCESSINSTANCEID = p_prcInstId AND ACTIVITYSTATUS IN (1, 2);
+
+  UPDATE PROCESSACTIVITYINSTANCE
+     SET ACTIVITYSTATUS = 7, FINISHDATETIME = v_now
+   WHERE PROCESSINSTANCEID = p_prcInstId AND ACTIVITYSTATUS IN (1, 2);
+
+  INSERT INTO PROCESSACTIVITYINSTANCE (ACTIVITYINSTANCEID, ACTIVITYSEQUENCEID, PROCESSINSTANCEID, ACTIVITYID, ACTIVITYNAME,
+         ACTIVITYSTATUS, ACTIVITYTYPE, RECEIVEDATETIME, FINISHDATETIME)
+  VALUES (UPPER(UUID()), UPPER(UUID()), p_prcInstId, p_actId, p_actName, 7, 'End', v_now, v_now);
+
+  INSERT INTO WORKFLOWPROCESSLOG (LOGID, PROCESSINSTANCEID, ACTIVITYINSTANCEID, ACTIVITYID, ACTIVITYNAME, ACTION, REMARK, CREATEDATE)
+  VALUES (UPPER(UUID()), p_prcInstId, NULL, p_actId, p_actName, 'ForceFinish', '流程强制结束', v_now);
+
+  DELETE FROM USERWORKINGON WHERE PROCESSINSTANCEID = p_prcInstId;
+
+  UPDATE WORKFLOWPROCESSINSTANCE
+     SET PROCESSSTATUS = 7, FINISHDATETIME = v_now, LASTRUNDATE = v_now
+   WHERE PROCESSINSTANCEID = p_prcInstId;
+END //
+
+-- Deliver (hand on) a to-do to another participant (WorkflowTaskManager.DeliverTask): the open
+-- instance p_actInstId becomes Delivered (16) and a new to-do with the same sequence, parent and
+-- activity is created for the target; the extension links the new instance to the old one
+-- (PREACTIVITYINSTANCEID, read back by DeliverTask) and keeps the remark as the deliverer's opinion.
+-- p_returnValue: 0 done, 1 the task is no longer open ("当前工作已经完成").
+DROP PROCEDURE IF EXISTS P_WF_ACTIVITYDELIVER //
+CREATE PROCEDURE P_WF_ACTIVITYDELIVER(
+  IN p_prcInstId varchar(36),
+  IN p_actInstId varchar(36),
+  IN p_toPartId varchar(36),
+  IN p_toPartName varchar(100),
+  IN p_toPartOrgId varchar(36),
+  IN p_toPartOrgName varchar(200),
+  IN p_remark varchar(4000),
+  OUT p_returnValue smallint)
+BEGIN
+  DECLARE v_now datetime DEFAULT NOW();
+  DECLARE v_newId varchar(36) DEFAULT UPPER(UUID());
+  DECLARE v_open int DEFAULT 0;
+
+  SELECT COUNT(*) INTO v_open
+    FROM PROCESSACTIVITYINSTANCE A JOIN WORKFLOWPROCESSINSTANCE W ON W.PROCESSINSTANCEID = A.PROCESSINSTANCEID
+   WHERE A.ACTIVITYINSTANCEID = p_actInstId AND A.PROCESSINSTANCEID = p_prcInstId
+     AND A.ACTIVITYSTATUS IN (1, 2) AND W.PROCESSSTATUS IN (0, 1, 2);
+
+  IF v_open = 0 THEN
+    SET p_returnValue = 1;
+  ELSE
+    INSERT INTO PROCESSACTIVITYINSTANCE (ACTIVITYINSTANCEID, ACTIVITYSEQUENCEID, PROCESSINSTANCEID, PARENTINSTANCEID,
+           ACTIVITYID, ACTIVITYNAME, PARTICIPANTNAME, ACTIVITYSTATUS, ACTIVITYSETID, ACTIVITYSETINSTANCEID, ACTIVITYLEVELCODE,
+           ACTIVITYTYPE, PARTID, PARTNAME, PARTORGANIZATIONID, PARTORGANIZATIONNAME, RECEIVEDATETIME, BASEORGANIZATIONID,
+           DEADLINE, WORKTIME, PREALERT, EXTENDEDATTRIBUTE, PROCESSMODE)
+    SELECT v_newId, ACTIVITYSEQUENCEID, PROCESSINSTANCEID, PARENTINSTANCEID,
+           ACTIVITYID, ACTIVITYNAME, PARTICIPANTNAME, 1, ACTIVITYSETID, ACTIVITYSETINSTANCEID, ACTIVITYLEVELCODE,
+           ACTIVITYTYPE, p_toPartId, p_toPartName, p_toPartOrgId, p_toPartOrgName, v_now, BASEORGANIZATIONID,
+           DEADLINE, WORKTIME, PREALERT, EXTENDEDATTRIBUTE, PROCESSMODE
+      FROM PROCESSACTIVITYINSTANCE WHERE ACTIVITYINSTANCEID = p_actInstId;
+
+    UPDATE PROCESSACTIVITYINSTANCE SET ACTIVITYSTATUS = 16, FINISHDATETIME = v_now
+     WHERE ACTIVITYINSTANCEID = p_actInstId;
+
+    INSERT INTO ACTIVITYINSTANCEEXTEND (ACTIVITYINSTANCEID, PROCESSINSTANCEID, PREACTIVITYINSTANCEID, DELIVERSTATUS)
+    VALUES (v_newId, p_prcInstId, p_actInstId, 1);
+
+    INSERT INTO ACTIVITYINSTANCEEXTEND (ACTIVITYINSTANCEID, PROCESSINSTANCEID, OPINIONCONTENT, DELIVERSTATUS)
+    VALUES (p_actInstId, p_prcInstId, p_remark, 0)
+    ON DUPLICATE KEY UPDATE DELIVERSTATUS = 0, OPINIONCONTENT = IFNULL(p_remark, OPINIONCONTENT);
+
+    UPDATE WORKFLOWPROCESSINSTANCE SET LASTRUNDATE = v_now WHERE PROCESSINSTANCEID = p_prcInstId;
+
+    SET p_returnValue = 0;
+  END IF;
+END //
+
+DELIMITER ;
+
+-- ==== 015 business data model ====
+-- Business data model (part 015 Belbeto.Portal.BDM): data connections, data dictionary, dictionary
+-- features and relations, custom data sets. MariaDB 10.11, lower_case_table_names=1; ids are
+-- varchar(36) upper-case GUID text. Re-runnable. BD_DICTACTION is in portal.sql, PortalTrigger and
+-- WorkflowFormDefinition (BDDATASOURCE) in soa.sql.
+SET NAMES utf8mb4;
+
+-- External data connections (BDDataCon, read with SELECT * by Dapper, names matched upper-cased).
+-- ConnectionString holds {0} where the password goes; Password is DES-encrypted (base64) with
+-- AppConfig.RandomDesKey. SqlType is the Belbeto.SqlDialect.SqlType value: 0 SQL Server, 1 Oracle,
+-- 2 MySql/MariaDB.
+CREATE TABLE IF NOT EXISTS BD_DataCon (
+  ID varchar(36) NOT NULL PRIMARY KEY,
+  NAME varchar(100) NOT NULL,
+  ConnectionString varchar(1000) NOT NULL,
+  Password varchar(500) NULL,
+  SqlType int NOT NULL DEFAULT 0,
+  CreateDate datetime NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  KEY IX_BD_DataCon_NAME (NAME)
+);
+
+-- Data dictionary (BDDict): Expression is the XML of the BDDict; DictCode upper-case; DictType
+-- 0 Table, 1 View, 2 XTable; DataConName empty for the portal database. The user ids are written
+-- as GUID parameters.
+CREATE TABLE IF NOT EXISTS BD_Dict (
+  DictId varchar(36) NOT NULL PRIMARY KEY,
+  DataConName varchar(100) NULL,
+  DictCode varchar(128) NOT NULL,
+  DictName varchar(200) NULL,
+  ModuleId varchar(36) NULL,
+  Expression longtext NULL,
+  DictType smallint NOT NULL DEFAULT 0,
+  CreateUserId varchar(36) NULL,
+  CreateUserName varchar(100) NULL,
+  CreateDate datetime NULL,
+  LastModifyUserID varchar(36) NULL,
+  LastModifyUserName varchar(100) NULL,
+  LastModifyDate datetime NULL,
+  KEY IX_BD_Dict_DictCode (DictCode)
+);
+
+-- Features attached to a dictionary (deleted with it by BDDict.DeleteDict).
+CREATE TABLE IF NOT EXISTS BD_DictFeature (
+  FeatureId varchar(36) NOT NULL PRIMARY KEY,
+  DictId varchar(36) NOT NULL,
+  KEY IX_BD_DictFeature_DictId (DictId)
+);
+
+-- Relations attached to a dictionary object (deleted with it by BDDict.DeleteDict).
+CREATE TABLE IF NOT EXISTS BD_Relation (
+  RelationId varchar(36) NOT NULL PRIMARY KEY,
+  ObjectId varchar(36) NOT NULL,
+  KEY IX_BD_Relation_ObjectId (ObjectId)
+);
+
+-- Custom data sets for lists and charts (BDDataSet): BDDataSet is the XML of the BDDataSet.
+CREATE TABLE IF NOT EXISTS BD_List (
+  ListId varchar(36) NOT NULL PRIMARY KEY,
+  BDDataSet longtext NULL
+);

@@ -12,6 +12,8 @@ REPLACE INTO PORTALCONFIG (CONFIGID, EXPRESSION, CREATEDATE) VALUES ('A6E28266-0
 '<BaseFileStorage>', @webroot, '/App_Data/Storage</BaseFileStorage>',
 '<DateStringFormat>yyyy-MM-dd</DateStringFormat>',
 '<DateTimeStringFormat>yyyy-MM-dd HH:mm</DateTimeStringFormat>',
+'<ResourceCNFilePath>', @webroot, '/App_Data/Resource/Resource.zh-CN.resources</ResourceCNFilePath>',
+'<ResourceENFilePath>', @webroot, '/App_Data/Resource/Resource.en-US.resources</ResourceENFilePath>',
 '</AppConfig>'), NOW());
 
 -- The sample XForm (web/App_Data/XForm/Expense.xml) and one claim with two detail rows
@@ -82,3 +84,114 @@ REPLACE INTO ORGANIZATIONUSERSINROLES (ORGANIZATIONUSERSINROLESID, USERID, ROLEI
 ('0F000000-0000-4000-8000-000000000002', '0C000000-0000-4000-8000-000000000003', '0D000000-0000-4000-8000-000000000002', '0A000000-0000-4000-8000-000000000003', NULL, 1, 'A'),
 ('0F000000-0000-4000-8000-000000000003', '0C000000-0000-4000-8000-000000000004', '0D000000-0000-4000-8000-000000000003', '0B000000-0000-4000-8000-000000000001', NULL, 1, 'A'),
 ('0F000000-0000-4000-8000-000000000004', '0C000000-0000-4000-8000-000000000004', '0D000000-0000-4000-8000-000000000004', '0B000000-0000-4000-8000-000000000001', '0E000000-0000-4000-8000-000000000001', 1, 'A');
+
+-- ==== 010/002 portal and access control ====
+-- Portal seed (parts 010/002): two modules, five pages, extra actions, ACL rules, one ribbon with groups and
+-- items, one metro view with a group and three tiles, one user setting and a sample notice. Re-runnable (REPLACE). Load after
+-- portal.sql and the organisation seed (org-seed.sql, now part of seed.sql; the rules name the seeded users and roles: ADMIN 0C..01 is administrator and
+-- passes every check; ZHANGSAN 0C..02 holds role Manager 0D..01; LISI 0C..03 holds role Director 0D..02;
+-- WANGWU 0C..04 holds ProjectManager/SpecialtyLead).
+SET NAMES utf8mb4;
+
+-- Modules
+REPLACE INTO PORTALMODULE (MODULEID, MODULENAME, ISPUBLIC, SORT) VALUES
+('1A000000-0000-4000-8000-000000000001', '系统管理', 0, 1),
+('1A000000-0000-4000-8000-000000000002', '业务办理', 0, 2);
+
+-- Pages (PAGEID = the secid of the page URL)
+--  ..01 portal home: open to everybody (no check)
+--  ..02 business data (J23): not public; allowed to role Manager at level 3 (update), so ZHANGSAN may edit and
+--       sees the extra action Export, LISI and WANGWU (no rule) are denied
+--  ..03 report: public page whose actions are not public: everybody reads (level 1), role Director is denied
+--  ..04 ACL administration (J19/J20): no rule, only the administrator
+--  ..05 user selector (J24): open to everybody
+REPLACE INTO PORTALPAGES (PAGEID, PARENTPAGEID, MODULEID, PAGENAME, PAGEURL, DICTCODE, ISPUBLIC, ACTIONISPUBLIC, SORT, ACLPAGEEXP) VALUES
+('2A000000-0000-4000-8000-000000000001', NULL, '1A000000-0000-4000-8000-000000000002', '个人门户', '~/Portal.aspx', NULL, 1, 1, 1, NULL),
+('2A000000-0000-4000-8000-000000000002', NULL, '1A000000-0000-4000-8000-000000000002', '业务数据', '~/Business.aspx', NULL, 0, 0, 2, NULL),
+('2A000000-0000-4000-8000-000000000003', NULL, '1A000000-0000-4000-8000-000000000002', '数据报表', '~/Report.aspx', NULL, 1, 0, 3, NULL),
+('2A000000-0000-4000-8000-000000000004', NULL, '1A000000-0000-4000-8000-000000000001', '权限管理', '~/AclAdmin.aspx', NULL, 0, 0, 4, NULL),
+('2A000000-0000-4000-8000-000000000005', NULL, '1A000000-0000-4000-8000-000000000001', '人员选择', '~/UserSelector.aspx', NULL, 1, 1, 5, NULL);
+
+-- Extra actions of the business module (buttons with ExAction="Export" / ExAction="Approve")
+REPLACE INTO PORTALEXACTION (ACTIONID, MODULEID, ACTIONNAME, SORT) VALUES
+('3A000000-0000-4000-8000-000000000001', '1A000000-0000-4000-8000-000000000002', 'Export', 1),
+('3A000000-0000-4000-8000-000000000002', '1A000000-0000-4000-8000-000000000002', 'Approve', 2);
+
+-- ACL rules (OPERATORTYPE 1 = role; SECURITYOBJECTTYPE 1 = page, 0 = module/action, 5 = web part)
+REPLACE INTO PORTALACL (RULEID, SECURITYOBJECTID, SECURITYOBJECTTYPE, ACCESSLEVEL, OPERATORID, OPERATORNAME, OPERATORTYPE, EXTENDACLLEVEL, EXPIRETIME) VALUES
+-- business data page allowed to role Manager (update)
+('4A000000-0000-4000-8000-000000000001', '2A000000-0000-4000-8000-000000000002', 1, 3, '0D000000-0000-4000-8000-000000000001', 'Manager', 1, NULL, NULL),
+-- report page denied to role Director
+('4A000000-0000-4000-8000-000000000002', '2A000000-0000-4000-8000-000000000003', 1, 0, '0D000000-0000-4000-8000-000000000002', 'Director', 1, NULL, NULL),
+-- extra action Export allowed to role Manager
+('4A000000-0000-4000-8000-000000000003', '3A000000-0000-4000-8000-000000000001', 0, 1, '0D000000-0000-4000-8000-000000000001', 'Manager', 1, NULL, NULL),
+-- metro tile "部门报表" allowed to role Manager (read)
+('4A000000-0000-4000-8000-000000000004', '7A000000-0000-4000-8000-000000000002', 5, 1, '0D000000-0000-4000-8000-000000000001', 'Manager', 1, NULL, NULL);
+
+-- Ribbon: one top group (tab) with two child groups, three items (UIAction) in them
+REPLACE INTO PORTALRIBBONGROUP (GROUPID, PARENTID, LABEL, ICON, SCOPE, SORT) VALUES
+('5A000000-0000-4000-8000-000000000001', NULL, '日常办公', 'office.png', 'Global', 1),
+('5A000000-0000-4000-8000-000000000002', '5A000000-0000-4000-8000-000000000001', '新建', 'new.png', 'List', 2),
+('5A000000-0000-4000-8000-000000000003', '5A000000-0000-4000-8000-000000000001', '处理', 'edit.png', 'Editor', 3);
+
+REPLACE INTO BD_DICTACTION (ACTIONID, GROUPID, DICTID, LABEL, ICON, SCOPE, SORT) VALUES
+('5B000000-0000-4000-8000-000000000001', '5A000000-0000-4000-8000-000000000002', NULL, '新建报销', 'add.png', 'List', 1),
+('5B000000-0000-4000-8000-000000000002', '5A000000-0000-4000-8000-000000000003', NULL, '保存', 'save.png', 'Editor', 2),
+('5B000000-0000-4000-8000-000000000003', '5A000000-0000-4000-8000-000000000003', NULL, '删除', 'delete.png', 'Editor', 3);
+
+-- Metro: one public view with one public group and three tiles: a public one, one granted to role Manager by
+-- the ACL above, one only for its module administrator (ADMIN)
+REPLACE INTO PORTALMETRO (METROID, METRONAME, CONTENTTYPE, ICON, URL, SORT, FLAG, ISPUBLIC, MODULEADMINIDS, MODULEADMINNAMES) VALUES
+('6A000000-0000-4000-8000-000000000001', '我的门户', 0, 'home.png', NULL, 1, 1, 1, NULL, NULL);
+
+REPLACE INTO PORTALMETROGROUP (GROUPID, METROID, GROUPNAME, ICON, ICONALIGN, `ROWNUM`, COLNUM, ISPUBLIC, SORT, HEIGHT, WIDTH, CELLPADDING, FLAG, MODULEADMINIDS, MODULEADMINNAMES) VALUES
+('6B000000-0000-4000-8000-000000000001', '6A000000-0000-4000-8000-000000000001', '常用功能', 'star.png', 0, 2, 3, 1, 1, 120, 120, 4, 1, NULL, NULL);
+
+REPLACE INTO PORTALMETROTILE (TILEID, TILENAME, GROUPID, TILEICON, ICON, TILETYPE, URL, ROWSPAN, COLSPAN, SORT, TARGET, FLAG, ISPUBLIC, XVIEWID, MODULEADMINIDS, MODULEADMINNAMES, PROJECTCODE) VALUES
+('7A000000-0000-4000-8000-000000000001', '业务数据', '6B000000-0000-4000-8000-000000000001', 'tile-data.png', 'data.png', 3, '~/Business.aspx?secid=2A000000-0000-4000-8000-000000000002', 1, 1, 1, 'workSpace', 1, 1, NULL, NULL, NULL, NULL),
+('7A000000-0000-4000-8000-000000000002', '部门报表', '6B000000-0000-4000-8000-000000000001', 'tile-report.png', 'report.png', 3, '~/Report.aspx?secid=2A000000-0000-4000-8000-000000000003', 1, 1, 2, 'workSpace', 1, 0, NULL, NULL, NULL, NULL),
+('7A000000-0000-4000-8000-000000000003', '权限管理', '6B000000-0000-4000-8000-000000000001', 'tile-acl.png', 'acl.png', 3, '~/AclAdmin.aspx?secid=2A000000-0000-4000-8000-000000000004', 1, 2, 3, '_blank', 1, 0, NULL, '0C000000-0000-4000-8000-000000000001', '系统管理员', NULL);
+
+-- User setting of ZHANGSAN (the XML UserConfig.Save writes; FontSize/SysStyle pick the custom theme files)
+REPLACE INTO PORTALUSERCONFIG (USERID, EXPRESSION) VALUES
+('0C000000-0000-4000-8000-000000000002', '<UserConfig><ShowFormTracking>false</ShowFormTracking><ShowNewPortal>true</ShowNewPortal><SysStyle>blue</SysStyle><FontSize>14px</FontSize><IsRepeat>0</IsRepeat><RemindNum>0</RemindNum><IntervalHours>0</IntervalHours></UserConfig>');
+
+-- One notice in the sample business table (business data page, secid 2A..02)
+REPLACE INTO PORTALNOTICE (NOTICEID, TITLE, CONTENT, ISTOP, PUBLISHDATE, CREATEDATE, CREATEUSERID, CREATEUSERNAME, LASTMODIFYUSERID, LASTMODIFYUSERNAME, LASTMODIFYDATE, FLAG) VALUES
+('8A000000-0000-4000-8000-000000000001', '门户上线通知', '新门户已上线，请使用新账号登录。', 1, '2026-01-05 09:00:00', '2026-01-05 09:00:00', '0C000000-0000-4000-8000-000000000001', '系统管理员', NULL, NULL, NULL, 0);
+
+-- ==== 007 workflow ====
+-- SOA seed (part 007): the form definition of the sample workflow package web/App_Data/XPDL/Sample.xpdl
+-- (package Id "Sample", process Id "ExpenseClaim" 费用报销), so that WorkflowFactory.InitWorkflows lists it
+-- and a process can be started with PackageName "Sample" and WorkflowProcessId "ExpenseClaim".
+-- The form is the sample XForm web/App_Data/XForm/Expense.xml (business table XFormExpense).
+-- Re-runnable (REPLACE). Load after soa.sql.
+REPLACE INTO WorkflowFormDefinition
+  (ObjectId, FormID, FormName, FormCode, PackageName, XPDLID, FormType, FormURI, FormCover, Sort, IsXForm, BDDataSource,
+   IsPublic, AppAcl, ModuleId, PrimaryVersion, MinorVersion, Flag, IsDirectCreate, StartMode, VersionState, VersionId, FormIcon, AppFlag, FORMCREATEEXP)
+VALUES
+  ('5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', '1', '费用报销', 'EXPENSE', 'Sample', 'ExpenseClaim', 'Workflow', 'XForm.aspx?form=Expense', NULL, 1, 1, 'XFormExpense',
+   1, 0, NULL, NULL, NULL, 0, 1, 0, 0, '1', NULL, NULL,
+   '<FormCreateExp><MainTable>XFormExpense</MainTable><TitleField>Title</TitleField><HasFile>false</HasFile><ExTables><string>XFormExpenseItem</string></ExTables><DefaultItems /></FormCreateExp>');
+
+-- ==== 015 business data model ====
+-- Business data model seed (part 015): a data connection to the portal's own MariaDB database,
+-- the dictionary of table XFormCategory and a data set over XFormExpense joined to XFormCategory
+-- through that connection. Re-runnable (REPLACE). Load after bdm.sql and the XForm seed rows.
+-- The connection string matches the Portal connection of web/Web.config; its password 'belbeto' is
+-- DES-encrypted with the default AppConfig.RandomDesKey (YOUR_DES_KEY): change both together.
+SET NAMES utf8mb4;
+
+REPLACE INTO BD_DataCon (ID, NAME, ConnectionString, Password, SqlType, CreateDate) VALUES
+('B0D00000-0000-4000-8000-000000000001', 'PortalDB',
+ 'Server=127.0.0.1;Port=3316;Database=belbeto;User ID=belbeto;Password={0};GuidFormat=None;Allow User Variables=true',
+ 'R/C6nlSHvf8=', 2, NOW());
+
+REPLACE INTO BD_Dict (DictId, DataConName, DictCode, DictName, ModuleId, Expression, DictType, CreateUserId, CreateUserName, CreateDate, LastModifyUserID, LastModifyUserName, LastModifyDate) VALUES
+('B0D10000-0000-4000-8000-000000000001', NULL, 'XFORMCATEGORY', '报销类别', '00000000-0000-0000-0000-000000000000',
+ '<BDDict><DictType>Table</DictType><Id>b0d10000-0000-4000-8000-000000000001</Id><DictName>报销类别</DictName><DictCode>XFORMCATEGORY</DictCode><ColIndex>3</ColIndex><UNIndex>0</UNIndex><CKIndex>0</CKIndex><FKIndex>0</FKIndex><ModuleId>00000000-0000-0000-0000-000000000000</ModuleId><Columns><Column><DictCode>XFORMCATEGORY</DictCode><Enabled>true</Enabled><Id>b0d10000-0000-4000-8000-000000000011</Id><Name>类别编码</Name><Code>CategoryCode</Code><Type>varchar</Type><Length>20</Length><DecimalLength>0</DecimalLength><CanNull>false</CanNull><IsPK>true</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p4:nil="true" xmlns:p4="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p4:nil="true" xmlns:p4="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column><Column><DictCode>XFORMCATEGORY</DictCode><Enabled>true</Enabled><Id>b0d10000-0000-4000-8000-000000000012</Id><Name>类别名称</Name><Code>CategoryName</Code><Type>nvarchar</Type><Length>100</Length><DecimalLength>0</DecimalLength><CanNull>false</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p4:nil="true" xmlns:p4="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p4:nil="true" xmlns:p4="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column><Column><DictCode>XFORMCATEGORY</DictCode><Enabled>true</Enabled><Id>b0d10000-0000-4000-8000-000000000013</Id><Name>启用</Name><Code>Flag</Code><Type>int</Type><Length>0</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p4:nil="true" xmlns:p4="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p4:nil="true" xmlns:p4="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column></Columns><FKRelations /><Uniques /><Template>None</Template></BDDict>',
+ 0, '0C000000-0000-4000-8000-000000000001', '系统管理员', NOW(), '0C000000-0000-4000-8000-000000000001', '系统管理员', NOW());
+
+REPLACE INTO BD_List (ListId, BDDataSet) VALUES
+('B0D20000-0000-4000-8000-000000000001',
+ '<BDDataSet><Id>b0d20000-0000-4000-8000-000000000001</Id><DataConName>PortalDB</DataConName><Tables><BDTable><Name>报销单</Name><Code>XFormExpense</Code><Columns><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000011</Id><Name>标题</Name><Code>XFormExpense.Title</Code><Type>nvarchar</Type><Length>200</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>true</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000012</Id><Name>日期</Name><Code>XFormExpense.ExpenseDate</Code><Type>date</Type><Length>0</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>true</AsSort><AsSum>false</AsSum></Column><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000013</Id><Name>金额</Name><Code>XFormExpense.Amount</Code><Type>decimal</Type><Length>18</Length><DecimalLength>2</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>true</AsSum></Column></Columns></BDTable><BDTable><Name>报销类别</Name><Code>XFormCategory</Code><Columns><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000014</Id><Name>类别</Name><Code>XFormCategory.CategoryName</Code><Type>nvarchar</Type><Length>100</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column></Columns></BDTable></Tables><JoinRelations><JoinRelation><LeftTable>XFormExpense</LeftTable><JoinType>LeftJoin</JoinType><RightTable>XFormCategory</RightTable><JoinFields><JoinField><RightCode>CategoryCode</RightCode><LeftCode>Category</LeftCode></JoinField></JoinFields></JoinRelation></JoinRelations></BDDataSet>');

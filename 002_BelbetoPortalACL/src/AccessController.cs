@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Collections.Generic;
-using Belbeto.Portal.Workflow;
-using Belbeto.Portal.WorkflowLibrary;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -726,6 +724,13 @@ namespace Belbeto.Portal.ACL
                                 UPDATE PORTALACL SET ACCESSLEVEL={6} WHERE SECURITYOBJECTID={0} AND OPERATORID={1};
                                 END;";
                 }
+                // MySql: insert-if-missing as INSERT ... SELECT ... WHERE NOT EXISTS, then the update.
+                else if (Belbeto.SqlDialect.SqlDialectFactory.DBDialectInstance.SqlDialectType == Belbeto.SqlDialect.SqlType.MySql)
+                {
+                    sqlStr = @"INSERT INTO PORTALACL (RULEID,SECURITYOBJECTID,SECURITYOBJECTTYPE,ACCESSLEVEL,OPERATORID,OPERATORNAME,OPERATORTYPE)
+                                SELECT {2},{0},{3},{6},{1},{4},{5} FROM DUAL WHERE NOT EXISTS (SELECT RULEID FROM PORTALACL WHERE SECURITYOBJECTID={0} AND OPERATORID={1});
+                                UPDATE PORTALACL SET ACCESSLEVEL={6} WHERE SECURITYOBJECTID={0} AND OPERATORID={1};";
+                }
                 sqlStr = Belbeto.SqlDialect.SqlDialectFactory.DBDialectInstance.FormatSql(sqlStr, "secObjId", "operId", "ruleId", "SecObjType", "operName", "operType", "accessLevel");
 
                 DbCommand dbCmd = AppConfig.PortalDataBase.GetSqlStringCommand(sqlStr);
@@ -803,6 +808,11 @@ namespace Belbeto.Portal.ACL
                 // This deletes every row for that object and operator id, whatever the level or
                 // operator type.
                 string sqlStr = "DELETE PORTALACL WHERE SECURITYOBJECTID={0} AND OPERATORID={1}";
+                // MySql requires FROM in DELETE.
+                if (Belbeto.SqlDialect.SqlDialectFactory.DBDialectInstance.SqlDialectType == Belbeto.SqlDialect.SqlType.MySql)
+                {
+                    sqlStr = "DELETE FROM PORTALACL WHERE SECURITYOBJECTID={0} AND OPERATORID={1}";
+                }
                 sqlStr = Belbeto.SqlDialect.SqlDialectFactory.DBDialectInstance.FormatSql(sqlStr, "secObjId", "operId");
 
                 DbCommand dbCmd = AppConfig.PortalDataBase.GetSqlStringCommand(sqlStr);

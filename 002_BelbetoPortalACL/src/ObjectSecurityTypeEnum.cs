@@ -48,7 +48,25 @@ namespace Belbeto.Portal.ACL
         /// 数据实体
         /// </summary>
         [Description("数据实体")]
-        DataEntity = 6
+        DataEntity = 6,
+
+        /// <summary>
+        /// 表单权限（页面按表单控制权限，同 Form）
+        /// </summary>
+        [Description("表单权限")]
+        表单权限 = Form,
+
+        /// <summary>
+        /// 对象：页面上的部件/控件（同 WebPart）
+        /// </summary>
+        [Description("部件")]
+        Object = WebPart,
+
+        /// <summary>
+        /// 功能：流程表单控件（同 Form）
+        /// </summary>
+        [Description("流程表单")]
+        Function = Form
     }
     /// <summary>
     /// 操作权限
@@ -95,7 +113,55 @@ namespace Belbeto.Portal.ACL
         /// 版本控制
         /// </summary>
         [Description("版本控制")]
-        Version=6
+        Version=6,
+
+        /// <summary>
+        /// 禁止访问（同 None；规则中的 0 级为禁止）
+        /// </summary>
+        [Description("禁止访问")]
+        Denied = None,
+
+        /// <summary>
+        /// 禁止访问（同 Denied）
+        /// </summary>
+        [Description("禁止访问")]
+        Deny = None,
+
+        /// <summary>
+        /// 只读/浏览（同 Read）
+        /// </summary>
+        [Description("浏览")]
+        ReadOnly = Read,
+
+        /// <summary>
+        /// 浏览（同 Read）
+        /// </summary>
+        [Description("浏览")]
+        Browse = Read,
+
+        /// <summary>
+        /// 创建者编辑：可新建并编辑自己创建的数据（同 Create）
+        /// </summary>
+        [Description("新建")]
+        CreatorEdit = Create,
+
+        /// <summary>
+        /// 修改（同 Update）
+        /// </summary>
+        [Description("编辑")]
+        Modify = Update,
+
+        /// <summary>
+        /// 读写（同 Update）
+        /// </summary>
+        [Description("编辑")]
+        ReadWrite = Update,
+
+        /// <summary>
+        /// 授权/管理（同 Control）
+        /// </summary>
+        [Description("管理")]
+        Authorize = Control
     }
     /// <summary>
     /// 扩展权限使用的变量
@@ -133,6 +199,10 @@ namespace Belbeto.Portal.ACL
         /// 控制可见性
         /// </summary>
         Visible = 1,
+        /// <summary>
+        /// 只读：权限不足时禁用控件（同 Enable）
+        /// </summary>
+        ReadOnly = Enable,
     }
     /// <summary>
     /// 操作员类型

@@ -77,6 +77,7 @@ namespace Belbeto.SOA {
                     return null;
                 //转移事件
                 case EventRuleType.TransitionEvent:
+                case EventRuleType.ConditionExpr:
                     return this.HandleTransitionEvent(sender, args);
                 //参与者事件
                 case EventRuleType.ParticipantEvent:
@@ -322,7 +323,7 @@ namespace Belbeto.SOA {
         /// </summary>
         /// <param name="trans">事务</param>
         public void Delete(DbTransaction trans) {
-            string sql = String.Format("DELETE PortalRule WHERE RuleId={0}",
+            string sql = String.Format("DELETE FROM PortalRule WHERE RuleId={0}",
                 SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             AppConfig.PortalDataBase.AddInParameter(

@@ -44,6 +44,11 @@ namespace Belbeto.SOA
         /// 自定义规则
         /// </summary>
         [Description("自定义规则")]
-        CustomEvent=6
+        CustomEvent=6,
+        /// <summary>
+        /// 条件表达式规则(流程迁移的条件判断，按迁移判断规则处理)
+        /// </summary>
+        [Description("条件表达式规则")]
+        ConditionExpr = 7
     }
 }

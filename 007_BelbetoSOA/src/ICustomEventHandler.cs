@@ -1,7 +1,6 @@
 using Belbeto.Portal;
 using Belbeto.XPDL.Standard;
 using Belbeto.Organization.Standard;
-using Belbeto.Workflow;
 using Belbeto.Framework;
 
 namespace Belbeto.SOA

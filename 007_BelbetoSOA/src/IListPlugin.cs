@@ -1,6 +1,5 @@
 using Belbeto.XPDL;
 using Belbeto.Organization.Standard;
-using Belbeto.Workflow;
 
 namespace Belbeto.SOA
 {

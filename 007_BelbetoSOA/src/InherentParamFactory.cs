@@ -26,10 +26,10 @@ namespace Belbeto.SOA
             switch (type)
             { 
                 case CommonParamType.Date:
-                    ret = DateTime.Now.ToString(Belbeto.SOA.AppConfig.Instance.DateStringFormat);
+                    ret = DateTime.Now.ToString(AppConfig.Instance.DateStringFormat);
                     break;
                 case CommonParamType.DateTime:
-                    ret = DateTime.Now.ToString(Belbeto.SOA.AppConfig.Instance.DateTimeStringFormat);
+                    ret = DateTime.Now.ToString(AppConfig.Instance.DateTimeStringFormat);
                     break;
                 case CommonParamType.Guid:
                     ret = SqlDialectFactory.ConvertGuidToId(Guid.NewGuid());

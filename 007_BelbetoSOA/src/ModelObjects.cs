@@ -1,13 +1,10 @@
 using System;
 using System.Data;
 using Belbeto.Configuration;
-using Belbeto.Core; 
 using Belbeto.Portal;
-using Belbeto.Workflow;
 using Belbeto.XPDL.Common;
 using Belbeto.XPDL.Standard;
 using System.Linq;
-using Belbeto.Portal.Office.FileReview;
 
 namespace Belbeto.SOA
 {     

@@ -125,7 +125,7 @@ namespace Belbeto.SOA
                     { "FormId", formId }
                 },
                 Flag = 1,
-                CreateDate = DateTime.Now.ToString(),
+                CreateDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                 EventFlag = NotifyEventType.WF_TODO.ToString()
             };
             return msg;
@@ -158,7 +158,7 @@ namespace Belbeto.SOA
                     { "FormId", cxt.FormId }
                 },
                 Flag = 1,
-                CreateDate = DateTime.Now.ToString(),
+                CreateDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                 EventFlag = NotifyEventType.WF_RESPONSE.ToString()
             };
             returnMsgs.Add(rspMsg);
@@ -196,13 +196,17 @@ namespace Belbeto.SOA
             var sql = SqlDialectFactory.DBDialectInstance.FormatSql("SELECT * FROM PortalNotifications WHERE RECEIVER={0} AND FLAG=1 Order By CreateDate Asc", new string[] { "id" });
             if (number > 0)
             {
-                // Only SQL Server gets a row limit; on other dialects number is ignored and all
+                // Only SQL Server and MySql get a row limit; on other dialects number is ignored and all
                 // rows come back.
                 if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SQLSERVER)
                 {
                     // number is an int, so concatenating it cannot inject text; e.g. number 5
                     // gives "SELECT TOP 5 *".
                     sql = SqlDialectFactory.DBDialectInstance.FormatSql("SELECT TOP " + number + " * FROM PortalNotifications WHERE RECEIVER={0} AND FLAG=1 Order By CreateDate Asc", new string[] { "id" });
+                }
+                else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = SqlDialectFactory.DBDialectInstance.FormatSql("SELECT * FROM PortalNotifications WHERE RECEIVER={0} AND FLAG=1 Order By CreateDate Asc LIMIT " + number, new string[] { "id" });
                 }
             }
             // The receiver id is upper-cased before matching, so stored receivers must be upper

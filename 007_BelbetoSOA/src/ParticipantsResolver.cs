@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Belbeto.XPDL.Standard;
 using Belbeto.Organization.Standard;
 using Belbeto.XPDL.Common;
-using Belbeto.XPDL.Common.WorkflowData;
+using static Belbeto.XPDL.Common.WorkflowData;
 using System.Linq;
 using System.Data;
 using System.Data.Common;

@@ -320,7 +320,7 @@ namespace Belbeto.SOA
             // ObjectId; with neither set it does nothing.
             if (MappingId != Guid.Empty)
             {
-                string sql = string.Format("DELETE PortalRuleMapping WHERE MappingId={0}",
+                string sql = string.Format("DELETE FROM PortalRuleMapping WHERE MappingId={0}",
                SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
                 DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(
@@ -330,7 +330,7 @@ namespace Belbeto.SOA
             }
             else if (!String.IsNullOrEmpty(ObjectId))
             {
-                string sql = string.Format("DELETE PortalRuleMapping WHERE ObjectId={0}",
+                string sql = string.Format("DELETE FROM PortalRuleMapping WHERE ObjectId={0}",
                 SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
                 DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(

@@ -32,7 +32,7 @@ namespace Belbeto.SOA
         /// <param name="transObject">事务逻辑操作对象接口</param>
         public void CreateWorkflowData(WorkflowProcessManager wfManager, ITransactionObject transObject)
         {
-            // Only SQL Server, Oracle and OracleODPNet are handled here. For any other dialect the
+            // Only SQL Server, Oracle (OracleODPNet is the same value) and MySql are handled here. For any other dialect the
             // method returns without doing anything and without reporting an error.
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SQLServer)
             {
@@ -79,7 +79,7 @@ namespace Belbeto.SOA
                     }
                 }
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 using (DBTransScope transScope = new DBTransScope())
                 {
@@ -183,7 +183,7 @@ namespace Belbeto.SOA
                     }
                 }
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 using (var transScope = new DBTransScope())
                 {
@@ -289,7 +289,7 @@ namespace Belbeto.SOA
                     }
                 }
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 using (var transScope = new DBTransScope())
                 {
@@ -387,7 +387,7 @@ namespace Belbeto.SOA
                     }
                 }
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 using (var transScope = new DBTransScope())
                 {
@@ -446,7 +446,7 @@ namespace Belbeto.SOA
                     }
                 }
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 using (var transScope = new DBTransScope())
                 {
@@ -503,7 +503,7 @@ namespace Belbeto.SOA
                     }
                 }
             }
-            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 using (var transScope = new DBTransScope())
                 {

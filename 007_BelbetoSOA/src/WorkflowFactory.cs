@@ -3,15 +3,12 @@ using System.Runtime.Caching;
 using System.Data; 
 using System.Data.Common;
 using System.Linq;
-using Belbeto.Workflow;
 using Belbeto.Configuration;
 using Belbeto.Framework;
 using Belbeto.XPDL.Common;
 using Belbeto.XPDL.Standard;
 using Belbeto.Organization;
-using Belbeto.Messaging;
 using Belbeto.Portal;
-using Belbeto.Portal.Office.FileReview;
 using System.Collections.Generic;
 using Belbeto.SOA.Workflow;
 using System.IO; 
@@ -362,6 +359,10 @@ namespace Belbeto.SOA
                         // empty table. FormID is cast to INT, so a non-numeric FormID makes this
                         // query fail, and two saves running at once can read the same maximum.
                         sqlNewId = "SELECT NVL(MAX(CAST(FormID AS INT)),0)+1 AS FORMID FROM WorkflowFormDefinition";
+                    }
+                    else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                    {
+                        sqlNewId = "SELECT IFNULL(MAX(CAST(FormID AS SIGNED)),0)+1 AS FORMID FROM WorkflowFormDefinition";
                     }
                     else
                     {

@@ -693,7 +693,7 @@ namespace Belbeto.SOA
             act.ActivityId = CurrentActivity.Id;
             act.ActivityName = CurrentActivity.Name;
             act.ParticipantName = CurrentActivity.Participant.Name;
-            act.ActivityType = Belbeto.XPDL.Standard.ActivityType.Atomic.ToString();
+            act.ActivityType = Belbeto.XPDL.Common.ActivityType.Atomic.ToString();
             act.ProcessInstanceId = SqlDialectFactory.ConvertGuidToId(ProcessInstanceId);
             if (ActivityInstanceId == Guid.Empty)
             {

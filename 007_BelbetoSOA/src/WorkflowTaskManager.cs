@@ -125,6 +125,8 @@ namespace Belbeto.SOA
             string strDateConditon = string.Empty;
             if (SqlType.Oracle == SqlDialectFactory.DBDialectInstance.SqlDialectType)
                 strDateConditon = "AND trunc(SYSDATE)<=trunc(ENDDATE)";
+            else if (SqlType.MySql == SqlDialectFactory.DBDialectInstance.SqlDialectType)
+                strDateConditon = "AND DATEDIFF(NOW(),ENDDATE)<=0";
             else
                 strDateConditon = "AND DATEDIFF(DAY,ENDDATE,GETDATE())<=0";
 
@@ -145,6 +147,8 @@ namespace Belbeto.SOA
             string strDateConditon = string.Empty;
             if (SqlType.Oracle == SqlDialectFactory.DBDialectInstance.SqlDialectType)
                 strDateConditon = "AND trunc(SYSDATE)<=trunc(ENDDATE)";
+            else if (SqlType.MySql == SqlDialectFactory.DBDialectInstance.SqlDialectType)
+                strDateConditon = "AND DATEDIFF(NOW(),ENDDATE)<=0";
             else
                 strDateConditon = "AND DATEDIFF(DAY,ENDDATE,GETDATE())<=0";
 
@@ -248,6 +252,12 @@ namespace Belbeto.SOA
             {
                 sql = " BEGIN DELETE FROM ACTIVITYWORKCONSIGN WHERE USERID={0} AND CONSIGNUSERID={1}  AND FORMID={2} \r\n                         AND trunc(SYSDATE)>trunc(ENDDATE);\r\n                         OPEN :cur_out FOR SELECT COUNT(*) FROM ACTIVITYWORKCONSIGN WHERE USERID={0} AND CONSIGNUSERID={1} AND FORMID={2};\r\n                         END; ";
             }
+            else if (SqlType.MySql == SqlDialectFactory.DBDialectInstance.SqlDialectType)
+            {
+                sql = @"DELETE FROM ACTIVITYWORKCONSIGN WHERE USERID={0} AND FORMID={2} AND CONSIGNUSERID={1} 
+                        AND DATEDIFF(NOW(),ENDDATE)>0;
+                        SELECT COUNT(*) FROM ACTIVITYWORKCONSIGN WHERE USERID={0} AND FORMID={2} AND CONSIGNUSERID={1};";
+            }
             else
             {
                 sql = @"DELETE FROM ACTIVITYWORKCONSIGN WHERE USERID={0} AND FORMID={2} AND CONSIGNUSERID={1} 
@@ -333,6 +343,11 @@ namespace Belbeto.SOA
             {
                 strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", string.Empty, "AND ROWNUM<=" + topNum);
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql 的条数限制(LIMIT)放在排序之后
+                strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0", string.Empty, string.Empty);
+            }
             if (!string.IsNullOrEmpty(filter))
             {
                 strallCondition += filter;
@@ -344,6 +359,10 @@ namespace Belbeto.SOA
             else
             {
                 strallCondition += " ORDER BY PRIORITYLEVEL DESC,RECEIVEDATETIME DESC";
+            }
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strallCondition += " LIMIT " + topNum;
             }
 
             DbCommand cmdAll = AppConfig.WorkflowDataBase.GetSqlStringCommand(strallCondition);
@@ -367,6 +386,10 @@ namespace Belbeto.SOA
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
                 strCommand = string.Format(strCommand, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE");
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strCommand = string.Format(strCommand, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0");
             }
 
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(strCommand);
@@ -413,7 +436,8 @@ namespace Belbeto.SOA
             }
 
             string strTop = "";
-            if (topNum != 0)
+            // MySql 没有 TOP，条数限制(LIMIT)放在排序之后
+            if (topNum != 0 && SqlDialectFactory.DBDialectInstance.SqlDialectType != SqlType.MySql)
                 strTop = " TOP " + topNum;
 
             string strCommand = @"SELECT " + strTop + @" PROCESSSTATUS,PROCESSINSTANCEID,PRIORITYLEVEL,SECRETLEVEL,PROCESSINSTANCENAME,PROCESSNAME,
@@ -450,6 +474,10 @@ namespace Belbeto.SOA
             {
                 strCommand += " ORDER BY LASTRUNDATE DESC";
             }
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql && topNum != 0)
+            {
+                strCommand += " LIMIT " + topNum;
+            }
             strCommand = SqlDialectFactory.DBDialectInstance.FormatSql(strCommand,"PARTID","TRACKTYPE");
 
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(strCommand);
@@ -484,6 +512,16 @@ namespace Belbeto.SOA
                         AND PROCESSINSTANCEID NOT IN (SELECT PROCESSINSTANCEID FROM PROCESSACTIVITYINSTANCE P WHERE P.ACTIVITYSTATUS IN (1,7) AND (P.PARTID={0} OR P.DEPUTYID={0}))
                         OR PROCESSINSTANCEID IN (SELECT OBJECTID FROM PORTALOBJECTTRACK WHERE USERID={0} AND TRACKTYPE={2})) ORDER BY LASTRUNDATE DESC) WHERE ROWNUM<=100";
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strCommand = @"SELECT PROCESSSTATUS,PROCESSINSTANCEID,PRIORITYLEVEL,SECRETLEVEL,PROCESSINSTANCENAME,PROCESSNAME,
+                          CREATORORGANIZATIONNAME,CREATORNAME,CREATORID,PACKAGENAME,PROCESSID,STARTDATETIME,LASTRUNDATE
+                          FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSSTATUS={1} AND (PROCESSINSTANCEID IN (
+                          SELECT PROCESSINSTANCEID FROM PROCESSACTIVITYINSTANCE P WHERE P.ACTIVITYSTATUS IN (3,5,20) AND (P.PARTID={0} OR P.DEPUTYID={0}))
+                          AND PROCESSINSTANCEID NOT IN (SELECT PROCESSINSTANCEID FROM PROCESSACTIVITYINSTANCE P WHERE P.ACTIVITYSTATUS IN (1,7) AND (P.PARTID={0} OR P.DEPUTYID={0}))
+                          OR PROCESSINSTANCEID IN (SELECT OBJECTID FROM PORTALOBJECTTRACK WHERE USERID={0} AND TRACKTYPE={2}))
+                          ";
+            }
             if (!string.IsNullOrEmpty(filter))
             {
                 strCommand += filter;
@@ -492,6 +530,10 @@ namespace Belbeto.SOA
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType != SqlType.Oracle)
             {
                 strCommand += " ORDER BY LASTRUNDATE DESC";
+            }
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strCommand += " LIMIT 100";
             }
             strCommand = SqlDialectFactory.DBDialectInstance.FormatSql(strCommand, "PARTID", "PRCSTATUS", "TRACKTYPE");
 
@@ -590,6 +632,10 @@ AND P.ACTIVITYSTATUS=1 {2}) AS TEMP";
             {
                 allStrCountCondition = string.Format(allStrCountCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", filter);
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                allStrCountCondition = string.Format(allStrCountCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0", filter);
+            }
 
             DbCommand cmdCountAll = AppConfig.WorkflowDataBase.GetSqlStringCommand(allStrCountCondition);
             Database dbAll = AppConfig.WorkflowDataBase;
@@ -669,6 +715,10 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
                 sql = string.Format(sql, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", filter);
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                sql = string.Format(sql, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0", filter);
             }
 
             Database dbAll = AppConfig.WorkflowDataBase;
@@ -846,6 +896,10 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
         {
             string strCondition = string.Empty;
             string strQuerySql = "SELECT TOP 0 * FROM PROCESSACTIVITYINSTANCE";
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strQuerySql = "SELECT * FROM PROCESSACTIVITYINSTANCE LIMIT 0";
+            }
             DataTable columnTb = AppConfig.WorkflowDataBase.ExecuteDataSet(CommandType.Text, strQuerySql).Tables[0];
             if (columnTb.Columns.Contains("SendType"))
             {
@@ -931,6 +985,11 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             {
                 allStrCondition = string.Format(allStrCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", string.Empty, " AND ROWNUM>=" + start + " AND ROWNUM<=" + end, filter, sort);
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql 中 * 不能跟在其他选择列之后，须写成 TEMPUNION.*
+                allStrCondition = string.Format(allStrCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0", " ROW_NUMBER() Over(" + sort + ") AS ROWNUM,TEMPUNION.", " AND ROWNUM>=" + start + " AND ROWNUM<=" + end, filter, sort);
+            }
 
             Database dbAll = AppConfig.WorkflowDataBase;
             DbCommand cmdAll = dbAll.GetSqlStringCommand(allStrCondition);
@@ -989,6 +1048,10 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             {
                 strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", string.Empty, "AND ROWNUM>=" + start + "AND ROWNUM<=" + end, filter);
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0", " ROW_NUMBER() Over(" + sort + ") AS ROWNUM,TEMPUNION.", " AND ROWNUM>=" + start + " AND ROWNUM<=" + end, filter);
+            }
 
             strallCondition += sort;
 
@@ -1033,6 +1096,11 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             {
                 strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", string.Empty, "AND ROWNUM<=" + topNum);
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql 的条数限制(LIMIT)放在排序之后
+                strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "DATEDIFF(NOW(),STARTDATE)>=0 AND DATEDIFF(NOW(),ENDDATE)<=0", string.Empty, string.Empty);
+            }
             if (!string.IsNullOrEmpty(filter))
             {
                 strallCondition += filter;
@@ -1044,6 +1112,10 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             else
             {
                 strallCondition += " ORDER BY PRIORITYLEVEL DESC,RECEIVEDATETIME DESC";
+            }
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strallCondition += " LIMIT " + topNum;
             }
 
             DbCommand cmdAll = AppConfig.WorkflowDataBase.GetSqlStringCommand(strallCondition);
@@ -1113,6 +1185,16 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                         SELECT DISTINCT PROCESSINSTANCEID FROM PROCESSACTIVITYINSTANCE P WHERE P.ACTIVITYSTATUS IN(5,7,16) AND (P.PARTID={0} OR P.DEPUTYID={0}))
                         OR PROCESSINSTANCEID IN (SELECT DISTINCT OBJECTID FROM PORTALOBJECTTRACK WHERE USERID={0} AND TRACKTYPE={1})) ORDER BY LASTRUNDATE DESC) WHERE ROWNUM<=100";
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strCommand = @"SELECT PROCESSSTATUS,PROCESSINSTANCEID,PRIORITYLEVEL,SECRETLEVEL,PROCESSINSTANCENAME,PROCESSNAME,
+                          CREATORORGANIZATIONNAME,CREATORNAME,CREATORID,PACKAGENAME,PROCESSID,STARTDATETIME,LASTRUNDATE,FORMID,
+                          (SELECT MAX(FINISHDATETIME) FROM PROCESSACTIVITYINSTANCE P WHERE PROCESSINSTANCEID=WORKFLOWPROCESSINSTANCE.PROCESSINSTANCEID 
+                          AND FINISHDATETIME IS NOT NULL  AND (P.PARTID={0} OR P.DEPUTYID={0})) PROLASTRUNDATE
+                          FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSSTATUS IN(" + strPrcStatus + @") AND (PROCESSINSTANCEID IN (
+                          SELECT DISTINCT PROCESSINSTANCEID FROM PROCESSACTIVITYINSTANCE P WHERE P.ACTIVITYSTATUS IN(5,7,16) AND (P.PARTID={0} OR P.DEPUTYID={0}))
+                          OR PROCESSINSTANCEID IN (SELECT DISTINCT OBJECTID FROM PORTALOBJECTTRACK WHERE USERID={0} AND TRACKTYPE={1}))";
+            }
 
             if (!string.IsNullOrEmpty(filter))
             {
@@ -1122,6 +1204,10 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType != SqlType.Oracle)
             {
                 strCommand = strCommand + " ORDER BY LASTRUNDATE DESC";
+            }
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strCommand = strCommand + " LIMIT 100";
             }
             strCommand = SqlDialectFactory.DBDialectInstance.FormatSql(strCommand, "PARTID", "TRACKTYPE");
 
@@ -1272,8 +1358,18 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                 sql = string.Format(sql, (int)ActivityStatus.Completed,bizId, 
                     3, 20, SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql 没有 DBO 架构；业务编号按参数传入
+                sql = string.Format(sql.Replace("DBO.", string.Empty).Replace("'{1}'", "{1}"), (int)ActivityStatus.Completed,
+                    SqlDialectFactory.DBDialectInstance.GetParameterFlag("bizId"), 3, 20, SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+            }
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(sql);
             AppConfig.WorkflowDataBase.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, userId ?? string.Empty);
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                AppConfig.WorkflowDataBase.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.GetParameterFlag("bizId"), DbType.String, bizId);
+            }
             DataTable dt = AppConfig.WorkflowDataBase.ExecuteDataSet(cmd).Tables[0];
             return dt;
         }
@@ -1570,6 +1666,15 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                                                                     Delete From ProcessActivityInstance Where ActivityInstanceId={0} And ActivityStatus=1
                                                                End
                                                            End", "id");
+            if (AppConfig.WfDBDialect.SqlDialectType == SqlType.MySql)
+            {
+                // 与上面相同：回复环节直接删除；办理环节只在同批次还有其他待办时删除
+                sql = AppConfig.WfDBDialect.FormatSql(@"Delete P From ProcessActivityInstance P
+                                                           Left Join (Select ActivitySequenceId,count(*) Cnt From ProcessActivityInstance Where ActivityStatus=1 Group By ActivitySequenceId) S
+                                                           On P.ActivitySequenceId=S.ActivitySequenceId
+                                                           Where P.ActivityInstanceId={0} And P.ActivityStatus=1
+                                                           And (P.ActivityType='Response' Or (P.ActivityType='Implementation' And S.Cnt>1))", "id");
+            }
             return SqlDialectDapper.Execute(AppConfig.WfDBDialect, sql, new { id = actInstId }) > 0;
         }
 
@@ -1627,10 +1732,17 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                                          Select PartId,PartName,ActivityInstanceId,ProcessInstanceId,ActivityName From ProcessActivityInstance Where ActivityInstanceId In (Select ParentInstanceId From ProcessActivityInstance Where ActivityInstanceId={0})
                                          Select PartId,PartName,ActivityInstanceId,ProcessInstanceId,ActivityName From ProcessActivityInstance Where ActivityInstanceId={0}
                                          Select ProcessInstanceName,FormId From WorkflowProcessInstance Where ProcessInstanceId={2}", "id", "curDate", "prcInstId");
+            if (AppConfig.WfDBDialect.SqlDialectType == SqlType.MySql)
+            {
+                sql = AppConfig.WfDBDialect.FormatSql(@"Update ProcessActivityInstance Set ActivityStatus=7,FinishDateTime={1} Where ActivityInstanceId={0};
+                                         Select PartId,PartName,ActivityInstanceId,ProcessInstanceId,ActivityName From ProcessActivityInstance Where ActivityInstanceId In (Select ParentInstanceId From ProcessActivityInstance Where ActivityInstanceId={0});
+                                         Select PartId,PartName,ActivityInstanceId,ProcessInstanceId,ActivityName From ProcessActivityInstance Where ActivityInstanceId={0};
+                                         Select ProcessInstanceName,FormId From WorkflowProcessInstance Where ProcessInstanceId={2}", "id", "curDate", "prcInstId");
+            }
 
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(sql);
             AppConfig.WorkflowDataBase.AddInParameter(cmd, "id", DbType.String, actInstId.ToUpper());
-            AppConfig.WorkflowDataBase.AddInParameter(cmd, "curDate", DbType.String, DateTime.Now.ToString());
+            AppConfig.WorkflowDataBase.AddInParameter(cmd, "curDate", DbType.DateTime, DateTime.Now);
             AppConfig.WorkflowDataBase.AddInParameter(cmd, "prcInstId", DbType.String, prcInstId);
 
             NotificationEventContext evCtx = new NotificationEventContext();
@@ -1640,13 +1752,13 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                 trans.BeginTrans();
                 try
                 {
-                    using (DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd))
+                    using (DataSet ds = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd))
                     {
-                        DataTable tb = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd).Tables[0];
+                        DataTable tb = ds.Tables[0];
                         evCtx.FromActInst = tb.Rows[0];
-                        tb = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd).Tables[1];
+                        tb = ds.Tables[1];
                         evCtx.ResponseActInst = tb.Rows[0];
-                        tb = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd).Tables[2];
+                        tb = ds.Tables[2];
                         evCtx.PrcInstName = Convert.ToString(tb.Rows[0]["ProcessInstanceName"]);
                         evCtx.FormId = Convert.ToString(tb.Rows[0]["FormId"]);
                     }
@@ -1672,7 +1784,8 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
         {
             string strCommand = string.Format(@"UPDATE ACTIVITYINSTANCEFORWARD SET READDATETIME={1} WHERE FORWARDID={0} AND READDATETIME IS NULL",
                 SqlDialectFactory.DBDialectInstance.ParameterIdFlag,
-                SqlType.Oracle == SqlDialectFactory.DBDialectInstance.SqlDialectType ? "SYSDATE" : "GETDATE()");
+                SqlType.Oracle == SqlDialectFactory.DBDialectInstance.SqlDialectType ? "SYSDATE" :
+                SqlType.MySql == SqlDialectFactory.DBDialectInstance.SqlDialectType ? "NOW()" : "GETDATE()");
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(strCommand);
             Database db = AppConfig.WorkflowDataBase;
             db.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, SqlDialectFactory.ConvertGuidToId(forwardId));
@@ -1703,6 +1816,16 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                     strCommand = strCommand + sqlWhere;
                 }
                 strCommand = strCommand + " ORDER BY RECEIVEDATETIME DESC) WHERE ROWNUM<=100";
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strCommand = string.Format(@"SELECT a.*,w.ProcessName FROM ACTIVITYINSTANCEFORWARD a JOIN WORKFLOWPROCESSINSTANCE w ON a.ProcessInstanceId=w.ProcessInstanceId WHERE w.PROCESSSTATUS<>3 AND w.PROCESSSTATUS<>0 AND RECEIVEUSERID={0}",
+               SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                if (!string.IsNullOrEmpty(sqlWhere))
+                {
+                    strCommand = strCommand + sqlWhere;
+                }
+                strCommand = strCommand + " ORDER BY RECEIVEDATETIME DESC LIMIT 100";
             }
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(strCommand);
             Database db = AppConfig.WorkflowDataBase;

@@ -1,6 +1,5 @@
 using Belbeto.XPDL.Standard;
 using Belbeto.XPDL.Common;
-using Belbeto.Organization.Services;
 
 namespace Belbeto.SOA
 {

@@ -9,12 +9,11 @@ using Belbeto.Organization.Standard;
 using Belbeto.SOA;
 using Belbeto.SOA.Workflow;
 using Belbeto.XPDL.Common;
-using Belbeto.XPDL.Common.WorkflowData;
+using static Belbeto.XPDL.Common.WorkflowData;
 using Belbeto.XPDL.Standard;
 using Belbeto.SqlDialect;
 using Newtonsoft.Json;
 using Belbeto.Configuration;
-using Belbeto.Configuration.Custom;
 
 /********************************************************
  *                                                      *

@@ -16,7 +16,7 @@ namespace Belbeto.Portal
         protected override void RegisterScript()
         {
             base.RegisterScript();
-            UserConfig uc = UserConfigCache.GetCache(KPMSUser.UserId);
+            UserConfig uc = UserConfig.ReadById(new System.Guid(KPMSUser.UserId));
 
             if (uc != null)
             {

@@ -24,6 +24,11 @@ namespace Belbeto.Portal
             // One batch returns two result sets: table 0 counts child groups and table 1 counts
             // actions in the group. Both counts must be zero before the delete runs.
             string tmpSql = @"BEGIN SELECT COUNT(*) FROM PORTALRIBBONGROUP WHERE PARENTID={0};SELECT COUNT(*) FROM BD_DICTACTION WHERE GROUPID={0};END";
+            // MySql returns both result sets from the two statements without a BEGIN ... END block.
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                tmpSql = @"SELECT COUNT(*) FROM PORTALRIBBONGROUP WHERE PARENTID={0};SELECT COUNT(*) FROM BD_DICTACTION WHERE GROUPID={0};";
+            }
             string strSql = SqlDialectFactory.DBDialectInstance.FormatSql(tmpSql, "p_id");
             DbCommand dbCommand = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
             // The id is upper-cased in both the check and the delete, so both match the group only

@@ -67,6 +67,10 @@ namespace Belbeto.Portal.BDM
             {
                 return new OracleDatabase(GetConnectionString());
             }
+            else if (SqlType == SqlType.MySql)
+            {
+                return new GenericDatabase(GetConnectionString(), MySqlConnector.MySqlConnectorFactory.Instance);
+            }
 
             return null;
         }

@@ -321,6 +321,16 @@ namespace Belbeto.Portal.BDM
                            Delete FROM BD_Relation WHERE ObjectId IN {0};
                            Delete FROM PortalTrigger WHERE FeatureObjectId IN {0};
                            Delete From BD_DICT Where DictId In {0};END";
+            // MySQL runs no BEGIN...END block outside a stored program: the same statements go as
+            // one multi-statement batch.
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                strSql = @"Delete From BD_DictAction Where DictId In {0};
+                           Delete From BD_DictFeature Where DictId In {0};
+                           Delete FROM BD_Relation WHERE ObjectId IN {0};
+                           Delete FROM PortalTrigger WHERE FeatureObjectId IN {0};
+                           Delete From BD_DICT Where DictId In {0};";
+            }
 
             Database db = DatabaseFactory.CreateDatabase();
             // The transaction scope lets a failure roll back every delete in the batch.

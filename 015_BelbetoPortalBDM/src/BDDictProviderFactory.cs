@@ -23,6 +23,10 @@ using Belbeto.SqlDialect;
                 {
                     provider = new OracleDictProvider(db);
                 }
+                else if (datacon.SqlType == SqlType.MySql)
+                {
+                    provider = new Belbeto.Portal.BDM.MySqlDictProvider(db);
+                }
             }
             else
             {
@@ -34,6 +38,10 @@ using Belbeto.SqlDialect;
                 else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
                 {
                     provider = new OracleDictProvider(AppConfig.PortalDataBase);
+                }
+                else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    provider = new Belbeto.Portal.BDM.MySqlDictProvider(AppConfig.PortalDataBase);
                 }
             }
             return provider;

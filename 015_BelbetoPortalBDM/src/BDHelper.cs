@@ -58,6 +58,8 @@ namespace Belbeto.Portal.BDM
         {
             // Any provider other than the Oracle client factory is treated as SQL Server.
             SqlType sqlType = AppConfig.PortalDataBase.DbProviderFactory is OracleClientFactory ? SqlType.Oracle : SqlType.SqlSever;
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                sqlType = SqlType.MySql;
             return SqlBuilderFactory.CreateSqlBuilder(sqlType);
         }
     }

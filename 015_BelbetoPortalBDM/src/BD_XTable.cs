@@ -593,6 +593,10 @@ namespace Belbeto.Portal.BDM
             {
                 return new OracleXTableBuilder(newDict, oldDict);
             }
+            else if (sqlType == SqlType.MySql)
+            {
+                return new MySqlXTableBuilder(newDict, oldDict);
+            }
             else
             {
                 return new SqlXTableBuilder(newDict, oldDict);

@@ -124,12 +124,23 @@ namespace Belbeto.Portal.UI.Controls
                 {
                     if (item.Key != ROWID_KEYNAME && Regex.IsMatch(item.Key ?? string.Empty, @"^\w+$"))
                     {
-                        strBld.AppendFormat("{0}='{1}',", item.Key, (item.Value ?? string.Empty).Replace("'","''"));
+                        strBld.AppendFormat("{0}='{1}',", item.Key, EscapeValue(item.Value));
                     }
                 }
-                sql = string.Format("UPDATE {0} SET {1} WHERE {2}='{3}'", tableName, strBld.ToString().TrimEnd(','),pkName,(list[ROWID_KEYNAME] ?? string.Empty).Replace("'","''"));
+                sql = string.Format("UPDATE {0} SET {1} WHERE {2}='{3}'", tableName, strBld.ToString().TrimEnd(','),pkName,EscapeValue(list[ROWID_KEYNAME]));
             }
             return sql;
+        }
+
+        /// <summary>
+        /// 转义字符串常量中的值：单引号加倍；MySQL 默认把反斜杠当转义符，也要加倍。
+        /// </summary>
+        private static string EscapeValue(string value)
+        {
+            string escaped = (value ?? string.Empty).Replace("'", "''");
+            if (Belbeto.SqlDialect.SqlDialectFactory.DBDialectInstance.SqlDialectType == Belbeto.SqlDialect.SqlType.MySql)
+                escaped = escaped.Replace("\\", "\\\\");
+            return escaped;
         }
 
         protected override void OnPreRender(EventArgs e)

@@ -110,7 +110,7 @@ namespace Belbeto.Portal.UI.Controls
                     //首页
                     ImageButton topPage = new ImageButton();
                     topPage.ImageUrl = "~/Themes/Images/btn_First.gif";
-                    topPage.CssClass = this.BtnCss;
+                    topPage.CssClass = BtnCss;
                     topPage.EnableTheming = false;
                     topPage.BorderWidth = Unit.Pixel(1);
                     topPage.ToolTip = "转到首页";
@@ -120,7 +120,7 @@ namespace Belbeto.Portal.UI.Controls
                     //前一页
                     ImageButton prePage = new ImageButton();
                     prePage.ImageUrl = "~/Themes/Images/btn_Pre.gif";
-                    prePage.CssClass = this.BtnCss;
+                    prePage.CssClass = BtnCss;
                     prePage.EnableTheming = false;
                     prePage.BorderWidth = Unit.Pixel(1);
                     prePage.ToolTip = "转到上一页";
@@ -136,7 +136,7 @@ namespace Belbeto.Portal.UI.Controls
                     //下一页
                     ImageButton nextPage = new ImageButton();
                     nextPage.ImageUrl = "~/Themes/Images/btn_Next.gif";
-                    nextPage.CssClass = this.BtnCss;
+                    nextPage.CssClass = BtnCss;
                     nextPage.EnableTheming = false;
                     nextPage.BorderWidth = Unit.Pixel(1);
                     nextPage.ToolTip = "转到下一页";
@@ -146,7 +146,7 @@ namespace Belbeto.Portal.UI.Controls
                     //尾页
                     ImageButton lastPage = new ImageButton();
                     lastPage.ImageUrl = "~/Themes/Images/btn_Last.gif";
-                    lastPage.CssClass = this.BtnCss;
+                    lastPage.CssClass = BtnCss;
                     lastPage.EnableTheming = false;
                     lastPage.BorderWidth = Unit.Pixel(1);
                     lastPage.ToolTip = "转到最后一页";

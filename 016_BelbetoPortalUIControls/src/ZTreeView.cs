@@ -188,7 +188,7 @@ namespace Belbeto.Portal.UI.Controls
         {
             // A hidden field with the ID "hiSelId" is added as a child so that it is rendered
             // inside the ul.
-            var hiSel = new HiddenField();
+            var hiSel = new System.Web.UI.WebControls.HiddenField();
             hiSel.ID = "hiSelId";
             Controls.Add(hiSel);
         }

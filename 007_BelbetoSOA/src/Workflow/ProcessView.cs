@@ -2,9 +2,6 @@ using System.Runtime.Serialization;
 using Belbeto.Portal;
 using Belbeto.XPDL.Standard;
 using Belbeto.XPDL.Common;
-using Belbeto.Resource.Standard;
-using Belbeto.Zhsm.Standard;
-using Belbeto.Zhsm;
 using Belbeto.Framework;
 using Belbeto.XPDL;
 

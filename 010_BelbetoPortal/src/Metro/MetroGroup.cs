@@ -151,6 +151,8 @@ namespace Belbeto.Portal.Metro
             // FormatSql.
             sbSql.Append("GROUPID,METROID,GROUPNAME,ICON,ICONALIGN,\"ROWNUM\",COLNUM,ISPUBLIC,SORT,HEIGHT,WIDTH,CELLPADDING,FLAG,MODULEADMINIDS,MODULEADMINNAMES");
             sbSql.Append(")VALUES ({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14})");
+            // MySql (without ANSI_QUOTES) takes "ROWNUM" as a string: quote the column with backticks.
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql) sbSql.Replace("\"ROWNUM\"", "`ROWNUM`");
 
             // The dialect turns each {n} into the database's own parameter marker for the n-th
             // name. Adding a column means extending the list, the placeholder and an
@@ -190,6 +192,7 @@ namespace Belbeto.Portal.Metro
             // GroupId is only the key in WHERE and is never changed. If no row has that GroupId,
             // zero rows are updated and no error is raised here.
             sbSql.Append("METROID={1},GROUPNAME={2},ICON={3},ICONALIGN={4},\"ROWNUM\"={5},COLNUM={6},ISPUBLIC={7},SORT={8},HEIGHT={9},WIDTH={10},CELLPADDING={11},FLAG={12},MODULEADMINIDS={13},MODULEADMINNAMES={14} WHERE GROUPID={0}");
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql) sbSql.Replace("\"ROWNUM\"", "`ROWNUM`");
 
             // Same name list and order as Create, so placeholder {0} is still p_groupid even
             // though it appears last in the text.

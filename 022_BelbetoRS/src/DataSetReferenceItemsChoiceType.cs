@@ -1,0 +1,17 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Belbeto.RS
+{
+    /// <summary>
+    /// DataSetReferenceType.Items 中各项的元素名
+    /// </summary>
+    [Serializable]
+    [XmlType(IncludeInSchema = false)]
+    public enum DataSetReferenceItemsChoiceType
+    {
+        DataSetName,
+        ValueField,
+        LabelField
+    }
+}

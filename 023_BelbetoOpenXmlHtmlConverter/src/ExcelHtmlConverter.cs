@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using ET;
+
+namespace Belbeto.OpenXml.HtmlConverter
+{
+    /// <summary>
+    /// HTML 转 Excel 工作表：每个不在其他表格内的 HTML 表格成为一个 Worksheet（colspan、rowspan 转为合并单元格），
+    /// 没有表格时表格外的文本逐行写入一个工作表。样式索引沿用 ExcelEntity.CreateStylesheet：
+    /// 1 标题、2 表头、3 内容。返回的工作表由调用方放入各自的 WorksheetPart。
+    /// </summary>
+    public class ExcelHtmlConverter
+    {
+        private const uint TitleStyle = 1;
+        private const uint HeaderStyle = 2;
+        private const uint ContentStyle = 3;
+        /// <summary>
+        /// 按 WPS 导出时生成的临时文件名（在临时目录下，ExcelHelper 读取它）
+        /// </summary>
+        public const string WpsFileName = "\\test.xls";
+
+        private static readonly Regex numberRegex = new Regex(@"^-?(0|[1-9][0-9]{0,14})(\.[0-9]+)?$", RegexOptions.Compiled);
+
+        private readonly SpreadsheetDocument document;
+
+        public ExcelHtmlConverter(SpreadsheetDocument document)
+        {
+            this.document = document;
+        }
+
+        /// <summary>
+        /// 目标工作簿文档
+        /// </summary>
+        public SpreadsheetDocument Document
+        {
+            get { return this.document; }
+        }
+
+        /// <summary>
+        /// 转换 HTML
+        /// </summary>
+        public IList<OpenXmlCompositeElement> Parse(string html)
+        {
+            return Parse(html, null);
+        }
+
+        /// <summary>
+        /// 转换 HTML，titles 中的每个非空标题在每个工作表顶部各占一行，跨全部列合并
+        /// </summary>
+        public IList<OpenXmlCompositeElement> Parse(string html, List<string> titles)
+        {
+            List<string> titleRows = titles == null ? new List<string>() : titles.Where(t => !string.IsNullOrEmpty(t)).ToList();
+            List<OpenXmlCompositeElement> sheets = new List<OpenXmlCompositeElement>();
+            HtmlNode root = HtmlParser.Parse(html);
+            foreach (HtmlNode table in HtmlTableGrid.FindTopTables(root))
+            {
+                HtmlTableGrid grid = HtmlTableGrid.Build(table);
+                if (grid.RowCount > 0 && grid.ColumnCount > 0)
+                    sheets.Add(CreateWorksheet(grid, titleRows));
+            }
+            if (sheets.Count == 0)
+            {
+                // 没有表格：文本逐行放在第一列
+                HtmlTableGrid grid = new HtmlTableGrid();
+                int row = 0;
+                foreach (string line in root.InnerText.Split('\n'))
+                {
+                    if (line.Trim().Length == 0) continue;
+                    grid.Cells.Add(new HtmlTableGrid.GridCell { Row = row++, Col = 0, RowSpan = 1, ColSpan = 1, Text = line.Trim() });
+                }
+                sheets.Add(CreateWorksheet(grid, titleRows));
+            }
+            return sheets;
+        }
+
+        /// <summary>
+        /// 经 WPS 表格（COM 自动化，ProgID KET.Application 或 ET.Application）把 HTML 存为 Excel 97-2003 工作簿，
+        /// 文件为临时目录下的 test.xls，由调用方读取；visible 为是否显示 WPS 窗口。
+        /// 本机未安装 WPS 表格时抛出 NotSupportedException。
+        /// </summary>
+        public _Workbook Parse(string html, List<string> titles, bool visible)
+        {
+            Type applicationType = Type.GetTypeFromProgID("KET.Application") ?? Type.GetTypeFromProgID("ET.Application");
+            if (applicationType == null)
+                throw new NotSupportedException("未安装 WPS 表格（KET.Application），不能按 ExportType=WPS 导出");
+
+            // HTML 先存为临时文件，由 WPS 打开后另存为 xls
+            string htmlFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".html");
+            StringBuilder page = new StringBuilder("<html><head><meta http-equiv='Content-Type' content='text/html; charset=utf-8'/></head><body>");
+            if (titles != null)
+            {
+                foreach (string title in titles.Where(t => !string.IsNullOrEmpty(t)))
+                    page.Append("<h3>").Append(HttpUtility.HtmlEncode(title)).Append("</h3>");
+            }
+            page.Append(html).Append("</body></html>");
+            File.WriteAllText(htmlFile, page.ToString(), Encoding.UTF8);
+
+            string xlsFile = Path.GetTempPath() + WpsFileName;
+            object application = Activator.CreateInstance(applicationType);
+            try
+            {
+                Invoke(application, "Visible", BindingFlags.SetProperty, visible);
+                Invoke(application, "DisplayAlerts", BindingFlags.SetProperty, false);
+                object workbooks = Invoke(application, "Workbooks", BindingFlags.GetProperty);
+                object workbook = Invoke(workbooks, "Open", BindingFlags.InvokeMethod, htmlFile);
+                if (File.Exists(xlsFile))
+                    File.Delete(xlsFile);
+                // 56 = xlExcel8（Excel 97-2003 工作簿）
+                Invoke(workbook, "SaveAs", BindingFlags.InvokeMethod, xlsFile, 56);
+                Invoke(workbook, "Close", BindingFlags.InvokeMethod, false);
+                return new WpsWorkbook(workbook, xlsFile);
+            }
+            finally
+            {
+                Invoke(application, "Quit", BindingFlags.InvokeMethod);
+                File.Delete(htmlFile);
+            }
+        }
+
+        private static object Invoke(object target, string name, BindingFlags flags, params object[] args)
+        {
+            return target.GetType().InvokeMember(name, flags, null, target, args);
+        }
+
+        private Worksheet CreateWorksheet(HtmlTableGrid grid, List<string> titles)
+        {
+            int columnCount = Math.Max(1, grid.ColumnCount);
+            SheetData sheetData = new SheetData();
+            MergeCells mergeCells = new MergeCells();
+            double[] widths = new double[columnCount];
+
+            int rowNumber = 1;
+            foreach (string title in titles)
+            {
+                Row row = new Row { RowIndex = (uint)rowNumber };
+                row.Append(CreateTextCell(1, rowNumber, title, TitleStyle));
+                sheetData.Append(row);
+                if (columnCount > 1)
+                    mergeCells.Append(new MergeCell { Reference = Reference(1, rowNumber) + ":" + Reference(columnCount, rowNumber) });
+                rowNumber++;
+            }
+
+            int offset = rowNumber - 1;
+            for (int r = 0; r < grid.RowCount; r++)
+            {
+                int excelRow = r + 1 + offset;
+                Row row = new Row { RowIndex = (uint)excelRow };
+                for (int c = 0; c < columnCount; c++)
+                {
+                    HtmlTableGrid.GridCell cell = grid.GetCell(r, c);
+                    if (cell != null)
+                    {
+                        uint style = cell.IsHeader ? HeaderStyle : ContentStyle;
+                        string text = cell.Text;
+                        if (!cell.IsHeader && numberRegex.IsMatch(text))
+                            row.Append(new Cell { CellReference = Reference(c + 1, excelRow), StyleIndex = style, DataType = CellValues.Number, CellValue = new CellValue(text) });
+                        else
+                            row.Append(CreateTextCell(c + 1, excelRow, text, style));
+                        if (cell.ColSpan > 1 || cell.RowSpan > 1)
+                            mergeCells.Append(new MergeCell { Reference = Reference(c + 1, excelRow) + ":" + Reference(c + cell.ColSpan, excelRow + cell.RowSpan - 1) });
+                        if (cell.ColSpan == 1)
+                            widths[c] = Math.Max(widths[c], DisplayWidth(text));
+                    }
+                    else
+                    {
+                        // 合并区域中的其余位置也写带边框的空单元格
+                        HtmlTableGrid.GridCell owner = grid.Cells.FirstOrDefault(o => o.Row <= r && o.Row + o.RowSpan > r && o.Col <= c && o.Col + o.ColSpan > c);
+                        if (owner != null)
+                            row.Append(new Cell { CellReference = Reference(c + 1, excelRow), StyleIndex = owner.IsHeader ? HeaderStyle : ContentStyle });
+                    }
+                }
+                sheetData.Append(row);
+            }
+
+            Worksheet worksheet = new Worksheet();
+            Columns columns = new Columns();
+            for (int c = 0; c < columnCount; c++)
+            {
+                double width = Math.Min(60, Math.Max(8, widths[c] + 2));
+                columns.Append(new Column { Min = (uint)(c + 1), Max = (uint)(c + 1), Width = width, CustomWidth = true });
+            }
+            worksheet.Append(columns);
+            worksheet.Append(sheetData);
+            if (mergeCells.HasChildren)
+            {
+                mergeCells.Count = (uint)mergeCells.ChildElements.Count;
+                worksheet.Append(mergeCells);
+            }
+            return worksheet;
+        }
+
+        private static Cell CreateTextCell(int column, int row, string text, uint style)
+        {
+            return new Cell
+            {
+                CellReference = Reference(column, row),
+                StyleIndex = style,
+                DataType = CellValues.String,
+                CellValue = new CellValue(text)
+            };
+        }
+
+        /// <summary>
+        /// 文本显示宽度（字符数，全角字符计 2），取最长的一行
+        /// </summary>
+        private static double DisplayWidth(string text)
+        {
+            double max = 0;
+            foreach (string line in text.Split('\n'))
+            {
+                double width = 0;
+                foreach (char ch in line)
+                    width += ch > 0xFF ? 2 : 1;
+                max = Math.Max(max, width);
+            }
+            return max;
+        }
+
+        private static string Reference(int column, int row)
+        {
+            string name = string.Empty;
+            int dividend = column;
+            while (dividend > 0)
+            {
+                int modulo = (dividend - 1) % 26;
+                name = Convert.ToChar(65 + modulo) + name;
+                dividend = (dividend - modulo) / 26;
+            }
+            return name + row.ToString(CultureInfo.InvariantCulture);
+        }
+    }
+}
