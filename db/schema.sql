@@ -1089,3 +1089,368 @@ CREATE TABLE IF NOT EXISTS BD_List (
   ListId varchar(36) NOT NULL PRIMARY KEY,
   BDDataSet longtext NULL
 );
+
+-- ==== 005 Gantt plans ====
+-- Gantt plan data (part 005, Belbeto.GanttLib) for MariaDB 10.11, lower_case_table_names=1.
+-- Tables and the P_Gantt_* procedures that web/Config/GanttMapping.xml names. DBAccess calls every
+-- procedure by position (EntLib stand-in: parameters discovered, values given in order), so each
+-- procedure's parameters are in the order of its USP's <Fields> in the mapping; result columns are the
+-- Field Names the DataConverter reads. Ids are upper-case GUID text (SqlDialectFactory.ConvertGuidToId),
+-- hence varchar(36); the MySql branch of DBAccess passes every Guid in that form.
+-- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP PROCEDURE IF EXISTS. Load after schema.sql (the access
+-- and resource-item procedures read ORGANIZATIONUSERS and the role tables of the organisation part) with
+-- the mariadb client (the procedures use DELIMITER).
+
+-- Plans (ContractProject: ID, Code, Name, ParentID)
+CREATE TABLE IF NOT EXISTS GanttProject (
+  PROJECTID varchar(36) NOT NULL PRIMARY KEY,
+  PROJECTCODE varchar(100) NULL,
+  PROJECTNAME varchar(200) NOT NULL,
+  PARENTID varchar(36) NULL,
+  CREATEDATE datetime NULL,
+  LASTMODIFYDATE datetime NULL
+);
+
+-- Tasks and WBS summary items (ContractTask). ISWBS 1 = summary item, loaded by the WBS config;
+-- PARENTID NULL = top level (the client sends Guid.Empty for it).
+CREATE TABLE IF NOT EXISTS GanttTask (
+  TASKID varchar(36) NOT NULL PRIMARY KEY,
+  PROJECTID varchar(36) NOT NULL,
+  PARENTID varchar(36) NULL,
+  TASKCODE int NOT NULL DEFAULT 0,
+  WBSCODE varchar(100) NULL,
+  TASKNAME varchar(200) NOT NULL,
+  DESCRIPTION varchar(2000) NULL,
+  STARTTIME datetime NULL,
+  ENDTIME datetime NULL,
+  EFFORT double NOT NULL DEFAULT 0,
+  PERCENTCOMPLETE double NOT NULL DEFAULT 0,
+  SORTORDER int NOT NULL DEFAULT 0,
+  TASKLEVEL int NOT NULL DEFAULT 0,
+  ISMILESTONE tinyint(1) NOT NULL DEFAULT 0,
+  ISWBS tinyint(1) NOT NULL DEFAULT 0,
+  KEY IX_GanttTask_PROJECTID (PROJECTID),
+  KEY IX_GanttTask_PARENTID (PARENTID)
+);
+
+-- Dependencies (ContractDependency): STARTTASKID is the predecessor of TASKID. RELATIONTYPE holds the
+-- ContractDependencyType name (FinishToStart, StartToStart, FinishToFinish, StartToFinish, None).
+CREATE TABLE IF NOT EXISTS GanttTaskRelation (
+  TASKID varchar(36) NOT NULL,
+  STARTTASKID varchar(36) NOT NULL,
+  PROJECTID varchar(36) NOT NULL,
+  RELATIONTYPE varchar(20) NOT NULL DEFAULT 'FinishToStart',
+  DELAYDAYS double NOT NULL DEFAULT 0,
+  PRIMARY KEY (TASKID, STARTTASKID),
+  KEY IX_GanttTaskRelation_PROJECTID (PROJECTID)
+);
+
+-- Resources assigned to tasks (ContractResource). RESOURCEID is the user id when the resource was picked
+-- from the organisation (P_Gantt_GetResourceItems); name, code, unit and role are kept as assigned.
+CREATE TABLE IF NOT EXISTS GanttTaskResource (
+  TASKID varchar(36) NOT NULL,
+  RESOURCEID varchar(36) NOT NULL,
+  RESOURCENAME varchar(200) NULL,
+  RESOURCECODE varchar(100) NULL,
+  UNITNAME varchar(200) NULL,
+  ROLENAME varchar(200) NULL,
+  PRIMARY KEY (TASKID, RESOURCEID)
+);
+
+-- Custom field values (CustomFieldValue): FIELDID is a CustomField FieldId of the mapping.
+CREATE TABLE IF NOT EXISTS GanttCustomFieldValue (
+  TASKID varchar(36) NOT NULL,
+  FIELDID varchar(100) NOT NULL,
+  FIELDVALUE varchar(4000) NULL,
+  PRIMARY KEY (TASKID, FIELDID)
+);
+
+-- Who may do what on a plan, per project configuration name (ProjectConfig Name): ACCESSLEVEL is an
+-- AccessLevel name (Read, Update, Create, Delete).
+CREATE TABLE IF NOT EXISTS GanttProjectAccess (
+  PROJECTID varchar(36) NOT NULL,
+  USERID varchar(36) NOT NULL,
+  CONFIGNAME varchar(100) NOT NULL,
+  ACCESSLEVEL varchar(20) NOT NULL DEFAULT 'Read',
+  PRIMARY KEY (PROJECTID, USERID, CONFIGNAME)
+);
+
+-- Field-level access: FIELDTYPE 'Standard' (FIELDNAME = a ContractTask property name) or 'Custom'
+-- (FIELDNAME = a CustomField FieldId); ACCESSLEVEL is a FieldAccessLevel name (None, Read, Update).
+-- USERID NULL = the default for every user of the plan.
+CREATE TABLE IF NOT EXISTS GanttFieldAccess (
+  FIELDACCESSID varchar(36) NOT NULL PRIMARY KEY,
+  PROJECTID varchar(36) NOT NULL,
+  USERID varchar(36) NULL,
+  CONFIGNAME varchar(100) NOT NULL,
+  FIELDTYPE varchar(20) NOT NULL,
+  FIELDNAME varchar(100) NOT NULL,
+  ACCESSLEVEL varchar(20) NOT NULL DEFAULT 'Read',
+  KEY IX_GanttFieldAccess_PROJECTID (PROJECTID)
+);
+
+DELIMITER //
+
+-- ---- Project (ProjectConfig USPS) ----
+
+-- Read: one row, the columns of the project Fields.
+DROP PROCEDURE IF EXISTS P_Gantt_GetProject //
+CREATE PROCEDURE P_Gantt_GetProject(IN p_projectId varchar(36))
+BEGIN
+  SELECT PROJECTID, PROJECTCODE, PROJECTNAME, PARENTID
+  FROM GanttProject
+  WHERE PROJECTID = p_projectId;
+END //
+
+-- Update (Fields ID, Code, Name, ParentID)
+DROP PROCEDURE IF EXISTS P_Gantt_UpdateProject //
+CREATE PROCEDURE P_Gantt_UpdateProject(IN p_projectId varchar(36), IN p_projectCode varchar(100),
+  IN p_projectName varchar(200), IN p_parentId varchar(36))
+BEGIN
+  UPDATE GanttProject
+  SET PROJECTCODE = p_projectCode, PROJECTNAME = p_projectName,
+      PARENTID = NULLIF(NULLIF(p_parentId, ''), '00000000-0000-0000-0000-000000000000'),
+      LASTMODIFYDATE = NOW()
+  WHERE PROJECTID = p_projectId;
+END //
+
+-- ---- Access (AccessLevelConfig, CustomFieldAccessConfigs, StandardFieldAccessConfigs) ----
+-- DBAccess passes (userId, projectId, project configuration name). The user id is the signed-in login
+-- (Forms ticket name) or a USERID: both are matched against ORGANIZATIONUSERS.
+
+-- The user's access level on the plan, one cell: the GanttProjectAccess row, else Delete for an
+-- administrator, else Read.
+DROP PROCEDURE IF EXISTS P_Gantt_GetProjectAccess //
+CREATE PROCEDURE P_Gantt_GetProjectAccess(IN p_userId varchar(100), IN p_projectId varchar(36),
+  IN p_configName varchar(100))
+BEGIN
+  SELECT COALESCE(
+    (SELECT A.ACCESSLEVEL FROM GanttProjectAccess A
+       JOIN ORGANIZATIONUSERS U ON U.USERID = A.USERID
+     WHERE A.PROJECTID = p_projectId AND A.CONFIGNAME = p_configName
+       AND (U.USERID = p_userId OR U.LOGINID = p_userId)
+     LIMIT 1),
+    (SELECT 'Delete' FROM ORGANIZATIONUSERS U
+     WHERE (U.USERID = p_userId OR U.LOGINID = p_userId) AND U.ISADMIN = 1
+     LIMIT 1),
+    'Read') AS ACCESSLEVEL;
+END //
+
+-- Field access rows of one kind: the user's own rows, and the default rows (USERID NULL) for fields
+-- the user has no row of.
+DROP PROCEDURE IF EXISTS P_Gantt_GetFieldAccess //
+CREATE PROCEDURE P_Gantt_GetFieldAccess(IN p_fieldType varchar(20), IN p_userId varchar(100),
+  IN p_projectId varchar(36), IN p_configName varchar(100))
+BEGIN
+  SELECT F.FIELDNAME, F.PROJECTID, F.ACCESSLEVEL
+  FROM GanttFieldAccess F
+  LEFT JOIN ORGANIZATIONUSERS U ON U.USERID = F.USERID
+  WHERE F.PROJECTID = p_projectId AND F.CONFIGNAME = p_configName AND F.FIELDTYPE = p_fieldType
+    AND ((F.USERID IS NOT NULL AND (U.USERID = p_userId OR U.LOGINID = p_userId))
+      OR (F.USERID IS NULL AND NOT EXISTS (
+            SELECT 1 FROM GanttFieldAccess O JOIN ORGANIZATIONUSERS OU ON OU.USERID = O.USERID
+            WHERE O.PROJECTID = F.PROJECTID AND O.CONFIGNAME = F.CONFIGNAME AND O.FIELDTYPE = F.FIELDTYPE
+              AND O.FIELDNAME = F.FIELDNAME AND (OU.USERID = p_userId OR OU.LOGINID = p_userId))))
+  ORDER BY F.FIELDNAME;
+END //
+
+-- Custom field access (Fields FieldId, ProjectId, AccessLevel)
+DROP PROCEDURE IF EXISTS P_Gantt_GetCustomFieldAccess //
+CREATE PROCEDURE P_Gantt_GetCustomFieldAccess(IN p_userId varchar(100), IN p_projectId varchar(36),
+  IN p_configName varchar(100))
+BEGIN
+  CALL P_Gantt_GetFieldAccess('Custom', p_userId, p_projectId, p_configName);
+END //
+
+-- Standard field access (Fields PropertyName, ProjectId, AccessLevel)
+DROP PROCEDURE IF EXISTS P_Gantt_GetStandardFieldAccess //
+CREATE PROCEDURE P_Gantt_GetStandardFieldAccess(IN p_userId varchar(100), IN p_projectId varchar(36),
+  IN p_configName varchar(100))
+BEGIN
+  CALL P_Gantt_GetFieldAccess('Standard', p_userId, p_projectId, p_configName);
+END //
+
+-- ---- Tasks (TaskConfigs) and WBS items (WBSConfigs) ----
+
+-- Ordinary tasks of the plan. HASCHILD: another task names it as parent.
+DROP PROCEDURE IF EXISTS P_Gantt_GetTasks //
+CREATE PROCEDURE P_Gantt_GetTasks(IN p_projectId varchar(36))
+BEGIN
+  SELECT T.TASKID, T.PROJECTID, T.PARENTID, T.TASKCODE, T.WBSCODE, T.TASKNAME, T.DESCRIPTION,
+         T.STARTTIME, T.ENDTIME, T.EFFORT, T.PERCENTCOMPLETE, T.SORTORDER, T.TASKLEVEL,
+         IF(EXISTS (SELECT 1 FROM GanttTask C WHERE C.PARENTID = T.TASKID), 1, 0) AS HASCHILD,
+         T.ISMILESTONE, T.ISWBS
+  FROM GanttTask T
+  WHERE T.PROJECTID = p_projectId AND T.ISWBS = 0
+  ORDER BY T.SORTORDER, T.TASKCODE;
+END //
+
+-- WBS summary items of the plan (the converter marks them IsWBS and HasChild).
+DROP PROCEDURE IF EXISTS P_Gantt_GetWBS //
+CREATE PROCEDURE P_Gantt_GetWBS(IN p_projectId varchar(36))
+BEGIN
+  SELECT T.TASKID, T.PROJECTID, T.PARENTID, T.TASKCODE, T.WBSCODE, T.TASKNAME, T.DESCRIPTION,
+         T.STARTTIME, T.ENDTIME, T.EFFORT, T.PERCENTCOMPLETE, T.SORTORDER, T.TASKLEVEL,
+         T.ISMILESTONE, T.ISWBS
+  FROM GanttTask T
+  WHERE T.PROJECTID = p_projectId AND T.ISWBS = 1
+  ORDER BY T.SORTORDER, T.TASKCODE;
+END //
+
+-- Create (Fields ID, ProjectID, ParentID, TaskCode, WBSCode, Name, Description, StartTime, EndTime,
+-- Effort, Percent, SortOrder, Level, IsMilestone, IsWBS); used by the task and the WBS config.
+DROP PROCEDURE IF EXISTS P_Gantt_CreateTask //
+CREATE PROCEDURE P_Gantt_CreateTask(IN p_taskId varchar(36), IN p_projectId varchar(36),
+  IN p_parentId varchar(36), IN p_taskCode int, IN p_wbsCode varchar(100), IN p_taskName varchar(200),
+  IN p_description varchar(2000), IN p_startTime datetime, IN p_endTime datetime, IN p_effort double,
+  IN p_percent double, IN p_sortOrder int, IN p_level int, IN p_isMilestone tinyint, IN p_isWBS tinyint)
+BEGIN
+  INSERT INTO GanttTask (TASKID, PROJECTID, PARENTID, TASKCODE, WBSCODE, TASKNAME, DESCRIPTION,
+    STARTTIME, ENDTIME, EFFORT, PERCENTCOMPLETE, SORTORDER, TASKLEVEL, ISMILESTONE, ISWBS)
+  VALUES (p_taskId, p_projectId, NULLIF(NULLIF(p_parentId, ''), '00000000-0000-0000-0000-000000000000'),
+    IFNULL(p_taskCode, 0), p_wbsCode, p_taskName, p_description, p_startTime, p_endTime,
+    IFNULL(p_effort, 0), IFNULL(p_percent, 0), IFNULL(p_sortOrder, 0), IFNULL(p_level, 0),
+    IFNULL(p_isMilestone, 0), IFNULL(p_isWBS, 0));
+  UPDATE GanttProject SET LASTMODIFYDATE = NOW() WHERE PROJECTID = p_projectId;
+END //
+
+-- Update (same Fields as Create). Only a task of the given plan is changed.
+DROP PROCEDURE IF EXISTS P_Gantt_UpdateTask //
+CREATE PROCEDURE P_Gantt_UpdateTask(IN p_taskId varchar(36), IN p_projectId varchar(36),
+  IN p_parentId varchar(36), IN p_taskCode int, IN p_wbsCode varchar(100), IN p_taskName varchar(200),
+  IN p_description varchar(2000), IN p_startTime datetime, IN p_endTime datetime, IN p_effort double,
+  IN p_percent double, IN p_sortOrder int, IN p_level int, IN p_isMilestone tinyint, IN p_isWBS tinyint)
+BEGIN
+  UPDATE GanttTask
+  SET PARENTID = NULLIF(NULLIF(p_parentId, ''), '00000000-0000-0000-0000-000000000000'),
+      TASKCODE = IFNULL(p_taskCode, 0), WBSCODE = p_wbsCode, TASKNAME = p_taskName,
+      DESCRIPTION = p_description, STARTTIME = p_startTime, ENDTIME = p_endTime,
+      EFFORT = IFNULL(p_effort, 0), PERCENTCOMPLETE = IFNULL(p_percent, 0),
+      SORTORDER = IFNULL(p_sortOrder, 0), TASKLEVEL = IFNULL(p_level, 0),
+      ISMILESTONE = IFNULL(p_isMilestone, 0), ISWBS = IFNULL(p_isWBS, 0)
+  WHERE TASKID = p_taskId AND PROJECTID = p_projectId;
+  UPDATE GanttProject SET LASTMODIFYDATE = NOW() WHERE PROJECTID = p_projectId;
+END //
+
+-- Delete (Fields ID, ProjectID): the task with its dependencies (either side), resources and custom
+-- values. Child tasks are sent by the client as deleted items of their own.
+DROP PROCEDURE IF EXISTS P_Gantt_DeleteTask //
+CREATE PROCEDURE P_Gantt_DeleteTask(IN p_taskId varchar(36), IN p_projectId varchar(36))
+BEGIN
+  IF EXISTS (SELECT 1 FROM GanttTask WHERE TASKID = p_taskId AND PROJECTID = p_projectId) THEN
+    DELETE FROM GanttTaskRelation WHERE TASKID = p_taskId OR STARTTASKID = p_taskId;
+    DELETE FROM GanttTaskResource WHERE TASKID = p_taskId;
+    DELETE FROM GanttCustomFieldValue WHERE TASKID = p_taskId;
+    DELETE FROM GanttTask WHERE TASKID = p_taskId;
+    UPDATE GanttProject SET LASTMODIFYDATE = NOW() WHERE PROJECTID = p_projectId;
+  END IF;
+END //
+
+-- ---- Dependencies (TaskRelationConfigs) ----
+
+DROP PROCEDURE IF EXISTS P_Gantt_GetTaskRelations //
+CREATE PROCEDURE P_Gantt_GetTaskRelations(IN p_projectId varchar(36))
+BEGIN
+  SELECT TASKID, PROJECTID, STARTTASKID, RELATIONTYPE, DELAYDAYS
+  FROM GanttTaskRelation
+  WHERE PROJECTID = p_projectId
+  ORDER BY TASKID, STARTTASKID;
+END //
+
+-- Create and Update (Fields TaskId, ProjectId, StartTaskId, Type, DelayDays): one dependency per pair of
+-- tasks, so a second create of the same pair changes it.
+DROP PROCEDURE IF EXISTS P_Gantt_SaveTaskRelation //
+CREATE PROCEDURE P_Gantt_SaveTaskRelation(IN p_taskId varchar(36), IN p_projectId varchar(36),
+  IN p_startTaskId varchar(36), IN p_relationType varchar(20), IN p_delayDays double)
+BEGIN
+  INSERT INTO GanttTaskRelation (TASKID, STARTTASKID, PROJECTID, RELATIONTYPE, DELAYDAYS)
+  VALUES (p_taskId, p_startTaskId, p_projectId, IFNULL(p_relationType, 'FinishToStart'), IFNULL(p_delayDays, 0))
+  ON DUPLICATE KEY UPDATE PROJECTID = VALUES(PROJECTID), RELATIONTYPE = VALUES(RELATIONTYPE),
+    DELAYDAYS = VALUES(DELAYDAYS);
+END //
+
+-- Delete (Fields TaskId, ProjectId, StartTaskId)
+DROP PROCEDURE IF EXISTS P_Gantt_DeleteTaskRelation //
+CREATE PROCEDURE P_Gantt_DeleteTaskRelation(IN p_taskId varchar(36), IN p_projectId varchar(36),
+  IN p_startTaskId varchar(36))
+BEGIN
+  DELETE FROM GanttTaskRelation
+  WHERE TASKID = p_taskId AND STARTTASKID = p_startTaskId AND PROJECTID = p_projectId;
+END //
+
+-- ---- Resources (ResourceConfigs, ResourceItemsConfig) ----
+
+-- Resources of every task of the plan (Fields ID, Name, Code, Unit, TaskId, Role).
+DROP PROCEDURE IF EXISTS P_Gantt_GetTaskResources //
+CREATE PROCEDURE P_Gantt_GetTaskResources(IN p_projectId varchar(36))
+BEGIN
+  SELECT R.RESOURCEID, R.RESOURCENAME, R.RESOURCECODE, R.UNITNAME, R.TASKID, R.ROLENAME
+  FROM GanttTaskResource R
+  JOIN GanttTask T ON T.TASKID = R.TASKID
+  WHERE T.PROJECTID = p_projectId
+  ORDER BY T.SORTORDER, R.RESOURCENAME;
+END //
+
+-- Create (Fields TaskId, ID, Name, Code, Unit, Role)
+DROP PROCEDURE IF EXISTS P_Gantt_CreateTaskResource //
+CREATE PROCEDURE P_Gantt_CreateTaskResource(IN p_taskId varchar(36), IN p_resourceId varchar(36),
+  IN p_resourceName varchar(200), IN p_resourceCode varchar(100), IN p_unitName varchar(200),
+  IN p_roleName varchar(200))
+BEGIN
+  INSERT INTO GanttTaskResource (TASKID, RESOURCEID, RESOURCENAME, RESOURCECODE, UNITNAME, ROLENAME)
+  VALUES (p_taskId, p_resourceId, p_resourceName, p_resourceCode, p_unitName, p_roleName)
+  ON DUPLICATE KEY UPDATE RESOURCENAME = VALUES(RESOURCENAME), RESOURCECODE = VALUES(RESOURCECODE),
+    UNITNAME = VALUES(UNITNAME), ROLENAME = VALUES(ROLENAME);
+END //
+
+-- Delete (Fields TaskId, ID)
+DROP PROCEDURE IF EXISTS P_Gantt_DeleteTaskResource //
+CREATE PROCEDURE P_Gantt_DeleteTaskResource(IN p_taskId varchar(36), IN p_resourceId varchar(36))
+BEGIN
+  DELETE FROM GanttTaskResource WHERE TASKID = p_taskId AND RESOURCEID = p_resourceId;
+END //
+
+-- The people that can still be assigned to a task (DBAccess.GetResourceItems, Fields ID, Name, Code,
+-- Role): the active users not yet on the task, with their unit and role names.
+DROP PROCEDURE IF EXISTS P_Gantt_GetResourceItems //
+CREATE PROCEDURE P_Gantt_GetResourceItems(IN p_taskId varchar(36))
+BEGIN
+  SELECT U.USERID, U.USERNAME, U.USERCODE,
+         (SELECT GROUP_CONCAT(IFNULL(R.ROLEMEMO, R.ROLENAME) ORDER BY R.ROLENAME SEPARATOR ',')
+          FROM ORGANIZATIONUSERSINROLES UR JOIN ORGANIZATIONROLES R ON R.ROLEID = UR.ROLEID
+          WHERE UR.USERID = U.USERID) AS ROLENAME
+  FROM ORGANIZATIONUSERS U
+  WHERE U.FLAG = 1
+    AND NOT EXISTS (SELECT 1 FROM GanttTaskResource G WHERE G.TASKID = p_taskId AND G.RESOURCEID = U.USERID)
+  ORDER BY U.SORT, U.USERNAME;
+END //
+
+-- ---- Custom field values (CustomFieldValueConfigs) ----
+
+-- Values of the plan's tasks (Fields TaskId, FieldId, FieldValue). Each row carries its FieldId, so one
+-- Read USP serves every plain (non-resource) custom field.
+DROP PROCEDURE IF EXISTS P_Gantt_GetCustomFieldValues //
+CREATE PROCEDURE P_Gantt_GetCustomFieldValues(IN p_projectId varchar(36))
+BEGIN
+  SELECT V.TASKID, V.FIELDID, V.FIELDVALUE
+  FROM GanttCustomFieldValue V
+  JOIN GanttTask T ON T.TASKID = V.TASKID
+  WHERE T.PROJECTID = p_projectId
+  ORDER BY T.SORTORDER, V.FIELDID;
+END //
+
+-- Update (Fields TaskId, FieldId, FieldValue): writes or replaces the value; an empty value removes it.
+DROP PROCEDURE IF EXISTS P_Gantt_SaveCustomFieldValue //
+CREATE PROCEDURE P_Gantt_SaveCustomFieldValue(IN p_taskId varchar(36), IN p_fieldId varchar(100),
+  IN p_fieldValue varchar(4000))
+BEGIN
+  IF p_fieldValue IS NULL OR p_fieldValue = '' THEN
+    DELETE FROM GanttCustomFieldValue WHERE TASKID = p_taskId AND FIELDID = p_fieldId;
+  ELSE
+    INSERT INTO GanttCustomFieldValue (TASKID, FIELDID, FIELDVALUE)
+    VALUES (p_taskId, p_fieldId, p_fieldValue)
+    ON DUPLICATE KEY UPDATE FIELDVALUE = VALUES(FIELDVALUE);
+  END IF;
+END //
+
+DELIMITER ;

@@ -195,3 +195,43 @@ REPLACE INTO BD_Dict (DictId, DataConName, DictCode, DictName, ModuleId, Express
 REPLACE INTO BD_List (ListId, BDDataSet) VALUES
 ('B0D20000-0000-4000-8000-000000000001',
  '<BDDataSet><Id>b0d20000-0000-4000-8000-000000000001</Id><DataConName>PortalDB</DataConName><Tables><BDTable><Name>报销单</Name><Code>XFormExpense</Code><Columns><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000011</Id><Name>标题</Name><Code>XFormExpense.Title</Code><Type>nvarchar</Type><Length>200</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>true</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000012</Id><Name>日期</Name><Code>XFormExpense.ExpenseDate</Code><Type>date</Type><Length>0</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>true</AsSort><AsSum>false</AsSum></Column><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000013</Id><Name>金额</Name><Code>XFormExpense.Amount</Code><Type>decimal</Type><Length>18</Length><DecimalLength>2</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>true</AsSum></Column></Columns></BDTable><BDTable><Name>报销类别</Name><Code>XFormCategory</Code><Columns><Column><Enabled>true</Enabled><Id>b0d20000-0000-4000-8000-000000000014</Id><Name>类别</Name><Code>XFormCategory.CategoryName</Code><Type>nvarchar</Type><Length>100</Length><DecimalLength>0</DecimalLength><CanNull>true</CanNull><IsPK>false</IsPK><Visible>true</Visible><IsTempField>false</IsTempField><AccessLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><PermissionLevel p6:nil="true" xmlns:p6="http://www.w3.org/2001/XMLSchema-instance" /><AggregateType>None</AggregateType><AsFilter>false</AsFilter><AsSort>false</AsSort><AsSum>false</AsSum></Column></Columns></BDTable></Tables><JoinRelations><JoinRelation><LeftTable>XFormExpense</LeftTable><JoinType>LeftJoin</JoinType><RightTable>XFormCategory</RightTable><JoinFields><JoinField><RightCode>CategoryCode</RightCode><LeftCode>Category</LeftCode></JoinField></JoinFields></JoinRelation></JoinRelations></BDDataSet>');
+
+-- ==== 005 Gantt plans ====
+-- Gantt sample plan (part 005): project "示范工程项目进度计划" with one WBS item and three tasks under it,
+-- one dependency (方案设计 after 需求调研), one resource (WANGWU on 方案设计), one custom field value
+-- (Risk of 方案设计), and the access rows: WANGWU may update the plan (ADMIN is administrator, so
+-- Delete; everybody else Read). Re-runnable (REPLACE). Load after gantt.sql and the organisation seed.
+SET NAMES utf8mb4;
+
+REPLACE INTO GanttProject (PROJECTID, PROJECTCODE, PROJECTNAME, PARENTID, CREATEDATE, LASTMODIFYDATE) VALUES
+('A5000000-0000-4000-8000-000000000001', 'PLAN-001', '示范工程项目进度计划', NULL, '2026-03-01 09:00:00', '2026-03-01 09:00:00');
+
+-- WBS item (level 1) and its tasks (level 2)
+REPLACE INTO GanttTask (TASKID, PROJECTID, PARENTID, TASKCODE, WBSCODE, TASKNAME, DESCRIPTION, STARTTIME, ENDTIME,
+  EFFORT, PERCENTCOMPLETE, SORTORDER, TASKLEVEL, ISMILESTONE, ISWBS) VALUES
+('A5000000-0000-4000-8000-000000000011', 'A5000000-0000-4000-8000-000000000001', NULL, 1, '1', '阶段一：设计', '设计阶段', '2026-03-02 08:00:00', '2026-03-16 17:00:00', 11, 45, 1, 1, 0, 1),
+('A5000000-0000-4000-8000-000000000012', 'A5000000-0000-4000-8000-000000000001', 'A5000000-0000-4000-8000-000000000011', 2, '1.1', '需求调研', '走访用户，整理需求清单', '2026-03-02 08:00:00', '2026-03-06 17:00:00', 5, 100, 2, 2, 0, 0),
+('A5000000-0000-4000-8000-000000000013', 'A5000000-0000-4000-8000-000000000001', 'A5000000-0000-4000-8000-000000000011', 3, '1.2', '方案设计', '总体方案与详细设计', '2026-03-09 08:00:00', '2026-03-13 17:00:00', 5, 40, 3, 2, 0, 0),
+('A5000000-0000-4000-8000-000000000014', 'A5000000-0000-4000-8000-000000000001', 'A5000000-0000-4000-8000-000000000011', 4, '1.3', '设计评审', NULL, '2026-03-16 08:00:00', '2026-03-16 17:00:00', 0, 0, 4, 2, 1, 0);
+
+-- 方案设计 starts when 需求调研 is finished
+REPLACE INTO GanttTaskRelation (TASKID, STARTTASKID, PROJECTID, RELATIONTYPE, DELAYDAYS) VALUES
+('A5000000-0000-4000-8000-000000000013', 'A5000000-0000-4000-8000-000000000012', 'A5000000-0000-4000-8000-000000000001', 'FinishToStart', 0);
+
+-- WANGWU (user 0C…04, 软件开发组) works on 方案设计
+REPLACE INTO GanttTaskResource (TASKID, RESOURCEID, RESOURCENAME, RESOURCECODE, UNITNAME, ROLENAME) VALUES
+('A5000000-0000-4000-8000-000000000013', '0C000000-0000-4000-8000-000000000004', '王五', 'U0004', '软件开发组', '项目经理');
+
+-- Custom field Risk (风险等级, Text) of 方案设计
+REPLACE INTO GanttCustomFieldValue (TASKID, FIELDID, FIELDVALUE) VALUES
+('A5000000-0000-4000-8000-000000000013', 'Risk', '中');
+
+-- WANGWU may update the plan of configuration "Plan"
+REPLACE INTO GanttProjectAccess (PROJECTID, USERID, CONFIGNAME, ACCESSLEVEL) VALUES
+('A5000000-0000-4000-8000-000000000001', '0C000000-0000-4000-8000-000000000004', 'Plan', 'Update');
+
+-- Field access: everybody may update Percent and read Risk; WANGWU may update Risk
+REPLACE INTO GanttFieldAccess (FIELDACCESSID, PROJECTID, USERID, CONFIGNAME, FIELDTYPE, FIELDNAME, ACCESSLEVEL) VALUES
+('A5000000-0000-4000-8000-000000000101', 'A5000000-0000-4000-8000-000000000001', NULL, 'Plan', 'Standard', 'Percent', 'Update'),
+('A5000000-0000-4000-8000-000000000102', 'A5000000-0000-4000-8000-000000000001', NULL, 'Plan', 'Custom', 'Risk', 'Read'),
+('A5000000-0000-4000-8000-000000000103', 'A5000000-0000-4000-8000-000000000001', '0C000000-0000-4000-8000-000000000004', 'Plan', 'Custom', 'Risk', 'Update');

@@ -171,6 +171,12 @@ namespace Belbeto.GanttLib
               // instead of being passed as a Guid.
               this.PortalDB.LoadDataSet(config.USPName, ds, new string[] { config.Name },new object[] { SqlDialectFactory.ConvertGuidToId(projectId), parameter });
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MariaDB procedures return their rows as a plain result set; the id goes in its
+                // stored text form, as on Oracle.
+                this.PortalDB.LoadDataSet(config.USPName, ds, new string[] { config.Name }, new object[] { SqlDialectFactory.ConvertGuidToId(projectId) });
+            }
 
         }
 
@@ -194,6 +200,10 @@ namespace Belbeto.GanttLib
                 parameter.Direction = ParameterDirection.Output;
 
                 this.PortalDB.LoadDataSet(config.USPName, ds, new string[] { config.Name }, new object[] { SqlDialectFactory.ConvertGuidToId(projectId), userId, parameter });
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                this.PortalDB.LoadDataSet(config.USPName, ds, new string[] { config.Name }, new object[] { SqlDialectFactory.ConvertGuidToId(projectId), userId });
             }
         }
 
@@ -291,6 +301,10 @@ namespace Belbeto.GanttLib
                 // On Oracle the user id is upper-cased before it is passed; the SQL Server branch
                 // passes it as given.
                 this.PortalDB.LoadDataSet(config.USPName, ds, new string[] { config.Name }, new object[] {userId.ToUpper(),SqlDialectFactory.ConvertGuidToId(projectId), ProjectConfig.Name, parameter });
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                this.PortalDB.LoadDataSet(config.USPName, ds, new string[] { config.Name }, new object[] { userId, SqlDialectFactory.ConvertGuidToId(projectId), ProjectConfig.Name });
             }
 
         }
@@ -464,9 +478,9 @@ namespace Belbeto.GanttLib
 
 
             }
-            // On Oracle, every Guid value is converted to that database's id form before the call.
-            // Null values and values of other types are passed unchanged.
-            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.OracleODP)
+            // On Oracle and MariaDB, every Guid value is converted to that database's id form before
+            // the call. Null values and values of other types are passed unchanged.
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.OracleODP || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 object[] parametergu = new object[Values.Length];
                 for (int j = 0; j < Values.Length; j++)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 
-using Belbeto.GanttLib.DataAccess;
 using Belbeto.GanttLib.DataConfig;
 using System.Reflection;
 
