@@ -1,6 +1,7 @@
 <%@ Page Language="C#" Inherits="Belbeto.Portal.BasePortalPage" %>
 <%@ Import Namespace="Belbeto.Portal" %>
 <%@ Import Namespace="Belbeto.Portal.Metro" %>
+<%@ Import Namespace="System.Collections.Generic" %>
 <script runat="server">
     // The portal home of the signed-in user: the ribbon groups and the metro tiles the user may see.
     protected RibbonBar Ribbon = new RibbonBar { Groups = RibbonHelper.AllGroups };

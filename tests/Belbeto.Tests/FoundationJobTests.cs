@@ -18,7 +18,12 @@ namespace Belbeto.Tests
             string title = XDocument.Parse(xml).Root.Element("PortalTitle").Value;
 
             Assert.Equal(title, AppConfig.Instance.PortalTitle);
-            Assert.Contains("<h1 id=\"portalTitle\">" + title + "</h1>", PortalDb.Get(""));
+            // Before sign-in the start page is the login page, which shows the title too.
+            using (var anonymous = new System.Net.Http.HttpClient())
+            {
+                string html = System.Text.Encoding.UTF8.GetString(anonymous.GetByteArrayAsync(PortalDb.BaseUrl).Result);
+                Assert.Contains("<h1 id=\"portalTitle\">" + title + "</h1>", html);
+            }
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using Xunit;
@@ -23,13 +25,26 @@ namespace Belbeto.Tests
             return db.ExecuteScalar(cmd);
         }
 
+        /// <summary>A client signed in through the login page (it keeps the forms cookie).</summary>
+        public static HttpClient SignIn(string login, string password)
+        {
+            var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(BaseUrl) };
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "loginId", login }, { "password", password } });
+            client.PostAsync("Login.aspx", form).Result.Dispose();
+            return client;
+        }
+
+        private static HttpClient admin;
+
+        /// <summary>A page as the administrator sees it.</summary>
         public static string Get(string path)
         {
-            using (var client = new HttpClient())
-            {
-                var bytes = client.GetByteArrayAsync(BaseUrl + path).Result;
-                return Encoding.UTF8.GetString(bytes);
-            }
+            return Get(admin ?? (admin = SignIn("admin", "admin")), path);
+        }
+
+        public static string Get(HttpClient client, string path)
+        {
+            return Encoding.UTF8.GetString(client.GetByteArrayAsync(path).Result);
         }
     }
 }
