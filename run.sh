@@ -45,6 +45,14 @@ mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
 # The web host: fastcgi-mono-server4 behind nginx
 mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage
 for res in web/App_Data/Resource/*.txt; do resgen "$res" "${res%.txt}.resources" >/dev/null; done
+# Client libraries from the npm registry, under the names the pages load
+[ -d node_modules/jquery-ui ] || npm ci --no-audit --no-fund >/dev/null
+cp node_modules/jquery/tmp/jquery.js web/UI/Script/jquery-1.7.2.min.js
+cp node_modules/jquery-ui/jquery-ui.js web/UI/Script/jquery-ui-1.10.4.custom.min.js
+for styles in web/Themes/Styles web/Themes/custom/styles; do
+  cp node_modules/jquery-ui/themes/base/jquery-ui.css "$styles/jquery-ui-1.10.4.custom.css"
+  cp -r node_modules/jquery-ui/themes/base/images "$styles/"
+done
 stop_host
 cat > "$RUN/nginx.conf" <<CONF
 daemon off;
