@@ -107,9 +107,9 @@ namespace Belbeto.FileStorage
             }
 
             string sqlText = null;
-            // Both scripts insert only when no row has this FileId, so repeating the call for the
-            // same id leaves the record unchanged. Only the SQL Server script also writes the
-            // first PortalFileVersion row, with the file as its own root, and fills CurrentId,
+            // The scripts insert only when no row has this FileId, so repeating the call for the
+            // same id leaves the record unchanged. Only the SQL Server and MySql scripts also write
+            // the first PortalFileVersion row, with the file as its own root, and fill CurrentId,
             // VerLabel and FileType.
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
             {
@@ -126,6 +126,16 @@ namespace Belbeto.FileStorage
                               IF V_COUNT=0 THEN INSERT INTO PORTALFILESTORAGE (FILEID,FILENAME,FILESOURCEID,FILESOURCEFLAG,FILEPATH,
                               CREATEDATE,CREATEUSERID,CREATEUSERNAME,FILESIZE,LASTMODIFYDATE,Flag)
                               VALUES ({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10});END IF;END;";
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql/MariaDB: the same two inserts as SQL Server, each only when its row is missing.
+                sqlText = @"INSERT INTO PORTALFILESTORAGE (FILEID,FILENAME,FILESOURCEID,FILESOURCEFLAG,FILEPATH,
+                                 CREATEDATE,CREATEUSERID,CREATEUSERNAME,FILESIZE,LASTMODIFYDATE,Flag,CurrentId,VerLabel,FILETYPE)
+                                 SELECT {0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13} FROM DUAL
+                                 WHERE NOT EXISTS (SELECT FILEID FROM PORTALFILESTORAGE WHERE FILEID={0});
+                                 INSERT INTO PortalFileVersion (RootId,FileId,OpFlag) SELECT {0},{0},2 FROM DUAL
+                                 WHERE NOT EXISTS (SELECT FileId FROM PortalFileVersion WHERE FileId={0})";
             }
 
             // A null CreateDate means the record is stamped with the time of insertion.
@@ -179,7 +189,9 @@ namespace Belbeto.FileStorage
             Database db = AppConfig.PortalDataBase;
 
             DbCommand cmd = null;
-            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
+            // MySql/MariaDB runs the same batch as SQL Server (several statements in one command).
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer
+                || SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
                 string commandText = string.Format(@"SELECT FILEPATH FROM PORTALFILESTORAGE WHERE FILEID={0};
                                              DELETE FROM PORTALFILESTORAGEEXTEND WHERE FILEID={0};
@@ -210,7 +222,7 @@ namespace Belbeto.FileStorage
             }
             else
             {
-                // Only SQL Server and Oracle are handled; other dialects fail before any row or
+                // Only SQL Server, MySql and Oracle are handled; other dialects fail before any row or
                 // file is touched.
                 throw new NotImplementedException("此数据库没有实现。");
             }

@@ -186,12 +186,16 @@ namespace Belbeto.FileStorage
             DbCommand cmd = null;
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlServer)
             {
-                // Only SQL Server gets a command; under Oracle cmd stays null and the parameter
-                // calls below fail, which is rethrown after rollback.
+                // Only SQL Server and MySql get a command; under Oracle cmd stays null and the
+                // parameter calls below fail, which is rethrown after rollback.
                 cmd = dialect.GetStoredProcCommand("P_File_Checkin");
             }
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                cmd = dialect.GetStoredProcCommand("P_File_Checkin");
             }
             string editId = null;
             using (DBTransScope ts = new DBTransScope())
@@ -242,9 +246,13 @@ namespace Belbeto.FileStorage
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
             }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                cmd = dialect.GetStoredProcCommand("P_File_Checkout");
+            }
 
             dialect.AddInParameter(cmd,"p_fileId", DbType.String, targetId);
-            dialect.AddInParameter(cmd, "p_newFileId ", DbType.String, newFileId);
+            dialect.AddInParameter(cmd, "p_newFileId", DbType.String, newFileId);
             dialect.AddInParameter(cmd, "p_currUserId", DbType.String, currUserId);
 
             string currentId = null;

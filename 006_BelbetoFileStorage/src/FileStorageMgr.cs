@@ -52,8 +52,8 @@ namespace Belbeto.FileStorage
         {
             string sql = null;
 
-            // Only SQL Server and Oracle dialects set the text; any other dialect leaves sql null
-            // before it is formatted.
+            // Only SQL Server, Oracle and MySql dialects set the text; any other dialect leaves sql
+            // null before it is formatted.
             if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.SqlserverType)
             {
                 sql = @"IF NOT EXISTS (SELECT * FROM PORTALFILERELATION WHERE FILEID={0} AND OBJECTID={1})
@@ -68,6 +68,12 @@ namespace Belbeto.FileStorage
                               SELECT COUNT(*) INTO V_COUNT FROM PORTALFILERELATION WHERE FILEID={0} AND OBJECTID={1};
                               IF V_COUNT=0 THEN INSERT INTO PORTALFILERELATION (FILEID,OBJECTID)
                               VALUES ({0},{1});END IF;END;";
+            }
+            else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql/MariaDB: insert only when no row with this pair exists.
+                sql = @"INSERT INTO PORTALFILERELATION (FILEID,OBJECTID) SELECT {0},{1} FROM DUAL
+                              WHERE NOT EXISTS (SELECT * FROM PORTALFILERELATION WHERE FILEID={0} AND OBJECTID={1})";
             }
 
             sql = SqlDialectFactory.DBDialectInstance.FormatSql(

@@ -24,6 +24,15 @@ namespace Belbeto.FileStorage
                            Update PortalFileStorage Set Flag=Flag Where FileId=@rootId;
                            Select VerLabel From PortalFileStorage Where Flag In (1,7) And fileId In 
                            (Select FileId From PortalFileVersion Where RootId=@rootId) Order By VerLabel Desc";
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+            {
+                // MySql/MariaDB: the root is found by a subquery instead of a variable; the update
+                // locks the root row for the transaction as above, and labels sort as numbers.
+                sql = @"Update PortalFileStorage Set Flag=Flag Where FileId In (Select RootId From PortalFileVersion Where FILEID={0});
+                           Select VerLabel From PortalFileStorage Where Flag In (1,7) And fileId In
+                           (Select FileId From PortalFileVersion Where RootId In (Select RootId From PortalFileVersion Where FILEID={0}))
+                           Order By Cast(VerLabel As Decimal(18,4)) Desc";
+            }
             // Only {0} is substituted, with the dialect's parameter marker; the statement itself
             // uses T-SQL syntax.
             sql = string.Format(sql, SqlDialectFactory.DBDialectInstance.ParameterIdFlag);

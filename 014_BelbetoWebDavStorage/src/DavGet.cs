@@ -2,12 +2,7 @@ using System;
 using System.IO;
 using System.Web;
 using Belbeto.Portal;
-using Belbeto.Data;
-using Belbeto.Portal.Resource;
 using Belbeto.Portal.ACL;
-using Belbeto.Portal.Group;
-using Belbeto.Portal.Environment;
-using Belbeto.Portal.Identity;
 using Belbeto.FileStorage;
 
 namespace Belbeto.WebDavStorage

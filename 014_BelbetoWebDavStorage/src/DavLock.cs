@@ -1,9 +1,7 @@
 using System;
 using System.Xml;
 using System.IO;
-using Belbeto.Portal.Resource;
 using Belbeto.Portal.ACL;
-using Belbeto.Portal.Identity;
 
 namespace Belbeto.WebDavStorage
 {

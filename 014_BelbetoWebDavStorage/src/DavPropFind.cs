@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
 using System.IO;
-using Belbeto.Data;
-using Belbeto.Portal.Resource;
 using Belbeto.FileStorage;
 
 namespace Belbeto.WebDavStorage
@@ -30,9 +28,9 @@ namespace Belbeto.WebDavStorage
                         {
                             XmlElement xmlResponse = null;
                             XmlDocument xmlDoc = CreateMultistatusResponse(out xmlResponse);
-                            XmlElement xmlPropstat = xmlDoc.CreateElement("D:propstat");
-                            XmlElement xmlProp = xmlDoc.CreateElement("D:prop");
-                            XmlElement xmlPropStatus = xmlDoc.CreateElement("D:status");
+                            XmlElement xmlPropstat = xmlDoc.CreateElement("D:propstat", "DAV:");
+                            XmlElement xmlProp = xmlDoc.CreateElement("D:prop", "DAV:");
+                            XmlElement xmlPropStatus = xmlDoc.CreateElement("D:status", "DAV:");
                             XmlElement xmlSaveViewLocation = xmlDoc.CreateElement("save-view-location");
                             xmlProp.AppendChild(xmlSaveViewLocation);
                             xmlSaveViewLocation.InnerText = HttpContext.Request.Url.AbsoluteUri;
@@ -65,9 +63,10 @@ namespace Belbeto.WebDavStorage
                         if (nodes.Count > 0)
                         {
                             HttpContext.Response.Write(string.Format(PropFindPathFormat, HttpContext.Request.Url + "/", DavResource.DisplayName));
+                            return status;
                         }
                     }
-                    else
+                    // 无请求体或标准的 propfind（allprop、prop）：返回资源的属性
                     {
                         string strResponse = PropfindResource(logic);
                         if (string.IsNullOrEmpty(strResponse))

@@ -28,10 +28,10 @@ namespace Belbeto.WebDavStorage
                     XmlElement propStatEle, propEle, statusEle, descEle;
                     foreach (XmlNode node in setNode.ChildNodes)
                     {
-                        propStatEle = xdoc.CreateElement("D:propstat");
-                        propEle = xdoc.CreateElement("D:prop");
-                        statusEle = xdoc.CreateElement("D:status");
-                        descEle = xdoc.CreateElement(node.LocalName);
+                        propStatEle = xdoc.CreateElement("D:propstat", "DAV:");
+                        propEle = xdoc.CreateElement("D:prop", "DAV:");
+                        statusEle = xdoc.CreateElement("D:status", "DAV:");
+                        descEle = xdoc.CreateElement(node.Prefix, node.LocalName, node.NamespaceURI);
                         propEle.AppendChild(descEle);
                         statusEle.InnerText = StatusOKDes;
 

@@ -1,4 +1,3 @@
-using Belbeto.Portal.Resource;
 
 namespace Belbeto.WebDavStorage
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Web;
-using Belbeto.Portal.Environment;
-using Belbeto.Portal.Identity;
 using Belbeto.Portal.ACL;
-using Belbeto.Portal.Group;
 
 namespace Belbeto.WebDavStorage
 {

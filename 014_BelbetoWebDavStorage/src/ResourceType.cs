@@ -1,5 +1,4 @@
 using Belbeto.Portal.ACL;
-using Belbeto.Portal.Resource;
 
 namespace Belbeto.WebDavStorage
 {

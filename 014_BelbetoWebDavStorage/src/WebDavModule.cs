@@ -88,7 +88,8 @@ namespace Belbeto.WebDavStorage
             }
             
 
-            app.Response.StatusCode = status;
+            // Mono's TransmitFile (GET) sends the headers at once; the status may then not be set again.
+            if (app.Response.StatusCode != status) app.Response.StatusCode = status;
             app.CompleteRequest();
         }
         #endregion
