@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Belbeto.Organization.Standard;
+using Belbeto.SOA;
+using Belbeto.SqlDialect;
+using Belbeto.XPDL.Standard;
+using Xunit;
+
+namespace Belbeto.Tests
+{
+    /// <summary>J09-J11: a claim runs through the sample package on MariaDB, as the workflow form drives the engine.</summary>
+    public class WorkflowJobTests
+    {
+        private static readonly UserFactory Users = new UserFactory();
+
+        private static DataTable Claim(int amount)
+        {
+            var claim = new DataTable("XFormExpense");
+            claim.Columns.Add("Amount", typeof(int));
+            claim.Rows.Add(amount);
+            return claim;
+        }
+
+        /// <summary>Starts a claim as ZHANGSAN, in one transaction as SYS_WorkflowTransaction does.</summary>
+        internal static WorkflowProcessManager Start(string businessId)
+        {
+            User zhangsan = Users.CreateUserById("ZHANGSAN");
+            var manager = new WorkflowProcessManager("Sample.xpdl", "ExpenseClaim", businessId);
+            using (var scope = new DBTransScope())
+            {
+                scope.BeginTrans();
+                manager.GeneralTransaction = DBTransScope.DBTrans;
+                manager.CreateWorkflowProcess("费用报销", "1", zhangsan);
+                scope.Commit();
+            }
+            return manager;
+        }
+
+        /// <summary>Opens the task as its participant with the claim's data, as the form page does.</summary>
+        internal static WorkflowProcessManager Open(Guid processInstanceId, Guid activityInstanceId, string login, int amount)
+        {
+            var manager = new WorkflowProcessManager(processInstanceId, activityInstanceId) { ConditionDataSet = Claim(amount) };
+            manager.OpenWorkflowProcess();
+            manager.CurrentParticipant = Users.CreateUserById(login);
+            return manager;
+        }
+
+        internal static DataRow[] Activities(Guid processInstanceId)
+        {
+            var db = AppConfig.WorkflowDataBase;
+            var cmd = db.GetSqlStringCommand("SELECT * FROM PROCESSACTIVITYINSTANCE WHERE PROCESSINSTANCEID=@id ORDER BY RECEIVEDATETIME");
+            db.AddInParameter(cmd, "id", DbType.String, SqlDialectFactory.ConvertGuidToId(processInstanceId));
+            return db.ExecuteDataSet(cmd).Tables[0].Rows.Cast<DataRow>().ToArray();
+        }
+
+        [Fact]
+        public void J09_J10_J11_ClaimIsStartedPreviewedAndSentToTheDirector()
+        {
+            WorkflowProcessManager started = Start(Guid.NewGuid().ToString().ToUpper());
+            DataRow apply = Assert.Single(Activities(started.ProcessInstanceId));
+            Assert.Equal("Apply", apply["ACTIVITYID"]);
+            Assert.Equal(1, Convert.ToInt32(apply["ACTIVITYSTATUS"]));
+            Assert.Equal("0C000000-0000-4000-8000-000000000002", apply["PARTID"]);
+
+            WorkflowProcessManager manager = Open(started.ProcessInstanceId, started.ActivityInstanceId, "ZHANGSAN", 5000);
+            ParticipantChoice choice = manager.GetNextActivities();
+            KeyValuePair<Activity, Participants> next = Assert.Single(choice);
+            Assert.Equal("DirectorApprove", next.Key.Id);
+            Assert.Equal("0C000000-0000-4000-8000-000000000003", Assert.Single(next.Value.Cast<Participant>()).Id);
+
+            manager.UserChoice = choice;
+            manager.SetWorkflowProcessDataFields();
+            manager.WorkOpinion = new WorkItemOpinion { Title = "同意", Content = "请总监审批", UserLoginId = "ZHANGSAN" };
+            new SYS_WorkflowTransaction().RunWorkflow(manager);
+
+            DataRow[] rows = Activities(started.ProcessInstanceId);
+            Assert.Equal(7, Convert.ToInt32(rows.Single(r => (string)r["ACTIVITYID"] == "Apply")["ACTIVITYSTATUS"]));
+            DataRow director = rows.Single(r => (string)r["ACTIVITYID"] == "DirectorApprove");
+            Assert.Equal(1, Convert.ToInt32(director["ACTIVITYSTATUS"]));
+            Assert.Equal("0C000000-0000-4000-8000-000000000003", director["PARTID"]);
+        }
+    }
+}
