@@ -3,6 +3,7 @@
 // The three UpdateDataSet forms that take table names are called by the portal although the library has
 // no such overloads: they build their insert, update and delete commands with the provider's command builder.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Reflection;
@@ -194,19 +195,31 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 
         /// <summary>
         /// Writes the changed rows of each data table into the database table of the same index, in order.
-        /// Rows are found by the database table's primary key.
+        /// Only the columns that the data table and the database table share are written; rows are found by
+        /// the database table's primary key.
         /// </summary>
         public int UpdateDataSet(DataSet dataSet, string[] dbTableNames, string[] dataTableNames, DbTransaction transaction)
         {
             int count = 0;
             for (int i = 0; i < dbTableNames.Length; i++)
             {
-                DbCommand select = GetSqlStringCommand("SELECT * FROM " + dbTableNames[i]);
+                DataTable dataTable = dataSet.Tables[dataTableNames[i]];
+                DbCommand select = GetSqlStringCommand("SELECT * FROM " + dbTableNames[i] + " WHERE 1=0");
                 count += Run(select, transaction, c =>
                 {
+                    DbCommandBuilder builder = dbProviderFactory.CreateCommandBuilder();
+                    List<string> columns = new List<string>();
+                    using (DbDataReader reader = c.ExecuteReader(CommandBehavior.SchemaOnly))
+                    {
+                        for (int field = 0; field < reader.FieldCount; field++)
+                        {
+                            if (dataTable.Columns.Contains(reader.GetName(field)))
+                                columns.Add(builder.QuoteIdentifier(reader.GetName(field)));
+                        }
+                    }
+                    c.CommandText = "SELECT " + string.Join(",", columns) + " FROM " + dbTableNames[i];
                     DbDataAdapter adapter = dbProviderFactory.CreateDataAdapter();
                     adapter.SelectCommand = c;
-                    DbCommandBuilder builder = dbProviderFactory.CreateCommandBuilder();
                     builder.DataAdapter = adapter;
                     builder.ConflictOption = ConflictOption.OverwriteChanges;
                     adapter.InsertCommand = builder.GetInsertCommand();

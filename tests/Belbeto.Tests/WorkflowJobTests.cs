@@ -73,7 +73,7 @@ namespace Belbeto.Tests
             manager.UserChoice = choice;
             manager.SetWorkflowProcessDataFields();
             manager.WorkOpinion = new WorkItemOpinion { Title = "同意", Content = "请总监审批", UserLoginId = "ZHANGSAN" };
-            new SYS_WorkflowTransaction().RunWorkflow(manager);
+            new WorkflowTransaction().RunWorkflow(manager);
 
             DataRow[] rows = Activities(started.ProcessInstanceId);
             Assert.Equal(7, Convert.ToInt32(rows.Single(r => (string)r["ACTIVITYID"] == "Apply")["ACTIVITYSTATUS"]));
