@@ -170,7 +170,7 @@ REPLACE INTO WorkflowFormDefinition
   (ObjectId, FormID, FormName, FormCode, PackageName, XPDLID, FormType, FormURI, FormCover, Sort, IsXForm, BDDataSource,
    IsPublic, AppAcl, ModuleId, PrimaryVersion, MinorVersion, Flag, IsDirectCreate, StartMode, VersionState, VersionId, FormIcon, AppFlag, FORMCREATEEXP)
 VALUES
-  ('5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', '1', '费用报销', 'EXPENSE', 'Sample', 'ExpenseClaim', 'Workflow', 'XForm.aspx?form=Expense', NULL, 1, 1, 'XFormExpense',
+  ('5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', '1', '费用报销', 'EXPENSE', 'Sample.xpdl', 'ExpenseClaim', 'Workflow', 'XForm.aspx?form=Expense', NULL, 1, 1, 'XFormExpense',
    1, 0, NULL, NULL, NULL, 0, 1, 0, 0, '1', NULL, NULL,
    '<FormCreateExp><MainTable>XFormExpense</MainTable><TitleField>Title</TitleField><HasFile>false</HasFile><ExTables><string>XFormExpenseItem</string></ExTables><DefaultItems /></FormCreateExp>');
 

@@ -55,6 +55,17 @@ namespace Belbeto.Tests
             return db.ExecuteDataSet(cmd).Tables[0].Rows.Cast<DataRow>().ToArray();
         }
 
+        /// <summary>Starts a claim of 5000 and sends it to the director; returns the director's task.</summary>
+        internal static DataRow SendToDirector()
+        {
+            WorkflowProcessManager started = Start(Guid.NewGuid().ToString().ToUpper());
+            WorkflowProcessManager manager = Open(started.ProcessInstanceId, started.ActivityInstanceId, "ZHANGSAN", 5000);
+            manager.UserChoice = manager.GetNextActivities();
+            manager.SetWorkflowProcessDataFields();
+            new WorkflowTransaction().RunWorkflow(manager);
+            return Activities(started.ProcessInstanceId).Single(r => (string)r["ACTIVITYID"] == "DirectorApprove");
+        }
+
         [Fact]
         public void J09_J10_J11_ClaimIsStartedPreviewedAndSentToTheDirector()
         {
