@@ -38,7 +38,7 @@ namespace Belbeto.Tests
             Assert.True(Lists(tasks.GetToDoList(100, Lisi, "", "", ""), prc));
             Assert.False(Lists(tasks.GetToDoList(100, Zhangsan, "", "", ""), prc));
             Assert.True(WorkflowTaskManager.GetToDoItemsCount(new Guid(Lisi), "") >= 1);
-            Assert.True(Lists(tasks.GetDoneTaskList(new Guid(Zhangsan), 1, "", ""), prc));
+            Assert.True(Lists(tasks.GetDoneTaskList(new Guid(Zhangsan), -1, "", ""), prc));
             Assert.Equal(2, tasks.GetProcessTracking(new Guid(prc)).Rows.Count);
         }
 
