@@ -1,0 +1,60 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Belbeto.Organization.Standard;
+using Belbeto.SOA;
+using Belbeto.XPDL.Common;
+using Xunit;
+
+namespace Belbeto.Tests
+{
+    /// <summary>J14 press, J16 notifications (the default message plugin), attention and object tracking.</summary>
+    public class NotificationJobTests
+    {
+        private const string Zhangsan = "0C000000-0000-4000-8000-000000000002";
+
+        [Fact]
+        public void J14_PressingMarksTheOpenTaskOfTheDirector()
+        {
+            DataRow director = WorkflowJobTests.SendToDirector();
+            Guid prc = new Guid((string)director["PROCESSINSTANCEID"]);
+            DataRow apply = WorkflowJobTests.Activities(prc).Single(r => (string)r["ACTIVITYID"] == "Apply");
+
+            Assert.Equal(new[] { "总监审批(李四)" }, new WorkflowTaskManager().PressUserToDo(prc, new Guid((string)apply["ACTIVITYINSTANCEID"])));
+            Assert.Equal(1, Convert.ToInt32(PortalDb.Scalar("SELECT ALERTTIMES FROM PROCESSACTIVITYINSTANCE WHERE ACTIVITYINSTANCEID=@p0", director["ACTIVITYINSTANCEID"])));
+        }
+
+        [Fact]
+        public void J16_MailAndSmsGoThroughTheDefaultMessagePlugin()
+        {
+            NotificationMgr.InitMessagePlugin();
+            var users = new UserFactory();
+            string title = "报销待审批 " + Guid.NewGuid();
+            string mail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Mail");
+            string outbox = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Sms", "outbox.txt");
+
+#pragma warning disable 618
+            new NotificationMgr().MessageTest(users.CreateUserById("ZHANGSAN"), title, "请审批", new Users(new[] { users.CreateUserById("LISI") }), MessageType.Email);
+            new NotificationMgr().MessageTest(users.CreateUserById("ZHANGSAN"), title, "请审批", new Users(new[] { users.CreateUserById("LISI") }), MessageType.SMS);
+#pragma warning restore 618
+
+            Assert.Contains(Directory.GetFiles(mail, "*.eml"), f => File.ReadAllText(f).Contains("lisi@"));
+            Assert.Contains(title, File.ReadAllText(outbox));
+        }
+
+        [Fact]
+        public void J16_ObjectTrackingAndAttention()
+        {
+            string objectId = Guid.NewGuid().ToString().ToUpper();
+            ObjectTrackManager.CreateObjectTrack(new Guid(Zhangsan), objectId, ObjectTrackType.RecycleProcess);
+            Assert.Contains(objectId, ObjectTrackManager.GetObjectTrack(new Guid(Zhangsan), ObjectTrackType.RecycleProcess).Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OBJECTID"])));
+            ObjectTrackManager.DeleteObjectTrack(new Guid(Zhangsan), objectId, ObjectTrackType.RecycleProcess);
+            Assert.DoesNotContain(objectId, ObjectTrackManager.GetObjectTrack(new Guid(Zhangsan), ObjectTrackType.RecycleProcess).Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OBJECTID"])));
+
+            Guid prc = new Guid((string)WorkflowJobTests.SendToDirector()["PROCESSINSTANCEID"]);
+            PortalDb.Scalar("INSERT INTO WorkflowAttentionMapping (ProcessInstanceId, UserId, CreateDate) VALUES (@p0, @p1, NOW())", prc.ToString().ToUpper(), Zhangsan);
+            Assert.Equal(Zhangsan, WorkflowAttentionManager.GetWorkflowAttentions(prc).Single().UserId);
+        }
+    }
+}
