@@ -235,3 +235,20 @@ REPLACE INTO GanttFieldAccess (FIELDACCESSID, PROJECTID, USERID, CONFIGNAME, FIE
 ('A5000000-0000-4000-8000-000000000101', 'A5000000-0000-4000-8000-000000000001', NULL, 'Plan', 'Standard', 'Percent', 'Update'),
 ('A5000000-0000-4000-8000-000000000102', 'A5000000-0000-4000-8000-000000000001', NULL, 'Plan', 'Custom', 'Risk', 'Read'),
 ('A5000000-0000-4000-8000-000000000103', 'A5000000-0000-4000-8000-000000000001', '0C000000-0000-4000-8000-000000000004', 'Plan', 'Custom', 'Risk', 'Update');
+
+-- ==== 009 directory sync settings ====
+-- 009 directory sync settings (LDAPSync, PORTALCONFIG row under its fixed Id): the local test directory
+-- of run.sh (slapd on 127.0.0.1:3389, db/ldap.ldif), bound as its administrator account. Written only
+-- when no settings are stored, so settings saved on the Directory page are kept.
+INSERT IGNORE INTO PORTALCONFIG (CONFIGID, EXPRESSION, CREATEDATE) VALUES ('592FECEC-BB86-4439-AD46-4241E44BC9BB', CONCAT(
+'<LDAPSync>',
+'<Path>LDAP://127.0.0.1:3389/DC=belbeto,DC=local</Path>',
+'<LoginName>cn=ldapadmin,cn=Users,dc=belbeto,dc=local</LoginName>',
+'<Password>LdapAdmin#1</Password>',
+'<IsCreateRoot>false</IsCreateRoot>',
+'<RootName>Belbeto</RootName>',
+'<IsCreateCode>true</IsCreateCode>',
+'<IsSyncUser>true</IsSyncUser>',
+'<IsThisRoot>false</IsThisRoot>',
+'<OUSelects /><OrgRelations /><UserRelations />',
+'</LDAPSync>'), NOW());

@@ -1,0 +1,164 @@
+<%@ Page Language="C#" %>
+<%@ Import Namespace="System.Data" %>
+<%@ Import Namespace="System.Linq" %>
+<%@ Import Namespace="Belbeto.LDAP" %>
+<script runat="server">
+    // Directory (009): authenticate against SSOLDAPPath (ADHelper), the OU tree and the users of an OU
+    // read with the sync settings (ADHelper(LDAPSync)), the sync settings (LDAPSync, PORTALCONFIG), and
+    // account administration (OperateAD, bound with the settings' account: create, enable, disable, reset
+    // the password). Each call's error is shown as it comes, so what the directory or the runtime refuses
+    // stays visible.
+    protected LDAPSync sync;
+    protected DataTable units, users;
+    protected string message;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        sync = LDAPSync.Instance;
+        string action = Request.Form["action"];
+        if (Request.HttpMethod == "POST" && action != null)
+        {
+            message = Run(action);
+            sync = LDAPSync.Instance;
+        }
+        if (!string.IsNullOrEmpty(sync.Path))
+        {
+            try { units = new ADHelper(sync).GetAllOU(false); }
+            catch (Exception ex) { message += " 组织单位: " + Describe(ex); }
+        }
+        if (!string.IsNullOrEmpty(Request["ou"]))
+        {
+            try { users = new ADHelper(sync).GetUserByOUName(Request["ou"]); }
+            catch (Exception ex) { message += " 用户: " + Describe(ex); }
+        }
+    }
+
+    string Run(string action)
+    {
+        try
+        {
+            switch (action)
+            {
+                case "login":
+                    return new ADHelper().IsAuthenticated(Request.Form["loginId"], Request.Form["pwd"]) ? "验证通过" : "验证失败";
+                case "save":
+                    sync.Path = Request.Form["path"];
+                    sync.LoginName = Request.Form["loginName"];
+                    if (!string.IsNullOrEmpty(Request.Form["password"])) sync.Password = Request.Form["password"];
+                    sync.RootName = Request.Form["rootName"];
+                    sync.IsCreateRoot = Request.Form["isCreateRoot"] != null;
+                    sync.IsThisRoot = Request.Form["isThisRoot"] != null;
+                    sync.IsCreateCode = Request.Form["isCreateCode"] != null;
+                    sync.IsSyncUser = Request.Form["isSyncUser"] != null;
+                    sync.Save();
+                    return "已保存";
+                case "delete":
+                    sync.Delete();
+                    return "已删除";
+            }
+            // Account administration: the server and domain come from the settings' path,
+            // LDAP://host:port/DC=a,DC=b gives "host:port" and "a.b".
+            Uri uri = new Uri(sync.Path);
+            string domain = string.Join(".", uri.AbsolutePath.Trim('/').Split(',')
+                .Where(p => p.Trim().StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
+                .Select(p => Uri.UnescapeDataString(p.Trim().Substring(3))));
+            OperateAD ad = new OperateAD(domain, uri.Authority, sync.LoginName, sync.Password);
+            string loginId = Request.Form["account"];
+            switch (action)
+            {
+                case "create":
+                    ad.AddADAccount(Request.Form["unit"], new DomainUser { LoginId = loginId, UserName = Request.Form["userName"], UserPwd = Request.Form["newPwd"], Email = Request.Form["email"] });
+                    return "已创建 " + loginId;
+                case "enable":
+                    return ad.EnableAccount(loginId) ? "已启用 " + loginId : "启用失败";
+                case "disable":
+                    return ad.DisableAccount(loginId) ? "已禁用 " + loginId : "禁用失败";
+                case "password":
+                    return ad.SetUserPassword(loginId, Request.Form["newPwd"]) ? "密码已重置" : "密码重置失败";
+            }
+            return "";
+        }
+        catch (Exception ex)
+        {
+            return action + ": " + Describe(ex);
+        }
+    }
+
+    static string Describe(Exception ex)
+    {
+        // The method that threw tells a runtime gap (Mono: DirectoryEntry.get_Guid, NativeObject,
+        // Invoke, DirectorySearcher.get_Sort) from a refusal of the directory (LdapException).
+        string site = ex.TargetSite == null ? "" : " (" + ex.TargetSite.DeclaringType.Name + "." + ex.TargetSite.Name + ")";
+        return ex.GetType().Name + site + ": " + ex.Message;
+    }
+
+    // The rows come depth first from ADHelper, each unit before its children: the depth is the
+    // number of ParentId links up to a unit with no parent row.
+    int Depth(DataRow row)
+    {
+        int depth = 0;
+        for (DataRow r = row; r != null && r["ParentId"] != DBNull.Value && depth < 32; depth++)
+        {
+            r = units.Select("OrgId='" + r["ParentId"] + "'").FirstOrDefault();
+        }
+        return depth;
+    }
+
+    static string H(object o)
+    {
+        return HttpUtility.HtmlEncode(Convert.ToString(o));
+    }
+</script>
+<!DOCTYPE html>
+<html>
+<head><meta charset="utf-8" /><title>目录</title></head>
+<body>
+    <p id="message"><%= H(message) %></p>
+
+    <h3>登录验证</h3>
+    <form method="post">
+        <input name="loginId" size="50" placeholder="登录名（AD）或 DN（LDAP）" /> <input name="pwd" type="password" placeholder="密码" />
+        <button name="action" value="login">验证</button>
+    </form>
+
+    <h3>同步设置</h3>
+    <form method="post" id="settings">
+        <input name="path" size="50" placeholder="LDAP://host:port/DC=..." value="<%= H(sync.Path) %>" />
+        <input name="loginName" size="40" placeholder="账号" value="<%= H(sync.LoginName) %>" />
+        <input name="password" type="password" placeholder="密码（空则不变）" /><br />
+        <input name="rootName" placeholder="根单位名称" value="<%= H(sync.RootName) %>" />
+        <label><input type="checkbox" name="isCreateRoot" <%= sync.IsCreateRoot ? "checked" : "" %> />创建根单位</label>
+        <label><input type="checkbox" name="isThisRoot" <%= sync.IsThisRoot ? "checked" : "" %> />本级为根</label>
+        <label><input type="checkbox" name="isCreateCode" <%= sync.IsCreateCode ? "checked" : "" %> />生成编码</label>
+        <label><input type="checkbox" name="isSyncUser" <%= sync.IsSyncUser ? "checked" : "" %> />同步用户</label>
+        <button name="action" value="save">保存</button> <button name="action" value="delete">删除设置</button>
+    </form>
+
+    <h3>组织单位</h3>
+    <form method="get"><input name="ou" placeholder="组织单位名称" value="<%= H(Request["ou"]) %>" /> <button>用户</button></form>
+    <ul id="units">
+        <% if (units != null) foreach (DataRow row in units.Rows) { %>
+        <li style="margin-left:<%= Depth(row) * 2 %>em"><a href="?ou=<%= HttpUtility.UrlEncode(Convert.ToString(row["OrgName"])) %>"><%= H(row["OrgName"]) %></a></li>
+        <% } %>
+    </ul>
+
+    <% if (users != null) { %>
+    <h3>用户：<%= H(Request["ou"]) %></h3>
+    <table id="users">
+        <tr><th>姓名</th><th>登录名</th><th>启用</th></tr>
+        <% foreach (DataRow row in users.Rows) { %>
+        <tr><td><%= H(row["UserName"]) %></td><td><%= H(row["LoginId"]) %></td><td><%= H(row["IsActivated"]) %></td></tr>
+        <% } %>
+    </table>
+    <% } %>
+
+    <h3>账户管理</h3>
+    <form method="post">
+        <input name="account" placeholder="登录名" /> <input name="userName" placeholder="姓名" />
+        <input name="unit" placeholder="组织单位（A/B）" value="<%= H(Request["ou"]) %>" />
+        <input name="email" placeholder="邮箱" /> <input name="newPwd" type="password" placeholder="新密码" /><br />
+        <button name="action" value="create">创建</button> <button name="action" value="enable">启用</button>
+        <button name="action" value="disable">禁用</button> <button name="action" value="password">重置密码</button>
+    </form>
+</body>
+</html>
