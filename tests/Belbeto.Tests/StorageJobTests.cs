@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Belbeto.Tests
+{
+    /// <summary>J34 file storage, J35 WebDAV on a stored file, J36 Gantt plan: through the running host.</summary>
+    public class StorageJobTests
+    {
+        [Fact]
+        public void J34_J35_StoredFileIsEditedOverWebDav()
+        {
+            using (var admin = PortalDb.SignIn("admin", "admin"))
+            {
+                string source = Guid.NewGuid().ToString();
+                var upload = new MultipartFormDataContent
+                {
+                    { new StringContent("upload"), "action" },
+                    { new ByteArrayContent(Encoding.UTF8.GetBytes("初稿")), "file", "plan.txt" },
+                };
+                string page = admin.PostAsync("Files.aspx?source=" + source, upload).Result.Content.ReadAsStringAsync().Result;
+                Assert.Contains("已保存", page);
+                string dav = Regex.Match(page, "href=\"(/exedav/[^\"]+)\"").Groups[1].Value;
+
+                using (var client = new HttpClient { BaseAddress = new Uri(PortalDb.BaseUrl) })
+                {
+                    Assert.Equal("初稿", client.GetStringAsync(dav).Result);
+                    var put = client.PutAsync(dav, new ByteArrayContent(Encoding.UTF8.GetBytes("定稿"))).Result;
+                    Assert.True(put.IsSuccessStatusCode);
+                    Assert.Equal("定稿", client.GetStringAsync(dav).Result);
+                    var options = client.SendAsync(new HttpRequestMessage(HttpMethod.Options, dav)).Result;
+                    Assert.Equal("1", options.Headers.GetValues("DAV").Single());
+                }
+            }
+        }
+
+        [Fact]
+        public void J36_GanttPlanLoadsAndSavesAChangedTask()
+        {
+            const string plan = "Gantt.ashx?project=A5000000-0000-4000-8000-000000000001";
+            using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
+            {
+                JObject loaded = JObject.Parse(PortalDb.Get(wangwu, plan));
+                JToken task = loaded["Tasks"].Single(t => (string)t["WBSCode"] == "1.2");
+                Assert.Equal(3, loaded["Tasks"].Count());
+                string name = (string)task["Name"];
+
+                task["Name"] = "方案设计（修订）";
+                task["Status"] = "Updated";
+                var saved = wangwu.PostAsync(plan, new StringContent(loaded.ToString(), Encoding.UTF8, "application/json")).Result;
+                Assert.True(saved.IsSuccessStatusCode);
+                Assert.Contains("方案设计（修订）", PortalDb.Get(wangwu, plan));
+
+                task["Name"] = name;
+                wangwu.PostAsync(plan, new StringContent(loaded.ToString(), Encoding.UTF8, "application/json")).Result.Dispose();
+            }
+        }
+    }
+}
