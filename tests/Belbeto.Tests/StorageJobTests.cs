@@ -46,7 +46,7 @@ namespace Belbeto.Tests
             {
                 JObject loaded = JObject.Parse(PortalDb.Get(wangwu, plan));
                 JToken task = loaded["Tasks"].Single(t => (string)t["WBSCode"] == "1.2");
-                Assert.Equal(3, loaded["Tasks"].Count());
+                Assert.Equal(new[] { "1", "1.1", "1.2", "1.3" }, loaded["Tasks"].Select(t => (string)t["WBSCode"]));
                 string name = (string)task["Name"];
 
                 task["Name"] = "方案设计（修订）";
