@@ -5,13 +5,12 @@ using Lucene.Net.Store;
 using Lucene.Net.Index;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.PanGu;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
 using Lucene.Net.Search;
 using Lucene.Net.Documents;
 using Lucene.Net.Util;
 using PanGu;
 using PanGu.HighLight;
-using PanGu.Match;
 using System.IO;
 
 namespace Belbeto.FullTextSearch
@@ -67,18 +66,18 @@ namespace Belbeto.FullTextSearch
             {
                 List<IndexFile> result = new List<IndexFile>();
 
-                Lucene.Net.Util.Version version = Lucene.Net.Util.Version.LUCENE_29;
+                LuceneVersion version = LuceneVersion.LUCENE_48;
 
                 // Escaping makes Lucene operators in the user's text match as literal characters.
                 // Both fields are SHOULD, so a hit in either name or content is enough.
                 Query query = MultiFieldQueryParser.Parse(version, QueryParser.Escape(searchStr),
                     new string[] { "name", "content" },
-                    new BooleanClause.Occur[] { BooleanClause.Occur.SHOULD, BooleanClause.Occur.SHOULD },
+                    new Occur[] { Occur.SHOULD, Occur.SHOULD },
                     new PanGuAnalyzer());
 
                 // Every hit is loaded and highlighted. The cost grows with the number of matches,
                 // because there is no paging.
-                Hits hits = indexSearcher.Search(query);
+                TopDocs hits = indexSearcher.Search(query, int.MaxValue);
 
                 //高亮显示
                 SimpleHTMLFormatter simpleHTMLFormatter = new
@@ -89,11 +88,11 @@ namespace Belbeto.FullTextSearch
                 // plain abstract fallback below.
                 highlighter.FragmentSize = fragmentSize;
 
-                for (int i = 0; i < hits.Length(); i++)
+                for (int i = 0; i < hits.ScoreDocs.Length; i++)
                 {
                     IndexFile mailData = new IndexFile();
 
-                    Document doc = hits.Doc(i);
+                    Document doc = indexSearcher.Doc(hits.ScoreDocs[i].Doc);
                     string strName = doc.Get("name");
                     string strContent = doc.Get("content");
 
@@ -135,12 +134,11 @@ namespace Belbeto.FullTextSearch
                     }
                     result.Add(mailData);
                 }
-                indexSearcher.Close();
+                // IndexSearcher has no Close in Lucene.Net 4.8; the cached reader stays open for the next search.
                 return result;
             }
             catch (Exception ex)
             {
-                indexSearcher.Close();
                 throw ex;
             }
         }
@@ -155,26 +153,26 @@ namespace Belbeto.FullTextSearch
         /// </summary>
         private static IndexReader GetIndexReader(string indexDir)
         {
-            IndexReader indexReader = null;
+            DirectoryReader indexReader = null;
             // The check and the add must happen under one lock. Otherwise two threads could both
             // open a reader, and Add would throw on the duplicate key.
             lock (ReaderHash.SyncRoot)
             {
                 if (!ReaderHash.Contains(indexDir))
                 {
-                    indexReader = IndexReader.Open(
-                                     FSDirectory.Open(new DirectoryInfo(indexDir)),
-                    true);
+                    indexReader = DirectoryReader.Open(
+                                     FSDirectory.Open(new DirectoryInfo(indexDir))
+                    );
                     ReaderHash.Add(indexDir, indexReader);
                 }
                 else
                 {
-                    indexReader = ReaderHash[indexDir] as IndexReader;
+                    indexReader = ReaderHash[indexDir] as DirectoryReader;
                     // Reopen returns a new instance only when the index changed. The cache entry
                     // is replaced so later callers see the new segments.
                     if (!indexReader.IsCurrent())
                     {
-                        indexReader = indexReader.Reopen();
+                        indexReader = DirectoryReader.OpenIfChanged(indexReader) ?? indexReader;
                         ReaderHash[indexDir] = indexReader;
                     }
                 }
@@ -203,7 +201,7 @@ namespace Belbeto.FullTextSearch
                 else
                 {
                     indexSearch = SearcherHash[indexDir] as IndexSearcher;
-                    IndexReader reader = indexSearch.GetIndexReader();
+                    DirectoryReader reader = (DirectoryReader)indexSearch.IndexReader;
                     // A searcher over an outdated reader is replaced by one over the fresh reader
                     // from GetIndexReader.
                     if (!reader.IsCurrent())

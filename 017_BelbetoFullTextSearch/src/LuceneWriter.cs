@@ -82,7 +82,7 @@ namespace Belbeto.FullTextSearch
             Lucene.Net.Store.Directory directory = FSDirectory.Open(new DirectoryInfo(indexDir));
             // Opening a writer takes the index write lock. A second writer on the same directory
             // fails until this one is closed.
-            IndexWriter indexWriter = new IndexWriter(directory, new PanGuAnalyzer(), IndexWriter.MaxFieldLength.UNLIMITED);
+            IndexWriter indexWriter = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new PanGuAnalyzer()));
             try
             {
                 foreach (IndexFile indexFile in indexFiles)
@@ -107,13 +107,13 @@ namespace Belbeto.FullTextSearch
                 
                 // Optimize merges the segments and Close commits. Searchers then see the change
                 // once their reader reports it is no longer current.
-                indexWriter.Optimize();
-                indexWriter.Close();
+                indexWriter.ForceMerge(1);
+                indexWriter.Dispose();
             }
             catch (Exception ex)
             {
-                indexWriter.Optimize();
-                indexWriter.Close();
+                indexWriter.ForceMerge(1);
+                indexWriter.Dispose();
                 throw ex;
             }
         }
@@ -129,7 +129,7 @@ namespace Belbeto.FullTextSearch
                 return;
             }
             Lucene.Net.Store.Directory directory = FSDirectory.Open(new DirectoryInfo(indexDir));
-            IndexWriter indexWriter = new IndexWriter(directory, new PanGuAnalyzer(), IndexWriter.MaxFieldLength.UNLIMITED);
+            IndexWriter indexWriter = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new PanGuAnalyzer()));
             try
             {
                 foreach (String indexId in indexIds)
@@ -140,13 +140,13 @@ namespace Belbeto.FullTextSearch
                     indexWriter.DeleteDocuments(term);
                 }
                 
-                indexWriter.Optimize();
-                indexWriter.Close();
+                indexWriter.ForceMerge(1);
+                indexWriter.Dispose();
             }
             catch (Exception ex)
             {
-                indexWriter.Optimize();
-                indexWriter.Close();
+                indexWriter.ForceMerge(1);
+                indexWriter.Dispose();
                 throw ex;
             }
         }
@@ -166,7 +166,7 @@ namespace Belbeto.FullTextSearch
                 return;
             }
             Lucene.Net.Store.Directory directory = FSDirectory.Open(new DirectoryInfo(indexDir));
-            IndexWriter indexWriter = new IndexWriter(directory, new PanGuAnalyzer(), IndexWriter.MaxFieldLength.UNLIMITED);
+            IndexWriter indexWriter = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new PanGuAnalyzer()));
 
             try
             {
@@ -199,13 +199,13 @@ namespace Belbeto.FullTextSearch
                     }
                 }
 
-                indexWriter.Optimize();
-                indexWriter.Close();
+                indexWriter.ForceMerge(1);
+                indexWriter.Dispose();
             }
             catch (Exception ex)
             {
-                indexWriter.Optimize();
-                indexWriter.Close();
+                indexWriter.ForceMerge(1);
+                indexWriter.Dispose();
                 throw ex;
             }
         }

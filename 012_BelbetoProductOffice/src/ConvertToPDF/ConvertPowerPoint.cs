@@ -72,15 +72,14 @@ namespace Belbeto.Product.Office.ConvertToPDF
 
         #region PrintPPTClass中的方法
         /// <summary>
-        /// Prints every slide to a file whose path is the source file name, so the source path is
-        /// both the input and the printed output; ExportFileName is ignored.
+        /// Prints every slide to the file ExportFileName.
         /// </summary>
         public override bool ConvertFile(string SourceFileName, string ExportFileName)
         {
             PowerPoint.ApplicationClass powerpoint = new PowerPoint.ApplicationClass();
             PowerPoint.Presentation ppPresentation = null;
             object missing = Type.Missing;
-            string str = SourceFileName;
+            string str = ExportFileName;
             try
             {
                 ppPresentation = powerpoint.Presentations.Open(SourceFileName, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
@@ -107,8 +106,7 @@ namespace Belbeto.Product.Office.ConvertToPDF
                     powerpoint = null;
                 }
             }
-            // Success is judged only by the file existing, and since that path is the source
-            // itself, this is true whenever the source was there.
+            // Success is judged only by the printed file existing.
             return File.Exists(str);
         }
         #endregion

@@ -92,9 +92,8 @@ namespace Belbeto.Product.Office.ConvertToPDF
             Word.Document wordDoc = null; ;
             object missing = Type.Missing;
             object filename = SourceFileName;
-            // The print target is the source path, so printing to file writes over the path that
-            // was read; ExportFileName is ignored.
-            object target = SourceFileName;
+            // The print target is ExportFileName.
+            object target = ExportFileName;
             // The file is always opened as plain text, whatever its extension.
             object open_format = Word.WdOpenFormat.wdOpenFormatText;
             try
@@ -132,8 +131,7 @@ namespace Belbeto.Product.Office.ConvertToPDF
                     wordApp = null;
                 }
             }
-            // The result only checks that the target path exists, and since it is the source it
-            // was already there before printing.
+            // The result only checks that the target path exists.
             string ExportTxt = target.ToString();
             return File.Exists(ExportTxt);
         }

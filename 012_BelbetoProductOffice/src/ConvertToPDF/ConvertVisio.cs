@@ -39,7 +39,7 @@ namespace Belbeto.Product.Office.ConvertToPDF
         {
             Visio.ApplicationClass visioApplication = new Visio.ApplicationClass();
             Visio.IVDocument visioDocument = null;
-            string sourceFile = SourceFileName;
+            string sourceFile = ExportFileName;
             try
             {
                 visioDocument = visioApplication.Documents.Open(SourceFileName);
@@ -49,8 +49,7 @@ namespace Belbeto.Product.Office.ConvertToPDF
                 {
                     int vpage = visioDocument.Pages.Count;
 
-                    // Prints pages 1 to the page count to a file whose path is the source file
-                    // name; ExportFileName is ignored.
+                    // Prints pages 1 to the page count to the file ExportFileName.
                     visioDocument.PrintOut(Visio.VisPrintOutRange.visPrintFromTo, 1, vpage, true, "", true, sourceFile, 0, false, false);
                 }
             }
@@ -72,7 +71,7 @@ namespace Belbeto.Product.Office.ConvertToPDF
                     visioApplication = null;
                 }
             }
-            // Since the checked path is the source, this is true whenever the source existed.
+            // Success is judged only by the printed file existing.
             return File.Exists(sourceFile);
         }
         #endregion
