@@ -52,7 +52,10 @@ namespace Belbeto.Tests
             ObjectTrackManager.DeleteObjectTrack(new Guid(Zhangsan), objectId, ObjectTrackType.RecycleProcess);
             Assert.DoesNotContain(objectId, ObjectTrackManager.GetObjectTrack(new Guid(Zhangsan), ObjectTrackType.RecycleProcess).Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OBJECTID"])));
 
+            // A tracked process is in the user's recycle list (J12).
             Guid prc = new Guid((string)WorkflowJobTests.SendToDirector()["PROCESSINSTANCEID"]);
+            ObjectTrackManager.CreateObjectTrack(new Guid(Zhangsan), prc.ToString().ToUpper(), ObjectTrackType.RecycleProcess);
+            Assert.Contains(prc.ToString().ToUpper(), new WorkflowTaskManager().GetRecycleTaskList(new Guid(Zhangsan), 2, "").Rows.Cast<DataRow>().Select(r => (string)r["PROCESSINSTANCEID"]));
             PortalDb.Scalar("INSERT INTO WorkflowAttentionMapping (ProcessInstanceId, UserId, CreateDate) VALUES (@p0, @p1, NOW())", prc.ToString().ToUpper(), Zhangsan);
             Assert.Equal(Zhangsan, WorkflowAttentionManager.GetWorkflowAttentions(prc).Single().UserId);
         }

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using Belbeto.Configuration;
+using Belbeto.Organization.Standard;
 using Belbeto.SOA;
 using Xunit;
 
@@ -38,6 +41,45 @@ namespace Belbeto.Tests
             {
                 mapping.Delete();
                 rule.Delete();
+            }
+        }
+
+        [Fact]
+        public void J15_TriggerStartsTheSampleWorkflowForTheCurrentUser()
+        {
+            string objectId = Guid.NewGuid().ToString().ToUpper();
+            var trigger = new TriggerFeature
+            {
+                Id = Guid.NewGuid(),
+                TriggerCode = "T" + objectId.Substring(0, 8),
+                TriggerName = "提交后发起报销",
+                FeatureType = TriggerFeature.SOAFeatureType.CreateWorkflow,
+                FeatureObjectType = FeatureObjectType.BusinessEntity,
+                FeatureObjectId = objectId,
+                Flag = 1,
+                Feature = new CreateWorkflowFeature
+                {
+                    FormId = "1", PackageName = "Sample.xpdl", XpdlId = "ExpenseClaim", BusinessName = "触发的报销",
+                    CreateForCurrUser = true, IgnoreConditionRule = true, NewBussiness = true,
+                },
+            };
+            trigger.Create();
+            try
+            {
+                TriggerFactory.InitTriggers();
+                var context = new FeatureContext
+                {
+                    BusinessId = objectId,
+                    CreateWorkflowContext = new CreateWorkflowContext { User = new UserFactory().CreateUserById("ZHANGSAN") },
+                };
+                string[] created = TriggerFactory.ExecuteTriggers(objectId, null, context).Single().Split('|');
+                Assert.Equal("1", created[1]);
+                Assert.Equal("触发的报销", PortalDb.Scalar("SELECT PROCESSINSTANCENAME FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", created[0].ToUpper()));
+            }
+            finally
+            {
+                trigger.Delete();
+                TriggerFactory.RemoveTriggerCache(trigger.Id);
             }
         }
     }
