@@ -59,7 +59,7 @@ namespace Belbeto.Tests
                 Flag = 1,
                 Feature = new CreateWorkflowFeature
                 {
-                    FormId = "1", PackageName = "Sample.xpdl", XpdlId = "ExpenseClaim", BusinessName = "触发的报销",
+                    FormId = "1", PackageName = "Sample.xpdl", XpdlId = "ExpenseClaim", BusinessName = "Parameters!UserName.Value + '的报销'",
                     CreateForCurrUser = true, IgnoreConditionRule = true, NewBussiness = true,
                 },
             };
@@ -74,7 +74,7 @@ namespace Belbeto.Tests
                 };
                 string[] created = TriggerFactory.ExecuteTriggers(objectId, null, context).Single().Split('|');
                 Assert.Equal("1", created[1]);
-                Assert.Equal("触发的报销", PortalDb.Scalar("SELECT PROCESSINSTANCENAME FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", created[0].ToUpper()));
+                Assert.Equal("张三的报销", PortalDb.Scalar("SELECT PROCESSINSTANCENAME FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", created[0].ToUpper()));
             }
             finally
             {
