@@ -129,7 +129,8 @@ namespace Belbeto.XPDL.Standard
 		/// CONDITION: true when some row of the business data (each table of a DataSet, a
 		/// DataTable, or only the given DataRow) or of the activity instance extend table
 		/// satisfies the expression, as DataTable.Select would pick it; tables without the
-		/// columns it names are skipped, and an empty expression is true. OTHERWISE: true when no
+		/// columns it names are skipped, and an empty expression, or one that no table can
+		/// evaluate (e.g. no business data is given, as when a task is withdrawn), is true. OTHERWISE: true when no
 		/// other transition from the same activity passes (one without a condition always passes;
 		/// user-confirmed ones are not known yet and do not count). EXCEPTION: the engine raises
 		/// no exceptions, so false.
@@ -175,9 +176,11 @@ namespace Belbeto.XPDL.Standard
 			}
 			if (activityInstanceExtend != null) tables.Add(activityInstanceExtend);
 
+			bool evaluated = false;
 			foreach (DataTable table in tables)
 			{
 				if (!HasColumns(table, expression)) continue;
+				evaluated = true;
 				DataRow[] rows = table.Select(expression);
 				if (businessRow != null && table == businessRow.Table)
 				{
@@ -188,7 +191,7 @@ namespace Belbeto.XPDL.Standard
 					return true;
 				}
 			}
-			return false;
+			return !evaluated;
 		}
 
 		/// <summary>

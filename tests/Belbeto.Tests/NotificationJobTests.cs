@@ -26,6 +26,20 @@ namespace Belbeto.Tests
         }
 
         [Fact]
+        public void J14_SenderWithdrawsTheUnreadTask()
+        {
+            DataRow director = WorkflowJobTests.SendToDirector();
+            Guid prc = new Guid((string)director["PROCESSINSTANCEID"]);
+            DataRow apply = WorkflowJobTests.Activities(prc).Single(r => (string)r["ACTIVITYID"] == "Apply");
+
+            var withdrawn = new WorkflowTaskManager().RollbackTask(prc, new Guid((string)apply["ACTIVITYINSTANCEID"]));
+            Assert.Equal("DirectorApprove", withdrawn.Single().Id);
+            DataRow[] rows = WorkflowJobTests.Activities(prc);
+            Assert.Equal(3, Convert.ToInt32(rows.Single(r => (string)r["ACTIVITYID"] == "DirectorApprove")["ACTIVITYSTATUS"]));
+            Assert.Contains(rows, r => (string)r["ACTIVITYID"] == "Apply" && Convert.ToInt32(r["ACTIVITYSTATUS"]) == 1);
+        }
+
+        [Fact]
         public void J16_MailAndSmsGoThroughTheDefaultMessagePlugin()
         {
             NotificationMgr.InitMessagePlugin();
