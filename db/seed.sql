@@ -252,3 +252,14 @@ INSERT IGNORE INTO PORTALCONFIG (CONFIGID, EXPRESSION, CREATEDATE) VALUES ('592F
 '<IsThisRoot>false</IsThisRoot>',
 '<OUSelects /><OrgRelations /><UserRelations />',
 '</LDAPSync>'), NOW());
+
+-- ==== 015 list editor data source (Dictionary/DataSet pages) ====
+-- ==== 015 data source of a list editor (bdmpages) ====
+-- A list editor's data sources (BDDataSource.GetObjectByEditorId reads BD_List.BDDataSet as a BDDataSource,
+-- while BDDataSetFactory reads the same column as a BDDataSet): the main table XFormExpense keyed by
+-- ExpenseId. Re-runnable (REPLACE). Load after the 015 seed rows.
+SET NAMES utf8mb4;
+
+REPLACE INTO BD_List (ListId, BDDataSet) VALUES
+('B0D20000-0000-4000-8000-000000000002',
+ '<BDDataSource><DataSources><DataSource><SourceId>b0d10000-0000-4000-8000-000000000002</SourceId><TableCode>XFormExpense</TableCode><TableName>报销单</TableName><PKCode>ExpenseId</PKCode><DataSourceType>MainTable</DataSourceType></DataSource></DataSources></BDDataSource>');

@@ -343,6 +343,10 @@ namespace Belbeto.Portal.BDM
                     // matches the Ids property of the anonymous object.
                     int i = DataBaseExtend.Execute(AppConfig.PortalDataBase, string.Format(strSql, SqlDialectFactory.DBDialectInstance.ParameterPrefix + "Ids"), new { Ids = dictIds });
                     scope.Commit();
+                    // Deleted definitions leave the cache too, else reads by id or code still return them.
+                    foreach (var key in BDDictFactory.BDDictHash.Keys.Cast<object>().ToList())
+                        if (dictIds.Contains(SqlDialectFactory.ConvertGuidToId(((BDDict)BDDictFactory.BDDictHash[key]).Id), StringComparer.OrdinalIgnoreCase))
+                            BDDictFactory.BDDictHash.Remove(key);
                     return i;
                 }
                 catch (Exception ex)

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using Belbeto.Portal.BDM;
+using Belbeto.SqlDialect;
+using Xunit;
+
+namespace Belbeto.Tests
+{
+    /// <summary>Jobs J25 (web/Dictionary.aspx) and J26 (web/DataSet.aspx), and the rules they rest on.</summary>
+    public class BdmPageTests
+    {
+        private static string Post(HttpClient client, string path, Dictionary<string, string> form)
+        {
+            using (var response = client.PostAsync(path, new FormUrlEncodedContent(form)).Result)
+                return response.Content.ReadAsStringAsync().Result;
+        }
+
+        [Fact]
+        public void J25_DictionaryImportsTableFromCatalogBuildsItAndDeletes()
+        {
+            var admin = PortalDb.SignIn("admin", "admin");
+            PortalDb.Scalar("DROP TABLE IF EXISTS XT_BDMTEST");
+            try
+            {
+                // Import through the data connection PortalDB: the MariaDB catalog gives the columns and the key.
+                string html = Post(admin, "Dictionary.aspx?con=PortalDB", new Dictionary<string, string> { { "action", "import" }, { "table", "XFormExpenseItem" }, { "name", "报销明细" } });
+                Assert.Contains("<td>ItemId</td><td>ItemId</td><td>varchar</td><td>36</td><td>0</td><td>NOT NULL</td><td>PK</td>", html);
+                Assert.Equal("PortalDB", PortalDb.Scalar("SELECT DataConName FROM BD_Dict WHERE DictCode='XFORMEXPENSEITEM'"));
+
+                // The table builder makes a new table of that definition, saved as an XTable dictionary.
+                html = Post(admin, "Dictionary.aspx?code=XFORMEXPENSEITEM", new Dictionary<string, string> { { "action", "build" }, { "newcode", "xt_bdmtest" } });
+                Assert.Contains("CREATE TABLE `xt_bdmtest`", html);
+                Assert.Contains("`ExpenseId` varchar(36) NOT NULL", html);
+                Assert.Contains("PRIMARY KEY (`ItemId`)", html);
+                Assert.Equal(2, Convert.ToInt32(PortalDb.Scalar("SELECT DictType FROM BD_Dict WHERE DictCode='XT_BDMTEST'")));
+
+                foreach (string code in new[] { "XT_BDMTEST", "XFORMEXPENSEITEM" })
+                {
+                    string id = Convert.ToString(PortalDb.Scalar("SELECT DictId FROM BD_Dict WHERE DictCode=@p0", code));
+                    Post(admin, "Dictionary.aspx", new Dictionary<string, string> { { "action", "delete" }, { "id", id } });
+                    Assert.Null(PortalDb.Scalar("SELECT DictId FROM BD_Dict WHERE DictCode=@p0", code));
+                    // Deleted, the definition is no longer read from the cache either.
+                    Assert.DoesNotContain("id=\"dict\"", PortalDb.Get(admin, "Dictionary.aspx?code=" + code));
+                }
+            }
+            finally
+            {
+                PortalDb.Scalar("DROP TABLE IF EXISTS XT_BDMTEST");
+                PortalDb.Scalar("DELETE FROM BD_Dict WHERE DictCode IN ('XT_BDMTEST','XFORMEXPENSEITEM')");
+            }
+        }
+
+        [Fact]
+        public void J25_MariaDbDdlKeepsDecimalScaleAndMapsSqlServerTypes()
+        {
+            var dict = new BDDict { DictCode = "XT_TYPES" };
+            var builder = XTableBuilderFactory.CreateBuilder(SqlType.MySql, dict, null);
+
+            // Catalog readers lower-case the type: the scale must survive all the same.
+            Assert.Equal(" `Amount` decimal(18,2) NOT NULL", builder.GetColumnStr(new Column { Code = "Amount", Type = "decimal", Length = 18, DecimalLength = 2, CanNull = false }));
+            Assert.Equal(" `RowId` char(36) NULL", builder.GetColumnStr(new Column { Code = "RowId", Type = "uniqueidentifier" }));
+            Assert.Equal(" `Memo` longtext NULL", builder.GetColumnStr(new Column { Code = "Memo", Type = "nvarchar", Length = 0 }));
+        }
+
+        [Fact]
+        public void J26_DataSetRunsThroughItsConnectionAndListEditorShowsRecord()
+        {
+            var admin = PortalDb.SignIn("admin", "admin");
+
+            string html = PortalDb.Get(admin, "DataSet.aspx?id=B0D20000-0000-4000-8000-000000000001");
+            Assert.Contains("<td>PortalDB</td><td>MySql</td>", html);
+            Assert.Contains("<th>标题</th><th>日期</th><th>金额</th><th>类别</th>", html);
+            Assert.Contains("<td>上海出差</td>", html);
+            Assert.Contains("<td>差旅</td>", html);   // from the joined XFormCategory
+
+            html = PortalDb.Get(admin, "DataSet.aspx?editor=B0D20000-0000-4000-8000-000000000002&biz=6d1b1c9e-4c4f-4e55-9f0b-2b7e2c1a0001");
+            Assert.Contains("<td>XFormExpense</td><td>报销单</td><td>ExpenseId</td><td>MainTable</td>", html);
+            Assert.Contains("<th>Category</th><td>TRAVEL</td>", html);
+        }
+
+        [Fact]
+        public void J26_DataSetSqlJoinsAndQuotesForMariaDb()
+        {
+            BDDataSetFactory.ClearDict();
+            BDDataSet set = BDDataSetFactory.GetBDDataSetById(new Guid("B0D20000-0000-4000-8000-000000000001"));
+
+            Assert.Equal("`XFormExpense` LEFT JOIN `XFormCategory` ON `XFormExpense`.`Category`=`XFormCategory`.`CategoryCode` ", set.GetTables());
+            Assert.StartsWith("`XFormExpense`.`Title` AS `XFormExpense_Title`,", set.GetFields());
+        }
+    }
+}
