@@ -263,3 +263,24 @@ SET NAMES utf8mb4;
 REPLACE INTO BD_List (ListId, BDDataSet) VALUES
 ('B0D20000-0000-4000-8000-000000000002',
  '<BDDataSource><DataSources><DataSource><SourceId>b0d10000-0000-4000-8000-000000000002</SourceId><TableCode>XFormExpense</TableCode><TableName>报销单</TableName><PKCode>ExpenseId</PKCode><DataSourceType>MainTable</DataSourceType></DataSource></DataSources></BDDataSource>');
+
+-- ==== 010/002 notice list page and its data filters ====
+-- Portal pages seed (J20 grid page with data filters). Re-runnable (REPLACE). Load after seed.sql.
+SET NAMES utf8mb4;
+
+-- ..06 notice list (J20, NoticeList.aspx): public page whose actions are not public, so everybody reads (level 1)
+--      and BasePage applies the column ACL to its grid; its rows open the business page (J23, Notice.aspx, secid 2A..02)
+REPLACE INTO PORTALPAGES (PAGEID, PARENTPAGEID, MODULEID, PAGENAME, PAGEURL, DICTCODE, ISPUBLIC, ACTIONISPUBLIC, SORT, ACLPAGEEXP) VALUES
+('2A000000-0000-4000-8000-000000000006', NULL, '1A000000-0000-4000-8000-000000000002', '通知列表', '~/NoticeList.aspx', NULL, 1, 0, 6, NULL);
+
+-- Data filters of the notice list for role Manager (ZHANGSAN): the column 内容 is hidden (SECURITYOBJECTTYPE 4,
+-- field filter) and only the rows the user created are listed (SECURITYOBJECTTYPE 3, row filter, level 1).
+-- OPERATOREXP: the ConditionExp (Type AclOperator) that picks the operators; the row condition is the ConditionExp
+-- kept as the text of <Expression Level=..>.
+REPLACE INTO PORTALACLFILTER (FILTERID, SECURITYOBJECTID, SECURITYOBJECTTYPE, OPERATOREXP, EXTENDEDATTRIBUTE, REMARK) VALUES
+('9B000000-0000-4000-8000-000000000001', '2A000000-0000-4000-8000-000000000006', 4,
+ '<ConditionExp><Type>AclOperator</Type><Items><ConditionItem><Relation>AND</Relation><Code>@Role</Code><Operator>In</Operator><Value>&lt;root&gt;&lt;o id="0D000000-0000-4000-8000-000000000001" name="Manager"/&gt;&lt;/root&gt;</Value></ConditionItem></Items></ConditionExp>',
+ '<Fields IsVisible=''False''><Field name="内容"/></Fields>', '经理不看通知内容'),
+('9B000000-0000-4000-8000-000000000002', '2A000000-0000-4000-8000-000000000006', 3,
+ '<ConditionExp><Type>AclOperator</Type><Items><ConditionItem><Relation>AND</Relation><Code>@Role</Code><Operator>In</Operator><Value>&lt;root&gt;&lt;o id="0D000000-0000-4000-8000-000000000001" name="Manager"/&gt;&lt;/root&gt;</Value></ConditionItem></Items></ConditionExp>',
+ '<Expression Level=''1''>&lt;ConditionExp&gt;&lt;Items&gt;&lt;ConditionItem&gt;&lt;Relation&gt;AND&lt;/Relation&gt;&lt;Code&gt;CREATEUSERID&lt;/Code&gt;&lt;Type&gt;varchar&lt;/Type&gt;&lt;Operator&gt;Equal&lt;/Operator&gt;&lt;Value&gt;@UserId&lt;/Value&gt;&lt;/ConditionItem&gt;&lt;/Items&gt;&lt;/ConditionExp&gt;</Expression>', '经理只看自己发的通知');
