@@ -1318,8 +1318,9 @@ namespace Belbeto.SOA
 
             InitializeInstance();
 
-            string pid = SqlDialectFactory.ConvertGuidToId(prcInstId);
-            string actid = SqlDialectFactory.ConvertGuidToId(actInstId);
+            // Guid.Empty stands for an id not given (FillOpinion passes no process instance id).
+            string pid = prcInstId == Guid.Empty ? null : SqlDialectFactory.ConvertGuidToId(prcInstId);
+            string actid = actInstId == Guid.Empty ? null : SqlDialectFactory.ConvertGuidToId(actInstId);
 
             // When both ids are given, the process instance filter takes precedence over the
             // activity instance filter.

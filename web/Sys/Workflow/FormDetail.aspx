@@ -1,0 +1,140 @@
+<%@ Page Language="C#" Inherits="Belbeto.Portal.BaseFormPage" %>
+<%@ Register TagPrefix="wf" TagName="Expense" Src="Forms/Expense.ascx" %>
+<%@ Import Namespace="System.Xml" %>
+<%@ Import Namespace="Belbeto.Portal" %>
+<%@ Import Namespace="Belbeto.Portal.ACL" %>
+<%@ Import Namespace="Belbeto.SOA" %>
+<%@ Import Namespace="Belbeto.Organization.Standard" %>
+<script runat="server">
+    // The workflow form of catalogued form ?formid= over the claim ?bizId=. actiontype 2: a new claim, started as a process instance;
+    // 3: the task ?prcinstid=&actinstid= with the send panel of the next steps and their participants, sent with
+    // an opinion, forwarded or force-finished; 1: read only (the sender may withdraw an unread task).
+    protected override void OnInit(EventArgs e)
+    {
+        WFFormControl = wfForm;
+        base.OnInit(e);
+    }
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        ClientScript.RegisterClientScriptInclude("workflow", ResolveUrl("~/UI/Script/workflow.js"));
+        if (IsPostBack) return;
+        FormName = FormDefinition.FormName;
+        FormURI = FormDefinition.FormURI;
+        FormObjectId = FormDefinition.ObjectId;
+        if (ActionType == AccessLevel.Create)
+        {
+            pnlCreate.Visible = true;
+            return;
+        }
+        ProcessManager = BuildWorkflowManager();
+        FormInstanceName = ProcessManager.WorkflowProcessInstanceName;
+        ProcessManager.BusinessId = BusinessObjectId;
+        wfForm.CurrentActivityId = ProcessManager.CurrentActivity.Id;
+        wfForm.CurrentActivityName = ProcessManager.CurrentActivity.Name;
+        wfForm.InitBusinessObjectData();
+        wfForm.LoadData();
+        BuildFormContext(ProcessManager);
+        if (ActionType == AccessLevel.ReadWrite)
+        {
+            ProcessManager.ConditionDataSet = wfForm.ConditionDataSet;
+            ProcessManager.SetWorkflowProcessDataFields();
+            string sendPanel = BuildXPDLJSONData(XPDLExpressParser.ParseActivityExp(ProcessManager.CurrentActivity),
+                ParseParticipantChoice(ProcessManager.GetNextActivities()), false);
+            if (sendPanel != null) ClientScript.RegisterStartupScript(GetType(), "xpdl", sendPanel, true);
+            pnlTask.Visible = true;
+        }
+        else
+        {
+            pnlRead.Visible = true;
+        }
+    }
+
+    protected void btnStart_Click(object sender, EventArgs e)
+    {
+        WorkflowProcessManager mgr = BuildWorkflowManager();
+        mgr.FormId = FormId;
+        mgr.WorkflowProcessInstanceName = FormName + "-" + wfForm.ClaimTitle;
+        wfForm.InitBusinessObjectData();
+        new WorkflowTransaction().CreateWorkflowData(mgr, wfForm);
+        Response.Redirect(string.Format("TransferForm.aspx?formid={0}&prcinstid={1}", FormId, mgr.ProcessInstanceId), false);
+    }
+
+    // The task's manager with the claim and the opinion typed in.
+    private WorkflowProcessManager TaskManager()
+    {
+        WorkflowProcessManager mgr = BuildWorkflowManager();
+        mgr.BusinessId = BusinessObjectId;
+        mgr.WorkOpinion = new WorkItemOpinion { Title = txtOpinionTitle.Text, Content = txtOpinion.Text, UserLoginId = KPMSUser.LoginId, DigitalSign = string.Empty };
+        return mgr;
+    }
+
+    protected void btnSave_Click(object sender, EventArgs e)
+    {
+        new WorkflowTransaction().SaveFormData(TaskManager(), wfForm);
+        lblResult.Text = "已保存";
+    }
+
+    protected void btnSend_Click(object sender, EventArgs e)
+    {
+        WorkflowProcessManager mgr = TaskManager();
+        XmlDocument choice = new XmlDocument();
+        choice.LoadXml(HttpUtility.UrlDecode(Request.Form["xpdlChoice"]));
+        mgr.UserChoice = XPDLExpressParser.ParseParticipantChoice(choice);
+        WorkflowTransaction trans = new WorkflowTransaction();
+        trans.SaveFormData(mgr, wfForm);
+        mgr.ConditionDataSet = wfForm.ConditionDataSet;
+        mgr.SetWorkflowProcessDataFields();
+        trans.RunWorkflow(mgr, wfForm);
+        Response.Redirect("TaskList.aspx", false);
+    }
+
+    protected void btnForward_Click(object sender, EventArgs e)
+    {
+        User receiver = new UserFactory().CreateUserById(txtForwardTo.Text.Trim().ToUpper());
+        new WorkflowTaskManager().ForwardForm(new Users(new[] { receiver }), ProcessInstanceId, ActivityInstanceId, FormId,
+            FormInstanceName, KPMSUser.UserId, KPMSUser.UserName, XPDLId);
+        lblResult.Text = "已转发：" + receiver.UserName;
+    }
+
+    protected void btnFinish_Click(object sender, EventArgs e)
+    {
+        WorkflowProcessManager mgr = new WorkflowProcessManager(ProcessInstanceId, ActivityInstanceId) { CurrentParticipant = KPMSUser };
+        mgr.ForceProcessFinish();
+        Response.Redirect("TaskList.aspx", false);
+    }
+
+    protected void btnWithdraw_Click(object sender, EventArgs e)
+    {
+        new WorkflowTaskManager().RollbackTask(ProcessInstanceId, ActivityInstanceId);
+        Response.Redirect(string.Format("TransferForm.aspx?formid={0}&prcinstid={1}", FormId, ProcessInstanceId), false);
+    }
+</script>
+<!DOCTYPE html>
+<html>
+<head runat="server"><meta charset="utf-8" /></head>
+<body>
+    <form id="form1" runat="server">
+        <h2><%= HttpUtility.HtmlEncode(FormName) %> <%= HttpUtility.HtmlEncode(wfForm.CurrentActivityName) %></h2>
+        <wf:Expense ID="wfForm" runat="server" />
+        <asp:Panel ID="pnlCreate" runat="server" Visible="false">
+            <asp:Button ID="btnStart" runat="server" Text="启动" OnClick="btnStart_Click" />
+        </asp:Panel>
+        <asp:Panel ID="pnlTask" runat="server" Visible="false">
+            <div id="xpdlSender"></div>
+            <input type="hidden" id="xpdlChoice" name="xpdlChoice" />
+            意见 <asp:TextBox ID="txtOpinionTitle" runat="server" Text="同意" /> <asp:TextBox ID="txtOpinion" runat="server" TextMode="MultiLine" />
+            <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
+            <asp:Button ID="btnSend" runat="server" Text="发送" OnClick="btnSend_Click" />
+            转发给(登录名) <asp:TextBox ID="txtForwardTo" runat="server" />
+            <asp:Button ID="btnForward" runat="server" Text="转发" OnClick="btnForward_Click" />
+            <asp:Button ID="btnFinish" runat="server" Text="强制结束" OnClick="btnFinish_Click" />
+        </asp:Panel>
+        <asp:Panel ID="pnlRead" runat="server" Visible="false">
+            <asp:Button ID="btnWithdraw" runat="server" Text="撤回" OnClick="btnWithdraw_Click" />
+        </asp:Panel>
+        <asp:Label ID="lblResult" runat="server" />
+        <input type="hidden" id="formContext" value="<%= HttpUtility.HtmlAttributeEncode(FormContext) %>" />
+    </form>
+</body>
+</html>
