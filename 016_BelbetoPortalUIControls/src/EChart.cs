@@ -550,7 +550,7 @@ namespace Belbeto.Portal.UI.Controls
             List<Sery> serys = new List<Sery>();
             foreach (var currSery in sery)
             {
-                serys.Add(new Sery() { Type = type, Data = currSery.Value.ToArray(), Name = currSery.Key });
+                serys.Add(new Sery() { Type = type, Data = currSery.Value.ToArray<object>(), Name = currSery.Key });
             }
             Options.Series = serys.ToArray();
 
@@ -596,7 +596,7 @@ namespace Belbeto.Portal.UI.Controls
                 // exception here.
                 pairs.Add(new PairData() { Name = name, Value = Convert.ToDouble(row[valueColumnName]) });
             }
-            sery.Data = pairs.ToArray();
+            sery.Data = pairs.ToArray<object>();
 
             if (type == EChartsType.Gauge)
             {

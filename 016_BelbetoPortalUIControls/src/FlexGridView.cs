@@ -238,7 +238,7 @@ namespace Belbeto.Portal.UI.Controls
             if (ShowGroup)
             {
                 ScriptManager.RegisterStartupScript(this, this.GetType(),
-                 "initGroupGrid", "initGroupGrid()", true);
+                 "initGroupGrid", "initGroupGrid();", true);
             }
         }
 
