@@ -138,7 +138,8 @@ namespace Belbeto.Tests
                 string html = PortalDb.Get(admin, "Controls/Charts.aspx");
                 Assert.Contains("\"series\":[{\"data\":[\"1200\",\"600\"]", html);
                 Assert.Contains("\"xAxis\":[{\"axisLabel\":{},\"data\":[\"机票\",\"住宿\"],\"type\":\"category\"}]", html);
-                Assert.Contains("\"name\":\"差旅\",\"value\":1800", html);
+                // The pie sums every claim of the category (the workflow tests add claims too).
+                Assert.Contains("\"name\":\"差旅\",\"value\":" + PortalDb.Scalar("SELECT SUM(Amount) FROM XFormExpense WHERE Category='TRAVEL'"), html);
                 Assert.Contains("addEChartsHandler(param,option,null,'Charts.aspx')", html);
                 Assert.Contains("$.plot($('#flotItems_PH'),[{\"lines\":{\"show\":false},\"bars\":{\"show\":true,\"barWidth\":1},\"label\":\"机票\",\"data\":[[0,1200]]}", html);
                 Assert.Contains("var flotItems_Array=[\"机票\",\"住宿\"]", html);
@@ -198,7 +199,7 @@ namespace Belbeto.Tests
         {
             using (var admin = PortalDb.SignIn("admin", "admin"))
             {
-                string page = PortalDb.Get(admin, "Controls/Fields.aspx");
+                string page = PortalDb.Get(admin, "Controls/Fields.aspx?id=" + Claim);
                 Assert.Contains("<span PropertyInfo=\"ExpenseId\">" + Claim + "</span>", page);
                 Assert.Matches("value=\"1800\" name=\"\\w+\" class=\"kpms-textbox\" PropertyInfo=\"Amount\" regex=", page);
                 // A disabled text box stays in the form (read-only); a disabled list posts nothing, its value sits in an unnamed hidden input.
@@ -213,13 +214,13 @@ namespace Belbeto.Tests
                 Func<string, string> name = property => Regex.Match(page, "name=\"(\\w+)\" class=\"kpms-textbox\" PropertyInfo=\"" + property + "\"").Groups[1].Value;
                 try
                 {
-                    string saved = PostBackHtml(admin, "Controls/Fields.aspx", page, name("Title"), "北京出差", name("Amount"), "2100", name("Category"), "TRAVEL", "btnSave", "x");
+                    string saved = PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "北京出差", name("Amount"), "2100", name("Category"), "TRAVEL", "btnSave", "x");
                     Assert.Contains("已保存 1", saved);
                     Assert.Equal("北京出差/2100", PortalDb.Scalar("SELECT CONCAT(Title,'/',Amount) FROM XFormExpense WHERE ExpenseId=@p0", Claim));
                 }
                 finally
                 {
-                    PostBackHtml(admin, "Controls/Fields.aspx", page, name("Title"), "上海出差", name("Amount"), "1800", name("Category"), "TRAVEL", "btnSave", "x");
+                    PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "上海出差", name("Amount"), "1800", name("Category"), "TRAVEL", "btnSave", "x");
                 }
             }
         }
