@@ -6,7 +6,8 @@ using System.Net.Http;
 using System.Text;
 using Xunit;
 
-// The tests share one database and the runtime's configuration reader: run them one at a time.
+// The tests share one database and the runtime's configuration reader: run them one at a time. (Under Mono,
+// System.Web's HttpUtility switches the process to the web configuration: the tests use WebUtility.)
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Belbeto.Tests

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Web;
+using System.Net;
 using Belbeto.Portal.ACL;
 using Xunit;
 
@@ -33,7 +33,7 @@ namespace Belbeto.Tests
             foreach (Match input in Regex.Matches(html, "<input[^>]*type=\"hidden\"[^>]*>"))
             {
                 string name = Regex.Match(input.Value, "name=\"([^\"]*)\"").Groups[1].Value;
-                form[name] = HttpUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+                form[name] = WebUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
             }
             foreach (var field in fields) form[field.Key] = field.Value;
             return Post(client, path, form);
