@@ -143,7 +143,7 @@ namespace Belbeto.Tests
                 Assert.True(Lists(PortalDb.Get(lisi, TaskList), "todo", prc));
                 string page = Open(lisi, prc);
                 Assert.Contains("总监审批", page);
-                Assert.Equal("End", (string)SendPanel(page).acts.Single()["Id"]);
+                Assert.Equal(new[] { "Consult", "End" }, SendPanel(page).acts.Select(a => (string)a["Id"]).OrderBy(id => id));
             }
         }
 
