@@ -7,6 +7,8 @@
     // operator a level on it (an operator that has a rule on it gets the new level) and revokes a rule;
     // ?user= lists the pages (with their modules) and the workflow forms the user may see, with the level.
     protected DataTable Rules, Pages, Forms;
+    // Without ?secid the page answers its own security object (PORTALPAGES 权限管理).
+    public override Guid ObjectId { get { return base.ObjectId == Guid.Empty ? new Guid("2A000000-0000-4000-8000-000000000004") : base.ObjectId; } }
 
     protected void Page_Load(object sender, EventArgs e)
     {

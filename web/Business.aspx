@@ -1,4 +1,8 @@
 <%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" %>
+<script runat="server">
+    // Without ?secid the page answers its own security object (PORTALPAGES 业务数据).
+    public override Guid ObjectId { get { return base.ObjectId == Guid.Empty ? new Guid("2A000000-0000-4000-8000-000000000002") : base.ObjectId; } }
+</script>
 <!DOCTYPE html>
 <html>
 <head runat="server"><meta charset="utf-8" /></head>

@@ -5,6 +5,9 @@
     // A business record of PORTALNOTICE (BaseBusinessPage): ?bizId=&actiontype=2 (new), 3 (edit), 1 (read).
     // Controls marked Field="…" are loaded from and saved to the row; a new row takes the page's bizId as NOTICEID.
     // Button texts come from the resource files in the browser's language (ResourceHelper).
+    // Without ?secid the page answers its own security object (PORTALPAGES 业务数据).
+    public override Guid ObjectId { get { return base.ObjectId == Guid.Empty ? new Guid("2A000000-0000-4000-8000-000000000002") : base.ObjectId; } }
+
     protected void Page_Load(object sender, EventArgs e)
     {
         BusinessObjectData["PORTALNOTICE"] = "SELECT * FROM PORTALNOTICE WHERE NOTICEID='" + BusinessObjectId.Replace("'", "''") + "'";

@@ -3,6 +3,9 @@
 <script runat="server">
     // The notices as a grid (?secid=2A..06). The data filters of the page apply to the user: BuildRowFilter adds
     // the row conditions to the query; BasePage hides the grid's columns named by the column filters (PreRender).
+    // Without ?secid the page answers its own security object (PORTALPAGES 通知列表).
+    public override Guid ObjectId { get { return base.ObjectId == Guid.Empty ? new Guid("2A000000-0000-4000-8000-000000000006") : base.ObjectId; } }
+
     protected void Page_Load(object sender, EventArgs e)
     {
         string sql = "SELECT NOTICEID, TITLE, CONTENT, CREATEUSERNAME FROM PORTALNOTICE WHERE FLAG<>2" + BuildRowFilter() + " ORDER BY CREATEDATE";
