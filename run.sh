@@ -70,6 +70,7 @@ http {
   scgi_temp_path $RUN/nginx-scgi;
   server {
     listen 127.0.0.1:$WEB_PORT;
+    charset utf-8;
     root $ROOT/web;
     index Default.aspx;
     location / {
