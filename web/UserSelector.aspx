@@ -4,8 +4,8 @@
 <%@ Import Namespace="Belbeto.Organization.Standard" %>
 <script runat="server">
     // The user selector (?f={"name":"…"} or ?name=…): lists the users found by name or login (id, name, login as
-    // att2); the users given as InputXML are preselected (addDefualtObject); 确定 reads the chosen users from the
-    // master page's OutputXML, shows them and closes the window.
+    // att2), a double-click on a row picks the user (addObject); the users given as InputXML are preselected
+    // (addDefualtObject); 确定 reads the chosen users from the master page's OutputXML, shows them and closes the window.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!IsPostBack) LoadData();
@@ -39,7 +39,7 @@
     }
 </script>
 <asp:Content ContentPlaceHolderID="main" runat="server">
-    <bb:LightPowerGridView ID="grid" runat="server" AutoGenerateColumns="false">
+    <bb:LightPowerGridView ID="grid" runat="server" AutoGenerateColumns="false" BindJsonClick="true" OnJsonClick="addObject">
         <Columns>
             <asp:BoundField HeaderText="姓名" DataField="name" />
             <asp:BoundField HeaderText="登录名" DataField="att2" />

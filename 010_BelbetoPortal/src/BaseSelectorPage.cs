@@ -192,13 +192,13 @@ namespace Belbeto.Portal
             DataRowView drv = dv[dv.Table.Rows.IndexOf(defaultRow)];
             string jsonStr = grid.GetJsonString(drv);
             string script = "{0}({1},{2});";
-            ScriptManager.RegisterStartupScript(this, this.GetType(), "DefaultAdd", string.Format(script, AddDefualtJsonClick, jsonStr, single.ToString().ToLower()), true);
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "DefaultAdd" + jsonStr, string.Format(script, AddDefualtJsonClick, jsonStr, single.ToString().ToLower()), true);
         }
         protected virtual void AddDefaultObject(object entity, LightPowerGridView grid, bool single = true)
         {
             string jsonStr = grid.GetJsonString(entity, entity.GetType());
             string script = "{0}({1},{2});";
-            ScriptManager.RegisterStartupScript(this, this.GetType(), "DefaultAdd", string.Format(script, AddDefualtJsonClick, jsonStr, single.ToString().ToLower()), true);
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "DefaultAdd" + jsonStr, string.Format(script, AddDefualtJsonClick, jsonStr, single.ToString().ToLower()), true);
         }
         #endregion
 
