@@ -171,7 +171,7 @@ REPLACE INTO WorkflowFormDefinition
    IsPublic, AppAcl, ModuleId, PrimaryVersion, MinorVersion, Flag, IsDirectCreate, StartMode, VersionState, VersionId, FormIcon, AppFlag, FORMCREATEEXP)
 VALUES
   ('5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', '1', '费用报销', 'EXPENSE', 'Sample.xpdl', 'ExpenseClaim', 'Workflow', 'XForm.aspx?form=Expense', NULL, 1, 1, 'XFormExpense',
-   1, 0, NULL, NULL, NULL, 0, 1, 0, 0, '1', NULL, NULL,
+   1, 0, NULL, NULL, NULL, 1, 1, 0, 0, '1', NULL, NULL,
    '<FormCreateExp><MainTable>XFormExpense</MainTable><TitleField>Title</TitleField><HasFile>false</HasFile><ExTables><string>XFormExpenseItem</string></ExTables><DefaultItems /></FormCreateExp>');
 
 -- ==== 015 business data model ====
@@ -270,8 +270,10 @@ SET NAMES utf8mb4;
 
 -- ..06 notice list (J20, NoticeList.aspx): public page whose actions are not public, so everybody reads (level 1)
 --      and BasePage applies the column ACL to its grid; its rows open the business page (J23, Notice.aspx, secid 2A..02)
+-- ..07 organisation administration (J17, Organization.aspx): module 系统管理, not public, as 权限管理
 REPLACE INTO PORTALPAGES (PAGEID, PARENTPAGEID, MODULEID, PAGENAME, PAGEURL, DICTCODE, ISPUBLIC, ACTIONISPUBLIC, SORT, ACLPAGEEXP) VALUES
-('2A000000-0000-4000-8000-000000000006', NULL, '1A000000-0000-4000-8000-000000000002', '通知列表', '~/NoticeList.aspx', NULL, 1, 0, 6, NULL);
+('2A000000-0000-4000-8000-000000000006', NULL, '1A000000-0000-4000-8000-000000000002', '通知列表', '~/NoticeList.aspx', NULL, 1, 0, 6, NULL),
+('2A000000-0000-4000-8000-000000000007', NULL, '1A000000-0000-4000-8000-000000000001', '组织管理', '~/Organization.aspx', NULL, 0, 0, 7, NULL);
 
 -- Data filters of the notice list for role Manager (ZHANGSAN): the column 内容 is hidden (SECURITYOBJECTTYPE 4,
 -- field filter) and only the rows the user created are listed (SECURITYOBJECTTYPE 3, row filter, level 1).
