@@ -155,8 +155,7 @@ namespace Belbeto.Organization.Standard
         }
 
         /// <summary>
-        /// A null unitId is stored as the converted Guid.Empty, and the role id is also taken from
-        /// Guid.Empty.
+        /// A null unitId is stored as the converted Guid.Empty; each role gets a new id.
         /// </summary>
         public static void CreateRole(string roleName, int level, RoleScope type, Guid? unitId, string memo)
         {
@@ -164,7 +163,7 @@ namespace Belbeto.Organization.Standard
                            VALUES ({0},{1},{2},{3},{4},{5})";
             strSql = SqlDialectFactory.DBDialectInstance.FormatSql(strSql, "id", "unitid", "name", "level", "memo", "scope");
             System.Data.Common.DbCommand command = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
-            AppConfig.PortalDataBase.AddInParameter(command, "id", DbType.String, SqlDialectFactory.ConvertGuidToId(Guid.Empty));
+            AppConfig.PortalDataBase.AddInParameter(command, "id", DbType.String, SqlDialectFactory.ConvertGuidToId(Guid.NewGuid()));
             AppConfig.PortalDataBase.AddInParameter(command, "unitid", DbType.String, SqlDialectFactory.ConvertGuidToId(unitId.GetValueOrDefault()));
             AppConfig.PortalDataBase.AddInParameter(command, "name", DbType.String, roleName);
             AppConfig.PortalDataBase.AddInParameter(command, "level", DbType.Int16, level);
@@ -276,6 +275,9 @@ namespace Belbeto.Organization.Standard
             #region SQL
             string strSql = string.Format(@"BEGIN DELETE FROM ORGANIZATIONUSERSINROLES WHERE ROLEID={0};
                                      DELETE FROM ORGANIZATIONROLES WHERE ROLEID={0}; END;", SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+            // MySql: the two deletes as one batch, as it takes no BEGIN...END block outside a procedure.
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                strSql = strSql.Replace("BEGIN DELETE", "DELETE").Replace("END;", "");
             #endregion
 
             System.Data.Common.DbCommand command = AppConfig.PortalDataBase.GetSqlStringCommand(strSql);
