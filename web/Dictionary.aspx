@@ -22,9 +22,10 @@
     {
         string con = Request["con"];
         code = Request["code"];
-        BDDictProvider provider = BDDictProviderFactory.CreateProvider(con);
+        BDDictProvider provider = null;
         try
         {
+            provider = BDDictProviderFactory.CreateProvider(con);
             switch (Request.Form["action"])
             {
                 case "import":
