@@ -66,15 +66,15 @@
         <% } %>
         <% if (Unit != null && Unit.Rows.Count > 0) { %>
         <h3 id="unit"><%= HttpUtility.HtmlEncode(Unit.Rows[0]["ORGUNITNAME"]) %> (<%= HttpUtility.HtmlEncode(Unit.Rows[0]["ORGUNITCODE"]) %>)</h3>
-        <table id="children">
+        <table id="children"><caption>下级部门</caption>
             <% foreach (DataRow r in Children.Rows) { %><tr><td><a href="Organization.aspx?unit=<%= r["OrgUnitId"] %>"><%= HttpUtility.HtmlEncode(r["OrgUnitName"]) %></a></td><td><%= HttpUtility.HtmlEncode(r["OrgUnitCode"]) %></td></tr><% } %>
         </table>
-        <table id="members">
+        <table id="members"><caption>人员</caption>
             <% foreach (User u in Members) { %><tr><td><%= HttpUtility.HtmlEncode(u.LoginId) %></td><td><%= HttpUtility.HtmlEncode(u.UserName) %></td><td><%= HttpUtility.HtmlEncode(u.OrganizationName) %></td></tr><% } %>
         </table>
         <p><textarea name="users" rows="4" cols="40" placeholder="登录名,姓名（每行一人）"></textarea> <button name="action" value="import">导入人员</button></p>
         <% } %>
-        <table id="roles">
+        <table id="roles"><caption>角色</caption>
             <% foreach (DataRow r in Roles.Rows) { %><tr><td><%= HttpUtility.HtmlEncode(r["ROLENAME"]) %></td><td><%= r["ROLELEVEL"] %></td><td><%= (RoleScope)Convert.ToInt32(r["ROLESCOPE"]) %></td>
                 <td><button name="action" value="deleterole" onclick="this.form.roleId.value='<%= r["ROLEID"] %>'">删除</button></td></tr><% } %>
         </table>

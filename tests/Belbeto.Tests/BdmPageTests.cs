@@ -80,6 +80,31 @@ namespace Belbeto.Tests
         }
 
         [Fact]
+        public void J26_DataSetPageAddsAConnectionUsedAtOnceAndDeletesIt()
+        {
+            var admin = PortalDb.SignIn("admin", "admin");
+            var add = new Dictionary<string, string> { { "action", "addcon" }, { "name", "TestCon" }, { "password", "belbeto" }, { "sqlType", "2" },
+                { "connectionString", "Server=127.0.0.1;Port=3316;Database=belbeto;User ID=belbeto;Password={0};GuidFormat=None" } };
+            try
+            {
+                Assert.Contains("<tr><td>TestCon</td><td>MySql</td>", Post(admin, "DataSet.aspx", add));
+                // The name is taken, whatever its case; the dictionary reads the catalog through the new connection.
+                add["name"] = "testcon";
+                Assert.Contains("<p id=\"error\">连接名已存在：testcon</p>", Post(admin, "DataSet.aspx", add));
+                Assert.Contains("<option>xformexpense</option>", PortalDb.Get(admin, "Dictionary.aspx?con=TestCon").ToLower());
+                Assert.Contains("<p id=\"error\">", PortalDb.Get(admin, "Dictionary.aspx?con=NoSuchCon"));
+
+                string id = Convert.ToString(PortalDb.Scalar("SELECT ID FROM BD_DataCon WHERE NAME='TestCon'"));
+                Assert.DoesNotContain("TestCon", Post(admin, "DataSet.aspx", new Dictionary<string, string> { { "action", "delcon" }, { "conId", id } }));
+                Assert.Null(PortalDb.Scalar("SELECT ID FROM BD_DataCon WHERE NAME='TestCon'"));
+            }
+            finally
+            {
+                PortalDb.Scalar("DELETE FROM BD_DataCon WHERE NAME='TestCon'");
+            }
+        }
+
+        [Fact]
         public void J26_DataSetSqlJoinsAndQuotesForMariaDb()
         {
             BDDataSetFactory.ClearDict();

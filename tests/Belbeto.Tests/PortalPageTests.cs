@@ -50,9 +50,16 @@ namespace Belbeto.Tests
                 try
                 {
                     Assert.Equal("您没有权限访问此页面。", PortalDb.Get(lisi, AclAdmin).Trim());
+                    // Without secid the page answers its own security object; the denial says it is UTF-8.
+                    using (var denied = lisi.GetAsync("AclAdmin.aspx").Result)
+                    {
+                        Assert.Equal("utf-8", denied.Content.Headers.ContentType.CharSet);
+                        Assert.Equal("您没有权限访问此页面。", denied.Content.ReadAsStringAsync().Result.Trim());
+                    }
                     string html = Post(admin, path, grant);
                     Assert.Contains("<tr><td>李四</td><td>User</td><td>3</td>", html);
                     Assert.Contains("<tr><td>系统管理</td><td>权限管理</td><td>3</td></tr>", html);
+                    Assert.Contains("<tr><td>费用报销</td><td>1</td></tr>", html);
                     Assert.Contains("id=\"rules\"", PortalDb.Get(lisi, AclAdmin + "&obj=" + AclPage));
                     // Granting again changes the level of the operator's rule instead of adding one.
                     grant["level"] = "1";
@@ -107,7 +114,8 @@ namespace Belbeto.Tests
                 // Role Manager: only the rows the user created, without the column 内容.
                 using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
                 {
-                    string html = PortalDb.Get(zhangsan, NoticeList);
+                    // Without secid the page applies the filters of its own security object.
+                    string html = PortalDb.Get(zhangsan, "NoticeList.aspx");
                     Assert.Contains("张三的通知", html);
                     Assert.DoesNotContain("门户上线通知", html);
                     Assert.DoesNotContain("<th scope=\"col\">内容</th>", html);
@@ -198,14 +206,15 @@ namespace Belbeto.Tests
         [Fact]
         public void J24_SelectorListsPreselectsAndReturnsTheChosenUsers()
         {
-            string path = "UserSelector.aspx?secid=2A000000-0000-4000-8000-000000000005&f=" + Uri.EscapeDataString("{\"name\":\"张\"}")
-                + "&InputXML=" + Uri.EscapeDataString("<root><o id=\"" + Zhangsan + "\" name=\"张三\"/></root>");
+            string path = "UserSelector.aspx?secid=2A000000-0000-4000-8000-000000000005&f=" + Uri.EscapeDataString("{\"name\":\"s\"}")
+                + "&InputXML=" + Uri.EscapeDataString("<root><o id=\"" + Zhangsan + "\" name=\"张三\"/><o id=\"" + Lisi + "\" name=\"李四\"/></root>");
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
                 string html = PortalDb.Get(lisi, path);
-                Assert.Contains("<td>张三</td><td>ZHANGSAN</td>", html);
-                Assert.DoesNotContain("<td>李四</td>", html);
+                Assert.DoesNotContain("<td>王五</td>", html);
+                Assert.Contains("ondblclick=\"addObject({&quot;id&quot;:&quot;" + Zhangsan + "&quot;", html);
                 Assert.Contains("addDefualtObject({\"id\":\"" + Zhangsan + "\",\"name\":\"张三\",\"att2\":\"ZHANGSAN\"},false);", html);
+                Assert.Contains("addDefualtObject({\"id\":\"" + Lisi + "\",\"name\":\"李四\",\"att2\":\"LISI\"},false);", html);
 
                 string output = "<root><o id=\"" + Zhangsan + "\" name=\"张三\" att2=\"ZHANGSAN\"/><o id=\"" + Lisi + "\" name=\"李四\" att2=\"LISI\"/></root>";
                 html = PostBack(lisi, path, html, new Dictionary<string, string> { { "ctl00$hiOutputXML", output }, { "ctl00$main$btnFinish", "确定" } });
