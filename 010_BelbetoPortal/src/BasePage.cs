@@ -218,10 +218,7 @@ namespace Belbeto.Portal
             DoServerMethod();//处理ajax调用的后台处理方法
 
             CheckPermission();
-            if (!IsPostBack)
-            {
-                ClientScript.RegisterOnSubmitStatement(GetType(), "KPMSValidate", "validateForm();");
-            }
+            ClientScript.RegisterOnSubmitStatement(GetType(), "KPMSValidate", "if (!validateForm()) return false;");
 
             if (Header != null)
             {

@@ -1,6 +1,6 @@
-/* Client check of the form before it is posted (BasePage registers "validateForm();" as the
-   form's submit statement). A field is checked when it carries:
-     req="true"            : a value is required (message: errmsg, or portalRes.required)
+/* Client check of the form before it is posted (BasePage registers "if (!validateForm()) return false;" as
+   the form's submit statement). A field is checked when it carries:
+     req (any value)       : a value is required, as on the server (message: errmsg, or portalRes.required)
      regex="..." errmsg="" : the value, when given, must match the regular expression
                              (LightTextBox writes these two attributes).
    Shows the first message, focuses the field, and returns false when a field fails. */
@@ -14,7 +14,7 @@ function validateForm(form) {
         if (f.disabled || f.type === 'hidden') continue;
         var value = f.value == null ? '' : String(f.value);
         var msg = f.getAttribute('errmsg');
-        if (String(f.getAttribute('req')).toLowerCase() === 'true' && value.replace(/\s+/g, '') === '') {
+        if (f.hasAttribute('req') && value.replace(/\s+/g, '') === '') {
             return validateFail(f, msg || res.required || 'required');
         }
         var regex = f.getAttribute('regex');
