@@ -1,6 +1,7 @@
 /* The send panel of the workflow form. BaseFormPage registers
    "var xpdlActs=…;var xpdlParts=…;var xpdlCur=…;initXpdlAct();bindActClick();": the next activities and their
-   participants become check boxes in #xpdlSender; the checked ones are kept in the hidden field #xpdlChoice as
+   participants become check boxes in #xpdlSender (the next activities radio buttons, the first one checked, unless the
+   current activity's ChoiceMode is Multiple); the checked ones are kept in the hidden field #xpdlChoice as
    <c><a id name o cm pn per><p id name oid oname gcode t punitid r/></a></c> (URI-encoded, as request validation refuses
    markup), read by XPDLExpressParser.ParseParticipantChoice. */
 function xpdlEsc(s) {
@@ -8,9 +9,10 @@ function xpdlEsc(s) {
 }
 
 function initXpdlAct() {
-    var html = '';
+    var html = '', several = xpdlCur.ChoiceMode == 2; // UserChoiceMode.Multiple
     for (var i = 0; i < xpdlActs.length; i++) {
-        html += '<div><label><input type="checkbox" class="xpdl-act" data-a="' + i + '" checked="checked" />' + xpdlEsc(xpdlActs[i].Name) + '</label>';
+        html += '<div><label><input type="' + (several ? 'checkbox' : 'radio" name="xpdlAct') + '" class="xpdl-act" data-a="' + i + '"' +
+            (several || i == 0 ? ' checked="checked"' : '') + ' />' + xpdlEsc(xpdlActs[i].Name) + '</label>';
         for (var j = 0; j < xpdlParts[i].length; j++) {
             html += ' <label><input type="checkbox" class="xpdl-part" data-a="' + i + '" data-p="' + j + '" checked="checked" />' + xpdlEsc(xpdlParts[i][j].Name) + '</label>';
         }
