@@ -1,6 +1,9 @@
 <%@ Page Language="C#" Inherits="Belbeto.Portal.BaseFormPage" %>
 <%@ Register TagPrefix="wf" TagName="Expense" Src="Forms/Expense.ascx" %>
 <%@ Import Namespace="System.Xml" %>
+<%@ Import Namespace="System.Data" %>
+<%@ Import Namespace="System.Linq" %>
+<%@ Import Namespace="System.Collections.Generic" %>
 <%@ Import Namespace="Belbeto.Portal" %>
 <%@ Import Namespace="Belbeto.Portal.ACL" %>
 <%@ Import Namespace="Belbeto.SOA" %>
@@ -8,7 +11,8 @@
 <script runat="server">
     // The workflow form of catalogued form ?formid= over the claim ?bizId=. actiontype 2: a new claim, started as a process instance;
     // 3: the task ?prcinstid=&actinstid= with the send panel of the next steps and their participants, sent with
-    // an opinion, forwarded or force-finished; 1: read only (the sender may withdraw an unread task).
+    // an opinion, forwarded or force-finished (on a consultation, 发送 answers it); 1: read only (the sender may
+    // withdraw an unread task).
     protected override void OnInit(EventArgs e)
     {
         WFFormControl = wfForm;
@@ -37,17 +41,33 @@
         BuildFormContext(ProcessManager);
         if (ActionType == AccessLevel.ReadWrite)
         {
-            ProcessManager.ConditionDataSet = wfForm.ConditionDataSet;
-            ProcessManager.SetWorkflowProcessDataFields();
-            string sendPanel = BuildXPDLJSONData(XPDLExpressParser.ParseActivityExp(ProcessManager.CurrentActivity),
-                ParseParticipantChoice(ProcessManager.GetNextActivities()), false);
-            if (sendPanel != null) ClientScript.RegisterStartupScript(GetType(), "xpdl", sendPanel, true);
             pnlTask.Visible = true;
         }
         else
         {
             pnlRead.Visible = true;
         }
+    }
+
+    // The send panel of the next steps on the claim as stored, on each answer that shows the task.
+    protected void Page_PreRender(object sender, EventArgs e)
+    {
+        if (!pnlTask.Visible || Response.IsRequestBeingRedirected) return;
+        WorkflowProcessManager mgr = ProcessManager ?? BuildWorkflowManager();
+        mgr.ConditionDataSet = wfForm.ConditionDataSet;
+        mgr.SetWorkflowProcessDataFields();
+        string sendPanel = BuildXPDLJSONData(XPDLExpressParser.ParseActivityExp(mgr.CurrentActivity),
+            ParseParticipantChoice(mgr.GetNextActivities()), false);
+        if (sendPanel != null) ClientScript.RegisterStartupScript(GetType(), "xpdl", sendPanel, true);
+    }
+
+    // The answered consultations (Response activities) this task asked for, with their opinions.
+    protected IEnumerable<DataRow> Replies()
+    {
+        if (ActivityInstanceId == Guid.Empty) return new DataRow[0];
+        return WorkflowTaskManager.GetResponseActivity<List<ActivityInstance>>(ProcessInstanceId.ToString().ToUpper(), new[] { ActivityInstanceId.ToString().ToUpper() })
+            .Where(a => a.ActivityStatus == (int)Belbeto.XPDL.Standard.ActivityStatus.Completed)
+            .Select(a => new WorkflowTaskManager().GetOneTaskExtend(a.ActivityInstanceId).Rows[0]);
     }
 
     protected void btnStart_Click(object sender, EventArgs e)
@@ -65,7 +85,7 @@
     {
         WorkflowProcessManager mgr = BuildWorkflowManager();
         mgr.BusinessId = BusinessObjectId;
-        mgr.WorkOpinion = new WorkItemOpinion { Title = txtOpinionTitle.Text, Content = txtOpinion.Text, UserLoginId = KPMSUser.LoginId, DigitalSign = string.Empty };
+        mgr.WorkOpinion = new WorkItemOpinion { Title = txtOpinionTitle.Text, Content = txtOpinion.Text.Trim(), UserLoginId = KPMSUser.LoginId, DigitalSign = string.Empty };
         return mgr;
     }
 
@@ -77,21 +97,50 @@
 
     protected void btnSend_Click(object sender, EventArgs e)
     {
-        WorkflowProcessManager mgr = TaskManager();
-        XmlDocument choice = new XmlDocument();
-        choice.LoadXml(HttpUtility.UrlDecode(Request.Form["xpdlChoice"]));
-        mgr.UserChoice = XPDLExpressParser.ParseParticipantChoice(choice);
-        WorkflowTransaction trans = new WorkflowTransaction();
-        trans.SaveFormData(mgr, wfForm);
-        mgr.ConditionDataSet = wfForm.ConditionDataSet;
-        mgr.SetWorkflowProcessDataFields();
-        trans.RunWorkflow(mgr, wfForm);
-        Response.Redirect("TaskList.aspx", false);
+        try
+        {
+            WorkflowProcessManager mgr = TaskManager();
+            WorkflowTransaction trans = new WorkflowTransaction();
+            trans.SaveFormData(mgr, wfForm);
+            if (mgr.CurrentActivity.GetExtendedAttributeValue("ActivityType") == Belbeto.XPDL.Common.ActivityType.Response.ToString())
+            {
+                // A consultation: the opinion saved above is the reply to the one who asked.
+                WorkflowTaskManager.ResponseToSender(ProcessInstanceId.ToString().ToUpper(), ActivityInstanceId.ToString());
+                Response.Redirect("TaskList.aspx", false);
+                return;
+            }
+            mgr.ConditionDataSet = wfForm.ConditionDataSet;
+            mgr.SetWorkflowProcessDataFields();
+            // Of the steps chosen, only those the claim as saved leads to (a chosen step skips the split's condition).
+            List<string> next = mgr.GetNextActivities().Keys.Select(a => a.Id).ToList();
+            XmlDocument choice = new XmlDocument();
+            choice.LoadXml(HttpUtility.UrlDecode(Request.Form["xpdlChoice"]));
+            Belbeto.XPDL.Standard.ParticipantChoice chosen = XPDLExpressParser.ParseParticipantChoice(choice);
+            foreach (Belbeto.XPDL.Standard.Activity act in chosen.Keys.Where(a => !next.Contains(a.Id)).ToList()) chosen.Remove(act);
+            if (chosen.Count == 0)
+            {
+                lblResult.Text = "表单数据已改变，请重新选择下一步骤。";
+                return;
+            }
+            mgr.UserChoice = chosen;
+            mgr.SetWorkflowProcessDataFields();
+            trans.RunWorkflow(mgr, wfForm);
+            Response.Redirect("TaskList.aspx", false);
+        }
+        catch (Exception ex)
+        {
+            lblResult.Text = HttpUtility.HtmlEncode(ex.Message);
+        }
     }
 
     protected void btnForward_Click(object sender, EventArgs e)
     {
         User receiver = new UserFactory().CreateUserById(txtForwardTo.Text.Trim().ToUpper());
+        if (receiver == null)
+        {
+            lblResult.Text = "用户不存在：" + HttpUtility.HtmlEncode(txtForwardTo.Text);
+            return;
+        }
         new WorkflowTaskManager().ForwardForm(new Users(new[] { receiver }), ProcessInstanceId, ActivityInstanceId, FormId,
             FormInstanceName, KPMSUser.UserId, KPMSUser.UserName, XPDLId);
         lblResult.Text = "已转发：" + receiver.UserName;
@@ -106,7 +155,15 @@
 
     protected void btnWithdraw_Click(object sender, EventArgs e)
     {
-        new WorkflowTaskManager().RollbackTask(ProcessInstanceId, ActivityInstanceId);
+        try
+        {
+            new WorkflowTaskManager().RollbackTask(ProcessInstanceId, ActivityInstanceId);
+        }
+        catch (Belbeto.XPDL.Standard.WorkflowRollbackException ex)
+        {
+            lblResult.Text = HttpUtility.HtmlEncode(ex.Message);
+            return;
+        }
         Response.Redirect(string.Format("TransferForm.aspx?formid={0}&prcinstid={1}", FormId, ProcessInstanceId), false);
     }
 </script>
@@ -133,6 +190,9 @@
         <asp:Panel ID="pnlRead" runat="server" Visible="false">
             <asp:Button ID="btnWithdraw" runat="server" Text="撤回" OnClick="btnWithdraw_Click" />
         </asp:Panel>
+        <% foreach (DataRow r in Replies()) { %>
+            <p class="reply"><%= HttpUtility.HtmlEncode(r["ACTIVITYNAME"]) %> <%= HttpUtility.HtmlEncode(r["PARTNAME"]) %>：<%= HttpUtility.HtmlEncode(r["OPINIONCONTENT"]) %> <%= r["FINISHDATETIME"] %></p>
+        <% } %>
         <asp:Label ID="lblResult" runat="server" />
         <input type="hidden" id="formContext" value="<%= HttpUtility.HtmlAttributeEncode(FormContext) %>" />
     </form>
