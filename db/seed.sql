@@ -9,6 +9,7 @@ REPLACE INTO PORTALCONFIG (CONFIGID, EXPRESSION, CREATEDATE) VALUES ('A6E28266-0
 '<DefaultPageUrl>~/Default.aspx</DefaultPageUrl>',
 '<PwdExpireDays>90</PwdExpireDays>',
 '<XPDLStorage>', @webroot, '/App_Data/XPDL</XPDLStorage>',
+'<WfFormEncryptOn>true</WfFormEncryptOn>',
 '<BaseFileStorage>', @webroot, '/App_Data/Storage</BaseFileStorage>',
 '<DateStringFormat>yyyy-MM-dd</DateStringFormat>',
 '<DateTimeStringFormat>yyyy-MM-dd HH:mm</DateTimeStringFormat>',

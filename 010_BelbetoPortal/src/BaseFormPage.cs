@@ -347,6 +347,8 @@ namespace Belbeto.Portal
                         {
                             nLv = AccessLevel.None;
                         }
+                        if (nLv == AccessLevel.None)
+                            nLv = AccessLevel.ReadOnly; //参数不是发给当前用户(或其委托人)的：只读
                     }
                 }
                 return nLv;

@@ -5,17 +5,21 @@ using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Net;
+using Belbeto.Portal;
+using Belbeto.Portal.ACL;
+using Belbeto.SOA;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Belbeto.Tests
 {
-    /// <summary>J09-J12, J14 through the workflow form page (BaseFormPage + BaseWorkflowForm) and the task list page.</summary>
+    /// <summary>J09-J14 through the workflow form page (BaseFormPage + BaseWorkflowForm) and the task list page.</summary>
     public class WorkflowPageTests
     {
         private const string NewClaim = "Sys/Workflow/FormDetail.aspx?formid=1&actiontype=2";
         private const string TaskList = "Sys/Workflow/TaskList.aspx";
         private const string Lisi = "0C000000-0000-4000-8000-000000000003";
+        private const string Zhangsan = "0C000000-0000-4000-8000-000000000002";
 
         /// <summary>Posts the page's form (its hidden state and the given fields); returns the page reached and its address.</summary>
         private static string Post(HttpClient client, string path, Dictionary<string, string> fields, out string address)
@@ -46,6 +50,12 @@ namespace Belbeto.Tests
             return m.Success ? Uri.UnescapeDataString(m.Groups[1].Value) : null;
         }
 
+        /// <summary>The action type of a form address, encrypted for the task's participant (AppConfig.WfFormEncryptOn).</summary>
+        private static AccessLevel Action(string address, string participant)
+        {
+            return QueryHelper.DecryptActionTypeParam(Query(address, "actiontype"), participant);
+        }
+
         /// <summary>The send panel's data as BaseFormPage writes it: the next activities and their participants.</summary>
         private static (JArray acts, JArray parts) SendPanel(string page)
         {
@@ -54,14 +64,15 @@ namespace Belbeto.Tests
             return (JArray.Parse(m.Groups[1].Value), JArray.Parse(m.Groups[2].Value));
         }
 
-        /// <summary>All offered steps and participants, as workflow.js posts them when every box stays checked.</summary>
-        private static string Choice(string page)
+        /// <summary>The offered steps (or the one given) and their participants, as workflow.js posts them.</summary>
+        private static string Choice(string page, string only = null)
         {
             var (acts, parts) = SendPanel(page);
             var xml = new StringBuilder("<c>");
             for (int i = 0; i < acts.Count; i++)
             {
                 JToken a = acts[i];
+                if (only != null && (string)a["Id"] != only) continue;
                 xml.AppendFormat("<a id=\"{0}\" name=\"{1}\" o=\"{2}\" cm=\"{3}\" pn=\"{4}\" per=\"{5}\">", a["Id"], a["Name"], a["Orientation"], a["ChoiceMode"], a["PartName"], a["Performer"]);
                 foreach (JToken p in parts[i])
                     xml.AppendFormat("<p id=\"{0}\" name=\"{1}\" oid=\"{2}\" oname=\"{3}\" gcode=\"{4}\" t=\"{5}\" punitid=\"{6}\" r=\"{7}\" />",
@@ -103,7 +114,7 @@ namespace Belbeto.Tests
             {
                 string task = Start(zhangsan, 5000);
                 string prc = Query(task, "prcinstid").ToUpper();
-                Assert.Equal("3", Query(task, "actiontype"));
+                Assert.Equal(AccessLevel.ReadWrite, Action(task, Zhangsan));
                 Assert.Equal(Query(task, "bizId"), PortalDb.Scalar("SELECT BUSINESSID FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0 AND FORMID='1' AND CREATORNAME='张三'", prc));
                 Assert.Equal(5000, Convert.ToInt32(PortalDb.Scalar("SELECT AMOUNT FROM XFormExpense WHERE EXPENSEID=@p0", Query(task, "bizId"))));
                 Assert.Equal(1, Status(prc, "Apply"));
@@ -160,6 +171,22 @@ namespace Belbeto.Tests
         }
 
         [Fact]
+        public void J11_SendAfterSavingTakesTheRouteOfTheSavedAmount()
+        {
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                string task = Start(zhangsan, 4200);
+                string first = PortalDb.Get(zhangsan, task);
+                string saved = Post(zhangsan, task, new Dictionary<string, string> { { "wfForm$txtAmount", "600" }, { "btnSave", "保存" } }, out _);
+                Assert.Equal("End", (string)SendPanel(saved).acts.Single()["Id"]);
+                // The director, chosen on the claim of 4200, is no longer a next step.
+                Assert.Contains("请重新选择", Post(zhangsan, task, new Dictionary<string, string> { { "xpdlChoice", Choice(first) }, { "btnSend", "发送" } }, out _));
+                Post(zhangsan, task, new Dictionary<string, string> { { "xpdlChoice", Choice(saved) }, { "btnSend", "发送" } }, out _);
+                Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", Query(task, "prcinstid").ToUpper())));
+            }
+        }
+
+        [Fact]
         public void J12_TaskListsShowToDoAndDone()
         {
             string prc;
@@ -191,15 +218,16 @@ namespace Belbeto.Tests
                 Send(zhangsan, task, "请审批");
                 // The sender withdraws the unread task from the read-only form, and has the claim back.
                 string done = AddressOf(zhangsan, prc);
-                Assert.Equal("1", Query(done, "actiontype"));
+                Assert.Equal(AccessLevel.ReadOnly, Action(done, Zhangsan));
                 Post(zhangsan, done, new Dictionary<string, string> { { "btnWithdraw", "撤回" } }, out string back);
-                Assert.Equal("3", Query(back, "actiontype"));
+                Assert.Equal(AccessLevel.ReadWrite, Action(back, Zhangsan));
                 Assert.Equal(3, Status(prc, "DirectorApprove"));
                 Send(zhangsan, back, "再次提交");
             }
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
                 string mine = AddressOf(lisi, prc);
+                Assert.Contains("用户不存在：nobody", Post(lisi, mine, new Dictionary<string, string> { { "txtForwardTo", "nobody" }, { "btnForward", "转发" } }, out _));
                 Assert.Contains("已转发：王五", Post(lisi, mine, new Dictionary<string, string> { { "txtForwardTo", "wangwu" }, { "btnForward", "转发" } }, out _));
                 using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
                     Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "forward", prc));
@@ -207,6 +235,58 @@ namespace Belbeto.Tests
                 Post(lisi, mine, new Dictionary<string, string> { { "btnFinish", "强制结束" } }, out _);
                 Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc.ToUpper())));
                 Assert.False(Lists(PortalDb.Get(lisi, TaskList), "todo", prc));
+            }
+        }
+
+        [Fact]
+        public void J14_TheConsultedAnswersAndTheDirectorsTaskShowsTheReply()
+        {
+            string prc, director;
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                string task = Start(zhangsan, 5000);
+                prc = Query(task, "prcinstid");
+                Send(zhangsan, task, "请审批");
+            }
+            using (var lisi = PortalDb.SignIn("lisi", "lisi"))
+            {
+                director = AddressOf(lisi, prc);
+                Post(lisi, director, new Dictionary<string, string> { { "xpdlChoice", Choice(PortalDb.Get(lisi, director), "Consult") }, { "btnSend", "发送" } }, out _);
+            }
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+                Post(zhangsan, AddressOf(zhangsan, prc), new Dictionary<string, string> { { "txtOpinion", "票据齐全" }, { "btnSend", "发送" } }, out _);
+            Assert.Equal(7, Status(prc, "Consult"));
+            Assert.Equal(1, Status(prc, "DirectorApprove"));
+            using (var lisi = PortalDb.SignIn("lisi", "lisi"))
+                Assert.Contains("张三：票据齐全", PortalDb.Get(lisi, director));
+        }
+
+        [Fact]
+        public void J13_ConsigneeHandlesTheTaskFromTheirOwnList()
+        {
+            new WorkflowTaskManager().DeleteUserWorkConsign(new Guid(Lisi));
+            string prc;
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                string task = Start(zhangsan, 5000);
+                prc = Query(task, "prcinstid");
+                Send(zhangsan, task, "请审批");
+            }
+            using (var lisi = PortalDb.SignIn("lisi", "lisi"))
+            using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
+            {
+                // Another's task, with the action type typed into its address, opens read only.
+                Assert.DoesNotContain("btnSend", PortalDb.Get(wangwu, Regex.Replace(AddressOf(lisi, prc), "actiontype=[^&]*", "actiontype=3")));
+                Post(lisi, TaskList, new Dictionary<string, string> { { "ddlConsignForm", "1" }, { "txtConsignTo", "wangwu" },
+                    { "txtConsignStart", DateTime.Today.ToString("yyyy-MM-dd") }, { "txtConsignEnd", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") }, { "btnConsign", "委托" } }, out _);
+                Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "todo", prc));
+                string task = AddressOf(wangwu, prc);
+                Assert.Equal(AccessLevel.ReadWrite, Action(task, Lisi));
+                Post(wangwu, task, new Dictionary<string, string> { { "xpdlChoice", Choice(PortalDb.Get(wangwu, task), "End") }, { "btnSend", "发送" } }, out _);
+                Assert.Equal("王五", PortalDb.Scalar("SELECT DEPUTYNAME FROM PROCESSACTIVITYINSTANCE WHERE PROCESSINSTANCEID=@p0 AND ACTIVITYID='DirectorApprove'", prc.ToUpper()));
+
+                string flag = Regex.Match(PortalDb.Get(lisi, TaskList), "name=\"delConsign\" value=\"([^\"]+)\"").Groups[1].Value;
+                Assert.DoesNotContain("delConsign", Post(lisi, TaskList, new Dictionary<string, string> { { "delConsign", flag } }, out _));
             }
         }
 

@@ -1,13 +1,44 @@
 <%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SOA" %>
+<%@ Import Namespace="Belbeto.Portal.ACL" %>
+<%@ Import Namespace="Belbeto.Organization.Standard" %>
 <script runat="server">
     // The signed-in user's task lists: to-do, done and forwarded-to-read; each row opens its form through TransferForm.aspx.
+    // Below them the user's consigns: a form's tasks handled by another user for some days.
     protected readonly WorkflowTaskManager Tasks = new WorkflowTaskManager();
 
     protected string Open(DataRow row)
     {
         return string.Format("TransferForm.aspx?formid={0}&prcinstid={1}", HttpUtility.UrlEncode(Convert.ToString(row["FORMID"])), row["PROCESSINSTANCEID"]);
+    }
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            ddlConsignForm.DataSource = WorkflowFactory.AllWorkflows;
+            ddlConsignForm.DataBind();
+            txtConsignStart.Text = DateTime.Today.ToString("yyyy-MM-dd");
+            txtConsignEnd.Text = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd");
+        }
+        else if (!String.IsNullOrEmpty(Request.Form["delConsign"]))
+        {
+            Tasks.DeleteWorkConsign(new Guid(Request.Form["delConsign"]));
+        }
+    }
+
+    protected void btnConsign_Click(object sender, EventArgs e)
+    {
+        User consignee = new UserFactory().CreateUserById(txtConsignTo.Text.Trim().ToUpper());
+        DateTime start, end;
+        if (consignee == null || !DateTime.TryParse(txtConsignStart.Text, out start) || !DateTime.TryParse(txtConsignEnd.Text, out end))
+        {
+            lblConsign.Text = "用户不存在或日期有误。";
+            return;
+        }
+        Tasks.AddWorkConsign(ddlConsignForm.SelectedValue, ddlConsignForm.SelectedItem.Text, KPMSUser.UserId, KPMSUser.UserName,
+            consignee.UserId, consignee.UserName, start, end, (int)AccessLevel.ReadWrite);
     }
 </script>
 <!DOCTYPE html>
@@ -37,6 +68,18 @@
                 <td><%= HttpUtility.HtmlEncode(r["SENDUSERNAME"]) %></td></tr>
         <% } %>
         </table>
+        <h3>委托</h3>
+        <table id="consign">
+        <% foreach (DataRow r in Tasks.GetConsignList(KPMSUser.UserId).Rows) { %>
+            <tr><td><%= HttpUtility.HtmlEncode(r["FORMNAME"]) %></td><td><%= HttpUtility.HtmlEncode(r["CONSIGNUSERNAME"]) %></td>
+                <td><%= r["STARTDATE"] %></td><td><%= r["ENDDATE"] %></td><td><button type="submit" name="delConsign" value="<%= r["FLAGID"] %>">删除</button></td></tr>
+        <% } %>
+        </table>
+        <asp:DropDownList ID="ddlConsignForm" runat="server" DataTextField="FormName" DataValueField="FormID" />
+        委托给(登录名) <asp:TextBox ID="txtConsignTo" runat="server" />
+        从 <asp:TextBox ID="txtConsignStart" runat="server" /> 到 <asp:TextBox ID="txtConsignEnd" runat="server" />
+        <asp:Button ID="btnConsign" runat="server" Text="委托" OnClick="btnConsign_Click" />
+        <asp:Label ID="lblConsign" runat="server" />
     </form>
 </body>
 </html>
