@@ -61,8 +61,10 @@ CREATE TABLE IF NOT EXISTS XFormExpense (
   Title varchar(200),
   Category varchar(20),
   ExpenseDate datetime,
-  Amount int
+  Amount int,
+  Flag int
 );
+ALTER TABLE XFormExpense ADD COLUMN IF NOT EXISTS Flag int;
 
 CREATE TABLE IF NOT EXISTS XFormExpenseItem (
   ItemId varchar(36) NOT NULL PRIMARY KEY,

@@ -111,6 +111,9 @@ REPLACE INTO PORTALPAGES (PAGEID, PARENTPAGEID, MODULEID, PAGENAME, PAGEURL, DIC
 ('2A000000-0000-4000-8000-000000000003', NULL, '1A000000-0000-4000-8000-000000000002', '数据报表', '~/Business.aspx', NULL, 1, 0, 3, NULL),
 ('2A000000-0000-4000-8000-000000000004', NULL, '1A000000-0000-4000-8000-000000000001', '权限管理', '~/AclAdmin.aspx', NULL, 0, 0, 4, NULL),
 ('2A000000-0000-4000-8000-000000000005', NULL, '1A000000-0000-4000-8000-000000000001', '人员选择', '~/UserSelector.aspx', NULL, 1, 1, 5, NULL);
+-- ..11 workflow administration (Sys/Workflow/Admin.aspx): no rule, only the administrator
+REPLACE INTO PORTALPAGES (PAGEID, PARENTPAGEID, MODULEID, PAGENAME, PAGEURL, DICTCODE, ISPUBLIC, ACTIONISPUBLIC, SORT, ACLPAGEEXP) VALUES
+('2A000000-0000-4000-8000-000000000011', NULL, '1A000000-0000-4000-8000-000000000001', '流程管理', '~/Sys/Workflow/Admin.aspx', NULL, 0, 0, 11, NULL);
 
 -- Extra actions of the business module (buttons with ExAction="Export" / ExAction="Approve")
 REPLACE INTO PORTALEXACTION (ACTIONID, MODULEID, ACTIONNAME, SORT) VALUES
@@ -170,9 +173,30 @@ REPLACE INTO WorkflowFormDefinition
   (ObjectId, FormID, FormName, FormCode, PackageName, XPDLID, FormType, FormURI, FormCover, Sort, IsXForm, BDDataSource,
    IsPublic, AppAcl, ModuleId, PrimaryVersion, MinorVersion, Flag, IsDirectCreate, StartMode, VersionState, VersionId, FormIcon, AppFlag, FORMCREATEEXP)
 VALUES
-  ('5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', '1', '费用报销', 'EXPENSE', 'Sample.xpdl', 'ExpenseClaim', 'Workflow', 'XForm.aspx?form=Expense', NULL, 1, 1, 'XFormExpense',
+  ('5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', '1', '费用报销', 'EXPENSE', 'Sample.xpdl', 'ExpenseClaim', 'Workflow', 'XForm.aspx?form=Expense', NULL, 1, 1,
+   '<BDDataSource><DataSources><DataSource><SourceId>5e0c2a71-3b8d-4f16-a2c4-7d9e1b0f0011</SourceId><TableCode>XFormExpense</TableCode><TableName>报销单</TableName><PKCode>ExpenseId</PKCode><DataSourceType>MainTable</DataSourceType></DataSource></DataSources></BDDataSource>',
    1, 0, NULL, NULL, NULL, 0, 1, 0, 0, '1', NULL, NULL,
    '<FormCreateExp><MainTable>XFormExpense</MainTable><TitleField>Title</TitleField><HasFile>false</HasFile><ExTables><string>XFormExpenseItem</string></ExTables><DefaultItems /></FormCreateExp>');
+
+-- The sample's rules (PortalRule, PortalRuleMapping) and trigger (PortalTrigger), run when a claim is sent from
+-- FormDetail.aspx: the transition Apply_End (ConditionSourceType UserConfirm in Sample.xpdl) is decided by the
+-- form's ConditionEval through the rule EXPENSE-SMALL mapped to ExpenseClaim.Apply_End; when the claim enters
+-- End, the trigger EXPENSE-DONE forwards it to the readers of its participant rule EXPENSE-READER (WANGWU).
+REPLACE INTO PortalRule (RuleId, RuleCode, RuleName, EventRuleType, EventRuleExp, Memo, ModuleId) VALUES
+('9B24A4B2-BFCF-45E9-B7C1-0B86C6BF6FCA', 'EXPENSE-SMALL', '金额不超过1000', 'TransitionEvent',
+ '<EventRuleExp><Expression p2:type="TransitionRuleExp" xmlns:p2="http://www.w3.org/2001/XMLSchema-instance"><Sql>SELECT Amount FROM XFormExpense WHERE ExpenseId=@BizId</Sql><Expression>Amount &lt;= 1000</Expression></Expression><PluginInfoId>00000000-0000-0000-0000-000000000000</PluginInfoId></EventRuleExp>', NULL, '00000000-0000-0000-0000-000000000000'),
+('340E9A3C-D0F0-4EAA-8969-BE6467C9EB4F', 'EXPENSE-READER', '报销传阅人(王五)', 'ParticipantEvent',
+ '<EventRuleExp><Expression p2:type="ParticipantRuleExp" xmlns:p2="http://www.w3.org/2001/XMLSchema-instance"><Sql>SELECT USERID FROM ORGANIZATIONUSERS WHERE LOGINID=''WANGWU''</Sql><Users /><Depts /><Roles /><DeptRoles /></Expression><PluginInfoId>00000000-0000-0000-0000-000000000000</PluginInfoId></EventRuleExp>', NULL, '00000000-0000-0000-0000-000000000000');
+REPLACE INTO PortalRuleMapping (MappingId, ObjectId, RuleId, MatchFlag, IsASync, Flag) VALUES
+('BCD668A2-3C85-4938-BBCA-55FA88748D14', 'ExpenseClaim.Apply_End', '9B24A4B2-BFCF-45E9-B7C1-0B86C6BF6FCA', '<MatchFlag><MatchRules /></MatchFlag>', 0, 0),
+('90B337C9-1AD9-4867-A554-F8C6CE4A0ECC', '2AB2E019-A57E-4B43-B906-A3D3E4E0400E.Participant', '340E9A3C-D0F0-4EAA-8969-BE6467C9EB4F', '<MatchFlag><MatchRules /></MatchFlag>', 0, 0);
+REPLACE INTO PortalTrigger (TriggerFeatureId, FeatureType, FeatureObjectType, FeatureObjectId, TriggerParam, Expression, Flag, TriggerCode, TriggerName) VALUES
+('2AB2E019-A57E-4B43-B906-A3D3E4E0400E', 1, 0, '5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001', 'End',
+ '<ForwardFormFeature><IsActualTaskUser>false</IsActualTaskUser><QuoteActivities /></ForwardFormFeature>', 1, 'EXPENSE-DONE', '报销完成传阅');
+
+-- A business scope that the workflow admin page (Sys/Workflow/Admin.aspx) links forms to.
+REPLACE INTO WorkFlowFormScope (ScopeId, ScopeName, Sort, Label, ParentId, ScopeIcon) VALUES
+('5F000000-0000-4000-8000-000000000001', '费用类', 1, 'Workflow', NULL, NULL);
 
 -- ==== 015 business data model ====
 -- Business data model seed (part 015): a data connection to the portal's own MariaDB database,

@@ -25,7 +25,7 @@ namespace Belbeto.Portal
     /// <summary>
     /// 工作流表单基类
     /// </summary>
-    public class BaseFormPage : BaseBusinessPage
+    public class BaseFormPage : BaseBusinessPage, Belbeto.Portal.UI.ILinkedControl
     {
         protected BaseWorkflowForm WFFormControl;
         private Guid processInstanceId;
@@ -533,7 +533,29 @@ namespace Belbeto.Portal
                 mgr.SetWorkflowProcessData();
             }
             mgr.CurrentParticipant = this.KPMSUser; //切换当前参与者
+            mgr.FormId = FormId;
+            if (WFFormControl != null)
+            {
+                //表单的流程事件
+                WFFormControl.ProcessManager = mgr;
+                mgr.OnConditionEval += (WorkflowProcess process, Transition transition, out bool result) => result = WFFormControl.ConditionEval(process, transition);
+                mgr.OnActivityCanEnd += WFFormControl.CanEndActivity;
+                mgr.OnReceiveActivity += WFFormControl.ReceiveActivity;
+                mgr.OnActivityExecute += WFFormControl.ExecuteActivity;
+                mgr.WorkflowEnd += WFFormControl.WorkflowEnd;
+            }
             return mgr;
+        }
+
+        /// <summary>
+        /// 表单控件取用的流程实例ID、活动实例ID、审批结果(无)与单据ID
+        /// </summary>
+        public List<object> LinkedValue
+        {
+            get
+            {
+                return new List<object> { ProcessInstanceId, ActivityInstanceId, null, ViewState["formObjId"] };
+            }
         }
 
         /// <summary>

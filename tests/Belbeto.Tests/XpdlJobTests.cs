@@ -50,7 +50,8 @@ namespace Belbeto.Tests
             Assert.Equal("ExpenseClaim", process.Id);
             Assert.Equal("Apply", Assert.Single(process.GetStartActivity().Cast<Activity>()).Id);
             Assert.Equal("End", Assert.Single(process.GetEndActivity().Cast<Activity>()).Id);
-            Assert.Equal(new[] { "DirectorApprove" }, NextIds(process, 5000));
+            // Apply_End is confirmed by the host (ConditionEval), which nothing asks here, so it stays open.
+            Assert.Equal(new[] { "DirectorApprove", "End" }, NextIds(process, 5000));
             Assert.Equal(new[] { "End" }, NextIds(process, 500));
 
             Participant director = process.FindActivity("DirectorApprove").Participant;

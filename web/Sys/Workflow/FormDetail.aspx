@@ -84,6 +84,7 @@
         WorkflowTransaction trans = new WorkflowTransaction();
         trans.SaveFormData(mgr, wfForm);
         mgr.ConditionDataSet = wfForm.ConditionDataSet;
+        mgr.WorkflowParameter = wfForm.OutputParameter;
         mgr.SetWorkflowProcessDataFields();
         trans.RunWorkflow(mgr, wfForm);
         Response.Redirect("TaskList.aspx", false);
@@ -109,6 +110,42 @@
         new WorkflowTaskManager().RollbackTask(ProcessInstanceId, ActivityInstanceId);
         Response.Redirect(string.Format("TransferForm.aspx?formid={0}&prcinstid={1}", FormId, ProcessInstanceId), false);
     }
+
+    // The task's further actions (deliver, delete) and the sender's press follow the task and read panels; a
+    // forwarded form opened with ?forwardid= is marked read.
+    protected void Page_PreRender(object sender, EventArgs e)
+    {
+        pnlTaskMore.Visible = pnlTask.Visible;
+        pnlReadMore.Visible = pnlRead.Visible;
+        pnlProcess.Visible = ActionType != AccessLevel.Create;
+        if (!IsPostBack && !string.IsNullOrEmpty(ForwardId)) WorkflowTaskManager.SetForwardRead(new Guid(ForwardId));
+    }
+
+    protected void btnDeliver_Click(object sender, EventArgs e)
+    {
+        User receiver = new UserFactory().CreateUserById(txtDeliverTo.Text.Trim().ToUpper());
+        new WorkflowTaskManager().DeliverTask(ProcessInstanceId, ActivityInstanceId, receiver, txtOpinion.Text, XPDLId);
+        Response.Redirect("TaskList.aspx", false);
+    }
+
+    protected void btnDeleteTask_Click(object sender, EventArgs e)
+    {
+        lblResult.Text = WorkflowTaskManager.DeleteTask(ActivityInstanceId.ToString().ToUpper()) ? "已删除任务" : "此任务不能删除";
+    }
+
+    protected void btnPress_Click(object sender, EventArgs e)
+    {
+        lblResult.Text = "已催办：" + string.Join("，", new WorkflowTaskManager().PressUserToDo(ProcessInstanceId, ActivityInstanceId));
+    }
+
+    // The process is marked deleted and kept in the user's recycle list (TaskList.aspx) as a tracked object.
+    protected void btnDeleteProcess_Click(object sender, EventArgs e)
+    {
+        WorkflowProcessManager mgr = BuildWorkflowManager();
+        mgr.DeleteProcess(mgr.WorkflowProcess);
+        ObjectTrackManager.CreateObjectTrack(new Guid(KPMSUser.UserId), ProcessInstanceId.ToString().ToUpper(), ObjectTrackType.RecycleProcess);
+        Response.Redirect("TaskList.aspx", false);
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -132,6 +169,18 @@
         </asp:Panel>
         <asp:Panel ID="pnlRead" runat="server" Visible="false">
             <asp:Button ID="btnWithdraw" runat="server" Text="撤回" OnClick="btnWithdraw_Click" />
+        </asp:Panel>
+        <asp:Panel ID="pnlTaskMore" runat="server" Visible="false">
+            派发给(登录名) <asp:TextBox ID="txtDeliverTo" runat="server" />
+            <asp:Button ID="btnDeliver" runat="server" Text="派发" OnClick="btnDeliver_Click" />
+            <asp:Button ID="btnDeleteTask" runat="server" Text="删除任务" OnClick="btnDeleteTask_Click" />
+        </asp:Panel>
+        <asp:Panel ID="pnlReadMore" runat="server" Visible="false">
+            <asp:Button ID="btnPress" runat="server" Text="催办" OnClick="btnPress_Click" />
+        </asp:Panel>
+        <asp:Panel ID="pnlProcess" runat="server" Visible="false">
+            <asp:Button ID="btnDeleteProcess" runat="server" Text="删除流程" OnClick="btnDeleteProcess_Click" />
+            关注人 <span id="attention"><% if (pnlProcess.Visible) foreach (WorkflowAttention a in WorkflowAttentionManager.GetWorkflowAttentions(ProcessInstanceId)) { %><%= HttpUtility.HtmlEncode(new UserFactory().CreateUserById(new Guid(a.UserId)).UserName) %> <% } %></span>
         </asp:Panel>
         <asp:Label ID="lblResult" runat="server" />
         <input type="hidden" id="formContext" value="<%= HttpUtility.HtmlAttributeEncode(FormContext) %>" />

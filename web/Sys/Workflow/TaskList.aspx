@@ -9,6 +9,13 @@
     {
         return string.Format("TransferForm.aspx?formid={0}&prcinstid={1}", HttpUtility.UrlEncode(Convert.ToString(row["FORMID"])), row["PROCESSINSTANCEID"]);
     }
+
+    // A deleted process leaves the recycle list when its tracking is deleted.
+    protected void btnRestore_Click(object sender, EventArgs e)
+    {
+        if (!string.IsNullOrEmpty(Request.Form["recycleId"]))
+            ObjectTrackManager.DeleteObjectTrack(new Guid(KPMSUser.UserId), Request.Form["recycleId"], ObjectTrackType.RecycleProcess);
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -33,10 +40,19 @@
         <h3>传阅</h3>
         <table id="forward">
         <% foreach (DataRow r in Tasks.GetForwardList(KPMSUser.UserId, "").Rows) { %>
-            <tr data-prc="<%= r["PROCESSINSTANCEID"] %>"><td><a href="<%= Open(r) %>"><%= HttpUtility.HtmlEncode(r["PROCESSINSTANCENAME"]) %></a></td>
-                <td><%= HttpUtility.HtmlEncode(r["SENDUSERNAME"]) %></td></tr>
+            <tr data-prc="<%= r["PROCESSINSTANCEID"] %>"><td><a href="<%= Open(r) %>&amp;forwardid=<%= r["FORWARDID"] %>"><%= HttpUtility.HtmlEncode(r["PROCESSINSTANCENAME"]) %></a></td>
+                <td><%= HttpUtility.HtmlEncode(r["SENDUSERNAME"]) %></td><td class="read"><%= r["READDATETIME"] %></td></tr>
         <% } %>
         </table>
+        <p id="counts">待办 <%= WorkflowTaskManager.GetToDoItemsCount(new Guid(KPMSUser.UserId), "") %>，其中本人 <%= WorkflowTaskManager.GetTodoAndForwardCount(KPMSUser.UserId, "", ((int)WorkflowTaskManager.ConsignType.None).ToString()) %></p>
+        <h3>回收站</h3>
+        <table id="recycle">
+        <% foreach (DataRow r in Tasks.GetRecycleTaskList(new Guid(KPMSUser.UserId), (int)Belbeto.XPDL.Standard.ProcessTypeStatus.Deleted, "").Rows) { %>
+            <tr data-prc="<%= r["PROCESSINSTANCEID"] %>"><td><input type="radio" name="recycleId" value="<%= r["PROCESSINSTANCEID"] %>" /></td>
+                <td><%= HttpUtility.HtmlEncode(r["PROCESSINSTANCENAME"]) %></td><td><%= r["LASTRUNDATE"] %></td></tr>
+        <% } %>
+        </table>
+        <asp:Button ID="btnRestore" runat="server" Text="移出回收站" OnClick="btnRestore_Click" />
     </form>
 </body>
 </html>

@@ -17,6 +17,7 @@
         DataRow act = open ?? mine.LastOrDefault() ?? acts.Last();
         string bizId = WorkflowProcessManager.GetProcessInstanceData(prcInstId.ToString()).BusinessId;
         Response.Redirect(string.Format("FormDetail.aspx?formid={0}&prcinstid={1}&actinstid={2}&actiontype={3}&bizId={4}&ver={5}|{6}", form.FormID, prcInstId,
-            act["ACTIVITYINSTANCEID"], (int)(open != null ? AccessLevel.ReadWrite : AccessLevel.ReadOnly), bizId, form.PrimaryVersion, form.MinorVersion), false);
+            act["ACTIVITYINSTANCEID"], (int)(open != null ? AccessLevel.ReadWrite : AccessLevel.ReadOnly), bizId, form.PrimaryVersion, form.MinorVersion)
+            + (string.IsNullOrEmpty(Request["forwardid"]) ? "" : "&forwardid=" + HttpUtility.UrlEncode(Request["forwardid"])), false);
     }
 </script>
