@@ -147,16 +147,23 @@ namespace Belbeto.Tests
             }
         }
 
+        /// <summary>The seeded rule mapped to Apply_End offers the End (through the form's ConditionEval); on entering End
+        /// the seeded trigger forwards the claim to its rule's reader (王五), and the form's WorkflowEnd flags the claim.</summary>
         [Fact]
-        public void J11_SmallClaimIsOfferedOnlyTheEndAndFinishes()
+        public void J11_J15_SmallClaimEndsByTheMappedRuleAndRunsTheTrigger()
         {
+            string prc;
             using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
             {
                 string task = Start(zhangsan, 800);
+                prc = Query(task, "prcinstid").ToUpper();
                 Assert.Equal("End", (string)SendPanel(PortalDb.Get(zhangsan, task)).acts.Single()["Id"]);
                 Send(zhangsan, task, "小额报销");
-                Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", Query(task, "prcinstid").ToUpper())));
+                Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc)));
+                Assert.Equal(1, Convert.ToInt32(PortalDb.Scalar("SELECT FLAG FROM XFormExpense WHERE EXPENSEID=@p0", Query(task, "bizId"))));
             }
+            using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
+                Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "forward", prc));
         }
 
         [Fact]
