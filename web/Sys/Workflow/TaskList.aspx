@@ -1,5 +1,6 @@
 <%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" %>
 <%@ Import Namespace="System.Data" %>
+<%@ Import Namespace="System.Linq" %>
 <%@ Import Namespace="Belbeto.SOA" %>
 <script runat="server">
     // The signed-in user's task lists: to-do, done and forwarded-to-read; each row opens its form through TransferForm.aspx.
@@ -47,8 +48,9 @@
         <p id="counts">待办 <%= WorkflowTaskManager.GetToDoItemsCount(new Guid(KPMSUser.UserId), "") %>，其中本人 <%= WorkflowTaskManager.GetTodoAndForwardCount(KPMSUser.UserId, "", ((int)WorkflowTaskManager.ConsignType.None).ToString()) %></p>
         <h3>回收站</h3>
         <table id="recycle">
-        <% foreach (DataRow r in Tasks.GetRecycleTaskList(new Guid(KPMSUser.UserId), (int)Belbeto.XPDL.Standard.ProcessTypeStatus.Deleted, "").Rows) { %>
-            <tr data-prc="<%= r["PROCESSINSTANCEID"] %>"><td><input type="radio" name="recycleId" value="<%= r["PROCESSINSTANCEID"] %>" /></td>
+        <% DataRow[] tracked = ObjectTrackManager.GetObjectTrack(new Guid(KPMSUser.UserId), ObjectTrackType.RecycleProcess).Select();
+           foreach (DataRow r in Tasks.GetRecycleTaskList(new Guid(KPMSUser.UserId), (int)Belbeto.XPDL.Standard.ProcessTypeStatus.Deleted, "").Rows) { %>
+            <tr data-prc="<%= r["PROCESSINSTANCEID"] %>"><td><% if (tracked.Any(t => string.Equals(Convert.ToString(t["OBJECTID"]), Convert.ToString(r["PROCESSINSTANCEID"]), StringComparison.OrdinalIgnoreCase))) { %><input type="radio" name="recycleId" value="<%= r["PROCESSINSTANCEID"] %>" /><% } %></td>
                 <td><%= HttpUtility.HtmlEncode(r["PROCESSINSTANCENAME"]) %></td><td><%= r["LASTRUNDATE"] %></td></tr>
         <% } %>
         </table>
