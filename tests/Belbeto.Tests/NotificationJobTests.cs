@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Belbeto.Tests
 {
-    /// <summary>J14 press, J16 notifications (the default message plugin), attention and object tracking.</summary>
+    /// <summary>J14 press, J16 notifications (the default message plugin); attention and object tracking from the pages: WorkflowPageTests.</summary>
     public class NotificationJobTests
     {
         private const string Zhangsan = "0C000000-0000-4000-8000-000000000002";
@@ -99,23 +99,6 @@ namespace Belbeto.Tests
 
             Assert.Contains(Directory.GetFiles(mail, "*.eml"), f => File.ReadAllText(f).Contains("lisi@"));
             Assert.Contains(title, File.ReadAllText(outbox));
-        }
-
-        [Fact]
-        public void J16_ObjectTrackingAndAttention()
-        {
-            string objectId = Guid.NewGuid().ToString().ToUpper();
-            ObjectTrackManager.CreateObjectTrack(new Guid(Zhangsan), objectId, ObjectTrackType.RecycleProcess);
-            Assert.Contains(objectId, ObjectTrackManager.GetObjectTrack(new Guid(Zhangsan), ObjectTrackType.RecycleProcess).Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OBJECTID"])));
-            ObjectTrackManager.DeleteObjectTrack(new Guid(Zhangsan), objectId, ObjectTrackType.RecycleProcess);
-            Assert.DoesNotContain(objectId, ObjectTrackManager.GetObjectTrack(new Guid(Zhangsan), ObjectTrackType.RecycleProcess).Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OBJECTID"])));
-
-            // A tracked process is in the user's recycle list (J12).
-            Guid prc = new Guid((string)WorkflowJobTests.SendToDirector()["PROCESSINSTANCEID"]);
-            ObjectTrackManager.CreateObjectTrack(new Guid(Zhangsan), prc.ToString().ToUpper(), ObjectTrackType.RecycleProcess);
-            Assert.Contains(prc.ToString().ToUpper(), new WorkflowTaskManager().GetRecycleTaskList(new Guid(Zhangsan), 2, "").Rows.Cast<DataRow>().Select(r => (string)r["PROCESSINSTANCEID"]));
-            PortalDb.Scalar("INSERT INTO WorkflowAttentionMapping (ProcessInstanceId, UserId, CreateDate) VALUES (@p0, @p1, NOW())", prc.ToString().ToUpper(), Zhangsan);
-            Assert.Equal(Zhangsan, WorkflowAttentionManager.GetWorkflowAttentions(prc).Single().UserId);
         }
     }
 }

@@ -16,6 +16,7 @@ namespace Belbeto.Tests
         private const string NewClaim = "Sys/Workflow/FormDetail.aspx?formid=1&actiontype=2";
         private const string TaskList = "Sys/Workflow/TaskList.aspx";
         private const string Lisi = "0C000000-0000-4000-8000-000000000003";
+        private const string Zhangsan = "0C000000-0000-4000-8000-000000000002";
 
         /// <summary>Posts the page's form (its hidden state and the given fields); returns the page reached and its address.</summary>
         private static string Post(HttpClient client, string path, Dictionary<string, string> fields, out string address)
@@ -214,6 +215,24 @@ namespace Belbeto.Tests
                 Post(lisi, mine, new Dictionary<string, string> { { "btnFinish", "强制结束" } }, out _);
                 Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc.ToUpper())));
                 Assert.False(Lists(PortalDb.Get(lisi, TaskList), "todo", prc));
+            }
+        }
+
+        /// <summary>The form lists the process's followers; a process deleted from it stays in the user's recycle list, tracked, until restored.</summary>
+        [Fact]
+        public void J12_J16_DeletedProcessIsRecycledUntilRestored()
+        {
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                string task = Start(zhangsan, 5000);
+                string prc = Query(task, "prcinstid").ToUpper();
+                PortalDb.Scalar("INSERT INTO WorkflowAttentionMapping (ProcessInstanceId, UserId, CreateDate) VALUES (@p0, @p1, NOW())", prc, Zhangsan);
+                Assert.Contains("<span id=\"attention\">张三 </span>", PortalDb.Get(zhangsan, task));
+
+                Assert.True(Lists(Post(zhangsan, task, new Dictionary<string, string> { { "btnDeleteProcess", "删除流程" } }, out _), "recycle", prc));
+                Assert.Equal(3, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc)));
+                string list = Post(zhangsan, TaskList, new Dictionary<string, string> { { "recycleId", prc }, { "btnRestore", "移出回收站" } }, out _);
+                Assert.False(Lists(list, "recycle", prc));
             }
         }
 
