@@ -236,6 +236,35 @@ namespace Belbeto.Tests
             }
         }
 
+        /// <summary>The admin page links the sample form to the seeded scope of a module, and sets an alert, read from the cache until it is reset.</summary>
+        [Fact]
+        public void J08_AdminPageLinksTheFormToAScopeAndSetsAnAlert()
+        {
+            const string admin = "Sys/Workflow/Admin.aspx?secid=2A000000-0000-4000-8000-000000000011";
+            string activity = "A" + Guid.NewGuid().ToString("N");
+            var form = new Dictionary<string, string> { { "formObjId", "5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001" }, { "formName", "费用报销" }, { "formCode", "EXPENSE" },
+                { "packageName", "Sample.xpdl" }, { "xpdlId", "ExpenseClaim" }, { "formUri", "XForm.aspx?form=Expense" }, { "moduleId", "1A000000-0000-4000-8000-000000000002" },
+                { "scopeIds", "5F000000-0000-4000-8000-000000000001" }, { "saveForm", "1" } };
+            var alert = new Dictionary<string, string> { { "alertProcess", "ExpenseClaim" }, { "alertForm", "1" }, { "alertActivity", activity }, { "workTime", "8" }, { "preAlert", "2" } };
+            using (var client = PortalDb.SignIn("admin", "admin"))
+            {
+                try
+                {
+                    string page = Post(client, admin, form, out _);
+                    Assert.Matches("<td>ExpenseClaim</td>\\s*<td>费用类 </td>", page);
+                    Assert.Matches("1A000000-0000-4000-8000-000000000002 Workflow:\\s*费用类", page);
+                    Assert.DoesNotContain(activity, Post(client, admin, new Dictionary<string, string>(alert) { { "setAlert", "1" } }, out _));
+                    Assert.Contains("<td>" + activity + "</td><td>8.00</td><td>2.00</td>", Post(client, admin, new Dictionary<string, string>(alert) { { "resetAlert", "1" } }, out _));
+                }
+                finally
+                {
+                    form["moduleId"] = form["scopeIds"] = "";
+                    Post(client, admin, form, out _);
+                    PortalDb.Scalar("DELETE FROM ActivityExCfg WHERE ActivityId=@p0", activity);
+                }
+            }
+        }
+
         /// <summary>The form address TransferForm.aspx sends the user to for the instance.</summary>
         private static string AddressOf(HttpClient client, string prc)
         {
