@@ -158,16 +158,23 @@ namespace Belbeto.Tests
             }
         }
 
+        /// <summary>The seeded rule mapped to Apply_End offers the End (through the form's ConditionEval); on entering End
+        /// the seeded trigger forwards the claim to its rule's reader (王五), and the form's WorkflowEnd flags the claim.</summary>
         [Fact]
-        public void J11_SmallClaimIsOfferedOnlyTheEndAndFinishes()
+        public void J11_J15_SmallClaimEndsByTheMappedRuleAndRunsTheTrigger()
         {
+            string prc;
             using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
             {
                 string task = Start(zhangsan, 800);
+                prc = Query(task, "prcinstid").ToUpper();
                 Assert.Equal("End", (string)SendPanel(PortalDb.Get(zhangsan, task)).acts.Single()["Id"]);
                 Send(zhangsan, task, "小额报销");
-                Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", Query(task, "prcinstid").ToUpper())));
+                Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc)));
+                Assert.Equal(1, Convert.ToInt32(PortalDb.Scalar("SELECT FLAG FROM XFormExpense WHERE EXPENSEID=@p0", Query(task, "bizId"))));
             }
+            using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
+                Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "forward", prc));
         }
 
         [Fact]
@@ -287,6 +294,53 @@ namespace Belbeto.Tests
 
                 string flag = Regex.Match(PortalDb.Get(lisi, TaskList), "name=\"delConsign\" value=\"([^\"]+)\"").Groups[1].Value;
                 Assert.DoesNotContain("delConsign", Post(lisi, TaskList, new Dictionary<string, string> { { "delConsign", flag } }, out _));
+            }
+        }
+
+        /// <summary>The form lists the process's followers; a process deleted from it stays in the user's recycle list, tracked, until restored.</summary>
+        [Fact]
+        public void J12_J16_DeletedProcessIsRecycledUntilRestored()
+        {
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                string task = Start(zhangsan, 5000);
+                string prc = Query(task, "prcinstid").ToUpper();
+                PortalDb.Scalar("INSERT INTO WorkflowAttentionMapping (ProcessInstanceId, UserId, CreateDate) VALUES (@p0, @p1, NOW())", prc, Zhangsan);
+                Assert.Contains("<span id=\"attention\">张三 </span>", PortalDb.Get(zhangsan, task));
+
+                Assert.True(Lists(Post(zhangsan, task, new Dictionary<string, string> { { "btnDeleteProcess", "删除流程" } }, out _), "recycle", prc));
+                Assert.Equal(3, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc)));
+                string list = Post(zhangsan, TaskList, new Dictionary<string, string> { { "recycleId", prc }, { "btnRestore", "移出回收站" } }, out _);
+                Assert.False(Lists(list, "recycle", prc));
+            }
+        }
+
+        /// <summary>The admin page links the sample form to the seeded scope of a module, and sets an alert, read from the cache until it is reset.</summary>
+        [Fact]
+        public void J08_AdminPageLinksTheFormToAScopeAndSetsAnAlert()
+        {
+            const string admin = "Sys/Workflow/Admin.aspx?secid=2A000000-0000-4000-8000-000000000011";
+            string activity = "A" + Guid.NewGuid().ToString("N");
+            var form = new Dictionary<string, string> { { "formObjId", "5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001" }, { "formName", "费用报销" }, { "formCode", "EXPENSE" },
+                { "packageName", "Sample.xpdl" }, { "xpdlId", "ExpenseClaim" }, { "formUri", "XForm.aspx?form=Expense" }, { "moduleId", "1A000000-0000-4000-8000-000000000002" },
+                { "scopeIds", "5F000000-0000-4000-8000-000000000001" }, { "saveForm", "1" } };
+            var alert = new Dictionary<string, string> { { "alertProcess", "ExpenseClaim" }, { "alertForm", "1" }, { "alertActivity", activity }, { "workTime", "8" }, { "preAlert", "2" } };
+            using (var client = PortalDb.SignIn("admin", "admin"))
+            {
+                try
+                {
+                    string page = Post(client, admin, form, out _);
+                    Assert.Matches("<td>ExpenseClaim</td>\\s*<td>费用类 </td>", page);
+                    Assert.Matches("1A000000-0000-4000-8000-000000000002 Workflow:\\s*费用类", page);
+                    Assert.DoesNotContain(activity, Post(client, admin, new Dictionary<string, string>(alert) { { "setAlert", "1" } }, out _));
+                    Assert.Contains("<td>" + activity + "</td><td>8.00</td><td>2.00</td>", Post(client, admin, new Dictionary<string, string>(alert) { { "resetAlert", "1" } }, out _));
+                }
+                finally
+                {
+                    form["moduleId"] = form["scopeIds"] = "";
+                    Post(client, admin, form, out _);
+                    PortalDb.Scalar("DELETE FROM ActivityExCfg WHERE ActivityId=@p0", activity);
+                }
             }
         }
 

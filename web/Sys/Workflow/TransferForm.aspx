@@ -36,7 +36,8 @@
             actionType = HttpUtility.UrlEncode(QueryHelper.EncryptActionTypeParam(level, open != null ? Convert.ToString(open["PARTID"]) : KPMSUser.UserId));
         string bizId = WorkflowProcessManager.GetProcessInstanceData(prcInstId.ToString()).BusinessId;
         Response.Redirect(string.Format("FormDetail.aspx?formid={0}&prcinstid={1}&actinstid={2}&actiontype={3}&bizId={4}&ver={5}|{6}", form.FormID, prcInstId,
-            act["ACTIVITYINSTANCEID"], actionType, bizId, form.PrimaryVersion, form.MinorVersion), false);
+            act["ACTIVITYINSTANCEID"], actionType, bizId, form.PrimaryVersion, form.MinorVersion)
+            + (string.IsNullOrEmpty(Request["forwardid"]) ? "" : "&forwardid=" + HttpUtility.UrlEncode(Request["forwardid"])), false);
     }
 </script>
 <!DOCTYPE html>
