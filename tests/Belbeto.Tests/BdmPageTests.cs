@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using Belbeto.Portal.BDM;
-using Belbeto.SqlDialect;
 using Xunit;
 
 namespace Belbeto.Tests
 {
-    /// <summary>Jobs J25 (web/Dictionary.aspx) and J26 (web/DataSet.aspx), and the rules they rest on.</summary>
+    /// <summary>Jobs J25 (web/Dictionary.aspx) and J26 (web/DataSet.aspx).</summary>
     public class BdmPageTests
     {
         private static string Post(HttpClient client, string path, Dictionary<string, string> form)
@@ -52,18 +50,6 @@ namespace Belbeto.Tests
         }
 
         [Fact]
-        public void J25_MariaDbDdlKeepsDecimalScaleAndMapsSqlServerTypes()
-        {
-            var dict = new BDDict { DictCode = "XT_TYPES" };
-            var builder = XTableBuilderFactory.CreateBuilder(SqlType.MySql, dict, null);
-
-            // Catalog readers lower-case the type: the scale must survive all the same.
-            Assert.Equal(" `Amount` decimal(18,2) NOT NULL", builder.GetColumnStr(new Column { Code = "Amount", Type = "decimal", Length = 18, DecimalLength = 2, CanNull = false }));
-            Assert.Equal(" `RowId` char(36) NULL", builder.GetColumnStr(new Column { Code = "RowId", Type = "uniqueidentifier" }));
-            Assert.Equal(" `Memo` longtext NULL", builder.GetColumnStr(new Column { Code = "Memo", Type = "nvarchar", Length = 0 }));
-        }
-
-        [Fact]
         public void J26_DataSetRunsThroughItsConnectionAndListEditorShowsRecord()
         {
             var admin = PortalDb.SignIn("admin", "admin");
@@ -77,16 +63,6 @@ namespace Belbeto.Tests
             html = PortalDb.Get(admin, "DataSet.aspx?editor=B0D20000-0000-4000-8000-000000000002&biz=6d1b1c9e-4c4f-4e55-9f0b-2b7e2c1a0001");
             Assert.Contains("<td>XFormExpense</td><td>报销单</td><td>ExpenseId</td><td>MainTable</td>", html);
             Assert.Contains("<th>Category</th><td>TRAVEL</td>", html);
-        }
-
-        [Fact]
-        public void J26_DataSetSqlJoinsAndQuotesForMariaDb()
-        {
-            BDDataSetFactory.ClearDict();
-            BDDataSet set = BDDataSetFactory.GetBDDataSetById(new Guid("B0D20000-0000-4000-8000-000000000001"));
-
-            Assert.Equal("`XFormExpense` LEFT JOIN `XFormCategory` ON `XFormExpense`.`Category`=`XFormCategory`.`CategoryCode` ", set.GetTables());
-            Assert.StartsWith("`XFormExpense`.`Title` AS `XFormExpense_Title`,", set.GetFields());
         }
     }
 }

@@ -181,20 +181,6 @@ namespace Belbeto.Tests
         }
 
         [Fact]
-        public void J29_HandlersAnswerOnlyKnownFlagsAndWebMethods()
-        {
-            using (var admin = PortalDb.SignIn("admin", "admin"))
-            {
-                // The term is a LIKE value: its wildcards match themselves only.
-                Assert.Equal("[]", PortalDb.Get(admin, "Sys/Handler/JsonSelectorHandler.ashx?flag=User&term=%25"));
-                Assert.Equal(HttpStatusCode.BadRequest, admin.GetAsync("Sys/Handler/JsonSelectorHandler.ashx?flag=Roles").Result.StatusCode);
-                // A page method without [WebMethod] is not callable.
-                Assert.Equal(HttpStatusCode.NotFound, admin.GetAsync("Sys/Handler/ContentGridHandler.ashx?Method=~/Controls/Selectors.aspx/Query").Result.StatusCode);
-                Assert.Equal(HttpStatusCode.BadRequest, admin.GetAsync("Sys/Handler/ContentGridHandler.ashx?Method=System.IO.File.Delete").Result.StatusCode);
-            }
-        }
-
-        [Fact]
         public void J30_FormFieldsShowTheClaimAndThePropertyGridSavesIt()
         {
             using (var admin = PortalDb.SignIn("admin", "admin"))

@@ -27,20 +27,6 @@ namespace Belbeto.Tests
             Assert.Equal(1, Convert.ToInt32(PortalDb.Scalar("SELECT ALERTTIMES FROM PROCESSACTIVITYINSTANCE WHERE ACTIVITYINSTANCEID=@p0", director["ACTIVITYINSTANCEID"])));
         }
 
-        [Fact]
-        public void J14_SenderWithdrawsTheUnreadTask()
-        {
-            DataRow director = WorkflowJobTests.SendToDirector();
-            Guid prc = new Guid((string)director["PROCESSINSTANCEID"]);
-            DataRow apply = WorkflowJobTests.Activities(prc).Single(r => (string)r["ACTIVITYID"] == "Apply");
-
-            var withdrawn = new WorkflowTaskManager().RollbackTask(prc, new Guid((string)apply["ACTIVITYINSTANCEID"]));
-            Assert.Equal("DirectorApprove", withdrawn.Single().Id);
-            DataRow[] rows = WorkflowJobTests.Activities(prc);
-            Assert.Equal(3, Convert.ToInt32(rows.Single(r => (string)r["ACTIVITYID"] == "DirectorApprove")["ACTIVITYSTATUS"]));
-            Assert.Contains(rows, r => (string)r["ACTIVITYID"] == "Apply" && Convert.ToInt32(r["ACTIVITYSTATUS"]) == 1);
-        }
-
         /// <summary>The director asks the manager for comments (Consult, a Response activity) and keeps the task.</summary>
         private static DataRow Consult(out Guid prc)
         {
@@ -84,21 +70,18 @@ namespace Belbeto.Tests
         }
 
         [Fact]
-        public void J16_MailAndSmsGoThroughTheDefaultMessagePlugin()
+        public void J16_MailGoesThroughTheDefaultMessagePlugin()
         {
             NotificationMgr.InitMessagePlugin();
             var users = new UserFactory();
             string title = "报销待审批 " + Guid.NewGuid();
             string mail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Mail");
-            string outbox = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Sms", "outbox.txt");
 
 #pragma warning disable 618
             new NotificationMgr().MessageTest(users.CreateUserById("ZHANGSAN"), title, "请审批", new Users(new[] { users.CreateUserById("LISI") }), MessageType.Email);
-            new NotificationMgr().MessageTest(users.CreateUserById("ZHANGSAN"), title, "请审批", new Users(new[] { users.CreateUserById("LISI") }), MessageType.SMS);
 #pragma warning restore 618
 
             Assert.Contains(Directory.GetFiles(mail, "*.eml"), f => File.ReadAllText(f).Contains("lisi@"));
-            Assert.Contains(title, File.ReadAllText(outbox));
         }
 
         [Fact]

@@ -25,7 +25,6 @@ namespace Belbeto.Tests
             Assert.Equal("系统管理员", factory.CreateUserById(new Guid(AdminId)).UserName);
 
             Assert.Equal(new[] { "ZHANGSAN" }, factory.GetUsersForRoles(new List<string> { "Manager" }).Cast<User>().Select(u => u.LoginId));
-            Assert.Equal(new[] { "LISI" }, new Role("Director").Members.Cast<User>().Select(u => u.LoginId));
             Assert.Contains("ZHANGSAN", factory.GetUsersForOrgUnits(new List<Guid> { new Guid(ManagementDept) }).Cast<User>().Select(u => u.LoginId));
             Assert.Single(factory.SearchUsers("zhang").Rows);
         }

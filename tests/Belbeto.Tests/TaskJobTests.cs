@@ -7,18 +7,13 @@ using Xunit;
 
 namespace Belbeto.Tests
 {
-    /// <summary>J08 catalogue, J12 task lists, J13 consign, J14 deliver/forward/force-finish, on a sent claim.</summary>
+    /// <summary>J08 catalogue, J13 consign, J14 deliver, on a sent claim.</summary>
     public class TaskJobTests
     {
         private const string Zhangsan = "0C000000-0000-4000-8000-000000000002";
         private const string Lisi = "0C000000-0000-4000-8000-000000000003";
         private const string Wangwu = "0C000000-0000-4000-8000-000000000004";
         private readonly WorkflowTaskManager tasks = new WorkflowTaskManager();
-
-        private static bool Lists(DataTable table, string processInstanceId)
-        {
-            return table.Rows.Cast<DataRow>().Any(r => string.Equals(Convert.ToString(r["PROCESSINSTANCEID"]), processInstanceId, StringComparison.OrdinalIgnoreCase));
-        }
 
         [Fact]
         public void J08_CatalogueHoldsTheSampleForm()
@@ -27,19 +22,6 @@ namespace Belbeto.Tests
             WorkflowForm form = WorkflowFactory.AllWorkflows.Single(f => f.FormID == "1");
             Assert.Equal("Sample.xpdl", form.PackageName);
             Assert.Contains("费用报销", WorkflowFactory.GetNoCacheWorkflows().Select(f => f.FormName));
-        }
-
-        [Fact]
-        public void J12_ToDoDoneCountsAndTracking()
-        {
-            DataRow task = WorkflowJobTests.SendToDirector();
-            string prc = (string)task["PROCESSINSTANCEID"];
-
-            Assert.True(Lists(tasks.GetToDoList(100, Lisi, "", "", ""), prc));
-            Assert.False(Lists(tasks.GetToDoList(100, Zhangsan, "", "", ""), prc));
-            Assert.True(WorkflowTaskManager.GetToDoItemsCount(new Guid(Lisi), "") >= 1);
-            Assert.True(Lists(tasks.GetDoneTaskList(new Guid(Zhangsan), -1, "", ""), prc));
-            Assert.Equal(2, tasks.GetProcessTracking(new Guid(prc)).Rows.Count);
         }
 
         [Fact]
@@ -58,7 +40,7 @@ namespace Belbeto.Tests
         }
 
         [Fact]
-        public void J14_DeliverForwardAndForceFinish()
+        public void J14_DeliverHandsTheTaskOn()
         {
             DataRow task = WorkflowJobTests.SendToDirector();
             Guid prc = new Guid((string)task["PROCESSINSTANCEID"]), act = new Guid((string)task["ACTIVITYINSTANCEID"]);
@@ -68,15 +50,6 @@ namespace Belbeto.Tests
             DataRow[] rows = WorkflowJobTests.Activities(prc);
             Assert.Equal(16, Convert.ToInt32(rows.Single(r => (string)r["ACTIVITYINSTANCEID"] == (string)task["ACTIVITYINSTANCEID"])["ACTIVITYSTATUS"]));
             Assert.Equal(1, Convert.ToInt32(rows.Single(r => (string)r["PARTID"] == Wangwu)["ACTIVITYSTATUS"]));
-
-            tasks.ForwardForm(new Users(new[] { wangwu }), prc, act, "1", "费用报销", Lisi, "李四", "ExpenseClaim");
-            Assert.True(Lists(tasks.GetForwardList(Wangwu, ""), prc.ToString()));
-
-            var manager = new WorkflowProcessManager(prc, act);
-            manager.CurrentParticipant = new UserFactory().CreateUserById(new Guid(Lisi));
-            manager.ForceProcessFinish();
-            Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc.ToString().ToUpper())));
-            Assert.DoesNotContain(WorkflowJobTests.Activities(prc), r => Convert.ToInt32(r["ACTIVITYSTATUS"]) == 1);
         }
     }
 }

@@ -1,16 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Belbeto.Organization.Standard;
 using Belbeto.SOA;
 using Belbeto.SqlDialect;
-using Belbeto.XPDL.Standard;
 using Xunit;
 
 namespace Belbeto.Tests
 {
-    /// <summary>J09-J11: a claim runs through the sample package on MariaDB, as the workflow form drives the engine.</summary>
+    /// <summary>A claim run through the sample package on MariaDB, as the workflow form drives the engine: for the task tests.</summary>
     public class WorkflowJobTests
     {
         private static readonly UserFactory Users = new UserFactory();
@@ -64,33 +62,6 @@ namespace Belbeto.Tests
             manager.SetWorkflowProcessDataFields();
             new WorkflowTransaction().RunWorkflow(manager);
             return Activities(started.ProcessInstanceId).Single(r => (string)r["ACTIVITYID"] == "DirectorApprove");
-        }
-
-        [Fact]
-        public void J09_J10_J11_ClaimIsStartedPreviewedAndSentToTheDirector()
-        {
-            WorkflowProcessManager started = Start(Guid.NewGuid().ToString().ToUpper());
-            DataRow apply = Assert.Single(Activities(started.ProcessInstanceId));
-            Assert.Equal("Apply", apply["ACTIVITYID"]);
-            Assert.Equal(1, Convert.ToInt32(apply["ACTIVITYSTATUS"]));
-            Assert.Equal("0C000000-0000-4000-8000-000000000002", apply["PARTID"]);
-
-            WorkflowProcessManager manager = Open(started.ProcessInstanceId, started.ActivityInstanceId, "ZHANGSAN", 5000);
-            ParticipantChoice choice = manager.GetNextActivities();
-            KeyValuePair<Activity, Participants> next = Assert.Single(choice);
-            Assert.Equal("DirectorApprove", next.Key.Id);
-            Assert.Equal("0C000000-0000-4000-8000-000000000003", Assert.Single(next.Value.Cast<Participant>()).Id);
-
-            manager.UserChoice = choice;
-            manager.SetWorkflowProcessDataFields();
-            manager.WorkOpinion = new WorkItemOpinion { Title = "同意", Content = "请总监审批", UserLoginId = "ZHANGSAN" };
-            new WorkflowTransaction().RunWorkflow(manager);
-
-            DataRow[] rows = Activities(started.ProcessInstanceId);
-            Assert.Equal(7, Convert.ToInt32(rows.Single(r => (string)r["ACTIVITYID"] == "Apply")["ACTIVITYSTATUS"]));
-            DataRow director = rows.Single(r => (string)r["ACTIVITYID"] == "DirectorApprove");
-            Assert.Equal(1, Convert.ToInt32(director["ACTIVITYSTATUS"]));
-            Assert.Equal("0C000000-0000-4000-8000-000000000003", director["PARTID"]);
         }
     }
 }

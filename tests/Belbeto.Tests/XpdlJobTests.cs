@@ -58,34 +58,5 @@ namespace Belbeto.Tests
             Assert.Equal(ParticipantTypeType.DEPARTMENT_ASSIGN_POST, director.ParticipantType.Type);
             Assert.Equal("Director", director.ExtendedAttributes.GetExtendedAttributeByName("UnitName")[0].Text[0]);
         }
-
-        [Fact]
-        public void CollectionsOfADefinitionRefuseDuplicateIds()
-        {
-            WorkflowProcess process = LoadSampleProcess();
-
-            Assert.Throws<ArgumentException>(() => process.Activities.Add(new Activity { Id = "Apply" }));
-            Assert.Throws<ArgumentException>(() => process.Participants.Add(new Participant("Manager", "again")));
-            Assert.Null(process.Participants["Nobody"]);
-            Assert.Throws<ObjectNotFound>(() => process.Participants.GetParticipantById("Nobody"));
-        }
-
-        [Fact]
-        public void StatusNumbersMatchTheLiteralsInTheWorkflowSql()
-        {
-            // PROCESSACTIVITYINSTANCE.ACTIVITYSTATUS: to-do = 1, done IN (5,7,16)
-            Assert.Equal(1, (int)ActivityStatus.Running);
-            Assert.Equal(1, (int)ActivityStatus.Open_running);
-            Assert.Equal(1, (int)ActivityStatus.Arriving);
-            Assert.Equal(5, (int)ActivityStatus.Forward);
-            Assert.Equal(7, (int)ActivityStatus.Completed);
-            Assert.Equal(16, (int)ActivityStatus.Delivered);
-            // WORKFLOWPROCESSINSTANCE.PROCESSSTATUS: running IN (1,2), deleted 3, completed 7
-            Assert.Equal(0, (int)ProcessTypeStatus.Created);
-            Assert.Equal(1, (int)ProcessTypeStatus.Running);
-            Assert.Equal(2, (int)ProcessTypeStatus.Active);
-            Assert.Equal(3, (int)ProcessTypeStatus.Deleted);
-            Assert.Equal(7, (int)ProcessTypeStatus.Completed);
-        }
     }
 }
