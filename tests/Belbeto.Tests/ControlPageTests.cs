@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
 using Xunit;
@@ -17,24 +15,6 @@ namespace Belbeto.Tests
         private const string Claim = "6D1B1C9E-4C4F-4E55-9F0B-2B7E2C1A0001";
         private const string Lodging = "6D1B1C9E-4C4F-4E55-9F0B-2B7E2C1A0012";
         private const string RdUnit = "0A000000-0000-4000-8000-000000000003";
-
-        /// <summary>Posts a page back: its hidden fields (view state, event target) plus the given fields.</summary>
-        private static HttpResponseMessage PostBack(HttpClient client, string path, string page, params string[] fields)
-        {
-            var form = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
-            for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-            string body = string.Join("&", form.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
-            var response = client.PostAsync(path, new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return response;
-        }
-
-        private static string PostBackHtml(HttpClient client, string path, string page, params string[] fields)
-        {
-            return PostBack(client, path, page, fields).Content.ReadAsStringAsync().Result;
-        }
 
         private static string Table(string html, string id)
         {
@@ -62,16 +42,16 @@ namespace Belbeto.Tests
 
                 // The Next image button of the pager: the next page of the SQL (MySql branch of PagingData).
                 string next = Regex.Match(users, "name=\"(gvUsers\\$[^\"]+)\" title=\"转到下一页\"").Groups[1].Value;
-                users = Table(PostBackHtml(admin, "Controls/Grids.aspx", page, next + ".x", "1", next + ".y", "1"), "gvUsers");
+                users = Table(PortalDb.PostBackHtml(admin, "Controls/Grids.aspx", page, next + ".x", "1", next + ".y", "1"), "gvUsers");
                 Assert.Contains("<td>LISI</td>", users);
                 Assert.Contains("<td>WANGWU</td>", users);
                 Assert.Contains("总数&nbsp;4 第2/2页", users);
 
                 // Sorting the bound table twice turns the order round.
-                string sorted = PostBackHtml(admin, "Controls/Grids.aspx", page, "__EVENTTARGET", "gvUnits", "__EVENTARGUMENT", "Sort$ORGUNITCODE");
+                string sorted = PortalDb.PostBackHtml(admin, "Controls/Grids.aspx", page, "__EVENTTARGET", "gvUnits", "__EVENTARGUMENT", "Sort$ORGUNITCODE");
                 string[] codes = Regex.Matches(Table(sorted, "gvUnits"), "<td>(BB[^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
                 Assert.Equal(new[] { "BB", "BB-ADM", "BB-PRJ", "BB-RD", "BB-RD-SW" }, codes);
-                sorted = PostBackHtml(admin, "Controls/Grids.aspx", sorted, "__EVENTTARGET", "gvUnits", "__EVENTARGUMENT", "Sort$ORGUNITCODE");
+                sorted = PortalDb.PostBackHtml(admin, "Controls/Grids.aspx", sorted, "__EVENTTARGET", "gvUnits", "__EVENTARGUMENT", "Sort$ORGUNITCODE");
                 Assert.Equal(Enumerable.Reverse(codes), Regex.Matches(Table(sorted, "gvUnits"), "<td>(BB[^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value));
             }
         }
@@ -82,12 +62,12 @@ namespace Belbeto.Tests
             using (var admin = PortalDb.SignIn("admin", "admin"))
             {
                 string page = PortalDb.Get(admin, "Controls/Grids.aspx");
-                string checkedKeys = PostBackHtml(admin, "Controls/Grids.aspx", page,
+                string checkedKeys = PortalDb.PostBackHtml(admin, "Controls/Grids.aspx", page,
                     "gvUnits$gvUnits_hiArray", "[\"" + RdUnit + "\",\"NOT-A-ROW\"]", "showChecked", "x");
                 Assert.Contains("<span id=\"checkedUnits\">" + RdUnit + "</span>", checkedKeys);
 
                 string excel = Regex.Match(page, "name=\"(gvUnits\\$[^\"]+\\$BtnExcel)\"").Groups[1].Value;
-                var export = PostBack(admin, "Controls/Grids.aspx", page, excel + ".x", "1", excel + ".y", "1");
+                var export = PortalDb.PostBack(admin, "Controls/Grids.aspx", page, excel + ".x", "1", excel + ".y", "1");
                 Assert.Contains("filename=units.xlsx", string.Join(";", export.Content.Headers.Concat(export.Headers).SelectMany(h => h.Value)));
                 string sheet = SheetText(export);
                 Assert.Contains("技术研发部", sheet);
@@ -165,11 +145,11 @@ namespace Belbeto.Tests
                 Assert.Contains("toContentGrid({ PageSize:1,PageCount:5,Url:'/Sys/Handler/ContentGridHandler.ashx',Method:'~/Controls/Selectors.aspx/ExpenseItems'", page);
 
                 // Postbacks: the drop-down tree's choice, the user picked in the selector, the checked categories.
-                Assert.Contains("单位：" + RdUnit + " 技术研发部", PostBackHtml(admin, "Controls/Selectors.aspx", page,
+                Assert.Contains("单位：" + RdUnit + " 技术研发部", PortalDb.PostBackHtml(admin, "Controls/Selectors.aspx", page,
                     "__EVENTTARGET", "ddsUnit", "ddsUnit_hiValue", "[\"" + RdUnit + "\"]", "ddsUnit_hiText", "[\"技术研发部\"]"));
-                Assert.Contains("用户：0C000000-0000-4000-8000-000000000002", PostBackHtml(admin, "Controls/Selectors.aspx", page,
+                Assert.Contains("用户：0C000000-0000-4000-8000-000000000002", PortalDb.PostBackHtml(admin, "Controls/Selectors.aspx", page,
                     "__EVENTTARGET", "selUser", "selUser_hivalue", "0C000000-0000-4000-8000-000000000002"));
-                Assert.Contains("类别：TRAVEL<", PostBackHtml(admin, "Controls/Selectors.aspx", page, "dclCategory_checkList$1", "TRAVEL", "btnCategories", "x"));
+                Assert.Contains("类别：TRAVEL<", PortalDb.PostBackHtml(admin, "Controls/Selectors.aspx", page, "dclCategory_checkList$1", "TRAVEL", "btnCategories", "x"));
 
                 // The handlers the controls call.
                 Assert.Equal("[{\"id\":\"0C000000-0000-4000-8000-000000000002\",\"name\":\"张三\",\"loginid\":\"ZHANGSAN\",\"dept\":\"综合管理部\"}]",
@@ -200,13 +180,13 @@ namespace Belbeto.Tests
                 Func<string, string> name = property => Regex.Match(page, "name=\"(\\w+)\" class=\"kpms-textbox\" PropertyInfo=\"" + property + "\"").Groups[1].Value;
                 try
                 {
-                    string saved = PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "北京出差", name("Amount"), "2100", name("Category"), "TRAVEL", "btnSave", "x");
+                    string saved = PortalDb.PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "北京出差", name("Amount"), "2100", name("Category"), "TRAVEL", "btnSave", "x");
                     Assert.Contains("已保存 1", saved);
                     Assert.Equal("北京出差/2100", PortalDb.Scalar("SELECT CONCAT(Title,'/',Amount) FROM XFormExpense WHERE ExpenseId=@p0", Claim));
                 }
                 finally
                 {
-                    PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "上海出差", name("Amount"), "1800", name("Category"), "TRAVEL", "btnSave", "x");
+                    PortalDb.PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "上海出差", name("Amount"), "1800", name("Category"), "TRAVEL", "btnSave", "x");
                 }
             }
         }
@@ -223,11 +203,11 @@ namespace Belbeto.Tests
                 Assert.Contains("<td colspan='1'  rowspan='2' >上海出差</td><td>机票</td><td>1200</td></tr><tr class='list-odd'><td>住宿</td><td>600</td></tr>", table);
                 Assert.Contains("<td>合计</td><td>1800</td>", table);
 
-                string office = PostBackHtml(admin, "Controls/Report.aspx", page, "rvExpense_parameter_Category", "OFFICE", "rvExpense_btnSearch", "x");
+                string office = PortalDb.PostBackHtml(admin, "Controls/Report.aspx", page, "rvExpense_parameter_Category", "OFFICE", "rvExpense_btnSearch", "x");
                 Assert.Contains("<option value='OFFICE' selected='selected'>办公</option>", office);
                 Assert.DoesNotContain("机票", office);
 
-                var export = PostBack(admin, "Controls/Report.aspx", page, "__EVENTTARGET", "rvExpense_BtnExcel", "rvExpense_TablixIndex", "0", "rvExpense_parameter_Category", "TRAVEL");
+                var export = PortalDb.PostBack(admin, "Controls/Report.aspx", page, "__EVENTTARGET", "rvExpense_BtnExcel", "rvExpense_TablixIndex", "0", "rvExpense_parameter_Category", "TRAVEL");
                 string sheet = SheetText(export);
                 Assert.Contains("上海出差机票1200", sheet);
                 Assert.Contains("住宿600", sheet);

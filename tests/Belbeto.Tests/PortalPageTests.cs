@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Net;
 using Belbeto.Portal.ACL;
 using Xunit;
 
@@ -24,19 +23,6 @@ namespace Belbeto.Tests
         {
             using (var response = client.PostAsync(path, new FormUrlEncodedContent(fields)).Result)
                 return Encoding.UTF8.GetString(response.Content.ReadAsByteArrayAsync().Result);
-        }
-
-        /// <summary>A postback of a WebForms page: its hidden inputs (view state, event validation) and the fields given.</summary>
-        private static string PostBack(HttpClient client, string path, string html, IDictionary<string, string> fields)
-        {
-            var form = new Dictionary<string, string>();
-            foreach (Match input in Regex.Matches(html, "<input[^>]*type=\"hidden\"[^>]*>"))
-            {
-                string name = Regex.Match(input.Value, "name=\"([^\"]*)\"").Groups[1].Value;
-                form[name] = WebUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
-            }
-            foreach (var field in fields) form[field.Key] = field.Value;
-            return Post(client, path, form);
         }
 
         [Fact]
@@ -161,12 +147,11 @@ namespace Belbeto.Tests
             string id = null;
             try
             {
-                using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+                using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan", "en-us"))
                 {
-                    zhangsan.DefaultRequestHeaders.Add("Accept-Language", "en-us");
                     string html = PortalDb.Get(zhangsan, NoticePage + "&actiontype=2");
                     Assert.Contains("value=\"Save\"", html);
-                    html = PostBack(zhangsan, NoticePage + "&actiontype=2", html, new Dictionary<string, string> { { "txtTitle", "新通知" }, { "txtContent", "正文" }, { "chkTop", "on" }, { "btnSave", "Save" } });
+                    html = PortalDb.PostBackHtml(zhangsan, NoticePage + "&actiontype=2", html, "txtTitle", "新通知", "txtContent", "正文", "chkTop", "on", "btnSave", "Save");
                     // Saved, then shown again in edit mode with its id and the success message.
                     id = Regex.Match(html, "\"action\":3,\"bizId\":\"([^\"]+)\"").Groups[1].Value;
                     Assert.NotEmpty(id);
@@ -177,13 +162,13 @@ namespace Belbeto.Tests
                     Assert.Equal(Zhangsan + "|1|0", PortalDb.Scalar("SELECT CONCAT(CREATEUSERID, '|', ISTOP, '|', FLAG) FROM PORTALNOTICE WHERE NOTICEID=@p0", id));
 
                     string edit = NoticePage + "&actiontype=3&bizId=" + id;
-                    PostBack(zhangsan, edit, PortalDb.Get(zhangsan, edit), new Dictionary<string, string> { { "txtTitle", "改过的通知" }, { "txtContent", "正文" }, { "btnSave", "Save" } });
+                    PortalDb.PostBackHtml(zhangsan, edit, PortalDb.Get(zhangsan, edit), "txtTitle", "改过的通知", "txtContent", "正文", "btnSave", "Save");
                     Assert.Equal("改过的通知|0|张三", PortalDb.Scalar("SELECT CONCAT(TITLE, '|', ISTOP, '|', LASTMODIFYUSERNAME) FROM PORTALNOTICE WHERE NOTICEID=@p0", id));
                 }
                 using (var admin = PortalDb.SignIn("admin", "admin"))
                 {
                     string edit = NoticePage + "&actiontype=3&bizId=" + id;
-                    string list = PostBack(admin, edit, PortalDb.Get(admin, edit), new Dictionary<string, string> { { "btnDelete", "删除" } });
+                    string list = PortalDb.PostBackHtml(admin, edit, PortalDb.Get(admin, edit), "btnDelete", "删除");
                     Assert.Equal("2", Convert.ToString(PortalDb.Scalar("SELECT FLAG FROM PORTALNOTICE WHERE NOTICEID=@p0", id)));
                     Assert.DoesNotContain("改过的通知", list);
                     Assert.Contains("门户上线通知", list);
@@ -208,7 +193,7 @@ namespace Belbeto.Tests
                 Assert.Contains("addDefualtObject({\"id\":\"" + Zhangsan + "\",\"name\":\"张三\",\"att2\":\"ZHANGSAN\"},false);", html);
 
                 string output = "<root><o id=\"" + Zhangsan + "\" name=\"张三\" att2=\"ZHANGSAN\"/><o id=\"" + Lisi + "\" name=\"李四\" att2=\"LISI\"/></root>";
-                html = PostBack(lisi, path, html, new Dictionary<string, string> { { "ctl00$hiOutputXML", output }, { "ctl00$main$btnFinish", "确定" } });
+                html = PortalDb.PostBackHtml(lisi, path, html, "ctl00$hiOutputXML", output, "ctl00$main$btnFinish", "确定");
                 Assert.Contains("<li>张三</li><li>李四</li>", Regex.Replace(html, "\\s+<", "<"));
                 Assert.Contains("closeWindow();", html);
             }

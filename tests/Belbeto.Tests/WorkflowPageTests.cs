@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Net;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -18,13 +16,9 @@ namespace Belbeto.Tests
         private const string Lisi = "0C000000-0000-4000-8000-000000000003";
 
         /// <summary>Posts the page's form (its hidden state and the given fields); returns the page reached and its address.</summary>
-        private static string Post(HttpClient client, string path, Dictionary<string, string> fields, out string address)
+        private static string Post(HttpClient client, string path, out string address, params string[] fields)
         {
-            string page = PortalDb.Get(client, path);
-            var form = Regex.Matches(page, "<input type=\"hidden\" name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"")
-                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
-            foreach (var field in fields) form[field.Key] = field.Value;
-            using (HttpResponseMessage response = client.PostAsync(path, new FormUrlEncodedContent(form)).Result)
+            using (HttpResponseMessage response = PortalDb.PostBack(client, path, PortalDb.Get(client, path), fields))
             {
                 address = response.RequestMessage.RequestUri.PathAndQuery.TrimStart('/');
                 return Encoding.UTF8.GetString(response.Content.ReadAsByteArrayAsync().Result);
@@ -34,8 +28,8 @@ namespace Belbeto.Tests
         /// <summary>Starts a claim from the new form; returns the address of the applicant's task it opens on.</summary>
         private static string Start(HttpClient client, int amount)
         {
-            Post(client, NewClaim, new Dictionary<string, string> {
-                { "wfForm$txtTitle", "出差" }, { "wfForm$ddlCategory", "TRAVEL" }, { "wfForm$txtAmount", amount.ToString() }, { "btnStart", "启动" } }, out string task);
+            Post(client, NewClaim, out string task,
+                "wfForm$txtTitle", "出差", "wfForm$ddlCategory", "TRAVEL", "wfForm$txtAmount", amount.ToString(), "btnStart", "启动");
             return task;
         }
 
@@ -75,9 +69,8 @@ namespace Belbeto.Tests
         private static void Send(HttpClient client, string task, string opinion)
         {
             string page = PortalDb.Get(client, task);
-            var fields = new Dictionary<string, string> { { "txtOpinionTitle", "同意" }, { "txtOpinion", opinion } };
-            Post(client, task, new Dictionary<string, string>(fields) { { "btnSave", "保存" } }, out _);
-            Post(client, task, new Dictionary<string, string>(fields) { { "xpdlChoice", Choice(page) }, { "btnSend", "发送" } }, out _);
+            Post(client, task, out _, "txtOpinionTitle", "同意", "txtOpinion", opinion, "btnSave", "保存");
+            Post(client, task, out _, "txtOpinionTitle", "同意", "txtOpinion", opinion, "xpdlChoice", Choice(page), "btnSend", "发送");
         }
 
         private static string Open(HttpClient client, string prc)
@@ -192,7 +185,7 @@ namespace Belbeto.Tests
                 // The sender withdraws the unread task from the read-only form, and has the claim back.
                 string done = AddressOf(zhangsan, prc);
                 Assert.Equal("1", Query(done, "actiontype"));
-                Post(zhangsan, done, new Dictionary<string, string> { { "btnWithdraw", "撤回" } }, out string back);
+                Post(zhangsan, done, out string back, "btnWithdraw", "撤回");
                 Assert.Equal("3", Query(back, "actiontype"));
                 Assert.Equal(3, Status(prc, "DirectorApprove"));
                 Send(zhangsan, back, "再次提交");
@@ -200,11 +193,11 @@ namespace Belbeto.Tests
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
                 string mine = AddressOf(lisi, prc);
-                Assert.Contains("已转发：王五", Post(lisi, mine, new Dictionary<string, string> { { "txtForwardTo", "wangwu" }, { "btnForward", "转发" } }, out _));
+                Assert.Contains("已转发：王五", Post(lisi, mine, out _, "txtForwardTo", "wangwu", "btnForward", "转发"));
                 using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
                     Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "forward", prc));
 
-                Post(lisi, mine, new Dictionary<string, string> { { "btnFinish", "强制结束" } }, out _);
+                Post(lisi, mine, out _, "btnFinish", "强制结束");
                 Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc.ToUpper())));
                 Assert.False(Lists(PortalDb.Get(lisi, TaskList), "todo", prc));
             }
