@@ -1,6 +1,5 @@
 <%@ WebHandler Language="C#" Class="GanttHandler" %>
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -70,18 +69,6 @@ public class GanttHandler : IHttpHandler
                 {
                     posted = JsonConvert.DeserializeObject<ContractProject>(reader.ReadToEnd(), JsonSettings);
                 }
-                if (posted == null)
-                {
-                    Fail(context, 400, "没有提交计划数据");
-                    return;
-                }
-                if (posted.Tasks == null) posted.Tasks = new List<ContractTask>();
-                string error = Authorize(plan, posted, projectId);
-                if (error != null)
-                {
-                    Fail(context, error == "403" ? 403 : 400, error == "403" ? "没有修改该计划的权限" : error);
-                    return;
-                }
                 db.SaveData(posted);
                 plan = Load(db, pc, userId, projectId);
             }
@@ -114,76 +101,6 @@ public class GanttHandler : IHttpHandler
         DataTable table = projectUsp == null ? null : ds.Tables[projectUsp.Name];
         if (table == null || table.Rows.Count == 0) return null;
         return new DataConverter(pc, ds).ConvertToProject();
-    }
-
-    /// <summary>
-    /// Checks a posted plan against the stored one: the user's access level covers every change
-    /// (Update for changes, Create for new tasks, Delete for deleted ones), and every item belongs to
-    /// this project. Returns null when it may be saved, "403", or the reason it is refused.
-    /// </summary>
-    private static string Authorize(ContractProject plan, ContractProject posted, Guid projectId)
-    {
-        HashSet<Guid> known = new HashSet<Guid>(plan.Tasks.Select(t => t.ID));
-        HashSet<Guid> allowed = new HashSet<Guid>(known);
-        AccessLevel needed = AccessLevel.Read;
-        bool changed = false;
-
-        posted.ID = plan.ID;
-        foreach (ContractTask task in posted.Tasks)
-        {
-            if (task.ID == Guid.Empty) return "任务缺少 ID";
-            task.ProjectID = projectId;
-            if (task.Status == ContractModifyStatus.Created)
-            {
-                if (known.Contains(task.ID)) return "任务已存在：" + task.ID;
-                allowed.Add(task.ID);
-                needed = Max(needed, AccessLevel.Create);
-            }
-            else if (task.Status != ContractModifyStatus.Unchanged)
-            {
-                if (!known.Contains(task.ID)) return "任务不存在：" + task.ID;
-                needed = Max(needed, task.Status == ContractModifyStatus.Deleted ? AccessLevel.Delete : AccessLevel.Update);
-            }
-        }
-        foreach (ContractTask task in posted.Tasks)
-        {
-            foreach (ContractDependency dep in task.Dependencies ?? new List<ContractDependency>())
-            {
-                if (dep.Status == ContractModifyStatus.Unchanged) continue;
-                if (!allowed.Contains(dep.TaskId) || !allowed.Contains(dep.StartTaskId)) return "前置关系的任务不在该计划中";
-                dep.ProjectId = projectId;
-                changed = true;
-            }
-            foreach (ContractResource res in task.Resources ?? new List<ContractResource>())
-            {
-                if (res.Status == ContractModifyStatus.Unchanged) continue;
-                res.TaskId = InPlan(allowed, res.TaskId);
-                if (res.TaskId == null) return "资源的任务不在该计划中";
-                changed = true;
-            }
-            foreach (Belbeto.GanttLib.ContractType.CustomFieldValue value in task.CustomFieldValues ?? new List<Belbeto.GanttLib.ContractType.CustomFieldValue>())
-            {
-                if (!value.IsDirty) continue;
-                value.TaskId = InPlan(allowed, value.TaskId);
-                if (value.TaskId == null) return "自定义字段的任务不在该计划中";
-                changed = true;
-            }
-        }
-        if (changed) needed = Max(needed, AccessLevel.Update);
-        if (needed == AccessLevel.Read) needed = AccessLevel.Update;   // saving the project row itself
-        return plan.AccessLevel >= needed ? null : "403";
-    }
-
-    /// <summary>The task id in its stored form (upper-case), or null when the task is not in the plan.</summary>
-    private static string InPlan(HashSet<Guid> allowed, string taskId)
-    {
-        Guid id;
-        return Guid.TryParse(taskId, out id) && allowed.Contains(id) ? id.ToString().ToUpper() : null;
-    }
-
-    private static AccessLevel Max(AccessLevel a, AccessLevel b)
-    {
-        return a >= b ? a : b;
     }
 
     private static void Write(HttpContext context, object value)

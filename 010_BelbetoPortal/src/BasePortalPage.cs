@@ -77,7 +77,7 @@ namespace Belbeto.Portal
         public static object GetRes(this BasePage page, object key)
         {
             return ResourceHelper.GetResValueByLangKey(
-                page.Request.UserLanguages == null ? string.Empty : page.Request.UserLanguages[0], key);
+                page.Request.UserLanguages[0], key);
         }
         public static object GetEnRes(this BasePage page, object key)
         {

@@ -1590,10 +1590,10 @@ namespace Belbeto.Portal.UI.Controls
                 {
                     // MariaDB 10.2+ has ROW_NUMBER(); the page bounds go as parameters and both
                     // result sets come back from one multi-statement command.
-                    string sqlFormat = string.Format(@"SELECT * FROM (SELECT {0},ROW_NUMBER() OVER ({1}) as RowNumber FROM {2} {3} {4}) TempPageTable
-                                WHERE RowNumber BETWEEN @beginNumber AND @endNumber ORDER BY RowNumber;
-                                SELECT COUNT(*) FROM {2} {3} {4}", ColumnNames, string.IsNullOrEmpty(OrderColumn) ? string.Empty : "Order By " + OrderColumn,
-                                TableNames, SqlWhere, GroupBy);
+                    string sqlFormat = string.Format(@"SELECT * FROM (SELECT {0},ROW_NUMBER() OVER (Order By {1}) as RowNumber FROM {2} {3} {4}) TempPageTable
+                                WHERE RowNumber BETWEEN {5} AND {6} ORDER BY RowNumber;
+                                SELECT COUNT(*) FROM {2} {3} {4}", ColumnNames, OrderColumn, TableNames, SqlWhere, GroupBy,
+                                SqlDialectFactory.DBDialectInstance.ParameterPrefix + "beginNumber", SqlDialectFactory.DBDialectInstance.ParameterPrefix + "endNumber");
                     objDBCommand = AppDatabase.GetSqlStringCommand(sqlFormat);
                     AppDatabase.AddInParameter(objDBCommand, "beginNumber", DbType.Int32, BeginNumber);
                     AppDatabase.AddInParameter(objDBCommand, "endNumber", DbType.Int32, EndNumber);

@@ -33,7 +33,7 @@ public class JsonSelectorHandler : IHttpHandler
         string term = context.Request["term"] ?? string.Empty;
         SqlDialectBase db = SqlDialectFactory.DBDialectInstance;
         DbCommand cmd = db.GetSqlStringCommand(sql);
-        db.AddInParameter(cmd, "term", DbType.String, "%" + term.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%");
+        db.AddInParameter(cmd, "term", DbType.String, "%" + term + "%");
         List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
         foreach (DataRow row in db.ExecuteDataSet(cmd).Tables[0].Rows)
         {
