@@ -59,13 +59,11 @@ namespace Belbeto.Portal
                     pages.Add(new PortalPage
                     {
                         PageId = Convert.ToString(row["PageId"]),
-                        ParentPageId = row["ParentPageId"] == DBNull.Value ? null : Convert.ToString(row["ParentPageId"]),
                         ModuleId = row["ModuleId"] == DBNull.Value ? null : Convert.ToString(row["ModuleId"]),
                         PageName = Convert.ToString(row["PageName"]),
                         DictCode = row["DictCode"] == DBNull.Value ? null : Convert.ToString(row["DictCode"]),
                         IsPublic = row["IsPublic"].ParseBool(),
-                        ActionIsPublic = row["ActionIsPublic"].ParseBool(),
-                        Sort = row["Sort"] == DBNull.Value ? 0 : Convert.ToInt32(row["Sort"])
+                        ActionIsPublic = row["ActionIsPublic"].ParseBool()
                     });
                 }
             }

@@ -14,11 +14,6 @@ namespace Belbeto.Portal
         public string PageId { get; set; }
 
         /// <summary>
-        /// 上级页面ID，顶级页面为空
-        /// </summary>
-        public string ParentPageId { get; set; }
-
-        /// <summary>
         /// 所属模块ID
         /// </summary>
         public string ModuleId { get; set; }
@@ -42,10 +37,5 @@ namespace Belbeto.Portal
         /// 页面上的操作是否公开
         /// </summary>
         public bool ActionIsPublic { get; set; }
-
-        /// <summary>
-        /// 排序
-        /// </summary>
-        public int Sort { get; set; }
     }
 }

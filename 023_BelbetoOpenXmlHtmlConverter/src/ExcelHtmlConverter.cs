@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Web;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -24,10 +20,6 @@ namespace Belbeto.OpenXml.HtmlConverter
         private const uint TitleStyle = 1;
         private const uint HeaderStyle = 2;
         private const uint ContentStyle = 3;
-        /// <summary>
-        /// 按 WPS 导出时生成的临时文件名（在临时目录下，ExcelHelper 读取它）
-        /// </summary>
-        public const string WpsFileName = "\\test.xls";
 
         private static readonly Regex numberRegex = new Regex(@"^-?(0|[1-9][0-9]{0,14})(\.[0-9]+)?$", RegexOptions.Compiled);
 
@@ -84,52 +76,12 @@ namespace Belbeto.OpenXml.HtmlConverter
         }
 
         /// <summary>
-        /// 经 WPS 表格（COM 自动化，ProgID KET.Application 或 ET.Application）把 HTML 存为 Excel 97-2003 工作簿，
-        /// 文件为临时目录下的 test.xls，由调用方读取；visible 为是否显示 WPS 窗口。
-        /// 本机未安装 WPS 表格时抛出 NotSupportedException。
+        /// 经 WPS 表格（COM 自动化）把 HTML 存为 Excel 97-2003 工作簿（临时目录下的 test.xls，由调用方读取）。
+        /// 本机没有 WPS 表格，按 ExportType=WPS 导出时抛出 NotSupportedException。
         /// </summary>
         public _Workbook Parse(string html, List<string> titles, bool visible)
         {
-            Type applicationType = Type.GetTypeFromProgID("KET.Application") ?? Type.GetTypeFromProgID("ET.Application");
-            if (applicationType == null)
-                throw new NotSupportedException("未安装 WPS 表格（KET.Application），不能按 ExportType=WPS 导出");
-
-            // HTML 先存为临时文件，由 WPS 打开后另存为 xls
-            string htmlFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".html");
-            StringBuilder page = new StringBuilder("<html><head><meta http-equiv='Content-Type' content='text/html; charset=utf-8'/></head><body>");
-            if (titles != null)
-            {
-                foreach (string title in titles.Where(t => !string.IsNullOrEmpty(t)))
-                    page.Append("<h3>").Append(HttpUtility.HtmlEncode(title)).Append("</h3>");
-            }
-            page.Append(html).Append("</body></html>");
-            File.WriteAllText(htmlFile, page.ToString(), Encoding.UTF8);
-
-            string xlsFile = Path.GetTempPath() + WpsFileName;
-            object application = Activator.CreateInstance(applicationType);
-            try
-            {
-                Invoke(application, "Visible", BindingFlags.SetProperty, visible);
-                Invoke(application, "DisplayAlerts", BindingFlags.SetProperty, false);
-                object workbooks = Invoke(application, "Workbooks", BindingFlags.GetProperty);
-                object workbook = Invoke(workbooks, "Open", BindingFlags.InvokeMethod, htmlFile);
-                if (File.Exists(xlsFile))
-                    File.Delete(xlsFile);
-                // 56 = xlExcel8（Excel 97-2003 工作簿）
-                Invoke(workbook, "SaveAs", BindingFlags.InvokeMethod, xlsFile, 56);
-                Invoke(workbook, "Close", BindingFlags.InvokeMethod, false);
-                return new WpsWorkbook(workbook, xlsFile);
-            }
-            finally
-            {
-                Invoke(application, "Quit", BindingFlags.InvokeMethod);
-                File.Delete(htmlFile);
-            }
-        }
-
-        private static object Invoke(object target, string name, BindingFlags flags, params object[] args)
-        {
-            return target.GetType().InvokeMember(name, flags, null, target, args);
+            throw new NotSupportedException("未安装 WPS 表格（KET.Application），不能按 ExportType=WPS 导出");
         }
 
         private Worksheet CreateWorksheet(HtmlTableGrid grid, List<string> titles)

@@ -12,19 +12,8 @@ namespace Belbeto.OpenXml.HtmlConverter
     /// </summary>
     public class HtmlConverter
     {
-        private readonly MainDocumentPart mainPart;
-
         public HtmlConverter(MainDocumentPart mainPart)
         {
-            this.mainPart = mainPart;
-        }
-
-        /// <summary>
-        /// 文档所在的主文档部件
-        /// </summary>
-        public MainDocumentPart MainPart
-        {
-            get { return this.mainPart; }
         }
 
         /// <summary>

@@ -1,6 +1,3 @@
-using System;
-using System.ComponentModel;
-using System.Drawing.Design;
 using System.Web.UI.Design;
 
 namespace Belbeto.Portal.UI.Controls.Design
@@ -12,20 +9,5 @@ namespace Belbeto.Portal.UI.Controls.Design
     /// </summary>
     public class UrlItemListEditor : UrlEditor
     {
-        /// <summary>
-        /// 选择对话框的标题
-        /// </summary>
-        protected override string Caption
-        {
-            get { return "选择URL"; }
-        }
-
-        /// <summary>
-        /// 选择对话框的文件过滤
-        /// </summary>
-        protected override string Filter
-        {
-            get { return "Web Files (*.aspx;*.htm;*.html)|*.aspx;*.htm;*.html|All Files (*.*)|*.*"; }
-        }
     }
 }
