@@ -22,78 +22,52 @@ namespace Belbeto.Portal.UI.Controls
         }
 
         /// <summary>
-        /// Reads the children of the XHtmlInputImage element by name, so elements written by an
-        /// older version (fewer or in another order) still load; unknown elements are skipped and
-        /// an empty element keeps the property's current value.
+        /// Same element order as WriteXml.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
-            bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement("XHtmlInputImage");
-            if (isEmpty)
-                return;
-            reader.MoveToContent();
-            while (reader.NodeType == XmlNodeType.Element)
-            {
-                string name = reader.Name;
-                if (name == "Options")
-                {
-                    this.Options = new List<string>();
-                    bool noOption = reader.IsEmptyElement;
-                    reader.ReadStartElement("Options");
-                    if (!noOption)
-                    {
-                        reader.MoveToContent();
-                        while (reader.NodeType == XmlNodeType.Element)
-                        {
-                            if (reader.Name == "Option")
-                                this.Options.Add(reader.ReadElementString("Option"));
-                            else
-                                reader.Skip();
-                            reader.MoveToContent();
-                        }
-                        reader.ReadEndElement();
-                    }
-                    reader.MoveToContent();
-                    continue;
-                }
+            this.ID = reader.ReadElementString("ID");
+            this.ParentId = reader.ReadElementString("ParentId");
+            this.Trpos = Convert.ToInt32(reader.ReadElementString("Trpos"));
+            this.Tdpos = Convert.ToInt32(reader.ReadElementString("Tdpos"));
 
-                string value = reader.ReadElementString();
-                switch (name)
-                {
-                    case "ID": this.ID = value; break;
-                    case "ParentId": this.ParentId = value; break;
-                    case "Trpos": if (value != string.Empty) this.Trpos = Convert.ToInt32(value); break;
-                    case "Tdpos": if (value != string.Empty) this.Tdpos = Convert.ToInt32(value); break;
-                    case "ActiveStatus": if (value != string.Empty) this.XActiveStatus = value; break;
-                    case "DisplayStatus": if (value != string.Empty) this.XDisplayStatus = value; break;
-                    case "CtrlName": this.CtrlName = value; break;
-                    case "DefaultValue": this.DefaultValue = value; break;
-                    case "DefaultAct": this.DefaultAct = value; break;
-                    case "IsDataCustom": this.IsDataCustom = string.Compare(value, bool.TrueString, true) == 0; break;
-                    case "Field": this.XField = value; break;
-                    case "TableName": this.XTableName = value; break;
-                    case "Req": this.XReq = string.Compare(value, bool.TrueString, true) == 0; break;
-                    case "Src": this.Src = value; break;
-                    case "Alt": this.Alt = value; break;
-                    case "IsSaveText": this.IsSaveText = string.Compare(value, bool.TrueString, true) == 0; break;
-                    case "TextField": this.TextField = value; break;
-                    case "ParamType": this.ParamType = value; break;
-                    case "SystemParamId": this.SystemParamId = value; break;
-                    case "ParamTable": this.ParamTable = value; break;
-                    case "ParamValue": this.ParamValue = value; break;
-                    case "ParamText": this.ParamText = value; break;
-                    case "ParamFilter": this.ParamFilter = value; break;
-                    case "ParamSort": this.ParamSort = value; break;
-                    case "Direction":
-                        RepeatDirection direction;
-                        if (Enum.TryParse<RepeatDirection>(value, false, out direction))
-                            this.Direction = direction;
-                        break;
-                    case "RepeatColumns": if (value != string.Empty) this.RepeatColumns = Convert.ToInt32(value); break;
-                }
-                reader.MoveToContent();
+            string activeStatus = reader.ReadElementString("ActiveStatus");
+            if (activeStatus != string.Empty)
+                XActiveStatus = activeStatus;
+            string dispalyStatus = reader.ReadElementString("DisplayStatus");
+            if (dispalyStatus != string.Empty)
+                XDisplayStatus = dispalyStatus;
+
+            this.CtrlName = reader.ReadElementString("CtrlName");
+            this.DefaultValue = reader.ReadElementString("DefaultValue");
+            this.DefaultAct = reader.ReadElementString("DefaultAct");
+            this.IsDataCustom = string.Compare(reader.ReadElementString("IsDataCustom"), bool.TrueString, true) == 0;
+            this.XField = reader.ReadElementString("Field");
+            this.XTableName = reader.ReadElementString("TableName");
+            XReq = string.Compare(reader.ReadElementString("Req"), bool.TrueString, true) == 0;
+            Src = reader.ReadElementString("Src");
+            Alt = reader.ReadElementString("Alt");
+            IsSaveText = string.Compare(reader.ReadElementString("IsSaveText"), bool.TrueString, true) == 0;
+            TextField = reader.ReadElementString("TextField");
+            ParamType = reader.ReadElementString("ParamType");
+            SystemParamId = reader.ReadElementString("SystemParamId");
+            ParamTable = reader.ReadElementString("ParamTable");
+            ParamValue = reader.ReadElementString("ParamValue");
+            ParamText = reader.ReadElementString("ParamText");
+            ParamFilter = reader.ReadElementString("ParamFilter");
+            ParamSort = reader.ReadElementString("ParamSort");
+            Options = new List<string>();
+            bool noOption = reader.IsStartElement("Options") && reader.IsEmptyElement;
+            reader.ReadStartElement("Options");
+            if (!noOption)
+            {
+                while (reader.IsStartElement("Option"))
+                    Options.Add(reader.ReadElementString("Option"));
+                reader.ReadEndElement();
             }
+            Direction = (RepeatDirection)Enum.Parse(typeof(RepeatDirection), reader.ReadElementString("Direction"));
+            RepeatColumns = Convert.ToInt32(reader.ReadElementString("RepeatColumns"));
             reader.ReadEndElement();
         }
 
