@@ -323,8 +323,13 @@ namespace Belbeto.SOA {
         /// </summary>
         /// <param name="trans">事务</param>
         public void Delete(DbTransaction trans) {
-            string sql = String.Format("DELETE FROM PortalRule WHERE RuleId={0}",
+            string sql = String.Format("DELETE PortalRule WHERE RuleId={0}",
                 SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+            // MySql requires FROM in DELETE.
+            if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql) {
+                sql = String.Format("DELETE FROM PortalRule WHERE RuleId={0}",
+                    SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+            }
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             AppConfig.PortalDataBase.AddInParameter(
                 cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag,

@@ -320,8 +320,14 @@ namespace Belbeto.SOA
             // ObjectId; with neither set it does nothing.
             if (MappingId != Guid.Empty)
             {
-                string sql = string.Format("DELETE FROM PortalRuleMapping WHERE MappingId={0}",
+                string sql = string.Format("DELETE PortalRuleMapping WHERE MappingId={0}",
                SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                // MySql requires FROM in DELETE.
+                if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = string.Format("DELETE FROM PortalRuleMapping WHERE MappingId={0}",
+                        SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                }
                 DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(
                     cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag,
@@ -330,8 +336,14 @@ namespace Belbeto.SOA
             }
             else if (!String.IsNullOrEmpty(ObjectId))
             {
-                string sql = string.Format("DELETE FROM PortalRuleMapping WHERE ObjectId={0}",
+                string sql = string.Format("DELETE PortalRuleMapping WHERE ObjectId={0}",
                 SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                // MySql requires FROM in DELETE.
+                if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
+                {
+                    sql = string.Format("DELETE FROM PortalRuleMapping WHERE ObjectId={0}",
+                        SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+                }
                 DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
                 AppConfig.PortalDataBase.AddInParameter(
                     cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag,

@@ -1752,13 +1752,13 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
                 trans.BeginTrans();
                 try
                 {
-                    using (DataSet ds = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd))
+                    using (DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd))
                     {
-                        DataTable tb = ds.Tables[0];
+                        DataTable tb = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd).Tables[0];
                         evCtx.FromActInst = tb.Rows[0];
-                        tb = ds.Tables[1];
+                        tb = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd).Tables[1];
                         evCtx.ResponseActInst = tb.Rows[0];
-                        tb = ds.Tables[2];
+                        tb = DataBaseExtend.ExecuteScopeDataSet(AppConfig.WorkflowDataBase, cmd).Tables[2];
                         evCtx.PrcInstName = Convert.ToString(tb.Rows[0]["ProcessInstanceName"]);
                         evCtx.FormId = Convert.ToString(tb.Rows[0]["FormId"]);
                     }
