@@ -7,6 +7,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using ET;
+using HtmlAgilityPack;
 
 namespace Belbeto.OpenXml.HtmlConverter
 {
@@ -53,7 +54,7 @@ namespace Belbeto.OpenXml.HtmlConverter
         {
             List<string> titleRows = titles == null ? new List<string>() : titles.Where(t => !string.IsNullOrEmpty(t)).ToList();
             List<OpenXmlCompositeElement> sheets = new List<OpenXmlCompositeElement>();
-            HtmlNode root = HtmlParser.Parse(html);
+            HtmlNode root = HtmlTableGrid.Parse(html);
             foreach (HtmlNode table in HtmlTableGrid.FindTopTables(root))
             {
                 HtmlTableGrid grid = HtmlTableGrid.Build(table);
@@ -65,7 +66,7 @@ namespace Belbeto.OpenXml.HtmlConverter
                 // 没有表格：文本逐行放在第一列
                 HtmlTableGrid grid = new HtmlTableGrid();
                 int row = 0;
-                foreach (string line in root.InnerText.Split('\n'))
+                foreach (string line in HtmlTableGrid.TextOf(root).Split('\n'))
                 {
                     if (line.Trim().Length == 0) continue;
                     grid.Cells.Add(new HtmlTableGrid.GridCell { Row = row++, Col = 0, RowSpan = 1, ColSpan = 1, Text = line.Trim() });

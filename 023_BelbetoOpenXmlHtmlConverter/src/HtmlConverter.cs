@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
+using HtmlAgilityPack;
 
 namespace Belbeto.OpenXml.HtmlConverter
 {
@@ -39,8 +41,7 @@ namespace Belbeto.OpenXml.HtmlConverter
                 }
             }
 
-            HtmlNode root = HtmlParser.Parse(html);
-            ConvertNode(root, elements);
+            ConvertNode(HtmlTableGrid.Parse(html), elements);
             // Word 要求表格后还有段落
             if (elements.Count == 0 || elements[elements.Count - 1] is Table)
                 elements.Add(new Paragraph());
@@ -51,17 +52,18 @@ namespace Belbeto.OpenXml.HtmlConverter
         {
             // 连续的非表格内容收集为文本，遇到表格时输出
             List<HtmlNode> pending = new List<HtmlNode>();
-            foreach (HtmlNode child in node.Children)
+            foreach (HtmlNode child in node.ChildNodes)
             {
-                if (!child.IsText && child.IsHidden) continue;
-                if (!child.IsText && child.Name == "table")
+                bool element = child.NodeType == HtmlNodeType.Element;
+                if (element && HtmlTableGrid.IsHidden(child)) continue;
+                if (element && child.Name == "table")
                 {
                     FlushText(pending, elements);
                     HtmlTableGrid grid = HtmlTableGrid.Build(child);
                     if (grid.RowCount > 0 && grid.ColumnCount > 0)
                         elements.Add(CreateTable(grid));
                 }
-                else if (!child.IsText && child.Descendants("table").GetEnumerator().MoveNext())
+                else if (element && child.Descendants("table").Any())
                 {
                     FlushText(pending, elements);
                     ConvertNode(child, elements);
@@ -77,14 +79,12 @@ namespace Belbeto.OpenXml.HtmlConverter
         private static void FlushText(List<HtmlNode> nodes, List<OpenXmlCompositeElement> elements)
         {
             if (nodes.Count == 0) return;
-            HtmlNode holder = new HtmlNode("div");
-            holder.Children.AddRange(nodes);
+            string text = HtmlTableGrid.TextOf(nodes.ToArray());
             nodes.Clear();
-            foreach (string line in holder.InnerText.Split('\n'))
+            foreach (string line in text.Split('\n'))
             {
-                string text = line.Trim();
-                if (text.Length > 0)
-                    elements.Add(new Paragraph(CreateRun(text, false)));
+                if (line.Trim().Length > 0)
+                    elements.Add(new Paragraph(CreateRun(line.Trim(), false)));
             }
         }
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using HtmlAgilityPack;
 
 namespace Belbeto.OpenXml.HtmlConverter
 {
@@ -61,6 +64,109 @@ namespace Belbeto.OpenXml.HtmlConverter
         }
 
         /// <summary>
+        /// 解析 HTML，返回文档节点
+        /// </summary>
+        public static HtmlNode Parse(string html)
+        {
+            HtmlDocument document = new HtmlDocument();
+            document.LoadHtml(html ?? string.Empty);
+            return document.DocumentNode;
+        }
+
+        /// <summary>
+        /// 是否隐藏：隐藏域、脚本与样式、hidden 属性或样式 display:none
+        /// </summary>
+        public static bool IsHidden(HtmlNode node)
+        {
+            if (node.Name == "script" || node.Name == "style" || node.Attributes.Contains("hidden"))
+                return true;
+            if (node.Name == "input" && string.Compare(node.GetAttributeValue("type", null), "hidden", StringComparison.OrdinalIgnoreCase) == 0)
+                return true;
+            string style = node.GetAttributeValue("style", null);
+            return style != null && style.Replace(" ", string.Empty).IndexOf("display:none", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        /// <summary>
+        /// 节点内的可见文本：连续空白合并为一个空格，br 与块元素换行；隐藏元素与注释不计，
+        /// 文本框、按钮取其 value，下拉框取选中项文本。
+        /// </summary>
+        public static string TextOf(params HtmlNode[] nodes)
+        {
+            StringBuilder builder = new StringBuilder();
+            foreach (HtmlNode node in nodes)
+                AppendText(node, builder);
+            return builder.ToString().Trim();
+        }
+
+        private static readonly HashSet<string> blockNames = new HashSet<string> { "p", "div", "li", "tr", "h1", "h2", "h3", "h4", "h5", "h6", "table", "ul", "ol" };
+
+        private static void AppendText(HtmlNode node, StringBuilder builder)
+        {
+            if (node.NodeType == HtmlNodeType.Text)
+            {
+                // 控件输出中常见的缺分号实体（如 &nbsp&nbsp）补上分号，以便解码
+                string text = Regex.Replace(((HtmlTextNode)node).Text, @"&(nbsp|amp|lt|gt|quot)(?!;)", "&$1;", RegexOptions.IgnoreCase);
+                foreach (char c in HtmlEntity.DeEntitize(text))
+                {
+                    if (char.IsWhiteSpace(c) && c != '\u00a0')
+                    {
+                        if (builder.Length > 0 && builder[builder.Length - 1] != ' ' && builder[builder.Length - 1] != '\n')
+                            builder.Append(' ');
+                    }
+                    else
+                        builder.Append(c == '\u00a0' ? ' ' : c);
+                }
+                return;
+            }
+            if (node.NodeType == HtmlNodeType.Comment || IsHidden(node)) return;
+            switch (node.Name)
+            {
+                case "br":
+                    TrimEndSpace(builder);
+                    builder.Append('\n');
+                    return;
+                case "input":
+                    string type = node.GetAttributeValue("type", "text").ToLowerInvariant();
+                    if (type == "text" || type == "button" || type == "submit")
+                        builder.Append(HtmlEntity.DeEntitize(node.GetAttributeValue("value", string.Empty)));
+                    return;
+                case "select":
+                    HtmlNode selected = node.Descendants("option").FirstOrDefault(o => o.Attributes.Contains("selected"));
+                    if (selected != null)
+                        AppendText(selected, builder);
+                    return;
+            }
+            bool block = blockNames.Contains(node.Name);
+            if (block && builder.Length > 0 && builder[builder.Length - 1] != '\n')
+            {
+                TrimEndSpace(builder);
+                builder.Append('\n');
+            }
+            foreach (HtmlNode child in node.ChildNodes)
+                AppendText(child, builder);
+            if (block && builder.Length > 0 && builder[builder.Length - 1] != '\n')
+            {
+                TrimEndSpace(builder);
+                builder.Append('\n');
+            }
+        }
+
+        private static void TrimEndSpace(StringBuilder builder)
+        {
+            while (builder.Length > 0 && builder[builder.Length - 1] == ' ')
+                builder.Length--;
+        }
+
+        /// <summary>
+        /// colspan、rowspan 的值，没有或无效时为 1
+        /// </summary>
+        private static int Span(HtmlNode cell, string name)
+        {
+            int value;
+            return int.TryParse(cell.GetAttributeValue(name, string.Empty).Trim(), out value) && value > 0 ? value : 1;
+        }
+
+        /// <summary>
         /// 文档中不在其他表格内的表格
         /// </summary>
         public static List<HtmlNode> FindTopTables(HtmlNode root)
@@ -72,9 +178,9 @@ namespace Belbeto.OpenXml.HtmlConverter
 
         private static void Collect(HtmlNode node, List<HtmlNode> tables)
         {
-            foreach (HtmlNode child in node.Children)
+            foreach (HtmlNode child in node.ChildNodes)
             {
-                if (child.IsText || child.IsHidden) continue;
+                if (child.NodeType != HtmlNodeType.Element || IsHidden(child)) continue;
                 if (child.Name == "table")
                     tables.Add(child);
                 else
@@ -90,16 +196,16 @@ namespace Belbeto.OpenXml.HtmlConverter
             HtmlTableGrid grid = new HtmlTableGrid();
             // 行：table 下的 tr，以及 thead、tbody、tfoot 中的 tr（按文档顺序）
             List<KeyValuePair<HtmlNode, bool>> rows = new List<KeyValuePair<HtmlNode, bool>>();
-            foreach (HtmlNode child in table.Children)
+            foreach (HtmlNode child in table.ChildNodes)
             {
-                if (child.IsText || child.IsHidden) continue;
+                if (child.NodeType != HtmlNodeType.Element || IsHidden(child)) continue;
                 if (child.Name == "tr")
                     rows.Add(new KeyValuePair<HtmlNode, bool>(child, false));
                 else if (child.Name == "thead" || child.Name == "tbody" || child.Name == "tfoot")
                 {
-                    foreach (HtmlNode tr in child.Children)
+                    foreach (HtmlNode tr in child.ChildNodes)
                     {
-                        if (!tr.IsText && tr.Name == "tr" && !tr.IsHidden)
+                        if (tr.Name == "tr" && !IsHidden(tr))
                             rows.Add(new KeyValuePair<HtmlNode, bool>(tr, child.Name == "thead"));
                     }
                 }
@@ -113,19 +219,19 @@ namespace Belbeto.OpenXml.HtmlConverter
                 while (occupied.Count <= rowIndex) occupied.Add(new HashSet<int>());
                 int col = 0;
                 bool hasCell = false;
-                foreach (HtmlNode td in row.Key.Children)
+                foreach (HtmlNode td in row.Key.ChildNodes)
                 {
-                    if (td.IsText || (td.Name != "td" && td.Name != "th") || td.IsHidden) continue;
+                    if ((td.Name != "td" && td.Name != "th") || IsHidden(td)) continue;
                     while (occupied[rowIndex].Contains(col)) col++;
-                    int colSpan = td.GetIntAttribute("colspan", 1);
-                    int rowSpan = td.GetIntAttribute("rowspan", 1);
+                    int colSpan = Span(td, "colspan");
+                    int rowSpan = Span(td, "rowspan");
                     grid.Cells.Add(new GridCell
                     {
                         Row = rowIndex,
                         Col = col,
                         ColSpan = colSpan,
                         RowSpan = rowSpan,
-                        Text = td.InnerText,
+                        Text = TextOf(td),
                         IsHeader = row.Value || td.Name == "th"
                     });
                     for (int r = rowIndex; r < rowIndex + rowSpan; r++)
