@@ -301,8 +301,7 @@ DELIMITER ;
 -- Portal (part 010, Belbeto.Portal) and its access control (part 002, Belbeto.Portal.ACL) for MariaDB 10.11,
 -- lower_case_table_names=1. Tables, the ACL function and the P_ACL_* procedures, with the columns the SQL of
 -- 010/002 reads and writes. Ids are upper-case GUID text (SqlDialectFactory.ConvertGuidToId), hence varchar(36).
--- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP ... IF EXISTS. Load after schema.sql and org.sql (the ACL reads
--- the organisation tables of org.sql, now part of schema.sql) with the mariadb client (the procedures use DELIMITER).
+-- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP ... IF EXISTS. The ACL reads the organisation tables above.
 
 -- Modules: pages belong to a module (AccessController.GetUserPageACL joins MODULENAME; the extra actions of
 -- PORTALEXACTION are configured per module). ISPUBLIC 1 = everybody may use it.
@@ -1097,9 +1096,8 @@ CREATE TABLE IF NOT EXISTS BD_List (
 -- procedure's parameters are in the order of its USP's <Fields> in the mapping; result columns are the
 -- Field Names the DataConverter reads. Ids are upper-case GUID text (SqlDialectFactory.ConvertGuidToId),
 -- hence varchar(36); the MySql branch of DBAccess passes every Guid in that form.
--- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP PROCEDURE IF EXISTS. Load after schema.sql (the access
--- and resource-item procedures read ORGANIZATIONUSERS and the role tables of the organisation part) with
--- the mariadb client (the procedures use DELIMITER).
+-- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP PROCEDURE IF EXISTS. The access and resource-item
+-- procedures read ORGANIZATIONUSERS and the role tables of the organisation part above.
 
 -- Plans (ContractProject: ID, Code, Name, ParentID)
 CREATE TABLE IF NOT EXISTS GanttProject (
@@ -1460,8 +1458,7 @@ DELIMITER ;
 -- VersionPolicy) for MariaDB (lower_case_table_names=1). The content lives on disk under
 -- AppConfig.BaseFileStorage/<FILEPATH>/<FILEID>; these tables hold the profiles, versions, relations and
 -- the download log. Ids are upper-case GUID text (SqlDialectFactory.ConvertGuidToId), hence varchar(36).
--- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP PROCEDURE IF EXISTS. Load with the mariadb client
--- (the procedures use DELIMITER). Load after schema.sql.
+-- Re-runnable: CREATE TABLE IF NOT EXISTS, DROP PROCEDURE IF EXISTS.
 
 -- One row per stored file or version (DiskStorageProvider.CreateFile/GetProfile/UpdateFile/DeleteFile).
 -- FILEPATH is the folder below the storage root (FileEntity.FolderId, e.g. 'Form\202501').

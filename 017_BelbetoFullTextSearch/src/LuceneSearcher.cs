@@ -168,8 +168,8 @@ namespace Belbeto.FullTextSearch
                 else
                 {
                     indexReader = ReaderHash[indexDir] as DirectoryReader;
-                    // Reopen returns a new instance only when the index changed. The cache entry
-                    // is replaced so later callers see the new segments.
+                    // OpenIfChanged returns a new reader only when the index changed, else null. The
+                    // cache entry is replaced so later callers see the new segments.
                     if (!indexReader.IsCurrent())
                     {
                         indexReader = DirectoryReader.OpenIfChanged(indexReader) ?? indexReader;

@@ -105,7 +105,7 @@ namespace Belbeto.FullTextSearch
                     indexWriter.AddDocument(document);
                 }
                 
-                // Optimize merges the segments and Close commits. Searchers then see the change
+                // ForceMerge merges the segments and Dispose commits. Searchers then see the change
                 // once their reader reports it is no longer current.
                 indexWriter.ForceMerge(1);
                 indexWriter.Dispose();

@@ -19,7 +19,7 @@ namespace PanGu
 
         /// <summary>
         /// 加载分词字典。SmartCn's dictionaries ship inside its assembly, so the PanGu.xml path (its
-        /// settings file) is not read; the dictionaries are loaded here once, on first use, as PanGu does.
+        /// settings file) is not read; the analyzer is made here once and loads them on its first use.
         /// </summary>
         public static void Init(string fileName)
         {
@@ -28,7 +28,6 @@ namespace PanGu
                 if (analyzer == null)
                 {
                     analyzer = new SmartChineseAnalyzer(LuceneVersion.LUCENE_48);
-                    Split(analyzer, "盘古分词");
                 }
             }
         }
