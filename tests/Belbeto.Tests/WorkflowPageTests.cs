@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Net;
 using Belbeto.Portal;
 using Belbeto.Portal.ACL;
 using Belbeto.SOA;
@@ -22,13 +20,9 @@ namespace Belbeto.Tests
         private const string Zhangsan = "0C000000-0000-4000-8000-000000000002";
 
         /// <summary>Posts the page's form (its hidden state and the given fields); returns the page reached and its address.</summary>
-        private static string Post(HttpClient client, string path, Dictionary<string, string> fields, out string address)
+        private static string Post(HttpClient client, string path, out string address, params string[] fields)
         {
-            string page = PortalDb.Get(client, path);
-            var form = Regex.Matches(page, "<input type=\"hidden\" name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"")
-                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
-            foreach (var field in fields) form[field.Key] = field.Value;
-            using (HttpResponseMessage response = client.PostAsync(path, new FormUrlEncodedContent(form)).Result)
+            using (HttpResponseMessage response = PortalDb.PostBack(client, path, PortalDb.Get(client, path), fields))
             {
                 address = response.RequestMessage.RequestUri.PathAndQuery.TrimStart('/');
                 return Encoding.UTF8.GetString(response.Content.ReadAsByteArrayAsync().Result);
@@ -38,8 +32,8 @@ namespace Belbeto.Tests
         /// <summary>Starts a claim from the new form; returns the address of the applicant's task it opens on.</summary>
         private static string Start(HttpClient client, int amount)
         {
-            Post(client, NewClaim, new Dictionary<string, string> {
-                { "wfForm$txtTitle", "出差" }, { "wfForm$ddlCategory", "TRAVEL" }, { "wfForm$txtAmount", amount.ToString() }, { "btnStart", "启动" } }, out string task);
+            Post(client, NewClaim, out string task,
+                "wfForm$txtTitle", "出差", "wfForm$ddlCategory", "TRAVEL", "wfForm$txtAmount", amount.ToString(), "btnStart", "启动");
             return task;
         }
 
@@ -86,9 +80,8 @@ namespace Belbeto.Tests
         private static void Send(HttpClient client, string task, string opinion)
         {
             string page = PortalDb.Get(client, task);
-            var fields = new Dictionary<string, string> { { "txtOpinionTitle", "同意" }, { "txtOpinion", opinion } };
-            Post(client, task, new Dictionary<string, string>(fields) { { "btnSave", "保存" } }, out _);
-            Post(client, task, new Dictionary<string, string>(fields) { { "xpdlChoice", Choice(page) }, { "btnSend", "发送" } }, out _);
+            Post(client, task, out _, "txtOpinionTitle", "同意", "txtOpinion", opinion, "btnSave", "保存");
+            Post(client, task, out _, "txtOpinionTitle", "同意", "txtOpinion", opinion, "xpdlChoice", Choice(page), "btnSend", "发送");
         }
 
         private static string Open(HttpClient client, string prc)
@@ -184,11 +177,11 @@ namespace Belbeto.Tests
             {
                 string task = Start(zhangsan, 4200);
                 string first = PortalDb.Get(zhangsan, task);
-                string saved = Post(zhangsan, task, new Dictionary<string, string> { { "wfForm$txtAmount", "600" }, { "btnSave", "保存" } }, out _);
+                string saved = Post(zhangsan, task, out _, "wfForm$txtAmount", "600", "btnSave", "保存");
                 Assert.Equal("End", (string)SendPanel(saved).acts.Single()["Id"]);
                 // The director, chosen on the claim of 4200, is no longer a next step.
-                Assert.Contains("请重新选择", Post(zhangsan, task, new Dictionary<string, string> { { "xpdlChoice", Choice(first) }, { "btnSend", "发送" } }, out _));
-                Post(zhangsan, task, new Dictionary<string, string> { { "xpdlChoice", Choice(saved) }, { "btnSend", "发送" } }, out _);
+                Assert.Contains("请重新选择", Post(zhangsan, task, out _, "xpdlChoice", Choice(first), "btnSend", "发送"));
+                Post(zhangsan, task, out _, "xpdlChoice", Choice(saved), "btnSend", "发送");
                 Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", Query(task, "prcinstid").ToUpper())));
             }
         }
@@ -226,7 +219,7 @@ namespace Belbeto.Tests
                 // The sender withdraws the unread task from the read-only form, and has the claim back.
                 string done = AddressOf(zhangsan, prc);
                 Assert.Equal(AccessLevel.ReadOnly, Action(done, Zhangsan));
-                Post(zhangsan, done, new Dictionary<string, string> { { "btnWithdraw", "撤回" } }, out string back);
+                Post(zhangsan, done, out string back, "btnWithdraw", "撤回");
                 Assert.Equal(AccessLevel.ReadWrite, Action(back, Zhangsan));
                 Assert.Equal(3, Status(prc, "DirectorApprove"));
                 Send(zhangsan, back, "再次提交");
@@ -234,12 +227,12 @@ namespace Belbeto.Tests
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
                 string mine = AddressOf(lisi, prc);
-                Assert.Contains("用户不存在：nobody", Post(lisi, mine, new Dictionary<string, string> { { "txtForwardTo", "nobody" }, { "btnForward", "转发" } }, out _));
-                Assert.Contains("已转发：王五", Post(lisi, mine, new Dictionary<string, string> { { "txtForwardTo", "wangwu" }, { "btnForward", "转发" } }, out _));
+                Assert.Contains("用户不存在：nobody", Post(lisi, mine, out _, "txtForwardTo", "nobody", "btnForward", "转发"));
+                Assert.Contains("已转发：王五", Post(lisi, mine, out _, "txtForwardTo", "wangwu", "btnForward", "转发"));
                 using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
                     Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "forward", prc));
 
-                Post(lisi, mine, new Dictionary<string, string> { { "btnFinish", "强制结束" } }, out _);
+                Post(lisi, mine, out _, "btnFinish", "强制结束");
                 Assert.Equal(7, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc.ToUpper())));
                 Assert.False(Lists(PortalDb.Get(lisi, TaskList), "todo", prc));
             }
@@ -258,10 +251,10 @@ namespace Belbeto.Tests
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
                 director = AddressOf(lisi, prc);
-                Post(lisi, director, new Dictionary<string, string> { { "xpdlChoice", Choice(PortalDb.Get(lisi, director), "Consult") }, { "btnSend", "发送" } }, out _);
+                Post(lisi, director, out _, "xpdlChoice", Choice(PortalDb.Get(lisi, director), "Consult"), "btnSend", "发送");
             }
             using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
-                Post(zhangsan, AddressOf(zhangsan, prc), new Dictionary<string, string> { { "txtOpinion", "票据齐全" }, { "btnSend", "发送" } }, out _);
+                Post(zhangsan, AddressOf(zhangsan, prc), out _, "txtOpinion", "票据齐全", "btnSend", "发送");
             Assert.Equal(7, Status(prc, "Consult"));
             Assert.Equal(1, Status(prc, "DirectorApprove"));
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
@@ -284,16 +277,15 @@ namespace Belbeto.Tests
             {
                 // Another's task, with the action type typed into its address, opens read only.
                 Assert.DoesNotContain("btnSend", PortalDb.Get(wangwu, Regex.Replace(AddressOf(lisi, prc), "actiontype=[^&]*", "actiontype=3")));
-                Post(lisi, TaskList, new Dictionary<string, string> { { "ddlConsignForm", "1" }, { "txtConsignTo", "wangwu" },
-                    { "txtConsignStart", DateTime.Today.ToString("yyyy-MM-dd") }, { "txtConsignEnd", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") }, { "btnConsign", "委托" } }, out _);
+                Post(lisi, TaskList, out _, "ddlConsignForm", "1", "txtConsignTo", "wangwu", "txtConsignStart", DateTime.Today.ToString("yyyy-MM-dd"), "txtConsignEnd", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), "btnConsign", "委托");
                 Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "todo", prc));
                 string task = AddressOf(wangwu, prc);
                 Assert.Equal(AccessLevel.ReadWrite, Action(task, Lisi));
-                Post(wangwu, task, new Dictionary<string, string> { { "xpdlChoice", Choice(PortalDb.Get(wangwu, task), "End") }, { "btnSend", "发送" } }, out _);
+                Post(wangwu, task, out _, "xpdlChoice", Choice(PortalDb.Get(wangwu, task), "End"), "btnSend", "发送");
                 Assert.Equal("王五", PortalDb.Scalar("SELECT DEPUTYNAME FROM PROCESSACTIVITYINSTANCE WHERE PROCESSINSTANCEID=@p0 AND ACTIVITYID='DirectorApprove'", prc.ToUpper()));
 
                 string flag = Regex.Match(PortalDb.Get(lisi, TaskList), "name=\"delConsign\" value=\"([^\"]+)\"").Groups[1].Value;
-                Assert.DoesNotContain("delConsign", Post(lisi, TaskList, new Dictionary<string, string> { { "delConsign", flag } }, out _));
+                Assert.DoesNotContain("delConsign", Post(lisi, TaskList, out _, "delConsign", flag));
             }
         }
 
@@ -308,9 +300,9 @@ namespace Belbeto.Tests
                 PortalDb.Scalar("INSERT INTO WorkflowAttentionMapping (ProcessInstanceId, UserId, CreateDate) VALUES (@p0, @p1, NOW())", prc, Zhangsan);
                 Assert.Contains("<span id=\"attention\">张三 </span>", PortalDb.Get(zhangsan, task));
 
-                Assert.True(Lists(Post(zhangsan, task, new Dictionary<string, string> { { "btnDeleteProcess", "删除流程" } }, out _), "recycle", prc));
+                Assert.True(Lists(Post(zhangsan, task, out _, "btnDeleteProcess", "删除流程"), "recycle", prc));
                 Assert.Equal(3, Convert.ToInt32(PortalDb.Scalar("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PROCESSINSTANCEID=@p0", prc)));
-                string list = Post(zhangsan, TaskList, new Dictionary<string, string> { { "recycleId", prc }, { "btnRestore", "移出回收站" } }, out _);
+                string list = Post(zhangsan, TaskList, out _, "recycleId", prc, "btnRestore", "移出回收站");
                 Assert.False(Lists(list, "recycle", prc));
             }
         }
@@ -321,24 +313,22 @@ namespace Belbeto.Tests
         {
             const string admin = "Sys/Workflow/Admin.aspx?secid=2A000000-0000-4000-8000-000000000011";
             string activity = "A" + Guid.NewGuid().ToString("N");
-            var form = new Dictionary<string, string> { { "formObjId", "5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001" }, { "formName", "费用报销" }, { "formCode", "EXPENSE" },
-                { "packageName", "Sample.xpdl" }, { "xpdlId", "ExpenseClaim" }, { "formUri", "XForm.aspx?form=Expense" }, { "moduleId", "1A000000-0000-4000-8000-000000000002" },
-                { "scopeIds", "5F000000-0000-4000-8000-000000000001" }, { "saveForm", "1" } };
-            var alert = new Dictionary<string, string> { { "alertProcess", "ExpenseClaim" }, { "alertForm", "1" }, { "alertActivity", activity }, { "workTime", "8" }, { "preAlert", "2" } };
+            string[] form = { "formObjId", "5E0C2A71-3B8D-4F16-A2C4-7D9E1B0F0001", "formName", "费用报销", "formCode", "EXPENSE",
+                "packageName", "Sample.xpdl", "xpdlId", "ExpenseClaim", "formUri", "XForm.aspx?form=Expense", "saveForm", "1" };
+            string[] alert = { "alertProcess", "ExpenseClaim", "alertForm", "1", "alertActivity", activity, "workTime", "8", "preAlert", "2" };
             using (var client = PortalDb.SignIn("admin", "admin"))
             {
                 try
                 {
-                    string page = Post(client, admin, form, out _);
+                    string page = Post(client, admin, out _, form.Concat(new[] { "moduleId", "1A000000-0000-4000-8000-000000000002", "scopeIds", "5F000000-0000-4000-8000-000000000001" }).ToArray());
                     Assert.Matches("<td>ExpenseClaim</td>\\s*<td>费用类 </td>", page);
                     Assert.Matches("1A000000-0000-4000-8000-000000000002 Workflow:\\s*费用类", page);
-                    Assert.DoesNotContain(activity, Post(client, admin, new Dictionary<string, string>(alert) { { "setAlert", "1" } }, out _));
-                    Assert.Contains("<td>" + activity + "</td><td>8.00</td><td>2.00</td>", Post(client, admin, new Dictionary<string, string>(alert) { { "resetAlert", "1" } }, out _));
+                    Assert.DoesNotContain(activity, Post(client, admin, out _, alert.Concat(new[] { "setAlert", "1" }).ToArray()));
+                    Assert.Contains("<td>" + activity + "</td><td>8.00</td><td>2.00</td>", Post(client, admin, out _, alert.Concat(new[] { "resetAlert", "1" }).ToArray()));
                 }
                 finally
                 {
-                    form["moduleId"] = form["scopeIds"] = "";
-                    Post(client, admin, form, out _);
+                    Post(client, admin, out _, form.Concat(new[] { "moduleId", "", "scopeIds", "" }).ToArray());
                     PortalDb.Scalar("DELETE FROM ActivityExCfg WHERE ActivityId=@p0", activity);
                 }
             }
