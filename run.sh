@@ -22,6 +22,7 @@ if [ "${1:-}" = "--stop" ]; then
   exit 0
 fi
 
+[ -d node_modules/jquery-ui ] || npm ci --no-audit --no-fund >/dev/null
 dotnet build Belbeto.csproj -nologo -v q
 
 # MariaDB, started only when it is not running yet
@@ -46,13 +47,17 @@ mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
 mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage
 for res in web/App_Data/Resource/*.txt; do resgen "$res" "${res%.txt}.resources" >/dev/null; done
 # Client libraries from the npm registry, under the names the pages load
-[ -d node_modules/jquery-ui ] || npm ci --no-audit --no-fund >/dev/null
 cp node_modules/jquery/tmp/jquery.js web/UI/Script/jquery-1.7.2.min.js
 cp node_modules/jquery-ui/jquery-ui.js web/UI/Script/jquery-ui-1.10.4.custom.min.js
 for styles in web/Themes/Styles web/Themes/custom/styles; do
   cp node_modules/jquery-ui/themes/base/jquery-ui.css "$styles/jquery-ui-1.10.4.custom.css"
   cp -r node_modules/jquery-ui/themes/base/images "$styles/"
 done
+cp node_modules/ztree/js/jquery.ztree.all.min.js web/UI/Script/jquery.ztree.all-3.5.min.js
+cp node_modules/ztree/css/zTreeStyle/zTreeStyle.css web/Themes/Styles/
+cp -r node_modules/ztree/css/zTreeStyle/img web/Themes/Styles/
+mkdir -p web/UI/script   # FlotChart names ~/UI/script/, lower case
+cp node_modules/flot/jquery.flot.js node_modules/flot/excanvas.js web/UI/script/
 stop_host
 cat > "$RUN/nginx.conf" <<CONF
 daemon off;

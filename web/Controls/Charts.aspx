@@ -6,7 +6,8 @@
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
     // The charts of 016 over the seeded expense rows: a bar EChart of the claim's items, a pie EChart of the
-    // amounts per category (a click on the bar chart opens ?echartSeri=&echartCate=&echartVal=, shown back), and a Flot bar chart of the items.
+    // amounts per category (a click on the bar chart opens ?echartSeri=&echartCate=&echartVal=, shown back), and a Flot bar chart of the
+    // items (the button opens it, in FlotChart's dialog).
     static DataTable Query(string sql)
     {
         SqlDialectBase db = SqlDialectFactory.DBDialectInstance;
@@ -46,6 +47,7 @@
         <light:EChart ID="ecItems" runat="server" MainTitle="报销明细" Width="500px" Height="300px" ClickOpenUrl="Charts.aspx" />
         <light:EChart ID="ecCategories" runat="server" MainTitle="类别" Width="500px" Height="300px" />
         <p>点击：<asp:Label ID="clickedPoint" runat="server" /></p>
+        <input type="button" id="btnFlot" value="Flot 图" onclick="flotItems_Fun()" />
         <light:FlotChart ID="flotItems" runat="server" ChartTitle="报销明细" />
     </form>
 </body>
