@@ -1,15 +1,16 @@
-<%@ Page Language="C#" EnableEventValidation="false" %>
+<%@ Page Language="C#" EnableEventValidation="false" ValidateRequest="false" %>
 <%@ Import Namespace="System.Collections.Generic" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SqlDialect" %>
 <%@ Import Namespace="Belbeto.Portal.UI.Controls" %>
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
-    // Trees, drop-downs and selectors of 016 over the organisation and expense rows: the unit tree (ZTreeView), a
-    // unit drop-down tree (DropDownSelector, posts its choice back), the expense categories (DropCheckBoxList), a
+    // Trees, drop-downs and selectors of 016 over the organisation and expense rows: the unit tree (ZTreeView, a click
+    // shows the unit and its code), a unit drop-down tree (DropDownSelector, posts its choice back), the expense
+    // categories (DropCheckBoxList), a
     // user selector answered by ~/Sys/Handler/JsonSelectorHandler.ashx (LightObjectSelector), a reference button
     // (LightObjectRefBtn) and the expense items loaded page by page through ~/Sys/Handler/ContentGridHandler.ashx
-    // (ContentGrid, BindMethod ExpenseItems below).
+    // (ContentGrid, BindMethod ExpenseItems below). The selector and the reference button post their choice as XML.
     static DataTable Query(string sql)
     {
         SqlDialectBase db = SqlDialectFactory.DBDialectInstance;
@@ -65,6 +66,7 @@
     <form id="form1" runat="server">
         <asp:ScriptManager ID="sm" runat="server" />
         <p id="chosen"><asp:Literal ID="chosen" runat="server" /></p>
+        <script>function unitClick(event, treeId, node) { $('#chosen').text('单位：' + node.name + ' ' + node.ExAttrs.ORGUNITCODE); }</script>
         <light:ZTreeView ID="treeUnits" runat="server" SelfIdColumn="ORGUNITID" ParentIdColumn="PARENTID" NameColumn="ORGUNITNAME" ExAttrs="ORGUNITCODE" OnClientClick="unitClick" />
         <light:DropDownSelector ID="ddsUnit" runat="server" Title="单位" Width="200px" OnSelectedIndexChanged="ddsUnit_SelectedIndexChanged" />
         <light:DropCheckBoxList ID="dclCategory" runat="server" TitleName="类别" />
