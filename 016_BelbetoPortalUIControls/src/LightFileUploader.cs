@@ -69,7 +69,7 @@ namespace Belbeto.Portal.UI.Controls
         {
             get
             {
-                // With no value set, the URL is relative to the page that hosts the control.
+                // With no value set, the URL is relative to the application's root (lightfileuploader.js resolves it).
                 if (ViewState["UploaderUrl"] == null)
                 {
                     return "sys/filedocument/fileuploader.aspx";
