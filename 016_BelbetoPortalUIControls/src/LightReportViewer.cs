@@ -1047,7 +1047,10 @@ namespace Belbeto.Portal.UI.Controls
                         rowindex = rowindex + 1;
                     }
                     int index = 0;
-                    foreach (DataRow dr in table.Rows)
+                    // The detail rows in the member's own order, as a grouped member sorts its view.
+                    DataView detailview = new DataView(table);
+                    detailview.Sort = ReportAnalysis.GetSortStr(ReportAnalysis.GetSortExpressions(member));
+                    foreach (DataRow dr in detailview.ToTable().Rows)
                     {
                         if (childMebers != null)
                         {

@@ -226,6 +226,27 @@ namespace Belbeto.Tests
         }
 
         [Fact]
+        public void J30_TheUploaderStoresTheFilesSentThroughFileStorage()
+        {
+            using (var admin = PortalDb.SignIn("admin", "admin"))
+            {
+                var upload = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("发票")), "file", "receipt.txt" } };
+                string page = admin.PostAsync("sys/filedocument/fileuploader.aspx?hideClose=1&fileSourceId=" + Claim + "&multiselect=1", upload).Result.Content.ReadAsStringAsync().Result;
+                try
+                {
+                    Assert.Contains("已保存 receipt.txt", page);
+                    Assert.Contains("<td>receipt.txt</td>", page);
+                    Assert.Contains("receipt.txt", PortalDb.Get(admin, "Files.aspx?source=" + Claim));
+                }
+                finally
+                {
+                    PortalDb.Scalar("DELETE r FROM PORTALFILERELATION r JOIN PORTALFILESTORAGE f ON f.FILEID=r.FILEID WHERE f.FILESOURCEID=@p0", Claim);
+                    PortalDb.Scalar("DELETE FROM PORTALFILESTORAGE WHERE FILESOURCEID=@p0", Claim);
+                }
+            }
+        }
+
+        [Fact]
         public void J31_ReportGroupsTheItemsByClaimFiltersByParameterAndExports()
         {
             using (var admin = PortalDb.SignIn("admin", "admin"))
@@ -236,6 +257,16 @@ namespace Belbeto.Tests
                 // Grouped by claim, items by amount descending, then the total.
                 Assert.Contains("<td colspan='1'  rowspan='2' >上海出差</td><td>机票</td><td>1200</td></tr><tr class='list-odd'><td>住宿</td><td>600</td></tr>", table);
                 Assert.Contains("<td>合计</td><td>1800</td>", table);
+                // The detail member sorts by amount, whatever order the rows come in.
+                PortalDb.Scalar("INSERT INTO XFormExpenseItem (ItemId, ExpenseId, ItemText, Amount) VALUES ('6D1B1C9E-4C4F-4E55-9F0B-2B7E2C1A0013', @p0, '出租车', 1500)", Claim);
+                try
+                {
+                    Assert.Contains("<td>出租车</td><td>1500</td></tr><tr class='list-odd'><td>机票</td><td>1200</td>", PortalDb.Get(admin, "Controls/Report.aspx"));
+                }
+                finally
+                {
+                    PortalDb.Scalar("DELETE FROM XFormExpenseItem WHERE ItemId='6D1B1C9E-4C4F-4E55-9F0B-2B7E2C1A0013'");
+                }
 
                 string office = PostBackHtml(admin, "Controls/Report.aspx", page, "rvExpense_parameter_Category", "OFFICE", "rvExpense_btnSearch", "x");
                 Assert.Contains("<option value='OFFICE' selected='selected'>办公</option>", office);
