@@ -6,7 +6,8 @@
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
     // The charts of 016 over the seeded expense rows: a bar EChart of the claim's items, a pie EChart of the
-    // amounts per category (a click on the bar chart opens ?echartSeri=&echartCate=&echartVal=, shown back), and a Flot bar chart of the items.
+    // amounts per category (a click on the bar chart opens ?echartSeri=&echartCate=&echartVal=, shown back), and a Flot bar chart of the
+    // items (the button opens it, in FlotChart's dialog).
     static DataTable Query(string sql)
     {
         SqlDialectBase db = SqlDialectFactory.DBDialectInstance;
@@ -33,13 +34,20 @@
 </script>
 <!DOCTYPE html>
 <html>
-<head runat="server"><meta charset="utf-8" /><title>图表控件</title></head>
+<head runat="server"><meta charset="utf-8" /><title>图表控件</title>
+    <link rel="stylesheet" href="../Themes/Styles/global.css" />
+    <link rel="stylesheet" href="../Themes/Styles/jquery-ui-1.10.4.custom.css" />
+    <script src="../UI/Script/jquery-1.7.2.min.js"></script>
+    <script src="../UI/Script/jquery-ui-1.10.4.custom.min.js"></script>
+    <script src="../UI/Script/global.js"></script>
+</head>
 <body>
     <form id="form1" runat="server">
         <asp:ScriptManager ID="sm" runat="server" />
         <light:EChart ID="ecItems" runat="server" MainTitle="报销明细" Width="500px" Height="300px" ClickOpenUrl="Charts.aspx" />
         <light:EChart ID="ecCategories" runat="server" MainTitle="类别" Width="500px" Height="300px" />
         <p>点击：<asp:Label ID="clickedPoint" runat="server" /></p>
+        <input type="button" id="btnFlot" value="Flot 图" onclick="flotItems_Fun()" />
         <light:FlotChart ID="flotItems" runat="server" ChartTitle="报销明细" />
     </form>
 </body>
