@@ -1270,7 +1270,12 @@ namespace Belbeto.Portal.UI.Controls
 
         protected override void Render(HtmlTextWriter writer)
         {
-            base.Render(writer);
+            // The table and the controls beside it (LightCheckField's hidden field, FlexGridView's group bar) are
+            // written through RenderChildren, as .NET's GridView does; Mono's GridView.Render writes the table alone.
+            PrepareControlHierarchy();
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            RenderChildren(writer);
+            writer.RenderEndTag();
             if (this.ParamCtrlSource != null)
             {
                 JavaScriptSerializer jss = new JavaScriptSerializer();

@@ -1,12 +1,12 @@
-<%@ Page Language="C#" %>
+<%@ Page Language="C#" ValidateRequest="false" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SqlDialect" %>
 <%@ Import Namespace="Belbeto.Portal.UI.Controls" %>
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
     // FlexGridView (016) over the seeded users: ?fgUsers_HiGroup=ORGUNITNAME shows them grouped by department
-    // (the value the group bar posts). On its own page: its column XML goes back in a hidden field, and under
-    // Mono's request validation (4.5 mode) a postback carrying it is refused.
+    // (the value the group bar posts). Its column XML goes back in a hidden field, so the page takes its form
+    // unvalidated.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!string.IsNullOrEmpty(fgUsers.GroupColumns)) fgUsers.GridShowMode = FlexGridView.ShowMode.Group;
