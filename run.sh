@@ -22,6 +22,8 @@ if [ "${1:-}" = "--stop" ]; then
   exit 0
 fi
 
+# Client libraries from the npm registry (installed again when package-lock.json changes); the build embeds some
+[ node_modules/.package-lock.json -nt package-lock.json ] || npm ci --no-audit --no-fund >/dev/null
 dotnet build Belbeto.csproj -nologo -v q
 
 # MariaDB, started only when it is not running yet
@@ -45,13 +47,15 @@ mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
 # The web host: fastcgi-mono-server4 behind nginx
 mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage
 for res in web/App_Data/Resource/*.txt; do resgen "$res" "${res%.txt}.resources" >/dev/null; done
-# Client libraries from the npm registry, under the names the pages load
-[ -d node_modules/jquery-ui ] || npm ci --no-audit --no-fund >/dev/null
+# Client libraries from npm and stand-ins from stubs/, under the names the pages load
 cp node_modules/jquery/tmp/jquery.js web/UI/Script/jquery-1.7.2.min.js
-cp node_modules/jquery-ui/jquery-ui.js web/UI/Script/jquery-ui-1.10.4.custom.min.js
+cp node_modules/jquery-ui-dist/jquery-ui.js web/UI/Script/jquery-ui-1.10.4.custom.min.js
+cp node_modules/json-js/json2.js web/UI/Script/json.js
+mkdir -p web/Themes/My97DatePicker
+cp stubs/My97DatePicker/WdatePicker.js web/Themes/My97DatePicker/
 for styles in web/Themes/Styles web/Themes/custom/styles; do
-  cp node_modules/jquery-ui/themes/base/jquery-ui.css "$styles/jquery-ui-1.10.4.custom.css"
-  cp -r node_modules/jquery-ui/themes/base/images "$styles/"
+  cp node_modules/jquery-ui-dist/jquery-ui.css "$styles/jquery-ui-1.10.4.custom.css"
+  cp -r node_modules/jquery-ui-dist/images "$styles/"
 done
 stop_host
 cat > "$RUN/nginx.conf" <<CONF
