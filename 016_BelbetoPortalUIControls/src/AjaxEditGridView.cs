@@ -20,6 +20,8 @@ namespace Belbeto.Portal.UI.Controls
         private const string ROW_CLIENT_CLICK_FUNCNAME = "ajaxGridRowClick";
         //改行对应数据的Key值属性名称
         private const string ROWID_KEYNAME = "rowid";
+        //表头单元格上绑定列名的属性名称
+        private const string FIELD_KEYNAME = "field";
 
         protected override void OnInit(EventArgs e)
         {
@@ -152,6 +154,22 @@ namespace Belbeto.Portal.UI.Controls
         protected override void Render(HtmlTextWriter writer)
         {
             base.Render(writer);
+        }
+
+        /// <summary>
+        /// 表头单元格写出其绑定列名，脚本据此构建行json
+        /// </summary>
+        protected override void OnRowCreated(GridViewRowEventArgs e)
+        {
+            base.OnRowCreated(e);
+            if (e.Row.RowType == DataControlRowType.Header)
+            {
+                foreach (DataControlFieldHeaderCell hc in e.Row.Cells)
+                {
+                    BoundField field = hc.ContainingField as BoundField;
+                    if (field != null) hc.Attributes.Add(FIELD_KEYNAME, field.DataField);
+                }
+            }
         }
 
         protected override void OnRowDataBound(GridViewRowEventArgs e)

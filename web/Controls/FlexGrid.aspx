@@ -1,4 +1,4 @@
-<%@ Page Language="C#" ValidateRequest="false" %>
+<%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" ValidateRequest="false" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SqlDialect" %>
 <%@ Import Namespace="Belbeto.Portal.UI.Controls" %>

@@ -1,13 +1,13 @@
-<%@ Page Language="C#" EnableEventValidation="false" %>
+<%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" EnableEventValidation="false" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SqlDialect" %>
 <%@ Import Namespace="Belbeto.Portal.UI.Controls" %>
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
-    // The grids of 016 on the seeded rows: gvUsers pages ORGANIZATIONUSERS in SQL (PagingData's own query),
-    // gvUnits binds the units (sort, check column, export; rebinds through BindUnits), tgUnits shows them as a
-    // tree (the grouped grid is FlexGrid.aspx), dgUnits answers its Ajax pager (?dgv=page), and aeItems
-    // saves an in-row edit of an expense item (POST edit={rowid,...}).
+    // The grids of 016 on the seeded rows: gvUsers pages ORGANIZATIONUSERS in SQL (PagingData's own query; a click
+    // on a name shows its login, openUser), gvUnits binds the units (sort, check column, export; rebinds through
+    // BindUnits), tgUnits shows them as a tree (the grouped grid is FlexGrid.aspx), dgUnits answers its Ajax pager
+    // (?dgv=page), and aeItems saves an in-row edit of an expense item (POST edit={rowid,...}).
     static DataTable Query(string sql)
     {
         SqlDialectBase db = SqlDialectFactory.DBDialectInstance;
@@ -59,19 +59,16 @@
 
     public void BindDynamic()
     {
-        DataTable units = Query(UnitsSql);
-        int size = dgUnits.PageSize, index = dgUnits.PowerPageIndex;
-        DataTable page = units.Clone();
-        for (int i = index * size; i < units.Rows.Count && i < (index + 1) * size; i++) page.ImportRow(units.Rows[i]);
-        dgUnits.DataSource = page;
+        dgUnits.DataSource = Query(UnitsSql);
+        dgUnits.PageIndex = dgUnits.PowerPageIndex;
         dgUnits.PagingData();
-        dgUnits.RecordsCount = units.Rows.Count;
-        dgUnits.PowerPageCount = (units.Rows.Count + size - 1) / size;
     }
 </script>
 <!DOCTYPE html>
 <html>
-<head runat="server"><meta charset="utf-8" /><title>列表控件</title></head>
+<head runat="server"><meta charset="utf-8" /><title>列表控件</title>
+    <script>function openUser(loginId) { $('#openedUser').text(loginId); }</script>
+</head>
 <body>
     <form id="form1" runat="server">
         <asp:ScriptManager ID="sm" runat="server" />
@@ -83,6 +80,7 @@
                 <light:LightBoundField DataField="USERNAME" HeaderText="姓名" EditItemClick="openUser" DataParamFields="LOGINID" />
             </Columns>
         </light:LightPowerGridView>
+        打开的用户：<span id="openedUser"></span>
 
         <h3>单位（排序、勾选、导出）</h3>
         <light:LightPowerGridView ID="gvUnits" runat="server" UseDefaultDataSource="true" BindGridViewMethod="BindUnits"

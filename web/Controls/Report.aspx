@@ -1,4 +1,4 @@
-<%@ Page Language="C#" EnableEventValidation="false" %>
+<%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" EnableEventValidation="false" %>
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
     // The RDL report viewer of 016 on App_Data/Reports/Expense.rdl (read from appSetting ReportPath, default

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" EnableEventValidation="false" %>
+<%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" EnableEventValidation="false" %>
 <%@ Import Namespace="System.Collections.Generic" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SqlDialect" %>
