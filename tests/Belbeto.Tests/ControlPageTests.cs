@@ -131,6 +131,29 @@ namespace Belbeto.Tests
         }
 
         [Fact]
+        public void J27_GridScriptsAndTheFieldsTheyFillReachThePage()
+        {
+            using (var admin = PortalDb.SignIn("admin", "admin"))
+            {
+                // The scripts the grids register answer from Belbeto.dll, and the fields and bar they work on are written.
+                string page = PortalDb.Get(admin, "Controls/Grids.aspx");
+                string scripts = string.Concat(Regex.Matches(page, "src=\"(/WebResource\\.axd\\?[^\"]+)\"").Cast<Match>()
+                    .Select(m => PortalDb.Get(admin, WebUtility.HtmlDecode(m.Groups[1].Value))));
+                Assert.Contains("function checkLightCheckField(", scripts);
+                Assert.Contains("function pageDynamicGV(", scripts);
+                Assert.Contains("name=\"gvUnits$gvUnits_hiArray\"", page);
+                Assert.Contains("共&nbsp;<span id='recCount'>5</span>&nbsp;条&nbsp;第<span id='pageFlag'>1/3</span>页", page);
+
+                // The group bar posts the grid's column XML back with the grouped column.
+                string flex = PortalDb.Get(admin, "Controls/FlexGrid.aspx");
+                Assert.Contains("id='fgUsers_DragToId'", flex);
+                string grouped = PostBackHtml(admin, "Controls/FlexGrid.aspx", flex, "fgUsers_HiGroup", "ORGUNITNAME",
+                    "__EVENTTARGET", Regex.Match(flex, "__doPostBack\\('(fgUsers\\$[^']+_btnGroup)'").Groups[1].Value);
+                Assert.Contains("综合管理部:2</span>", Table(grouped, "fgUsers"));
+            }
+        }
+
+        [Fact]
         public void J28_ChartsCarryTheExpenseRowsAndReadBackAClick()
         {
             using (var admin = PortalDb.SignIn("admin", "admin"))
