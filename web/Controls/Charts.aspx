@@ -1,4 +1,4 @@
-<%@ Page Language="C#" %>
+<%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" %>
 <%@ Import Namespace="System.Collections.Generic" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="Belbeto.SqlDialect" %>
@@ -34,13 +34,7 @@
 </script>
 <!DOCTYPE html>
 <html>
-<head runat="server"><meta charset="utf-8" /><title>图表控件</title>
-    <link rel="stylesheet" href="../Themes/Styles/global.css" />
-    <link rel="stylesheet" href="../Themes/Styles/jquery-ui-1.10.4.custom.css" />
-    <script src="../UI/Script/jquery-1.7.2.min.js"></script>
-    <script src="../UI/Script/jquery-ui-1.10.4.custom.min.js"></script>
-    <script src="../UI/Script/global.js"></script>
-</head>
+<head runat="server"><meta charset="utf-8" /><title>图表控件</title></head>
 <body>
     <form id="form1" runat="server">
         <asp:ScriptManager ID="sm" runat="server" />
