@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -128,7 +129,7 @@ namespace Belbeto.Tests
                 // The group bar posts the grid's column XML back with the grouped column.
                 string flex = PortalDb.Get(admin, "Controls/FlexGrid.aspx");
                 Assert.Contains("id='fgUsers_DragToId'", flex);
-                string grouped = PostBackHtml(admin, "Controls/FlexGrid.aspx", flex, "fgUsers_HiGroup", "ORGUNITNAME",
+                string grouped = PortalDb.PostBackHtml(admin, "Controls/FlexGrid.aspx", flex, "fgUsers_HiGroup", "ORGUNITNAME",
                     "__EVENTTARGET", Regex.Match(flex, "__doPostBack\\('(fgUsers\\$[^']+_btnGroup)'").Groups[1].Value);
                 Assert.Contains("综合管理部:2</span>", Table(grouped, "fgUsers"));
             }
