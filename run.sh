@@ -19,6 +19,7 @@ stop_host() { stop_pid "$RUN/nginx.pid"; stop_pid "$RUN/fastcgi.pid"; }
 if [ "${1:-}" = "--stop" ]; then
   stop_host
   stop_pid "$RUN/mysqld.pid"
+  stop_pid "$RUN/slapd.pid"
   exit 0
 fi
 
@@ -41,6 +42,40 @@ GRANT ALL ON belbeto.* TO 'belbeto'@'127.0.0.1';
 SQL
 mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
 { echo "SET @webroot='$ROOT/web';"; cat db/seed.sql; } | mariadb --socket="$SOCK" -uroot belbeto
+
+# The directory of 009: slapd on ldap://127.0.0.1:3389/ with a configuration of its own (not the system one),
+# the schema db/ldap.schema, data in .data/ldap loaded from db/ldap.ldif when empty, the sync settings'
+# account (db/seed.sql) as its administrator; anonymous reads refused, as AD does.
+LDAP_URL=ldap://127.0.0.1:3389/
+if ! ldapsearch -x -H $LDAP_URL -s base -b "" >/dev/null 2>&1; then
+  cat > "$RUN/slapd.conf" <<CONF
+include /etc/ldap/schema/core.schema
+include /etc/ldap/schema/cosine.schema
+include /etc/ldap/schema/inetorgperson.schema
+include $ROOT/db/ldap.schema
+pidfile $RUN/slapd.pid
+modulepath /usr/lib/ldap
+moduleload back_mdb
+moduleload rwm
+database mdb
+suffix "dc=belbeto,dc=local"
+rootdn "cn=ldapadmin,cn=Users,dc=belbeto,dc=local"
+rootpw LdapAdmin#1
+directory $DATA/ldap
+access to * by users read by anonymous auth
+# AD takes a short category name (objectCategory=person, =user) for the class; so does this rule.
+overlay rwm
+rwm-rewriteEngine on
+rwm-rewriteContext searchFilter
+rwm-rewriteRule "^(.*)[(]objectCategory=(.*)" "%1(objectClass=%2" ":"
+CONF
+  if [ ! -f "$DATA/ldap/data.mdb" ]; then
+    mkdir -p "$DATA/ldap"
+    slapadd -q -f "$RUN/slapd.conf" -l db/ldap.ldif
+  fi
+  slapd -f "$RUN/slapd.conf" -h $LDAP_URL
+  for _ in $(seq 40); do ldapsearch -x -H $LDAP_URL -s base -b "" >/dev/null 2>&1 && break; sleep 0.25; done
+fi
 
 # The web host: fastcgi-mono-server4 behind nginx
 mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage

@@ -1,4 +1,5 @@
 <%@ Page Language="C#" %>
+<%@ Assembly Name="System.DirectoryServices, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" %>
 <%@ Import Namespace="System.Data" %>
 <%@ Import Namespace="System.Linq" %>
 <%@ Import Namespace="Belbeto.LDAP" %>
@@ -6,10 +7,12 @@
     // Directory (009): authenticate against SSOLDAPPath (ADHelper), the OU tree and the users of an OU
     // read with the sync settings (ADHelper(LDAPSync)), the sync settings (LDAPSync, PORTALCONFIG), and
     // account administration (OperateAD, bound with the settings' account: create, enable, disable, reset
-    // the password). Each call's error is shown as it comes, so what the directory or the runtime refuses
-    // stays visible.
+    // the password, rename, move, delete and read an account; create and delete a unit or a group, add an
+    // account to a group). Each call's error is shown as it comes, so what the directory or the runtime
+    // refuses stays visible.
     protected LDAPSync sync;
     protected DataTable units, users;
+    protected DomainUser info;
     protected string message;
 
     protected void Page_Load(object sender, EventArgs e)
@@ -75,6 +78,25 @@
                     return ad.DisableAccount(loginId) ? "已禁用 " + loginId : "禁用失败";
                 case "password":
                     return ad.SetUserPassword(loginId, Request.Form["newPwd"]) ? "密码已重置" : "密码重置失败";
+                case "rename":
+                    return ad.RenameUser(loginId, Request.Form["userName"]) ? "已改名 " + loginId : "改名失败";
+                case "move":
+                    return ad.MoveADAccount(Request.Form["unit"], loginId) ? "已移动 " + loginId : "移动失败";
+                case "remove":
+                    return ad.DeleteADAccount(loginId) ? "已删除 " + loginId : "删除失败";
+                case "info":
+                    info = ad.GetAdUserInfo(loginId);
+                    return info == null ? "未找到 " + loginId : "";
+                case "createUnit":
+                    return ad.CreateOrganizeUnit(Request.Form["name"], Request.Form["unit"]).Path != "" ? "已创建组织单位 " + Request.Form["name"] : "创建组织单位失败";
+                case "deleteUnit":
+                    return ad.DeleteOrganizeUnit(Request.Form["name"], Request.Form["unit"]) ? "已删除组织单位 " + Request.Form["name"] : "删除组织单位失败";
+                case "createGroup":
+                    return ad.CreateGroup(Request.Form["name"], Request.Form["unit"]) ? "已创建组 " + Request.Form["name"] : "创建组失败";
+                case "deleteGroup":
+                    return ad.DeleteGroup(Request.Form["name"], Request.Form["unit"]) ? "已删除组 " + Request.Form["name"] : "删除组失败";
+                case "addToGroup":
+                    return ad.AddUserToGroup(loginId, Request.Form["name"], Request.Form["unit"]) ? "已加入组 " + Request.Form["name"] : "加入组失败";
             }
             return "";
         }
@@ -92,16 +114,24 @@
         return ex.GetType().Name + site + ": " + ex.Message;
     }
 
-    // The rows come depth first from ADHelper, each unit before its children: the depth is the
-    // number of ParentId links up to a unit with no parent row.
-    int Depth(DataRow row)
+    // The rows come depth first from ADHelper, each unit before its children: a unit's path (A/B, as
+    // OperateAD takes it) follows the ParentId links up to a unit with no parent row.
+    string UnitPath(DataRow row)
     {
-        int depth = 0;
-        for (DataRow r = row; r != null && r["ParentId"] != DBNull.Value && depth < 32; depth++)
+        string path = Convert.ToString(row["OrgName"]);
+        for (int depth = 0; row != null && row["ParentId"] != DBNull.Value && depth < 32; depth++)
         {
-            r = units.Select("OrgId='" + r["ParentId"] + "'").FirstOrDefault();
+            row = units.Select("OrgId='" + row["ParentId"] + "'").FirstOrDefault();
+            if (row != null) path = row["OrgName"] + "/" + path;
         }
-        return depth;
+        return path;
+    }
+
+    // The path of the unit chosen in the tree (?ou=name), the default unit of the forms.
+    string SelectedUnit()
+    {
+        DataRow row = units == null ? null : units.Rows.Cast<DataRow>().FirstOrDefault(r => Equals(r["OrgName"], Request["ou"]));
+        return row == null ? Request["ou"] : UnitPath(row);
     }
 
     static string H(object o)
@@ -138,7 +168,7 @@
     <form method="get"><input name="ou" placeholder="组织单位名称" value="<%= H(Request["ou"]) %>" /> <button>用户</button></form>
     <ul id="units">
         <% if (units != null) foreach (DataRow row in units.Rows) { %>
-        <li style="margin-left:<%= Depth(row) * 2 %>em"><a href="?ou=<%= HttpUtility.UrlEncode(Convert.ToString(row["OrgName"])) %>"><%= H(row["OrgName"]) %></a></li>
+        <li style="margin-left:<%= (UnitPath(row).Split('/').Length - 1) * 2 %>em"><a href="?ou=<%= HttpUtility.UrlEncode(Convert.ToString(row["OrgName"])) %>"><%= H(row["OrgName"]) %></a></li>
         <% } %>
     </ul>
 
@@ -155,10 +185,28 @@
     <h3>账户管理</h3>
     <form method="post">
         <input name="account" placeholder="登录名" /> <input name="userName" placeholder="姓名" />
-        <input name="unit" placeholder="组织单位（A/B）" value="<%= H(Request["ou"]) %>" />
+        <input name="unit" placeholder="组织单位（A/B）" value="<%= H(SelectedUnit()) %>" />
         <input name="email" placeholder="邮箱" /> <input name="newPwd" type="password" placeholder="新密码" /><br />
         <button name="action" value="create">创建</button> <button name="action" value="enable">启用</button>
         <button name="action" value="disable">禁用</button> <button name="action" value="password">重置密码</button>
+        <button name="action" value="rename">改名（姓名）</button> <button name="action" value="move">移动（组织单位）</button>
+        <button name="action" value="remove">删除</button> <button name="action" value="info">详情</button>
+    </form>
+    <% if (info != null) { %>
+    <table id="info">
+        <tr><th>登录名</th><th>姓名</th><th>UPN</th><th>邮箱</th><th>电话</th><th>部门</th></tr>
+        <tr><td><%= H(info.LoginId) %></td><td><%= H(info.UserName) %></td><td><%= H(info.UserPrincipalName) %></td>
+            <td><%= H(info.Email) %></td><td><%= H(info.Telephone) %></td><td><%= H(info.Department) %></td></tr>
+    </table>
+    <% } %>
+
+    <h3>组织单位与组</h3>
+    <form method="post">
+        <input name="name" placeholder="组织单位或组名称" /> <input name="unit" placeholder="所在组织单位（A/B）" value="<%= H(SelectedUnit()) %>" />
+        <input name="account" placeholder="登录名（加入组）" /><br />
+        <button name="action" value="createUnit">创建组织单位</button> <button name="action" value="deleteUnit">删除组织单位</button>
+        <button name="action" value="createGroup">创建组</button> <button name="action" value="deleteGroup">删除组</button>
+        <button name="action" value="addToGroup">加入组</button>
     </form>
 </body>
 </html>

@@ -17,6 +17,8 @@ namespace Belbeto.LDAP
 
         private DirectoryEntry RootDE;
 
+        private string Password;
+
         private const string OrganizationalUnit = "organizationalUnit";
         private const string User = "user";
 
@@ -53,6 +55,7 @@ namespace Belbeto.LDAP
         {
             this.LDAPPath = config.Path;
             RootDE = new DirectoryEntry(config.Path, config.LoginName, config.Password);
+            Password = config.Password;
         }
 
         public ADHelper(string path, string loginName, string password)
@@ -63,6 +66,7 @@ namespace Belbeto.LDAP
             }
             LDAPPath = path;
             RootDE = new DirectoryEntry(path, loginName, password);
+            Password = password;
         }
 
         /// <summary>
@@ -71,12 +75,12 @@ namespace Belbeto.LDAP
         /// <returns>true:验证通过,false:验证失败</returns>
         public bool IsAuthenticated(string loginId, string pwd)
         {
-            // Binds with the caller's own credentials; touching NativeObject forces the bind, and
-            // a bad login throws and returns false.
+            // Binds with the caller's own credentials; RefreshCache forces the bind (Mono has no
+            // NativeObject), and a bad login throws and returns false.
             DirectoryEntry entry = new DirectoryEntry(LDAPPath, loginId, pwd);
             try
             {
-                object obj = entry.NativeObject;
+                entry.RefreshCache();
 
                 DirectorySearcher searcher = new DirectorySearcher(entry);
                 // The login is escaped so characters such as '*' or ')' cannot change the filter.
@@ -118,12 +122,12 @@ namespace Belbeto.LDAP
             if (addRoot && rootDe.SchemaClassName.Equals(OrganizationalUnit))
             {
                 DataRow row = table.NewRow();
-                row[OrgId] = rootDe.Guid;
+                row[OrgId] = GetGuid(rootDe);
                 row[OrgName] = Convert.ToString(rootDe.Properties["name"][0]);
                 LogHelper.WriteFileLog(row[OrgId]+"|" + row[OrgName]);
                 if (rootDe.Parent.SchemaClassName.Equals(OrganizationalUnit))
                 {
-                    row[ParentId] = rootDe.Parent.Guid;
+                    row[ParentId] = GetGuid(rootDe.Parent);
                 }
                 if (getProperty)
                 {
@@ -156,7 +160,7 @@ namespace Belbeto.LDAP
             {
                 throw new Exception("部门不存在");
             }
-            return GetChildByRoot(result.GetDirectoryEntry(), getProperty, addRoot);
+            return GetChildByRoot(GetEntry(result), getProperty, addRoot);
         }
 
         /// <summary>
@@ -169,14 +173,14 @@ namespace Belbeto.LDAP
                 if (child.SchemaClassName.Equals(OrganizationalUnit))
                 {
                     DataRow row = table.NewRow();
-                    row[OrgId] = child.Guid;
+                    row[OrgId] = GetGuid(child);
                     row[OrgName] = Convert.ToString(child.Properties["name"][0]);
                     LogHelper.WriteFileLog(row[OrgId] + "|" + row[OrgName]);
                     // ParentId is filled only when the parent is an OU; top-level units directly
                     // under the domain root keep it empty.
                     if (rootDe.SchemaClassName.Equals(OrganizationalUnit))
                     {
-                        row[ParentId] = child.Parent.Guid;
+                        row[ParentId] = GetGuid(child.Parent);
                     }
                     if (getProperty)
                     {
@@ -223,7 +227,7 @@ namespace Belbeto.LDAP
             sc.PageSize = 10000;           
             foreach (SearchResult r in sc.FindAll())
             {
-                DirectoryEntry child = r.GetDirectoryEntry();               
+                DirectoryEntry child = GetEntry(r);               
                 DirectoryEntry parent = child.Parent;
                 
                 // Users whose container is not an OU, for example the built-in Users container,
@@ -231,9 +235,9 @@ namespace Belbeto.LDAP
                 if (parent != null && parent.SchemaClassName.Equals(OrganizationalUnit))
                 {
                     DataRow row = table.NewRow();
-                    row[UserId] = child.Guid;
+                    row[UserId] = GetGuid(child);
                     row[UserName] = Convert.ToString(child.Properties["name"][0]);
-                    row[OrgId] = parent.Guid;
+                    row[OrgId] = GetGuid(parent);
                     row[LoginId] = Convert.ToString(child.Properties["sAMAccountName"][0]);
                     int uac = Convert.ToInt32(child.Properties["userAccountControl"][0]);
                     LogHelper.WriteFileLog(row[UserId] + "|" + row[LoginId]);
@@ -269,7 +273,30 @@ namespace Belbeto.LDAP
             {
                 throw new Exception("部门不存在");
             }
-            return GetUserByRoot(result.GetDirectoryEntry());
+            return GetUserByRoot(GetEntry(result));
+        }
+
+        /// <summary>
+        /// The entry of a search result, bound with RootDE's account (Mono's GetDirectoryEntry binds
+        /// with none).
+        /// </summary>
+        private DirectoryEntry GetEntry(SearchResult result)
+        {
+            return new DirectoryEntry(result.Path, RootDE.Username, Password);
+        }
+
+        /// <summary>
+        /// The entry's objectGUID (AD), else its entryUUID (OpenLDAP), which is loaded only when named;
+        /// Mono does not implement DirectoryEntry.Guid.
+        /// </summary>
+        private static Guid GetGuid(DirectoryEntry entry)
+        {
+            if (entry.Properties["objectGUID"].Value == null)
+            {
+                entry.RefreshCache(new string[] { "entryUUID" });
+                return new Guid(Convert.ToString(entry.Properties["entryUUID"].Value));
+            }
+            return new Guid((byte[])entry.Properties["objectGUID"].Value);
         }
 
         /// <summary>

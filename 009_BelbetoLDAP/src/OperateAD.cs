@@ -50,7 +50,6 @@ namespace Belbeto.LDAP
             const string filter = "(&(objectCategory=user)(sAMAccountName={0}))";
 
             search.Filter = string.Format(filter, EscapeFilterValue(adminUser));
-            search.Sort.PropertyName = "cn";
 
             search.FindOne();
         }
@@ -75,6 +74,7 @@ namespace Belbeto.LDAP
                 {
                     de = new DirectoryEntry(GetOrganizeNamePath(organizeName), adminUser, adminPwd, AuthenticationTypes.Secure);
                     var newuser = de.Children.Add("CN=" + user.UserName, "user");
+                    newuser.Properties["objectClass"].Value = "user";
                     newuser.Properties["sAMAccountName"].Add(user.LoginId);
 
                     if (!string.IsNullOrEmpty( user.UserPrincipalName ))
@@ -100,7 +100,7 @@ namespace Belbeto.LDAP
                     //设置正常用户
                     //512 - 正常用户
                     //514 - 禁用用户
-                    newuser.Properties["userAccountControl"].Value = 0x10200;
+                    newuser.Properties["userAccountControl"].Value = 0x10200.ToString();
 
                     //保存新创建的用户账户
                     newuser.CommitChanges();
@@ -202,8 +202,8 @@ namespace Belbeto.LDAP
                 DirectoryEntry rDe = FindObject("user", userName);
 
                 // Clears bit 0x2: 514 becomes 512.
-                int val = (int)rDe.Properties["userAccountControl"].Value;
-                rDe.Properties["userAccountControl"].Value = val & ~0x2;
+                int val = Convert.ToInt32(rDe.Properties["userAccountControl"].Value);
+                rDe.Properties["userAccountControl"].Value = (val & ~0x2).ToString();
                 
                 rDe.CommitChanges();
                 rDe.Close();
@@ -218,9 +218,9 @@ namespace Belbeto.LDAP
         public bool DisableAccount(string userName)
         {
                 DirectoryEntry rDe = FindObject("user", userName);
-                int val = (int)rDe.Properties["userAccountControl"].Value;
+                int val = Convert.ToInt32(rDe.Properties["userAccountControl"].Value);
                 // Sets bit 0x2: 512 becomes 514.
-                rDe.Properties["userAccountControl"].Value = val | 0x0002;
+                rDe.Properties["userAccountControl"].Value = (val | 0x0002).ToString();
                 rDe.CommitChanges();
                 rDe.Close();
                 return true;
@@ -335,6 +335,8 @@ namespace Belbeto.LDAP
             {
                 de = new DirectoryEntry(GetOrganizeNamePath(parentOrganizeUnit), adminUser, adminPwd, AuthenticationTypes.Secure);
                 DirectoryEntry newOrganizeUnit = de.Children.Add("OU=" + name, "organizationalUnit");
+                newOrganizeUnit.Properties["objectClass"].Value = "organizationalUnit";
+                newOrganizeUnit.Properties["name"].Value = name;
                 newOrganizeUnit.CommitChanges();
                 return newOrganizeUnit;
             }
@@ -397,6 +399,7 @@ namespace Belbeto.LDAP
             {
                 de = new DirectoryEntry(GetOrganizeNamePath(OrganizeUnit), adminUser, adminPwd, AuthenticationTypes.Secure);
                 DirectoryEntry newGroup = de.Children.Add("CN=" + name, "group");
+                newGroup.Properties["objectClass"].Value = "group";
                 newGroup.CommitChanges();
                 return true;
             }
@@ -498,11 +501,10 @@ namespace Belbeto.LDAP
                     string filter = "(&(objectCategory=" + category + ")(sAMAccountName={0}))";
                     deSearch.Filter = string.Format(filter, EscapeFilterValue(loginId));
 
-                    deSearch.Sort.PropertyName = "cn";
                     SearchResult userResult = deSearch.FindOne();
                     if (userResult != null)
                     {
-                        outEntry = userResult.GetDirectoryEntry();
+                        outEntry = new DirectoryEntry(userResult.Path, adminUser, adminPwd, AuthenticationTypes.Secure);
                     }
                     return outEntry;
                 }
