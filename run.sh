@@ -14,7 +14,7 @@ WEB_PORT=8080
 SOCK=$RUN/mysqld.sock
 mkdir -p "$RUN"
 
-stop_pid() { [ -f "$1" ] && kill "$(cat "$1")" 2>/dev/null; rm -f "$1"; return 0; }
+stop_pid() { [ -f "$1" ] && kill "$(cat "$1")" 2>/dev/null || true; rm -f "$1"; return 0; }
 stop_host() { stop_pid "$RUN/nginx.pid"; stop_pid "$RUN/fastcgi.pid"; }
 if [ "${1:-}" = "--stop" ]; then
   stop_host
