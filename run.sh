@@ -54,6 +54,9 @@ include /etc/ldap/schema/cosine.schema
 include /etc/ldap/schema/inetorgperson.schema
 include $ROOT/db/ldap.schema
 pidfile $RUN/slapd.pid
+# Mono's LDAP client can crash the web host when it closes (or finalizes) a connection that its reader
+# thread still reads; a connection the server has closed first is closed safely: idle ones are closed here.
+idletimeout 1
 modulepath /usr/lib/ldap
 moduleload back_mdb
 moduleload rwm
