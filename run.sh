@@ -55,7 +55,7 @@ include /etc/ldap/schema/inetorgperson.schema
 include $ROOT/db/ldap.schema
 pidfile $RUN/slapd.pid
 # Mono's LDAP client can crash the web host when it closes (or finalizes) a connection that its reader
-# thread still reads; a connection the server has closed first is closed safely: idle ones are closed here.
+# thread still reads; one the server has closed first is closed safely: idle ones are closed here.
 idletimeout 1
 modulepath /usr/lib/ldap
 moduleload back_mdb
@@ -119,7 +119,9 @@ http {
   }
 }
 CONF
-export MONO_IOMAP=all
+# A large nursery makes collections rare, so the directory's connections are mostly closed by slapd
+# (idletimeout) before the collector finalizes them (see the slapd block).
+export MONO_IOMAP=all MONO_GC_PARAMS=nursery-size=256m
 fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT /logfile="$RUN/fastcgi.log" /printlog=false >"$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 nginx -c "$RUN/nginx.conf" >"$RUN/nginx.out" 2>&1 &
