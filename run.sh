@@ -14,11 +14,12 @@ WEB_PORT=8080
 SOCK=$RUN/mysqld.sock
 mkdir -p "$RUN"
 
-stop_pid() { [ -f "$1" ] && kill "$(cat "$1")" 2>/dev/null; rm -f "$1"; return 0; }
+stop_pid() { [ -f "$1" ] && kill "$(cat "$1")" 2>/dev/null || true; rm -f "$1"; return 0; }
 stop_host() { stop_pid "$RUN/nginx.pid"; stop_pid "$RUN/fastcgi.pid"; }
 if [ "${1:-}" = "--stop" ]; then
   stop_host
   stop_pid "$RUN/mysqld.pid"
+  stop_pid "$RUN/slapd.pid"
   exit 0
 fi
 
@@ -43,6 +44,43 @@ GRANT ALL ON belbeto.* TO 'belbeto'@'127.0.0.1';
 SQL
 mariadb --socket="$SOCK" -uroot belbeto < db/schema.sql
 { echo "SET @webroot='$ROOT/web';"; cat db/seed.sql; } | mariadb --socket="$SOCK" -uroot belbeto
+
+# The directory of 009: slapd on ldap://127.0.0.1:3389/ with a configuration of its own (not the system one),
+# the schema db/ldap.schema, data in .data/ldap loaded from db/ldap.ldif when empty, the sync settings'
+# account (db/seed.sql) as its administrator; anonymous reads refused, as AD does.
+LDAP_URL=ldap://127.0.0.1:3389/
+if ! ldapsearch -x -H $LDAP_URL -s base -b "" >/dev/null 2>&1; then
+  cat > "$RUN/slapd.conf" <<CONF
+include /etc/ldap/schema/core.schema
+include /etc/ldap/schema/cosine.schema
+include /etc/ldap/schema/inetorgperson.schema
+include $ROOT/db/ldap.schema
+pidfile $RUN/slapd.pid
+# Mono's LDAP client can crash the web host when it closes (or finalizes) a connection that its reader
+# thread still reads; one the server has closed first is closed safely: idle ones are closed here.
+idletimeout 1
+modulepath /usr/lib/ldap
+moduleload back_mdb
+moduleload rwm
+database mdb
+suffix "dc=belbeto,dc=local"
+rootdn "cn=ldapadmin,cn=Users,dc=belbeto,dc=local"
+rootpw LdapAdmin#1
+directory $DATA/ldap
+access to * by users read by anonymous auth
+# AD takes a short category name (objectCategory=person, =user) for the class; so does this rule.
+overlay rwm
+rwm-rewriteEngine on
+rwm-rewriteContext searchFilter
+rwm-rewriteRule "^(.*)[(]objectCategory=(.*)" "%1(objectClass=%2" ":"
+CONF
+  if [ ! -f "$DATA/ldap/data.mdb" ]; then
+    mkdir -p "$DATA/ldap"
+    slapadd -q -f "$RUN/slapd.conf" -l db/ldap.ldif
+  fi
+  slapd -f "$RUN/slapd.conf" -h $LDAP_URL
+  for _ in $(seq 40); do ldapsearch -x -H $LDAP_URL -s base -b "" >/dev/null 2>&1 && break; sleep 0.25; done
+fi
 
 # The web host: fastcgi-mono-server4 behind nginx
 mkdir -p web/App_Data/Logs web/App_Data/Mail web/App_Data/Storage
@@ -91,7 +129,9 @@ http {
   }
 }
 CONF
-export MONO_IOMAP=all
+# A large nursery makes collections rare, so the directory's connections are mostly closed by slapd
+# (idletimeout) before the collector finalizes them (see the slapd block).
+export MONO_IOMAP=all MONO_GC_PARAMS=nursery-size=256m
 fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT /logfile="$RUN/fastcgi.log" /printlog=false >"$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 nginx -c "$RUN/nginx.conf" >"$RUN/nginx.out" 2>&1 &
