@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Starts the portal: builds Belbeto into web/bin, starts MariaDB (data folder .data/, 127.0.0.1 only),
-# loads db/, then serves web/ with fastcgi-mono-server4 behind nginx on http://127.0.0.1:8080/.
+# loads db/, starts slapd for the directory (ldap://127.0.0.1:3389/), then serves web/ with fastcgi-mono-server4
+# behind nginx on http://127.0.0.1:8080/.
 # Stays in the foreground; with --background it returns once the home page answers (test.sh uses that),
-# with --stop it stops the web host and MariaDB.
+# with --stop it stops the web host, MariaDB and slapd.
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
