@@ -21,7 +21,7 @@
         <asp:GridView ID="grid" runat="server" AutoGenerateColumns="false">
             <Columns>
                 <asp:HyperLinkField HeaderText="标题" DataTextField="TITLE" DataNavigateUrlFields="NOTICEID"
-                    DataNavigateUrlFormatString="Notice.aspx?secid=2A000000-0000-4000-8000-000000000002&actiontype=3&bizId={0}" />
+                    DataNavigateUrlFormatString="Notice.aspx?secid=2A000000-0000-4000-8000-000000000002&actiontype=3&bizid={0}" />
                 <asp:BoundField HeaderText="内容" DataField="CONTENT" />
                 <asp:BoundField HeaderText="发布人" DataField="CREATEUSERNAME" />
             </Columns>

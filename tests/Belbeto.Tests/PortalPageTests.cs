@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -169,9 +170,11 @@ namespace Belbeto.Tests
                     Assert.Contains("value=\"Delete\" disabled=\"disabled\"", html);
                     Assert.Equal(Zhangsan + "|1|0", PortalDb.Scalar("SELECT CONCAT(CREATEUSERID, '|', ISTOP, '|', FLAG) FROM PORTALNOTICE WHERE NOTICEID=@p0", id));
 
-                    string edit = NoticePage + "&actiontype=3&bizId=" + id;
-                    PortalDb.PostBackHtml(zhangsan, edit, PortalDb.Get(zhangsan, edit), "txtTitle", "改过的通知", "txtContent", "正文", "btnSave", "Save");
-                    Assert.Equal("改过的通知|0|张三", PortalDb.Scalar("SELECT CONCAT(TITLE, '|', ISTOP, '|', LASTMODIFYUSERNAME) FROM PORTALNOTICE WHERE NOTICEID=@p0", id));
+                    // Opened from the list, changed and saved, then changed again on the page the save answers.
+                    string edit = WebUtility.HtmlDecode(Regex.Match(PortalDb.Get(zhangsan, NoticeList), "href=\"(Notice.aspx[^\"]*" + id + ")\"", RegexOptions.IgnoreCase).Groups[1].Value);
+                    using (HttpResponseMessage saved = PortalDb.PostBack(zhangsan, edit, PortalDb.Get(zhangsan, edit), "txtTitle", "改过的通知", "txtContent", "正文", "btnSave", "Save"))
+                        PortalDb.PostBack(zhangsan, saved.RequestMessage.RequestUri.PathAndQuery, saved.Content.ReadAsStringAsync().Result, "txtTitle", "改过的通知", "txtContent", "再改的正文", "btnSave", "Save").Dispose();
+                    Assert.Equal("改过的通知|再改的正文|0|张三", PortalDb.Scalar("SELECT CONCAT(TITLE, '|', CONTENT, '|', ISTOP, '|', LASTMODIFYUSERNAME) FROM PORTALNOTICE WHERE NOTICEID=@p0", id));
                 }
                 using (var admin = PortalDb.SignIn("admin", "admin"))
                 {
