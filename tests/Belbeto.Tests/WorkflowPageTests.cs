@@ -261,6 +261,39 @@ namespace Belbeto.Tests
                 Assert.Contains("张三：票据齐全", PortalDb.Get(lisi, director));
         }
 
+        /// <summary>The sender presses the director; the director's own task can't be deleted, the consultation it asks for can, and the director delivers the task.</summary>
+        [Fact]
+        public void J14_PressDeleteTaskAndDeliverFromTheFormPage()
+        {
+            string prc, director;
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                string task = Start(zhangsan, 5000);
+                prc = Query(task, "prcinstid");
+                Send(zhangsan, task, "请审批");
+                Assert.Contains("已催办：总监审批(李四)", Post(zhangsan, AddressOf(zhangsan, prc), out _, "btnPress", "催办"));
+            }
+            using (var lisi = PortalDb.SignIn("lisi", "lisi"))
+            {
+                director = AddressOf(lisi, prc);
+                Assert.Contains("此任务不能删除", Post(lisi, director, out _, "btnDeleteTask", "删除任务"));
+                Post(lisi, director, out _, "xpdlChoice", Choice(PortalDb.Get(lisi, director), "Consult"), "btnSend", "发送");
+            }
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+            {
+                Post(zhangsan, AddressOf(zhangsan, prc), out string list, "btnDeleteTask", "删除任务");
+                Assert.Equal(TaskList, list);
+                Assert.Equal(0, Convert.ToInt32(PortalDb.Scalar("SELECT COUNT(*) FROM PROCESSACTIVITYINSTANCE WHERE PROCESSINSTANCEID=@p0 AND ACTIVITYID='Consult'", prc.ToUpper())));
+            }
+            using (var lisi = PortalDb.SignIn("lisi", "lisi"))
+                Post(lisi, director, out _, "txtDeliverTo", "wangwu", "btnDeliver", "派发");
+            using (var wangwu = PortalDb.SignIn("wangwu", "wangwu"))
+                Assert.True(Lists(PortalDb.Get(wangwu, TaskList), "todo", prc));
+            // The sender's read-only form deletes the process too.
+            using (var zhangsan = PortalDb.SignIn("zhangsan", "zhangsan"))
+                Assert.True(Lists(Post(zhangsan, AddressOf(zhangsan, prc), out _, "btnDeleteProcess", "删除流程"), "recycle", prc.ToUpper()));
+        }
+
         [Fact]
         public void J13_ConsigneeHandlesTheTaskFromTheirOwnList()
         {

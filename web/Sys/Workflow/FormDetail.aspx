@@ -58,7 +58,7 @@
         pnlReadMore.Visible = pnlRead.Visible;
         pnlProcess.Visible = ActionType != AccessLevel.Create;
         if (!IsPostBack && !string.IsNullOrEmpty(ForwardId)) WorkflowTaskManager.SetForwardRead(new Guid(ForwardId));
-        if (!pnlTask.Visible || Response.IsRequestBeingRedirected) return;
+        if (!pnlTask.Visible || Response.RedirectLocation != null) return;
         WorkflowProcessManager mgr = ProcessManager ?? BuildWorkflowManager();
         mgr.ConditionDataSet = wfForm.ConditionDataSet;
         mgr.SetWorkflowProcessDataFields();
@@ -183,7 +183,8 @@
 
     protected void btnDeleteTask_Click(object sender, EventArgs e)
     {
-        lblResult.Text = WorkflowTaskManager.DeleteTask(ActivityInstanceId.ToString().ToUpper()) ? "已删除任务" : "此任务不能删除";
+        if (WorkflowTaskManager.DeleteTask(ActivityInstanceId.ToString().ToUpper())) Response.Redirect("TaskList.aspx", false);
+        else lblResult.Text = "此任务不能删除";
     }
 
     protected void btnPress_Click(object sender, EventArgs e)
@@ -195,6 +196,7 @@
     protected void btnDeleteProcess_Click(object sender, EventArgs e)
     {
         WorkflowProcessManager mgr = BuildWorkflowManager();
+        if (ActionType == AccessLevel.ReadOnly) mgr.OpenWorkflowProcess();
         mgr.DeleteProcess(mgr.WorkflowProcess);
         ObjectTrackManager.CreateObjectTrack(new Guid(KPMSUser.UserId), ProcessInstanceId.ToString().ToUpper(), ObjectTrackType.RecycleProcess);
         Response.Redirect("TaskList.aspx", false);
