@@ -15,13 +15,13 @@
     bool outdated;
     string code;
 
-    // The page names its dictionary by ?code= (or the one just imported/built); BasePage.Dict loads it.
+    // The page names its dictionary by the code its form posts, else ?code= (or the one just imported/built); BasePage.Dict loads it.
     public override string DictCode { get { return code; } }
 
     protected void Page_Load(object sender, EventArgs e)
     {
         string con = Request["con"];
-        code = Request["code"];
+        code = Request.Form["code"] ?? Request.QueryString["code"];
         BDDictProvider provider = null;
         try
         {
@@ -54,7 +54,7 @@
                     break;
                 case "build":
                     BDDict source = BDDictFactory.GetBDDictByCode(code);
-                    var xt = new BDDict { DictType = DictType.XTable, DictCode = Request.Form["newcode"].ToUpper(), DictName = Request.Form["name"] ?? source.DictName,
+                    var xt = new BDDict { DictType = DictType.XTable, DictCode = Request.Form["newcode"].ToUpper(), DictName = string.IsNullOrEmpty(Request.Form["name"]) ? source.DictName : Request.Form["name"],
                         Columns = source.Columns.Select(c => (Column)c.Clone()).ToList(), Uniques = source.Uniques, ColIndex = source.ColIndex };
                     xt.Columns.ForEach(c => c.DictCode = xt.DictCode);
                     XTableBuilderFactory.CreateBuilder(SqlDialectFactory.DBDialectInstance.SqlDialectType, xt, null).Save(KPMSUser.Id, KPMSUser.Name);
@@ -74,7 +74,8 @@
                 outdated = provider.GetDictIsUpdate(SqlDialectFactory.ConvertGuidToId(Dict.Id), Dict.DictCode, Dict.DictType);
         }
         dicts = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, "SELECT DictId, DictCode, DictName, DictType, DataConName FROM BD_Dict ORDER BY DictCode").Tables[0];
-        if (provider != null) tables = provider.GetTableNames(DictType.Table);
+        try { if (provider != null) tables = provider.GetTableNames(DictType.Table); }
+        catch (Exception ex) { error = ex.Message; }
     }
 </script>
 <!DOCTYPE html>
@@ -100,7 +101,7 @@
         <tr><td><%= HttpUtility.HtmlEncode(c.Code) %></td><td><%= HttpUtility.HtmlEncode(c.Name) %></td><td><%= c.Type %></td><td><%= c.Length %></td><td><%= c.DecimalLength %></td><td><%= c.CanNull ? "NULL" : "NOT NULL" %></td><td><%= c.IsPK ? "PK" : "" %></td></tr>
         <% } %>
     </table>
-    <p>建新表：<input name="newcode" placeholder="表编码" /> <button name="action" value="build">建表</button></p>
+    <p>建新表：<input type="hidden" name="code" value="<%= HttpUtility.HtmlEncode(Dict.DictCode) %>" /><input name="newcode" placeholder="表编码" /> <button name="action" value="build">建表</button></p>
     <% } %>
     <% if (ddl != null) { %><pre id="ddl"><%= HttpUtility.HtmlEncode(ddl) %></pre><% } %>
     </form>

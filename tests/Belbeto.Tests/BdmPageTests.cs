@@ -26,12 +26,13 @@ namespace Belbeto.Tests
                 Assert.Contains("<td>ItemId</td><td>ItemId</td><td>varchar</td><td>36</td><td>0</td><td>NOT NULL</td><td>PK</td>", html);
                 Assert.Equal("PortalDB", PortalDb.Scalar("SELECT DataConName FROM BD_Dict WHERE DictCode='XFORMEXPENSEITEM'"));
 
-                // The table builder makes a new table of that definition, saved as an XTable dictionary.
-                html = Post(admin, "Dictionary.aspx?code=XFORMEXPENSEITEM", new Dictionary<string, string> { { "action", "build" }, { "newcode", "xt_bdmtest" } });
+                // Built at once from the import's page, as its form posts (the code it shows, the name left empty): the table
+                // builder makes a new table of that definition, saved as an XTable dictionary under the source's name.
+                html = PortalDb.PostBackHtml(admin, "Dictionary.aspx?con=PortalDB", html, "action", "build", "newcode", "xt_bdmtest", "name", "");
                 Assert.Contains("CREATE TABLE `xt_bdmtest`", html);
                 Assert.Contains("`ExpenseId` varchar(36) NOT NULL", html);
                 Assert.Contains("PRIMARY KEY (`ItemId`)", html);
-                Assert.Equal(2, Convert.ToInt32(PortalDb.Scalar("SELECT DictType FROM BD_Dict WHERE DictCode='XT_BDMTEST'")));
+                Assert.Contains("<h3 id=\"dict\">XT_BDMTEST 报销明细 (XTable)</h3>", html);
 
                 foreach (string code in new[] { "XT_BDMTEST", "XFORMEXPENSEITEM" })
                 {
@@ -41,11 +42,17 @@ namespace Belbeto.Tests
                     // Deleted, the definition is no longer read from the cache either.
                     Assert.DoesNotContain("id=\"dict\"", PortalDb.Get(admin, "Dictionary.aspx?code=" + code));
                 }
+
+                // A connection that can't be opened shows its message on the page.
+                PortalDb.PostBackHtml(admin, "DataSet.aspx", "", "action", "addcon", "name", "BadCon", "password", "wrong", "sqlType", "2",
+                    "connectionString", "Server=127.0.0.1;Port=3316;Database=belbeto;User ID=belbeto;Password={0};GuidFormat=None");
+                Assert.Contains("<p id=\"error\">Access denied for user", PortalDb.Get(admin, "Dictionary.aspx?con=BadCon"));
             }
             finally
             {
                 PortalDb.Scalar("DROP TABLE IF EXISTS XT_BDMTEST");
                 PortalDb.Scalar("DELETE FROM BD_Dict WHERE DictCode IN ('XT_BDMTEST','XFORMEXPENSEITEM')");
+                PortalDb.PostBackHtml(admin, "DataSet.aspx", "", "action", "delcon", "conId", Convert.ToString(PortalDb.Scalar("SELECT ID FROM BD_DataCon WHERE NAME='BadCon'")));
             }
         }
 
