@@ -70,8 +70,10 @@
             switch (action)
             {
                 case "create":
-                    ad.AddADAccount(Request.Form["unit"], new DomainUser { LoginId = loginId, UserName = Request.Form["userName"], UserPwd = Request.Form["newPwd"], Email = Request.Form["email"] });
-                    return "已创建 " + loginId;
+                    // The password is set once the account has its flags: AddADAccount writes them after its
+                    // SetPassword, which Mono can't Invoke, and a user list fails on an account without them.
+                    ad.AddADAccount(Request.Form["unit"], new DomainUser { LoginId = loginId, UserName = Request.Form["userName"], Email = Request.Form["email"] });
+                    return "已创建 " + loginId + (string.IsNullOrEmpty(Request.Form["newPwd"]) || ad.SetUserPassword(loginId, Request.Form["newPwd"]) ? "" : "，密码设置失败");
                 case "enable":
                     return ad.EnableAccount(loginId) ? "已启用 " + loginId : "启用失败";
                 case "disable":

@@ -26,7 +26,8 @@ namespace Belbeto.Tests
             Assert.Contains("<td>Pei Yuan</td><td>peiyuan</td><td>1</td>", html);
             try
             {
-                Assert.Contains("已创建 jinhua", post("?ou=Archive%20Unit", "action=create&account=jinhua&userName=Jin Hua&unit=Archive Unit&email=jinhua@belbeto.local"));
+                // Made with a password, the account keeps its flags: its unit's list still reads, with it enabled.
+                Assert.Contains("<td>Jin Hua</td><td>jinhua</td><td>1</td>", post("?ou=Archive%20Unit", "action=create&account=jinhua&userName=Jin Hua&unit=Archive Unit&email=jinhua@belbeto.local&newPwd=Jin.Hua-2026"));
                 Assert.Contains("<td>Jin Hua</td><td>jinhua</td><td>0</td>", post("?ou=Archive%20Unit", "action=disable&account=jinhua"));
                 Assert.Contains("<td>Jin Hua</td><td>jinhua</td><td>1</td>", post("?ou=Archive%20Unit", "action=enable&account=jinhua"));
                 Assert.Contains("已改名 jinhua", post("", "action=rename&account=jinhua&userName=Jin Hua2"));
