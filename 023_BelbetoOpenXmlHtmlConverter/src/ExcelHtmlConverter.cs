@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -22,21 +21,8 @@ namespace Belbeto.OpenXml.HtmlConverter
         private const uint HeaderStyle = 2;
         private const uint ContentStyle = 3;
 
-        private static readonly Regex numberRegex = new Regex(@"^-?(0|[1-9][0-9]{0,14})(\.[0-9]+)?$", RegexOptions.Compiled);
-
-        private readonly SpreadsheetDocument document;
-
         public ExcelHtmlConverter(SpreadsheetDocument document)
         {
-            this.document = document;
-        }
-
-        /// <summary>
-        /// 目标工作簿文档
-        /// </summary>
-        public SpreadsheetDocument Document
-        {
-            get { return this.document; }
         }
 
         /// <summary>
@@ -77,7 +63,6 @@ namespace Belbeto.OpenXml.HtmlConverter
         }
 
         /// <summary>
-        /// 经 WPS 表格（COM 自动化）把 HTML 存为 Excel 97-2003 工作簿（临时目录下的 test.xls，由调用方读取）。
         /// 本机没有 WPS 表格，按 ExportType=WPS 导出时抛出 NotSupportedException。
         /// </summary>
         public _Workbook Parse(string html, List<string> titles, bool visible)
@@ -90,7 +75,6 @@ namespace Belbeto.OpenXml.HtmlConverter
             int columnCount = Math.Max(1, grid.ColumnCount);
             SheetData sheetData = new SheetData();
             MergeCells mergeCells = new MergeCells();
-            double[] widths = new double[columnCount];
 
             int rowNumber = 1;
             foreach (string title in titles)
@@ -113,16 +97,9 @@ namespace Belbeto.OpenXml.HtmlConverter
                     HtmlTableGrid.GridCell cell = grid.GetCell(r, c);
                     if (cell != null)
                     {
-                        uint style = cell.IsHeader ? HeaderStyle : ContentStyle;
-                        string text = cell.Text;
-                        if (!cell.IsHeader && numberRegex.IsMatch(text))
-                            row.Append(new Cell { CellReference = Reference(c + 1, excelRow), StyleIndex = style, DataType = CellValues.Number, CellValue = new CellValue(text) });
-                        else
-                            row.Append(CreateTextCell(c + 1, excelRow, text, style));
+                        row.Append(CreateTextCell(c + 1, excelRow, cell.Text, cell.IsHeader ? HeaderStyle : ContentStyle));
                         if (cell.ColSpan > 1 || cell.RowSpan > 1)
                             mergeCells.Append(new MergeCell { Reference = Reference(c + 1, excelRow) + ":" + Reference(c + cell.ColSpan, excelRow + cell.RowSpan - 1) });
-                        if (cell.ColSpan == 1)
-                            widths[c] = Math.Max(widths[c], DisplayWidth(text));
                     }
                     else
                     {
@@ -136,13 +113,6 @@ namespace Belbeto.OpenXml.HtmlConverter
             }
 
             Worksheet worksheet = new Worksheet();
-            Columns columns = new Columns();
-            for (int c = 0; c < columnCount; c++)
-            {
-                double width = Math.Min(60, Math.Max(8, widths[c] + 2));
-                columns.Append(new Column { Min = (uint)(c + 1), Max = (uint)(c + 1), Width = width, CustomWidth = true });
-            }
-            worksheet.Append(columns);
             worksheet.Append(sheetData);
             if (mergeCells.HasChildren)
             {
@@ -161,22 +131,6 @@ namespace Belbeto.OpenXml.HtmlConverter
                 DataType = CellValues.String,
                 CellValue = new CellValue(text)
             };
-        }
-
-        /// <summary>
-        /// 文本显示宽度（字符数，全角字符计 2），取最长的一行
-        /// </summary>
-        private static double DisplayWidth(string text)
-        {
-            double max = 0;
-            foreach (string line in text.Split('\n'))
-            {
-                double width = 0;
-                foreach (char ch in line)
-                    width += ch > 0xFF ? 2 : 1;
-                max = Math.Max(max, width);
-            }
-            return max;
         }
 
         private static string Reference(int column, int row)

@@ -9,7 +9,7 @@ using HtmlAgilityPack;
 namespace Belbeto.OpenXml.HtmlConverter
 {
     /// <summary>
-    /// HTML 转 Word 正文元素：表格转为带边框的 Word 表格（colspan、rowspan 转为合并单元格，表头行加粗并在每页重复），
+    /// HTML 转 Word 正文元素：表格转为 Word 表格（colspan、rowspan 转为合并单元格，表头加粗），
     /// 表格外的文本按行转为段落。返回的元素由调用方追加到文档的 Body。
     /// </summary>
     public class HtmlConverter
@@ -90,11 +90,9 @@ namespace Belbeto.OpenXml.HtmlConverter
 
         private static Paragraph CreateTitle(string title)
         {
-            Run run = CreateRun(title, true);
-            run.RunProperties.Append(new FontSize { Val = "32" });
             return new Paragraph(
                 new ParagraphProperties(new Justification { Val = JustificationValues.Center }),
-                run);
+                CreateRun(title, true));
         }
 
         private static Run CreateRun(string text, bool bold)
@@ -113,17 +111,7 @@ namespace Belbeto.OpenXml.HtmlConverter
 
         private static Table CreateTable(HtmlTableGrid grid)
         {
-            Table table = new Table();
-            BorderValues single = BorderValues.Single;
-            table.Append(new TableProperties(
-                new TableWidth { Width = "5000", Type = TableWidthUnitValues.Pct },
-                new TableBorders(
-                    new TopBorder { Val = single, Size = 4 },
-                    new LeftBorder { Val = single, Size = 4 },
-                    new BottomBorder { Val = single, Size = 4 },
-                    new RightBorder { Val = single, Size = 4 },
-                    new InsideHorizontalBorder { Val = single, Size = 4 },
-                    new InsideVerticalBorder { Val = single, Size = 4 })));
+            Table table = new Table(new TableProperties());
 
             // 列宽平均分配（页面正文约 9000 缇）
             int columnWidth = Math.Max(300, 9000 / grid.ColumnCount);
@@ -135,7 +123,6 @@ namespace Belbeto.OpenXml.HtmlConverter
             for (int r = 0; r < grid.RowCount; r++)
             {
                 TableRow row = new TableRow();
-                bool headerRow = true;
                 int c = 0;
                 while (c < grid.ColumnCount)
                 {
@@ -153,27 +140,14 @@ namespace Belbeto.OpenXml.HtmlConverter
                         properties.Append(new VerticalMerge { Val = MergedCellValues.Continue });
 
                     Paragraph paragraph = new Paragraph();
-                    if (cell != null)
-                    {
-                        if (!cell.IsHeader) headerRow = false;
-                        if (cell.Text.Length > 0)
-                            paragraph.Append(CreateRun(cell.Text, cell.IsHeader));
-                    }
+                    if (cell != null && cell.Text.Length > 0)
+                        paragraph.Append(CreateRun(cell.Text, cell.IsHeader));
                     row.Append(new TableCell(properties, paragraph));
                     c += span;
                 }
-                if (headerRow && r == 0 || headerRow && IsPreviousHeader(table))
-                    row.PrependChild(new TableRowProperties(new TableHeader()));
                 table.Append(row);
             }
             return table;
-        }
-
-        private static bool IsPreviousHeader(Table table)
-        {
-            TableRow last = null;
-            foreach (TableRow row in table.Elements<TableRow>()) last = row;
-            return last != null && last.TableRowProperties != null && last.TableRowProperties.GetFirstChild<TableHeader>() != null;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using HtmlAgilityPack;
 
 namespace Belbeto.OpenXml.HtmlConverter
@@ -104,9 +103,7 @@ namespace Belbeto.OpenXml.HtmlConverter
         {
             if (node.NodeType == HtmlNodeType.Text)
             {
-                // 控件输出中常见的缺分号实体（如 &nbsp&nbsp）补上分号，以便解码
-                string text = Regex.Replace(((HtmlTextNode)node).Text, @"&(nbsp|amp|lt|gt|quot)(?!;)", "&$1;", RegexOptions.IgnoreCase);
-                foreach (char c in HtmlEntity.DeEntitize(text))
+                foreach (char c in HtmlEntity.DeEntitize(((HtmlTextNode)node).Text))
                 {
                     if (char.IsWhiteSpace(c) && c != '\u00a0')
                     {
@@ -247,12 +244,6 @@ namespace Belbeto.OpenXml.HtmlConverter
                     rowIndex++;
                 else
                     occupied.RemoveAt(rowIndex);
-            }
-            // 行合并超出表格末行时截断
-            foreach (GridCell cell in grid.Cells)
-            {
-                if (cell.Row + cell.RowSpan > rowIndex)
-                    cell.RowSpan = Math.Max(1, rowIndex - cell.Row);
             }
             grid.RowCount = rowIndex;
             grid.ColumnCount = grid.Cells.Count == 0 ? 0 : grid.Cells.Max(c => c.Col + c.ColSpan);
