@@ -57,6 +57,7 @@ namespace Belbeto.OpenXml.HtmlConverter
                     if (line.Trim().Length == 0) continue;
                     grid.Cells.Add(new HtmlTableGrid.GridCell { Row = row++, Col = 0, RowSpan = 1, ColSpan = 1, Text = line.Trim() });
                 }
+                grid.RowCount = row;
                 sheets.Add(CreateWorksheet(grid, titleRows));
             }
             return sheets;

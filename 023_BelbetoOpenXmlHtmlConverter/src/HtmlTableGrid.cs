@@ -39,7 +39,7 @@ namespace Belbeto.OpenXml.HtmlConverter
         /// <summary>
         /// 行数
         /// </summary>
-        public int RowCount { get; private set; }
+        public int RowCount { get; set; }
 
         /// <summary>
         /// 列数
