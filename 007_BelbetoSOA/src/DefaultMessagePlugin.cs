@@ -14,20 +14,10 @@ namespace Belbeto.SOA
     /// 默认消息插件(未配置 MsgPluginAssembly/MsgPluginClassName 时载入)：
     /// 邮件通过 System.Net.Mail.SmtpClient 按 Web.config 的 system.net/mailSettings 发送
     /// (投递方式为拾取目录时，相对路径按网站根目录解析)；
-    /// 短信交给短信网关(SmsGateway)，发件箱文件由 appSettings 的 SmsOutboxFile 指定。
+    /// 短信交给短信网关(SmsGateway)。
     /// </summary>
     public class DefaultMessagePlugin : IMessagePlugin
     {
-        /// <summary>
-        /// 短信发件箱文件的配置项
-        /// </summary>
-        public const string SmsOutboxSetting = "SmsOutboxFile";
-
-        /// <summary>
-        /// 未配置时的短信发件箱文件(相对网站根目录)
-        /// </summary>
-        public const string DefaultSmsOutbox = "App_Data/Sms/outbox.txt";
-
         /// <see cref="ISOAPlugin.PluginName"/>
         public string PluginName
         {
@@ -70,34 +60,13 @@ namespace Belbeto.SOA
         #region 邮件
         private int SendEmail(Message msg)
         {
-            User receiver = GetReceiver(msg);
-            if (string.IsNullOrEmpty(receiver.Email))
-            {
-                throw new Exception(string.Format("用户“{0}”没有电子邮件地址。", receiver.UserName));
-            }
-
-            User senderUser = msg.Sender as User;
-            string senderName = GetSenderName(msg.Sender);
+            User receiver = (User)msg.Receiver;
             SmtpSection smtp = ConfigurationManager.GetSection("system.net/mailSettings/smtp") as SmtpSection;
-            string from = smtp == null ? null : smtp.From;
-            if (string.IsNullOrEmpty(from) && senderUser != null)
-            {
-                from = senderUser.Email;
-            }
-            if (string.IsNullOrEmpty(from))
-            {
-                throw new Exception("未配置发件人地址(system.net/mailSettings/smtp 的 from)。");
-            }
 
             using (MailMessage mail = new MailMessage())
             using (SmtpClient client = new SmtpClient())
             {
-                mail.From = new MailAddress(from, senderName, Encoding.UTF8);
-                if (senderUser != null && !string.IsNullOrEmpty(senderUser.Email)
-                    && string.Compare(senderUser.Email, from, true) != 0)
-                {
-                    mail.ReplyToList.Add(new MailAddress(senderUser.Email, senderUser.UserName, Encoding.UTF8));
-                }
+                mail.From = new MailAddress(smtp.From, GetSenderName(msg.Sender), Encoding.UTF8);
                 mail.To.Add(new MailAddress(receiver.Email, receiver.UserName, Encoding.UTF8));
                 mail.Subject = msg.Title;
                 mail.SubjectEncoding = Encoding.UTF8;
@@ -105,19 +74,11 @@ namespace Belbeto.SOA
                 mail.BodyEncoding = Encoding.UTF8;
                 mail.IsBodyHtml = false;
 
-                if (smtp != null && smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                 {
                     // Mono 的 SmtpClient 不从配置读取投递方式和拾取目录，这里按配置设置
                     client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-                    client.PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
-                }
-                if (client.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
-                {
-                    client.PickupDirectoryLocation = ResolveAppPath(client.PickupDirectoryLocation);
-                    if (!Directory.Exists(client.PickupDirectoryLocation))
-                    {
-                        Directory.CreateDirectory(client.PickupDirectoryLocation);
-                    }
+                    client.PickupDirectoryLocation = ResolveAppPath(smtp.SpecifiedPickupDirectory.PickupDirectoryLocation);
                 }
                 client.Send(mail);
             }
@@ -128,40 +89,12 @@ namespace Belbeto.SOA
         #region 短信
         private int SendSms(Message msg)
         {
-            User receiver = GetReceiver(msg);
-            if (string.IsNullOrEmpty(receiver.MobilePhone))
-            {
-                throw new Exception(string.Format("用户“{0}”没有手机号码。", receiver.UserName));
-            }
-            string outbox = ConfigurationManager.AppSettings[SmsOutboxSetting];
-            if (string.IsNullOrEmpty(outbox))
-            {
-                outbox = DefaultSmsOutbox;
-            }
-            SmsGatewayClient gateway = new SmsGatewayClient(ResolveAppPath(outbox));
-            string text = GetText(msg);
-            if (!string.IsNullOrEmpty(msg.Title) && string.Compare(msg.Title, text) != 0)
-            {
-                text = "【" + msg.Title + "】" + text;
-            }
-            return gateway.Send(receiver.MobilePhone, GetSenderName(msg.Sender), text);
+            User receiver = (User)msg.Receiver;
+            return new SmsGatewayClient().Send(receiver.MobilePhone, GetSenderName(msg.Sender), GetText(msg));
         }
         #endregion
 
         #region 辅助方法
-        /// <summary>
-        /// 接收者：NotificationMgr 按用户逐个发送，接收者为 User
-        /// </summary>
-        private static User GetReceiver(Message msg)
-        {
-            User receiver = msg.Receiver as User;
-            if (receiver == null)
-            {
-                throw new Exception("消息没有接收用户。");
-            }
-            return receiver;
-        }
-
         /// <summary>
         /// 发送者名称：发送者可能是用户或流程参与者
         /// </summary>

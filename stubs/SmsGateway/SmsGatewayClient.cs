@@ -1,6 +1,7 @@
 // Stand-in for an SMS gateway (no real gateway is reachable here): the portal's message plugin
 // (Belbeto.SOA.DefaultMessagePlugin) hands each short message to this client, which appends it as
-// one tab-separated line "time, mobile number, sender, text" to an outbox text file.
+// one tab-separated line "time, mobile number, sender, text" to its outbox file, App_Data/Sms/outbox.txt
+// under the web site.
 using System;
 using System.IO;
 using System.Text;
@@ -11,28 +12,13 @@ namespace SmsGateway
     {
         private static readonly object fileLock = new object();
 
-        private readonly string outboxFile;
-
-        /// <param name="outboxFile">The text file the messages are appended to; its folder is created when missing.</param>
-        public SmsGatewayClient(string outboxFile)
-        {
-            if (string.IsNullOrEmpty(outboxFile))
-                throw new ArgumentNullException("outboxFile");
-            this.outboxFile = outboxFile;
-        }
-
-        public string OutboxFile
-        {
-            get { return outboxFile; }
-        }
+        private readonly string outboxFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Sms", "outbox.txt");
 
         /// <summary>
         /// "Sends" one short message by appending it to the outbox file; returns the number of messages accepted (1).
         /// </summary>
         public int Send(string mobile, string sender, string text)
         {
-            if (string.IsNullOrEmpty(mobile))
-                throw new ArgumentException("No mobile number.", "mobile");
             string line = string.Join("\t", new string[]
             {
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),

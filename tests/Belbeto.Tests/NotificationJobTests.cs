@@ -75,7 +75,7 @@ namespace Belbeto.Tests
             NotificationMgr.InitMessagePlugin();
             var users = new UserFactory();
             string title = "报销待审批 " + Guid.NewGuid();
-            string mail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Mail");
+            string mail = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Mail")).FullName;
 
 #pragma warning disable 618
             new NotificationMgr().MessageTest(users.CreateUserById("ZHANGSAN"), title, "请审批", new Users(new[] { users.CreateUserById("LISI") }), MessageType.Email);
