@@ -1,8 +1,8 @@
 <%@ Page Language="C#" Inherits="Belbeto.Portal.BasePage" EnableEventValidation="false" %>
 <%@ Register Assembly="Belbeto" Namespace="Belbeto.Portal.UI.Controls" TagPrefix="light" %>
 <script runat="server">
-    // The RDL report viewer of 016 on App_Data/Reports/Expense.rdl (read from appSetting ReportPath, default
-    // ~/App_Data/Reports): the category parameter form, the expense items grouped by claim, export of the table.
+    // The RDL report viewer of 016 on App_Data/Reports/Expense.rdl: the category parameter form, the expense items
+    // grouped by claim, export of the table.
     public override void VerifyRenderingInServerForm(Control control) { }
 </script>
 <!DOCTYPE html>
