@@ -31,86 +31,41 @@ public class GanttHandler : IHttpHandler
         context.Response.ContentType = "application/json; charset=utf-8";
         context.Response.Cache.SetCacheability(HttpCacheability.NoCache);
 
-        if (!request.IsAuthenticated || string.IsNullOrEmpty(context.User.Identity.Name))
-        {
-            Fail(context, 401, "请先登录");
-            return;
-        }
         string userId = context.User.Identity.Name;
-
-        Guid projectId;
-        if (!Guid.TryParse(request["project"], out projectId))
-        {
-            Fail(context, 400, "缺少项目参数 project");
-            return;
-        }
+        Guid projectId = new Guid(request["project"]);
         string configName = string.IsNullOrEmpty(request["config"]) ? "Plan" : request["config"];
 
-        try
-        {
-            ProjectConfig pc = Archive.DataConfigs.ProjectConfigs.FirstOrDefault(p => p.Name == configName);
-            if (pc == null)
-            {
-                Fail(context, 404, "未配置项目类型：" + configName);
-                return;
-            }
-            DBAccess db = new DBAccess(pc);
-            ContractProject plan = Load(db, pc, userId, projectId);
-            if (plan == null)
-            {
-                Fail(context, 404, "项目不存在");
-                return;
-            }
+        ProjectConfig pc = Archive.DataConfigs.ProjectConfigs.First(p => p.Name == configName);
+        DBAccess db = new DBAccess(pc);
+        ContractProject plan = Load(db, pc, userId, projectId);
 
-            if (request.HttpMethod == "POST")
-            {
-                ContractProject posted;
-                using (StreamReader reader = new StreamReader(request.InputStream, request.ContentEncoding))
-                {
-                    posted = JsonConvert.DeserializeObject<ContractProject>(reader.ReadToEnd(), JsonSettings);
-                }
-                db.SaveData(posted);
-                plan = Load(db, pc, userId, projectId);
-            }
-            else if (!string.IsNullOrEmpty(request["resources"]))
-            {
-                Guid taskId;
-                if (!Guid.TryParse(request["resources"], out taskId) || !plan.Tasks.Any(t => t.ID == taskId))
-                {
-                    Fail(context, 404, "任务不存在");
-                    return;
-                }
-                DataTable items = db.GetResourceItems(taskId.ToString().ToUpper(), null);
-                Write(context, new DataConverter(pc, null).ConvertToResourceItems(items, null));
-                return;
-            }
-            Write(context, plan);
-        }
-        catch (Exception ex)
+        if (request.HttpMethod == "POST")
         {
-            Belbeto.Framework.LogHelper.HandleException(ex);
-            Fail(context, 500, ex.GetBaseException().Message);
+            ContractProject posted;
+            using (StreamReader reader = new StreamReader(request.InputStream, request.ContentEncoding))
+            {
+                posted = JsonConvert.DeserializeObject<ContractProject>(reader.ReadToEnd(), JsonSettings);
+            }
+            db.SaveData(posted);
+            plan = Load(db, pc, userId, projectId);
         }
+        else if (!string.IsNullOrEmpty(request["resources"]))
+        {
+            DataTable items = db.GetResourceItems(request["resources"].ToUpper(), null);
+            Write(context, new DataConverter(pc, null).ConvertToResourceItems(items, null));
+            return;
+        }
+        Write(context, plan);
     }
 
-    /// <summary>The plan as the user sees it, or null when the project has no row.</summary>
+    /// <summary>The plan as the user sees it.</summary>
     private static ContractProject Load(DBAccess db, ProjectConfig pc, string userId, Guid projectId)
     {
-        DataSet ds = db.GetData(userId, projectId);
-        USP projectUsp = pc.USPS.FirstOrDefault(u => u.AccessLevel == AccessLevel.Read);
-        DataTable table = projectUsp == null ? null : ds.Tables[projectUsp.Name];
-        if (table == null || table.Rows.Count == 0) return null;
-        return new DataConverter(pc, ds).ConvertToProject();
+        return new DataConverter(pc, db.GetData(userId, projectId)).ConvertToProject();
     }
 
     private static void Write(HttpContext context, object value)
     {
         context.Response.Write(JsonConvert.SerializeObject(value, JsonSettings));
-    }
-
-    private static void Fail(HttpContext context, int status, string message)
-    {
-        context.Response.StatusCode = status;
-        context.Response.Write(JsonConvert.SerializeObject(new { error = message }));
     }
 }
