@@ -27,12 +27,12 @@
         if (!string.IsNullOrEmpty(sync.Path))
         {
             try { units = new ADHelper(sync).GetAllOU(false); }
-            catch (Exception ex) { message += " 组织单位: " + Describe(ex); }
+            catch (Exception ex) { message += " 组织单位: " + ex.Message; }
         }
         if (!string.IsNullOrEmpty(Request["ou"]))
         {
             try { users = new ADHelper(sync).GetUserByOUName(Request["ou"]); }
-            catch (Exception ex) { message += " 用户: " + Describe(ex); }
+            catch (Exception ex) { message += " 用户: " + ex.Message; }
         }
     }
 
@@ -102,16 +102,8 @@
         }
         catch (Exception ex)
         {
-            return action + ": " + Describe(ex);
+            return action + ": " + ex.Message;
         }
-    }
-
-    static string Describe(Exception ex)
-    {
-        // The method that threw tells a runtime gap (Mono: DirectoryEntry.get_Guid, NativeObject,
-        // Invoke, DirectorySearcher.get_Sort) from a refusal of the directory (LdapException).
-        string site = ex.TargetSite == null ? "" : " (" + ex.TargetSite.DeclaringType.Name + "." + ex.TargetSite.Name + ")";
-        return ex.GetType().Name + site + ": " + ex.Message;
     }
 
     // The rows come depth first from ADHelper, each unit before its children: a unit's path (A/B, as
@@ -119,7 +111,7 @@
     string UnitPath(DataRow row)
     {
         string path = Convert.ToString(row["OrgName"]);
-        for (int depth = 0; row != null && row["ParentId"] != DBNull.Value && depth < 32; depth++)
+        while (row != null && row["ParentId"] != DBNull.Value)
         {
             row = units.Select("OrgId='" + row["ParentId"] + "'").FirstOrDefault();
             if (row != null) path = row["OrgName"] + "/" + path;
