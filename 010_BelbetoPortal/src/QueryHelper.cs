@@ -35,8 +35,7 @@ namespace Belbeto.Portal
         {
             if (String.IsNullOrEmpty(cipher)) return AccessLevel.None;
 
-            // 地址中未编码的“+”会被解码成空格
-            string plain = new SymmetricHelper(EncryptAlgorithm.DES).Decrypt(cipher.Replace(' ', '+'), AppConfig.Instance.RandomDesKey);
+            string plain = new SymmetricHelper(EncryptAlgorithm.DES).Decrypt(cipher, AppConfig.Instance.RandomDesKey);
             string[] parts = plain.Split(SEPARATOR);
             if (parts.Length != 2 || String.Compare(parts[1], Convert.ToString(participantId), true) != 0)
             {
