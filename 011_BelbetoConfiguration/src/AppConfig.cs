@@ -176,7 +176,7 @@ public class AppConfig : BaseConfig
     }
 
     private List<string> superAdminId;
-    [Source(SourceUrl = "~/UserSelector.aspx", ResultAttr = "att2")]
+    [Source(SourceUrl = "~/Sys/OrgUsers/UserSelector.aspx", ResultAttr = "att2")]
     [Category("安全")]
     [DisplayName("管理员用户")]
     public List<string> SuperAdminId

@@ -191,7 +191,7 @@ namespace Belbeto.Tests
         [Fact]
         public void J24_SelectorListsPreselectsAndReturnsTheChosenUsers()
         {
-            string path = "UserSelector.aspx?secid=2A000000-0000-4000-8000-000000000005&f=" + Uri.EscapeDataString("{\"name\":\"s\"}")
+            string path = "Sys/OrgUsers/UserSelector.aspx?secid=2A000000-0000-4000-8000-000000000005&f=" + Uri.EscapeDataString("{\"name\":\"s\"}")
                 + "&InputXML=" + Uri.EscapeDataString("<root><o id=\"" + Zhangsan + "\" name=\"张三\"/><o id=\"" + Lisi + "\" name=\"李四\"/></root>");
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
