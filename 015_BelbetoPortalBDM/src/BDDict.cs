@@ -345,8 +345,12 @@ namespace Belbeto.Portal.BDM
                     scope.Commit();
                     // Deleted definitions leave the cache too, else reads by id or code still return them.
                     foreach (var key in BDDictFactory.BDDictHash.Keys.Cast<object>().ToList())
+                    {
                         if (dictIds.Contains(SqlDialectFactory.ConvertGuidToId(((BDDict)BDDictFactory.BDDictHash[key]).Id), StringComparer.OrdinalIgnoreCase))
+                        {
                             BDDictFactory.BDDictHash.Remove(key);
+                        }
+                    }
                     return i;
                 }
                 catch (Exception ex)
