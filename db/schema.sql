@@ -1033,8 +1033,8 @@ DELIMITER ;
 -- ==== 015 business data model ====
 -- Business data model (part 015 Belbeto.Portal.BDM): data connections, data dictionary, dictionary
 -- features and relations, custom data sets. MariaDB 10.11, lower_case_table_names=1; ids are
--- varchar(36) upper-case GUID text. Re-runnable. BD_DICTACTION is in portal.sql, PortalTrigger and
--- WorkflowFormDefinition (BDDATASOURCE) in soa.sql.
+-- varchar(36) upper-case GUID text. Re-runnable. BD_DICTACTION is in the portal section, PortalTrigger and
+-- WorkflowFormDefinition (BDDATASOURCE) in the workflow section.
 SET NAMES utf8mb4;
 
 -- External data connections (BDDataCon, read with SELECT * by Dapper, names matched upper-cased).

@@ -28,7 +28,7 @@ REPLACE INTO XFormExpenseItem (ItemId, ExpenseId, ItemText, Amount) VALUES
 -- ==== 003 organisation ====
 -- Organisation seed (part 003): a company with three departments and a group, a project unit, four
 -- users (login ADMIN is the administrator), the roles Manager and Director with one member each, and
--- two project roles. Re-runnable (REPLACE). Load after org.sql.
+-- two project roles. Re-runnable (REPLACE).
 -- Passwords are stored as plain text: UserFactory.GetUserByAuthInfo compares PWD with the password as
 -- given (no MD5). Logins are stored upper-case, as UserFactory upper-cases the login it looks up.
 SET NAMES utf8mb4;
@@ -88,10 +88,10 @@ REPLACE INTO ORGANIZATIONUSERSINROLES (ORGANIZATIONUSERSINROLESID, USERID, ROLEI
 
 -- ==== 010/002 portal and access control ====
 -- Portal seed (parts 010/002): two modules, five pages, extra actions, ACL rules, one ribbon with groups and
--- items, one metro view with a group and three tiles, one user setting and a sample notice. Re-runnable (REPLACE). Load after
--- portal.sql and the organisation seed (org-seed.sql, now part of seed.sql; the rules name the seeded users and roles: ADMIN 0C..01 is administrator and
+-- items, one metro view with a group and three tiles, one user setting and a sample notice. Re-runnable (REPLACE).
+-- The rules name the seeded users and roles: ADMIN 0C..01 is administrator and
 -- passes every check; ZHANGSAN 0C..02 holds role Manager 0D..01; LISI 0C..03 holds role Director 0D..02;
--- WANGWU 0C..04 holds ProjectManager/SpecialtyLead).
+-- WANGWU 0C..04 holds ProjectManager/SpecialtyLead.
 SET NAMES utf8mb4;
 
 -- Modules
@@ -169,7 +169,7 @@ REPLACE INTO PORTALNOTICE (NOTICEID, TITLE, CONTENT, ISTOP, PUBLISHDATE, CREATED
 -- (package Id "Sample", process Id "ExpenseClaim" 费用报销), so that WorkflowFactory.InitWorkflows lists it
 -- and a process can be started with PackageName "Sample" and WorkflowProcessId "ExpenseClaim".
 -- The form is the sample XForm web/App_Data/XForm/Expense.xml (business table XFormExpense).
--- Re-runnable (REPLACE). Load after soa.sql.
+-- Re-runnable (REPLACE).
 REPLACE INTO WorkflowFormDefinition
   (ObjectId, FormID, FormName, FormCode, PackageName, XPDLID, FormType, FormURI, FormCover, Sort, IsXForm, BDDataSource,
    IsPublic, AppAcl, ModuleId, PrimaryVersion, MinorVersion, Flag, IsDirectCreate, StartMode, VersionState, VersionId, FormIcon, AppFlag, FORMCREATEEXP)
@@ -202,7 +202,7 @@ REPLACE INTO WorkFlowFormScope (ScopeId, ScopeName, Sort, Label, ParentId, Scope
 -- ==== 015 business data model ====
 -- Business data model seed (part 015): a data connection to the portal's own MariaDB database,
 -- the dictionary of table XFormCategory and a data set over XFormExpense joined to XFormCategory
--- through that connection. Re-runnable (REPLACE). Load after bdm.sql and the XForm seed rows.
+-- through that connection. Re-runnable (REPLACE).
 -- The connection string matches the Portal connection of web/Web.config; its password 'belbeto' is
 -- DES-encrypted with the default AppConfig.RandomDesKey (YOUR_DES_KEY): change both together.
 SET NAMES utf8mb4;
@@ -225,7 +225,7 @@ REPLACE INTO BD_List (ListId, BDDataSet) VALUES
 -- Gantt sample plan (part 005): project "示范工程项目进度计划" with one WBS item and three tasks under it,
 -- one dependency (方案设计 after 需求调研), one resource (WANGWU on 方案设计), one custom field value
 -- (Risk of 方案设计), and the access rows: WANGWU may update the plan (ADMIN is administrator, so
--- Delete; everybody else Read). Re-runnable (REPLACE). Load after gantt.sql and the organisation seed.
+-- Delete; everybody else Read). Re-runnable (REPLACE).
 SET NAMES utf8mb4;
 
 REPLACE INTO GanttProject (PROJECTID, PROJECTCODE, PROJECTNAME, PARENTID, CREATEDATE, LASTMODIFYDATE) VALUES
@@ -290,7 +290,7 @@ REPLACE INTO BD_List (ListId, BDDataSet) VALUES
  '<BDDataSource><DataSources><DataSource><SourceId>b0d10000-0000-4000-8000-000000000002</SourceId><TableCode>XFormExpense</TableCode><TableName>报销单</TableName><PKCode>ExpenseId</PKCode><DataSourceType>MainTable</DataSourceType></DataSource></DataSources></BDDataSource>');
 
 -- ==== 010/002 notice list page and its data filters ====
--- Portal pages seed (J20 grid page with data filters). Re-runnable (REPLACE). Load after seed.sql.
+-- Portal pages seed (J20 grid page with data filters). Re-runnable (REPLACE).
 SET NAMES utf8mb4;
 
 -- ..06 notice list (J20, NoticeList.aspx): public page whose actions are not public, so everybody reads (level 1)
