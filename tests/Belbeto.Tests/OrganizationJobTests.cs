@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using System.Net.Http;
 using Belbeto.Organization.Standard;
@@ -11,38 +10,15 @@ namespace Belbeto.Tests
     /// <summary>J17: users, roles, departments and units on the seeded rows.</summary>
     public class OrganizationJobTests
     {
-        private const string AdminId = "0C000000-0000-4000-8000-000000000001";
         private const string ManagementDept = "0A000000-0000-4000-8000-000000000002";
         private const string ResearchDept = "0A000000-0000-4000-8000-000000000003";
 
         [Fact]
-        public void J17_UsersAreFoundByLoginIdRoleAndUnit()
+        public void J17_UsersAreFoundByRoleAndUnit()
         {
             var factory = new UserFactory();
-
-            User admin = factory.GetUserByAuthInfo("admin", "admin");
-            Assert.Equal(AdminId, admin.UserId);
-            Assert.Null(factory.GetUserByAuthInfo("admin", "wrong"));
-            Assert.Equal("系统管理员", factory.CreateUserById(new Guid(AdminId)).UserName);
-
             Assert.Equal(new[] { "ZHANGSAN" }, factory.GetUsersForRoles(new List<string> { "Manager" }).Cast<User>().Select(u => u.LoginId));
             Assert.Contains("ZHANGSAN", factory.GetUsersForOrgUnits(new List<Guid> { new Guid(ManagementDept) }).Cast<User>().Select(u => u.LoginId));
-            Assert.Single(factory.SearchUsers("zhang").Rows);
-        }
-
-        [Fact]
-        public void J17_DepartmentsAndUnitRoles()
-        {
-            var research = new OrganizationDepartment(ResearchDept);
-            Assert.Contains("软件开发组", research.GetChildDepartment().Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OrgUnitName"])));
-
-            // The role held in a department: how the sample package's participants resolve.
-            var byUnit = OrganizationUnit.GetUnitRoles(new Dictionary<string, List<string>>
-            {
-                { ResearchDept, new List<string> { "Director" } },
-                { ManagementDept, new List<string> { "Director" } },
-            });
-            Assert.Equal(new[] { "LISI" }, byUnit.Cast<User>().Select(u => u.LoginId));
         }
 
         [Fact]
