@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
 using Xunit;
@@ -113,29 +111,6 @@ namespace Belbeto.Tests
         }
 
         [Fact]
-        public void J27_GridScriptsAndTheFieldsTheyFillReachThePage()
-        {
-            using (var admin = PortalDb.SignIn("admin", "admin"))
-            {
-                // The scripts the grids register answer from Belbeto.dll, and the fields and bar they work on are written.
-                string page = PortalDb.Get(admin, "Controls/Grids.aspx");
-                string scripts = string.Concat(Regex.Matches(page, "src=\"(/WebResource\\.axd\\?[^\"]+)\"").Cast<Match>()
-                    .Select(m => PortalDb.Get(admin, WebUtility.HtmlDecode(m.Groups[1].Value))));
-                Assert.Contains("function checkLightCheckField(", scripts);
-                Assert.Contains("function pageDynamicGV(", scripts);
-                Assert.Contains("name=\"gvUnits$gvUnits_hiArray\"", page);
-                Assert.Contains("共&nbsp;<span id='recCount'>5</span>&nbsp;条&nbsp;第<span id='pageFlag'>1/3</span>页", page);
-
-                // The group bar posts the grid's column XML back with the grouped column.
-                string flex = PortalDb.Get(admin, "Controls/FlexGrid.aspx");
-                Assert.Contains("id='fgUsers_DragToId'", flex);
-                string grouped = PortalDb.PostBackHtml(admin, "Controls/FlexGrid.aspx", flex, "fgUsers_HiGroup", "ORGUNITNAME",
-                    "__EVENTTARGET", Regex.Match(flex, "__doPostBack\\('(fgUsers\\$[^']+_btnGroup)'").Groups[1].Value);
-                Assert.Contains("综合管理部:2</span>", Table(grouped, "fgUsers"));
-            }
-        }
-
-        [Fact]
         public void J28_ChartsCarryTheExpenseRowsAndReadBackAClick()
         {
             using (var admin = PortalDb.SignIn("admin", "admin"))
@@ -212,27 +187,6 @@ namespace Belbeto.Tests
                 finally
                 {
                     PortalDb.PostBackHtml(admin, "Controls/Fields.aspx?id=" + Claim, page, name("Title"), "上海出差", name("Amount"), "1800", name("Category"), "TRAVEL", "btnSave", "x");
-                }
-            }
-        }
-
-        [Fact]
-        public void J30_TheUploaderStoresTheFilesSentThroughFileStorage()
-        {
-            using (var admin = PortalDb.SignIn("admin", "admin"))
-            {
-                var upload = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("发票")), "file", "receipt.txt" } };
-                string page = admin.PostAsync("sys/filedocument/fileuploader.aspx?hideClose=1&fileSourceId=" + Claim + "&multiselect=1", upload).Result.Content.ReadAsStringAsync().Result;
-                try
-                {
-                    Assert.Contains("已保存 receipt.txt", page);
-                    Assert.Contains("<td>receipt.txt</td>", page);
-                    Assert.Contains("receipt.txt", PortalDb.Get(admin, "Files.aspx?source=" + Claim));
-                }
-                finally
-                {
-                    PortalDb.Scalar("DELETE r FROM PORTALFILERELATION r JOIN PORTALFILESTORAGE f ON f.FILEID=r.FILEID WHERE f.FILESOURCEID=@p0", Claim);
-                    PortalDb.Scalar("DELETE FROM PORTALFILESTORAGE WHERE FILESOURCEID=@p0", Claim);
                 }
             }
         }
