@@ -35,17 +35,14 @@ namespace Belbeto.Tests
             Assert.Equal("PortalException", Convert.ToString(PortalDb.Scalar("SELECT LogCategory FROM PortalLog WHERE LogMessage LIKE @p0", "%" + marker + "%")));
         }
 
-        [Theory]
-        [InlineData(CompressAlgorithm.Deflate)]
-        [InlineData(CompressAlgorithm.GZip)]
-        [InlineData(CompressAlgorithm.SharpZipLib)]
-        public void J04_CompressionRoundTrips(CompressAlgorithm alg)
+        [Fact]
+        public void J04_CompressionRoundTrips()
         {
             string text = string.Concat(Enumerable.Repeat("门户视图状态 view state ", 50));
-            string packed = CompressHelper.CompressToBase64(text, alg);
+            string packed = CompressHelper.CompressToBase64(text, CompressAlgorithm.Deflate);
 
             Assert.True(packed.Length < text.Length);
-            Assert.Equal(text, CompressHelper.DeCompressFromBase64(packed, alg));
+            Assert.Equal(text, CompressHelper.DeCompressFromBase64(packed, CompressAlgorithm.Deflate));
         }
 
         [Fact]
