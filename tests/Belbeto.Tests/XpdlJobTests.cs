@@ -1,26 +1,16 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
+using Belbeto.SOA;
 using Belbeto.XPDL.Common;
 using Belbeto.XPDL.Standard;
 using Xunit;
 
 namespace Belbeto.Tests
 {
-    /// <summary>J07: the sample XPDL package, read and navigated through 013's own types.</summary>
+    /// <summary>J07: the sample XPDL package, loaded by the engine's XPDLBuilder and navigated through 013's own types.</summary>
     public class XpdlJobTests
     {
-        private static WorkflowProcess LoadSampleProcess()
-        {
-            var serializer = new XmlSerializer(typeof(PackageType));
-            using (var file = File.OpenRead(Path.Combine(AppConfig.Instance.XPDLStorage, "Sample.xpdl")))
-            {
-                return ((PackageType)serializer.Deserialize(file)).WorkflowProcesses[0].Clone();
-            }
-        }
-
         /// <summary>Fills the data fields the engine reads, as WorkflowProcessManager does, with an amount.</summary>
         private static void SetAmount(WorkflowProcess process, int amount)
         {
@@ -42,12 +32,12 @@ namespace Belbeto.Tests
         [Fact]
         public void J07_SamplePackageLoadsAndNavigates()
         {
-            WorkflowProcess process = LoadSampleProcess();
+            // Loaded as WorkflowProcessManager loads the form's package and process.
+            WorkflowProcess process = XPDLBuilder.GetPackageTypeByName("Sample.xpdl").WorkflowProcesses["ExpenseClaim"].Clone();
             WorkflowProcess copy = process.Clone();
             copy.FindActivity("Apply").Name = "changed";
             Assert.NotEqual("changed", process.FindActivity("Apply").Name);
 
-            Assert.Equal("ExpenseClaim", process.Id);
             Assert.Equal("Apply", Assert.Single(process.GetStartActivity().Cast<Activity>()).Id);
             Assert.Equal("End", Assert.Single(process.GetEndActivity().Cast<Activity>()).Id);
             // Apply_End is confirmed by the host (ConditionEval), which nothing asks here, so it stays open.
