@@ -1,6 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Net.Http;
+using System.Linq;
 using Xunit;
 
 namespace Belbeto.Tests
@@ -8,12 +7,6 @@ namespace Belbeto.Tests
     /// <summary>Jobs J25 (web/Dictionary.aspx) and J26 (web/DataSet.aspx).</summary>
     public class BdmPageTests
     {
-        private static string Post(HttpClient client, string path, Dictionary<string, string> form)
-        {
-            using (var response = client.PostAsync(path, new FormUrlEncodedContent(form)).Result)
-                return response.Content.ReadAsStringAsync().Result;
-        }
-
         [Fact]
         public void J25_DictionaryImportsTableFromCatalogBuildsItAndDeletes()
         {
@@ -22,12 +15,12 @@ namespace Belbeto.Tests
             try
             {
                 // Import through the data connection PortalDB: the MariaDB catalog gives the columns and the key.
-                string html = Post(admin, "Dictionary.aspx?con=PortalDB", new Dictionary<string, string> { { "action", "import" }, { "table", "XFormExpenseItem" }, { "name", "报销明细" } });
+                string html = PortalDb.Post(admin, "Dictionary.aspx?con=PortalDB", "action", "import", "table", "XFormExpenseItem", "name", "报销明细");
                 Assert.Contains("<td>ItemId</td><td>ItemId</td><td>varchar</td><td>36</td><td>0</td><td>NOT NULL</td><td>PK</td>", html);
                 Assert.Equal("PortalDB", PortalDb.Scalar("SELECT DataConName FROM BD_Dict WHERE DictCode='XFORMEXPENSEITEM'"));
 
                 // The table builder makes a new table of that definition, saved as an XTable dictionary.
-                html = Post(admin, "Dictionary.aspx?code=XFORMEXPENSEITEM", new Dictionary<string, string> { { "action", "build" }, { "newcode", "xt_bdmtest" } });
+                html = PortalDb.Post(admin, "Dictionary.aspx?code=XFORMEXPENSEITEM", "action", "build", "newcode", "xt_bdmtest");
                 Assert.Contains("CREATE TABLE `xt_bdmtest`", html);
                 Assert.Contains("`ExpenseId` varchar(36) NOT NULL", html);
                 Assert.Contains("PRIMARY KEY (`ItemId`)", html);
@@ -36,7 +29,7 @@ namespace Belbeto.Tests
                 foreach (string code in new[] { "XT_BDMTEST", "XFORMEXPENSEITEM" })
                 {
                     string id = Convert.ToString(PortalDb.Scalar("SELECT DictId FROM BD_Dict WHERE DictCode=@p0", code));
-                    Post(admin, "Dictionary.aspx", new Dictionary<string, string> { { "action", "delete" }, { "id", id } });
+                    PortalDb.Post(admin, "Dictionary.aspx", "action", "delete", "id", id);
                     Assert.Null(PortalDb.Scalar("SELECT DictId FROM BD_Dict WHERE DictCode=@p0", code));
                     // Deleted, the definition is no longer read from the cache either.
                     Assert.DoesNotContain("id=\"dict\"", PortalDb.Get(admin, "Dictionary.aspx?code=" + code));
@@ -69,19 +62,18 @@ namespace Belbeto.Tests
         public void J26_DataSetPageAddsAConnectionUsedAtOnceAndDeletesIt()
         {
             var admin = PortalDb.SignIn("admin", "admin");
-            var add = new Dictionary<string, string> { { "action", "addcon" }, { "name", "TestCon" }, { "password", "belbeto" }, { "sqlType", "2" },
-                { "connectionString", "Server=127.0.0.1;Port=3316;Database=belbeto;User ID=belbeto;Password={0};GuidFormat=None" } };
+            string[] add = { "action", "addcon", "name", "TestCon", "password", "belbeto", "sqlType", "2",
+                "connectionString", "Server=127.0.0.1;Port=3316;Database=belbeto;User ID=belbeto;Password={0};GuidFormat=None" };
             try
             {
-                Assert.Contains("<tr><td>TestCon</td><td>MySql</td>", Post(admin, "DataSet.aspx", add));
+                Assert.Contains("<tr><td>TestCon</td><td>MySql</td>", PortalDb.Post(admin, "DataSet.aspx", add));
                 // The name is taken, whatever its case; the dictionary reads the catalog through the new connection.
-                add["name"] = "testcon";
-                Assert.Contains("<p id=\"error\">连接名已存在：testcon</p>", Post(admin, "DataSet.aspx", add));
+                Assert.Contains("<p id=\"error\">连接名已存在：testcon</p>", PortalDb.Post(admin, "DataSet.aspx", add.Concat(new[] { "name", "testcon" }).ToArray()));
                 Assert.Contains("<option>xformexpense</option>", PortalDb.Get(admin, "Dictionary.aspx?con=TestCon").ToLower());
                 Assert.Contains("<p id=\"error\">", PortalDb.Get(admin, "Dictionary.aspx?con=NoSuchCon"));
 
                 string id = Convert.ToString(PortalDb.Scalar("SELECT ID FROM BD_DataCon WHERE NAME='TestCon'"));
-                Assert.DoesNotContain("TestCon", Post(admin, "DataSet.aspx", new Dictionary<string, string> { { "action", "delcon" }, { "conId", id } }));
+                Assert.DoesNotContain("TestCon", PortalDb.Post(admin, "DataSet.aspx", "action", "delcon", "conId", id));
                 Assert.Null(PortalDb.Scalar("SELECT ID FROM BD_DataCon WHERE NAME='TestCon'"));
             }
             finally

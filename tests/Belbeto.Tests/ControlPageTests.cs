@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -97,15 +96,14 @@ namespace Belbeto.Tests
                 Assert.DoesNotContain("<td>Belbeto</td>", ajax);
 
                 // In-row edit: the row's JSON becomes an UPDATE of the item.
-                Func<string, string> edit = json => admin.PostAsync("Controls/Grids.aspx", new FormUrlEncodedContent(new Dictionary<string, string> { { "edit", json } })).Result.Content.ReadAsStringAsync().Result;
                 try
                 {
-                    Assert.Equal("ok", edit("{\"rowid\":\"" + Lodging + "\",\"ItemText\":\"酒店\",\"Amount\":\"650\"}"));
+                    Assert.Equal("ok", PortalDb.Post(admin, "Controls/Grids.aspx", "edit", "{\"rowid\":\"" + Lodging + "\",\"ItemText\":\"酒店\",\"Amount\":\"650\"}"));
                     Assert.Equal("酒店/650", PortalDb.Scalar("SELECT CONCAT(ItemText,'/',Amount) FROM XFormExpenseItem WHERE ItemId=@p0", Lodging));
                 }
                 finally
                 {
-                    edit("{\"rowid\":\"" + Lodging + "\",\"ItemText\":\"住宿\",\"Amount\":\"600\"}");
+                    PortalDb.Post(admin, "Controls/Grids.aspx", "edit", "{\"rowid\":\"" + Lodging + "\",\"ItemText\":\"住宿\",\"Amount\":\"600\"}");
                 }
             }
         }

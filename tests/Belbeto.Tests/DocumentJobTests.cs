@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Net.Http;
@@ -56,15 +55,13 @@ namespace Belbeto.Tests
             string id = "DOC-" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             using (var admin = PortalDb.SignIn("admin", "admin"))
             {
-                Func<string, string, string> index = (name, content) => admin.PostAsync("Search.aspx", new FormUrlEncodedContent(new Dictionary<string, string>
-                    { { "action", "index" }, { "id", id }, { "name", name }, { "content", content } })).Result.Content.ReadAsStringAsync().Result;
-                index("差旅制度", "出差报销需要总监审批");
-                index("差旅制度", "出差补助按天计算");
+                PortalDb.Post(admin, "Search.aspx", "action", "index", "id", id, "name", "差旅制度", "content", "出差报销需要总监审批");
+                PortalDb.Post(admin, "Search.aspx", "action", "index", "id", id, "name", "差旅制度", "content", "出差补助按天计算");
                 string found = PortalDb.Get(admin, "Search.aspx?q=" + Uri.EscapeDataString("补助"));
                 Assert.Contains("<font color=\"red\">补助</font>", found);
                 Assert.DoesNotContain(id, PortalDb.Get(admin, "Search.aspx?q=" + Uri.EscapeDataString("总监")));
 
-                admin.PostAsync("Search.aspx", new FormUrlEncodedContent(new Dictionary<string, string> { { "action", "delete" }, { "id", id } })).Result.Dispose();
+                PortalDb.Post(admin, "Search.aspx", "action", "delete", "id", id);
                 Assert.DoesNotContain(id, PortalDb.Get(admin, "Search.aspx?q=" + Uri.EscapeDataString("补助")));
             }
         }

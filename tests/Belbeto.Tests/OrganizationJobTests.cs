@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Belbeto.Organization.Standard;
 using Xunit;
 
@@ -28,26 +27,24 @@ namespace Belbeto.Tests
             string page = "Organization.aspx?unit=" + ResearchDept;
             using (var admin = PortalDb.SignIn("admin", "admin"))
             {
-                Func<string, Dictionary<string, string>, string> post = (path, form) =>
-                    admin.PostAsync(path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
                 try
                 {
                     // Departments of level 2 and the units found by name; the unit with its child department.
-                    string html = post(page, new Dictionary<string, string> { { "action", "search" }, { "q", "研发" }, { "level", "2" } });
+                    string html = PortalDb.Post(admin, page, "action", "search", "q", "研发", "level", "2");
                     Assert.Contains("技术研发部</a></td><td>BB-RD</td><td>2</td></tr></table>", html);
                     Assert.Contains(">综合管理部</a></td><td>BB-ADM</td></tr>", html);
                     Assert.Contains(">软件开发组</a></td><td>BB-RD-SW</td></tr>", html);
 
-                    html = post(page, new Dictionary<string, string> { { "action", "import" }, { "users", login + "1,导入甲\n" + login + "2\t导入乙" } });
+                    html = PortalDb.Post(admin, page, "action", "import", "users", login + "1,导入甲\n" + login + "2\t导入乙");
                     Assert.Contains("<tr><td>" + login + "1</td><td>导入甲</td><td>技术研发部</td></tr>", html);
                     Assert.Contains("<tr><td>" + login + "2</td><td>导入乙</td><td>技术研发部</td></tr>", html);
 
                     // Two roles in turn, each with its own id; deleting one leaves the other.
-                    post("Organization.aspx", new Dictionary<string, string> { { "action", "createrole" }, { "roleName", login + "A" }, { "roleLevel", "2" }, { "roleScope", "0" } });
-                    html = post("Organization.aspx", new Dictionary<string, string> { { "action", "createrole" }, { "roleName", login + "B" }, { "roleLevel", "1" }, { "roleScope", "2" } });
+                    PortalDb.Post(admin, "Organization.aspx", "action", "createrole", "roleName", login + "A", "roleLevel", "2", "roleScope", "0");
+                    html = PortalDb.Post(admin, "Organization.aspx", "action", "createrole", "roleName", login + "B", "roleLevel", "1", "roleScope", "2");
                     Assert.Contains("<tr><td>" + login + "B</td><td>1</td><td>ProjectRole</td>", html);
                     string roleId = Convert.ToString(PortalDb.Scalar("SELECT ROLEID FROM ORGANIZATIONROLES WHERE ROLENAME=@p0", login + "A"));
-                    html = post("Organization.aspx", new Dictionary<string, string> { { "action", "deleterole" }, { "roleId", roleId } });
+                    html = PortalDb.Post(admin, "Organization.aspx", "action", "deleterole", "roleId", roleId);
                     Assert.DoesNotContain(login + "A", html);
                     Assert.Contains(login + "B", html);
                 }

@@ -64,6 +64,12 @@ namespace Belbeto.Tests
             return response;
         }
 
+        /// <summary>A plain form POST of the given name/value pairs: the page it answers with.</summary>
+        public static string Post(HttpClient client, string path, params string[] fields)
+        {
+            return PostBackHtml(client, path, "", fields);
+        }
+
         /// <summary>The page a postback answers with.</summary>
         public static string PostBackHtml(HttpClient client, string path, string page, params string[] fields)
         {

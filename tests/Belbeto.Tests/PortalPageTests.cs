@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Text;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Belbeto.Portal.ACL;
 using Xunit;
@@ -19,17 +18,11 @@ namespace Belbeto.Tests
         private const string Lisi = "0C000000-0000-4000-8000-000000000003";
         private const string Manager = "0D000000-0000-4000-8000-000000000001";
 
-        private static string Post(HttpClient client, string path, IDictionary<string, string> fields)
-        {
-            using (var response = client.PostAsync(path, new FormUrlEncodedContent(fields)).Result)
-                return Encoding.UTF8.GetString(response.Content.ReadAsByteArrayAsync().Result);
-        }
-
         [Fact]
         public void J19_AdminGrantsReadsAndRevokesAPageRule()
         {
             string path = AclAdmin + "&obj=" + AclPage + "&user=" + Lisi;
-            var grant = new Dictionary<string, string> { { "grant", "1" }, { "operId", Lisi }, { "operName", "李四" }, { "operType", "0" }, { "objType", "1" }, { "level", "3" } };
+            string[] grant = { "grant", "1", "operId", Lisi, "operName", "李四", "operType", "0", "objType", "1", "level", "3" };
             using (var admin = PortalDb.SignIn("admin", "admin"))
             using (var lisi = PortalDb.SignIn("lisi", "lisi"))
             {
@@ -42,17 +35,16 @@ namespace Belbeto.Tests
                         Assert.Equal("utf-8", denied.Content.Headers.ContentType.CharSet);
                         Assert.Equal("您没有权限访问此页面。", denied.Content.ReadAsStringAsync().Result.Trim());
                     }
-                    string html = Post(admin, path, grant);
+                    string html = PortalDb.Post(admin, path, grant);
                     Assert.Contains("<tr><td>李四</td><td>User</td><td>3</td>", html);
                     Assert.Contains("<tr><td>系统管理</td><td>权限管理</td><td>3</td></tr>", html);
                     Assert.Contains("<tr><td>费用报销</td><td>1</td></tr>", html);
                     Assert.Contains("id=\"rules\"", PortalDb.Get(lisi, AclAdmin + "&obj=" + AclPage));
                     // Granting again changes the level of the operator's rule instead of adding one.
-                    grant["level"] = "1";
-                    html = Post(admin, path, grant);
+                    html = PortalDb.Post(admin, path, grant.Concat(new[] { "level", "1" }).ToArray());
                     Assert.Equal(1L, Convert.ToInt64(PortalDb.Scalar("SELECT COUNT(*) FROM PORTALACL WHERE SECURITYOBJECTID=@p0", AclPage)));
                     string ruleId = Regex.Match(html, "<td>1</td>\\s*<td><button name=\"revoke\" value=\"([^\"]+)\"").Groups[1].Value;
-                    html = Post(admin, path, new Dictionary<string, string> { { "revoke", ruleId } });
+                    html = PortalDb.Post(admin, path, "revoke", ruleId);
                     Assert.DoesNotContain("李四", html);
                     Assert.DoesNotContain("<td>权限管理</td>", html);
                     Assert.Equal("您没有权限访问此页面。", PortalDb.Get(lisi, AclAdmin).Trim());
