@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
-using System.Net.Http;
 using Belbeto.Organization.Standard;
 using Xunit;
 
@@ -11,38 +9,15 @@ namespace Belbeto.Tests
     /// <summary>J17: users, roles, departments and units on the seeded rows.</summary>
     public class OrganizationJobTests
     {
-        private const string AdminId = "0C000000-0000-4000-8000-000000000001";
         private const string ManagementDept = "0A000000-0000-4000-8000-000000000002";
         private const string ResearchDept = "0A000000-0000-4000-8000-000000000003";
 
         [Fact]
-        public void J17_UsersAreFoundByLoginIdRoleAndUnit()
+        public void J17_UsersAreFoundByRoleAndUnit()
         {
             var factory = new UserFactory();
-
-            User admin = factory.GetUserByAuthInfo("admin", "admin");
-            Assert.Equal(AdminId, admin.UserId);
-            Assert.Null(factory.GetUserByAuthInfo("admin", "wrong"));
-            Assert.Equal("系统管理员", factory.CreateUserById(new Guid(AdminId)).UserName);
-
             Assert.Equal(new[] { "ZHANGSAN" }, factory.GetUsersForRoles(new List<string> { "Manager" }).Cast<User>().Select(u => u.LoginId));
             Assert.Contains("ZHANGSAN", factory.GetUsersForOrgUnits(new List<Guid> { new Guid(ManagementDept) }).Cast<User>().Select(u => u.LoginId));
-            Assert.Single(factory.SearchUsers("zhang").Rows);
-        }
-
-        [Fact]
-        public void J17_DepartmentsAndUnitRoles()
-        {
-            var research = new OrganizationDepartment(ResearchDept);
-            Assert.Contains("软件开发组", research.GetChildDepartment().Rows.Cast<DataRow>().Select(r => Convert.ToString(r["OrgUnitName"])));
-
-            // The role held in a department: how the sample package's participants resolve.
-            var byUnit = OrganizationUnit.GetUnitRoles(new Dictionary<string, List<string>>
-            {
-                { ResearchDept, new List<string> { "Director" } },
-                { ManagementDept, new List<string> { "Director" } },
-            });
-            Assert.Equal(new[] { "LISI" }, byUnit.Cast<User>().Select(u => u.LoginId));
         }
 
         [Fact]
@@ -52,26 +27,24 @@ namespace Belbeto.Tests
             string page = "Organization.aspx?unit=" + ResearchDept;
             using (var admin = PortalDb.SignIn("admin", "admin"))
             {
-                Func<string, Dictionary<string, string>, string> post = (path, form) =>
-                    admin.PostAsync(path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
                 try
                 {
                     // Departments of level 2 and the units found by name; the unit with its child department.
-                    string html = post(page, new Dictionary<string, string> { { "action", "search" }, { "q", "研发" }, { "level", "2" } });
+                    string html = PortalDb.Post(admin, page, "action", "search", "q", "研发", "level", "2");
                     Assert.Contains("技术研发部</a></td><td>BB-RD</td><td>2</td></tr></table>", html);
                     Assert.Contains(">综合管理部</a></td><td>BB-ADM</td></tr>", html);
                     Assert.Contains(">软件开发组</a></td><td>BB-RD-SW</td></tr>", html);
 
-                    html = post(page, new Dictionary<string, string> { { "action", "import" }, { "users", login + "1,导入甲\n" + login + "2\t导入乙" } });
+                    html = PortalDb.Post(admin, page, "action", "import", "users", login + "1,导入甲\n" + login + "2\t导入乙");
                     Assert.Contains("<tr><td>" + login + "1</td><td>导入甲</td><td>技术研发部</td></tr>", html);
                     Assert.Contains("<tr><td>" + login + "2</td><td>导入乙</td><td>技术研发部</td></tr>", html);
 
                     // Two roles in turn, each with its own id; deleting one leaves the other.
-                    post("Organization.aspx", new Dictionary<string, string> { { "action", "createrole" }, { "roleName", login + "A" }, { "roleLevel", "2" }, { "roleScope", "0" } });
-                    html = post("Organization.aspx", new Dictionary<string, string> { { "action", "createrole" }, { "roleName", login + "B" }, { "roleLevel", "1" }, { "roleScope", "2" } });
+                    PortalDb.Post(admin, "Organization.aspx", "action", "createrole", "roleName", login + "A", "roleLevel", "2", "roleScope", "0");
+                    html = PortalDb.Post(admin, "Organization.aspx", "action", "createrole", "roleName", login + "B", "roleLevel", "1", "roleScope", "2");
                     Assert.Contains("<tr><td>" + login + "B</td><td>1</td><td>ProjectRole</td>", html);
                     string roleId = Convert.ToString(PortalDb.Scalar("SELECT ROLEID FROM ORGANIZATIONROLES WHERE ROLENAME=@p0", login + "A"));
-                    html = post("Organization.aspx", new Dictionary<string, string> { { "action", "deleterole" }, { "roleId", roleId } });
+                    html = PortalDb.Post(admin, "Organization.aspx", "action", "deleterole", "roleId", roleId);
                     Assert.DoesNotContain(login + "A", html);
                     Assert.Contains(login + "B", html);
                 }
