@@ -133,6 +133,10 @@ CONF
 # A large nursery makes collections rare, so the directory's connections are mostly closed by slapd
 # (idletimeout) before the collector finalizes them (see the slapd block).
 export MONO_IOMAP=all MONO_GC_PARAMS=nursery-size=256m
+# Mono's LDAP client throws on its reader thread when the connection it reads is closed under it (disposed or
+# finalized); with the legacy exception policy that thread ends alone instead of the whole web host.
+sed 's|</configuration>|<legacyUnhandledExceptionPolicy enabled="1"/></configuration>|' /etc/mono/config >"$RUN/mono.config"
+export MONO_CONFIG=$RUN/mono.config
 fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT /logfile="$RUN/fastcgi.log" /printlog=false >"$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 nginx -c "$RUN/nginx.conf" >"$RUN/nginx.out" 2>&1 &
