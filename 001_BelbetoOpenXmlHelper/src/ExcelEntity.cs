@@ -4,6 +4,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using System.Data;
+using System.Globalization;
 
 namespace Belbeto.OpenXmlHelper
 {
@@ -244,7 +245,7 @@ namespace Belbeto.OpenXmlHelper
                 CellReference = GetCellReference(columnIndex) + rowIndex
             };
             if (styleIndex.HasValue) cell.StyleIndex = styleIndex.Value;
-            cell.CellValue = new CellValue(Convert.ToString(cellValue));
+            cell.CellValue = new CellValue(cellType == CellValues.Number ? Convert.ToString(cellValue, CultureInfo.InvariantCulture) : Convert.ToString(cellValue));
             return cell;
         }
 
