@@ -370,10 +370,9 @@ namespace Belbeto.OpenXmlHelper
                                 values.Add(Convert.ToString(row[markName]));
                             }
 
-                            // Here only the column whose name equals filedName4SignUser is filled
-                            // with pictures. The isPicture argument is not used for this choice.
-                            // If the name is null, no column matches.
-                            SetBookMarkListValue(markName, values, mainPart, col.ColumnName == filedName4SignUser, isHorizontal, size, isUpdate, colNum);
+                            // When filedName4SignUser is given, only the column with that name is
+                            // filled with pictures. Otherwise isPicture decides for every column.
+                            SetBookMarkListValue(markName, values, mainPart, filedName4SignUser == null ? isPicture : col.ColumnName == filedName4SignUser, isHorizontal, size, isUpdate, colNum);
                         }
                     }
                 }
@@ -835,15 +834,25 @@ namespace Belbeto.OpenXmlHelper
                         runProperties.Append(fs);
                         run.Append(runProperties);
                     }
-                    // In update mode only the first value is written, and it is always written as
-                    // text; isPicture and size are ignored here. An empty values list throws here.
-                    run.Append(new Text(values[0]));
+                    // In update mode all values are written into one run, in order; pictures are
+                    // drawn at the given size and empty picture paths are skipped.
+                    foreach (string value in values)
+                    {
+                        if (!isPicture)
+                        {
+                            run.Append(new Text(value));
+                        }
+                        else if (!string.IsNullOrEmpty(value))
+                        {
+                            run.Append(GetDrawing(value, mainPart, size));
+                        }
+                    }
                     bms.Parent.InsertAfter(run, bms);
                 }
                 else
                 {
-                    //倒序
-                    for (int i = values.Count - 1; i >= 0; i--)
+                    //正序
+                    for (int i = 0; i < values.Count; i++)
                     {
                         string value = values[i];
 
@@ -1010,8 +1019,8 @@ namespace Belbeto.OpenXmlHelper
                         }
                         else if (tc.Elements<Paragraph>().Count() > 0 && isUpdate)
                         {
-                            // In update mode, a last paragraph with no children gets no new run,
-                            // so the value is dropped.
+                            // In update mode, the runs of the last paragraph are removed before
+                            // the new run is added.
                             if (tc.Elements<Paragraph>().LastOrDefault().ChildElements.Count > 0)
                             {
                                 var child = tc.Elements<Paragraph>().LastOrDefault().ChildElements[0];
@@ -1025,8 +1034,8 @@ namespace Belbeto.OpenXmlHelper
                                     }
                                     child = nextChild;
                                 }
-                                tc.Elements<Paragraph>().LastOrDefault().AppendChild(run);
                             }
+                            tc.Elements<Paragraph>().LastOrDefault().AppendChild(run);
                         }
                         else
                         {
@@ -1092,7 +1101,7 @@ namespace Belbeto.OpenXmlHelper
             ImagePart ip = mainPart.AddImagePart(ipt);
             long imgwidth = 0;
             long imgheight = 0;
-            using (FileStream fs = new FileStream(filePath, FileMode.Open))
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 ip.FeedData(fs);
             }
