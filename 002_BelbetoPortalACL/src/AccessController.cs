@@ -225,7 +225,7 @@ namespace Belbeto.Portal.ACL
         {
             // Pages to check. A null page id takes all top-level pages. With recursion on, it
             // takes every descendant of the given page but not the page itself. With recursion
-            // off, it takes only the given page row, not its children. The grant and denial passes
+            // off, it takes only the direct children of the given page. The grant and denial passes
             // after this match the module query, except that denials here also include post rows.
             string sqlStr = @"SET NOCOUNT ON;
 	
@@ -258,7 +258,7 @@ namespace Belbeto.Portal.ACL
 		  else /*非递归获取*/
 			  begin 
 				Insert into @tempModules
-				Select PageId,IsPublic From PortalPages Where PageId=@p_pageId 
+				Select PageId,IsPublic From PortalPages Where ParentPageId=@p_pageId 
 			  end
        end
        
