@@ -543,7 +543,7 @@ namespace Belbeto.Portal.ACL
                                 contain = true;
                             }
 
-                             if (contain)
+                             if (contain && operatorCondition != null)
                              {
                                  // operatorCondition is not null at this point only if it
                                  // deserialized; this walks its role items to find the selected
@@ -640,8 +640,8 @@ namespace Belbeto.Portal.ACL
                         expStr = expStr.Replace("'@" + FilterVariable.DeptIdForUser.ToString() + "'", unitIdsStr);
                         expStr = expStr.Replace("@" + FilterVariable.DeptIdForUser.ToString(), unitIdsStr);
                     }
-                    // If no role owners were found, the DeptIdForRole variable stays unreplaced in
-                    // the expression.
+                    // If no role owners were found, the DeptIdForRole variable is replaced by an
+                    // empty string literal, which matches no unit.
                     if (filter.RoleOwner.Count >0)
                     {
                         string roleOwnerStr = string.Empty;
@@ -652,6 +652,11 @@ namespace Belbeto.Portal.ACL
                         roleOwnerStr = roleOwnerStr.TrimEnd(new char[] { ',' });
                         expStr = expStr.Replace("'@" + FilterVariable.DeptIdForRole.ToString() + "'", roleOwnerStr);
                         expStr = expStr.Replace("@" + FilterVariable.DeptIdForRole.ToString(), roleOwnerStr);
+                    }
+                    else
+                    {
+                        expStr = expStr.Replace("'@" + FilterVariable.DeptIdForRole.ToString() + "'", "''");
+                        expStr = expStr.Replace("@" + FilterVariable.DeptIdForRole.ToString(), "''");
                     }
 
                     // Filters whose condition is empty still set the level but add nothing.
