@@ -110,7 +110,7 @@ public class OrganizationFactory {
                 DbType dbType = DbType.String;
                 try {
                     // A missing or unparsable DbType in the attribute falls back to String.
-                    dbType = (DbType)Enum.Parse(typeof(DbType), colattr.DbType);
+                    dbType = (DbType)Enum.Parse(typeof(DbType), colattr.DbType.Substring(colattr.DbType.LastIndexOf('.') + 1));
                 }
                 catch { }
                 string colName = colattr.Name;
@@ -150,6 +150,7 @@ public class OrganizationFactory {
                     sbFilter.Append(string.Format("{0} IS NULL AND ", colName));
                 }
             }
+            if(sbFilter.ToString() == " WHERE ") sbFilter.Length = 0;
         }
 
         // TrimEnd trims characters, not a suffix: any trailing 'A', 'N', 'D' or space is cut, so
