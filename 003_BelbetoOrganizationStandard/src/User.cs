@@ -71,7 +71,7 @@ namespace Belbeto.Organization.Standard
         /// <summary>
         /// Returns one entry per requested level, in the same order. Null stands for a level below
         /// this user's own. A level above it is looked up among parent departments. If no parent at
-        /// that level is found, nothing is added, so later entries shift position.
+        /// that level is found, null is added for it.
         /// </summary>
         public List<OrganizationDepartment> GetExecuteDepartment(int[] deptLevel)
         {
@@ -95,6 +95,7 @@ namespace Belbeto.Organization.Standard
                 else if(OrgUnitLevel > exeLevel) {
                     // Each higher level runs the stored procedure again; it is not cached across
                     // iterations.
+                    int countBefore = retList.Count;
                     var db = DatabaseFactory.CreateDatabase();
                     var cmd = db.GetStoredProcCommand("P_OU_GetParentDepartment");
                     db.AddInParameter(cmd, "p_childUnitId", DbType.String, OwnerOrgId.ToUpper());
@@ -117,6 +118,9 @@ namespace Belbeto.Organization.Standard
                              }
                         }//D-foreach
                     }//D-using
+                    if(retList.Count == countBefore) {
+                        retList.Add(null);
+                    }
                 }//D-else
             }//F-for
             return retList;
