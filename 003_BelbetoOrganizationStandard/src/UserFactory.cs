@@ -242,6 +242,10 @@ namespace Belbeto.Organization.Standard
                     }
                 }
                 trans.Commit();
+                if (ex != null)
+                {
+                    throw new Exception(sb.ToString(), ex);
+                }
             }
             finally
             {
