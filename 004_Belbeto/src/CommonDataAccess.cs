@@ -10,7 +10,7 @@ namespace Belbeto
         public static void FillDropDownList(DropDownList ddlObject, string strTable, string strTextField, string strValueField, string strFilter)
         {
             DataSet set = new DataSet();
-            if (strFilter != string.Empty)
+            if (!string.IsNullOrEmpty(strFilter))
             {
                 strFilter = " AND " + strFilter;
             }
@@ -28,7 +28,7 @@ namespace Belbeto
         public static void FillRadioButtonList(RadioButtonList rblObject, string strTable, string strTextField, string strValueField, string strFilter)
         {
             DataSet set = new DataSet();
-            if (strFilter != string.Empty)
+            if (!string.IsNullOrEmpty(strFilter))
             {
                 strFilter = " AND " + strFilter;
             }
@@ -44,7 +44,7 @@ namespace Belbeto
         public static void FillCheckBoxList(CheckBoxList cblObject, string strTable, string strTextField, string strValueField, string strFilter)
         {
             DataSet set = new DataSet();
-            if (strFilter != string.Empty)
+            if (!string.IsNullOrEmpty(strFilter))
             {
                 strFilter = " AND " + strFilter;
             }
