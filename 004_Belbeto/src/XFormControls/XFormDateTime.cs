@@ -48,7 +48,7 @@ namespace Belbeto.XFormControls
                     if (time2.Attributes["bindtime"] == "now" && (fieldValue == System.DBNull.Value || fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString())))
                         time2.Text = DateTime.Now.ToString("yyyy-MM-dd");
                     else
-                        time2.Text = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null) ? "" : DateTime.Parse(fieldValue.ToString()).ToString("yyyy-MM-dd");
+                        time2.Text = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString())) ? "" : DateTime.Parse(fieldValue.ToString()).ToString("yyyy-MM-dd");
                     time2.ToolTip = node.SelectSingleNode("value").InnerXml;
                 }
             }
