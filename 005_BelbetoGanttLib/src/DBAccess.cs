@@ -556,8 +556,7 @@ namespace Belbeto.GanttLib
                     {
                         CustomField field = project.CustomFields.FirstOrDefault(f => f.FieldId == value.FieldId);
                         // Only values marked dirty are written. Values whose field is missing from
-                        // project.CustomFields, or whose field holds resources, are not saved
-                        // here.
+                        // project.CustomFields are not saved here.
                         if (value.IsDirty)
                         {
                             if (field != null && field.DataType != CustomDataType.Resource)
@@ -575,7 +574,7 @@ namespace Belbeto.GanttLib
                                     }
                                 }
                             }
-                            else if (field != null && field.DataType != CustomDataType.Resource)
+                            else if (field != null && field.DataType == CustomDataType.Resource)
                             {
                                 foreach (CustomFieldValueConfig config in ProjectConfig.CustomFieldValueConfigs)
                                 {
@@ -585,7 +584,7 @@ namespace Belbeto.GanttLib
                                     {
                                         foreach (ContractResource resource in list)
                                         {
-                                            ExcuteUsp(updateConfig, value, tran);
+                                            ExcuteUsp(updateConfig, resource, tran);
                                         }
                                     }
                                 }
