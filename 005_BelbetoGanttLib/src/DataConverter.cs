@@ -401,8 +401,8 @@ namespace Belbeto.GanttLib
                                 return;
                             }
 
-                            // Plain fields give one value per row. Resource fields collect every
-                            // row of the table into a single list value, because one task has many
+                            // Plain fields give one value per row. Resource fields collect the
+                            // rows of each task into a single list value, because one task has many
                             // resource assignments.
                             if (field.DataType != CustomDataType.Resource)
                             {
@@ -432,12 +432,6 @@ namespace Belbeto.GanttLib
                             }
                             else
                             {
-                                ContractType.CustomFieldValue fieldValue = new ContractType.CustomFieldValue();
-                                // Only FieldId is set on this value, so TaskId is whatever the
-                                // constructor leaves it, and the lookup below depends on that
-                                // being non-null.
-                                fieldValue.FieldId = usp.FieldId;
-
                                 List<ContractResource> resources = new List<ContractResource>();
                                 foreach (object dr in dt.Rows)
                                 {
@@ -447,18 +441,24 @@ namespace Belbeto.GanttLib
                                     SetPropValue(rs, dataRow, usp);
                                     resources.Add(rs);
                                 }
-                                fieldValue.FieldValue = resources;
-
-                                ContractTask task = project.Tasks.FirstOrDefault(t => t.ID.ToString().ToLower() == fieldValue.TaskId.ToLower());
-
-                                if (task != null)
+                                foreach (var group in resources.GroupBy(r => r.TaskId == null ? null : r.TaskId.ToLower()))
                                 {
-                                    if (task.CustomFieldValues == null)
-                                    {
-                                        task.CustomFieldValues = new List<ContractType.CustomFieldValue>();
-                                    }
+                                    ContractType.CustomFieldValue fieldValue = new ContractType.CustomFieldValue();
+                                    fieldValue.FieldId = usp.FieldId;
+                                    fieldValue.TaskId = group.First().TaskId;
+                                    fieldValue.FieldValue = group.ToList();
 
-                                    task.CustomFieldValues.Add(fieldValue);
+                                    ContractTask task = project.Tasks.FirstOrDefault(t => string.Equals(t.ID.ToString(), fieldValue.TaskId, StringComparison.OrdinalIgnoreCase));
+
+                                    if (task != null)
+                                    {
+                                        if (task.CustomFieldValues == null)
+                                        {
+                                            task.CustomFieldValues = new List<ContractType.CustomFieldValue>();
+                                        }
+
+                                        task.CustomFieldValues.Add(fieldValue);
+                                    }
                                 }
                             }
                         }
@@ -586,12 +586,11 @@ namespace Belbeto.GanttLib
                             value = Convert.ToDateTime(dataRow[columnName]);
                         }
                         break;
-                    // Resource values are converted as DateTime here, so a non-date column throws
-                    // FormatException or InvalidCastException.
+                    // Resource values are passed through as stored in the column.
                     case CustomDataType.Resource:
                         if (dataRow[columnName] != DBNull.Value)
                         {
-                            value = Convert.ToDateTime(dataRow[columnName]);
+                            value = dataRow[columnName];
                         }
                         break;
                 }
