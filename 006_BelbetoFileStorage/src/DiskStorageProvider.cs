@@ -336,15 +336,20 @@ namespace Belbeto.FileStorage
         /// <returns></returns>
         public DataTable GetProfilesBySourceIds(List<System.Guid> sourceIds)
         {
-            // With an empty list the joined text is empty.
-            string ids = string.Join("','", sourceIds);
+            // An empty list is queried with one empty id, so nothing matches.
+            List<string> values = sourceIds.Select(g => SqlDialectFactory.ConvertGuidToId(g)).ToList();
+            if (values.Count == 0) values.Add(string.Empty);
+            string ids = string.Join(",", values.Select((v, i) => SqlDialectFactory.DBDialectInstance.ParameterIdFlag + i).ToArray());
 
             string commandText = "SELECT * FROM PORTALFILESTORAGE WHERE FILESOURCEID IN ({0}) ORDER BY CREATEDATE DESC";
-            commandText = string.Format(commandText, SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+            commandText = string.Format(commandText, ids);
             Database db = DatabaseFactory.CreateDatabase();
             DbCommand cmd = db.GetSqlStringCommand(commandText);
-            db.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag
-                , DbType.String, ids);
+            for (int i = 0; i < values.Count; i++)
+            {
+                db.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag + i
+                    , DbType.String, values[i]);
+            }
 
             DataSet ds = db.ExecuteDataSet(cmd);
             return ds.Tables[0];
