@@ -35,10 +35,10 @@ namespace Belbeto.SOA
         public static DbCommand ParseCommand(string sql, BaseEventContext args)
         {
             string upperSql = sql.ToUpper();
-            if (upperSql.LastIndexOf("DELETE") > -1 ||
-                upperSql.LastIndexOf("UPDATE") > -1 ||
-                upperSql.LastIndexOf("ALTER") > -1 ||
-                upperSql.LastIndexOf("DROP") > -1)
+            if (Regex.IsMatch(upperSql, @"\bDELETE\b") ||
+                Regex.IsMatch(upperSql, @"\bUPDATE\b") ||
+                Regex.IsMatch(upperSql, @"\bALTER\b") ||
+                Regex.IsMatch(upperSql, @"\bDROP\b"))
             {
                 throw new Exception("规则SQL语句中不能包含DELETE、UPDATE等修改数据的关键字。");
             }
@@ -52,9 +52,14 @@ namespace Belbeto.SOA
                 }
             }
             dbCmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
+            HashSet<string> added = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (string p in parameters)
             {
                 string key = p.TrimStart('@');
+                if (!added.Add(key))
+                {
+                    continue;
+                }
                 if (string.Compare(key, "BizId", true) == 0)
                 {
                     AppConfig.PortalDataBase.AddInParameter(dbCmd, key, System.Data.DbType.String, args.BusinessId.ToUpper());
