@@ -19,24 +19,21 @@ namespace Belbeto.SOA
         /// 获取规则
         /// </summary>
         public static BusinessRule GetBusinessRule(Guid ruleId) {
-            // Double-checked lookup: the first check avoids the lock on cache hits and the second
-            // stops two threads loading the same rule.
-            if (!BusinessRuleDict.ContainsKey(ruleId))
+            // Every dictionary access happens under the lock; the check stops two threads
+            // loading the same rule.
+            lock (RuleObject)
             {
-                lock (RuleObject)
+                if (!BusinessRuleDict.ContainsKey(ruleId))
                 {
-                    if (!BusinessRuleDict.ContainsKey(ruleId))
-                    {
-                        BusinessRule rule = new BusinessRule(ruleId);
-                        // Rules not found are not cached, so every lookup of a missing id queries
-                        // the database again.
-                        if (rule.Read())
-                            BusinessRuleDict.Add(ruleId, rule);
-                        else return null;
-                    }
+                    BusinessRule rule = new BusinessRule(ruleId);
+                    // Rules not found are not cached, so every lookup of a missing id queries
+                    // the database again.
+                    if (rule.Read())
+                        BusinessRuleDict.Add(ruleId, rule);
+                    else return null;
                 }
+                return BusinessRuleDict[ruleId];
             }
-            return BusinessRuleDict[ruleId];
         }
 
         /// <summary>
@@ -44,7 +41,10 @@ namespace Belbeto.SOA
         /// </summary>
         public static void ClearDict()
         {
-            BusinessRuleDict.Clear();
+            lock (RuleObject)
+            {
+                BusinessRuleDict.Clear();
+            }
         }
 
         private static object RuleObject = new object();
