@@ -403,28 +403,25 @@ namespace Belbeto.SOA
         {
             string objId = RuleMapping.BuildObjectId(objectId);
 
-            if (!RuleMappingDict.ContainsKey(objId))
+            lock (RuleMappingObject)
             {
-                lock (RuleMappingObject)
+                if (!RuleMappingDict.ContainsKey(objId))
                 {
-                    if (!RuleMappingDict.ContainsKey(objId))
+                    RuleMapping rule = new RuleMapping(objectId);
+                    rule.Read();
+                    // Read leaves MappingId empty when no row is found; such misses are not
+                    // cached and return null.
+                    if (rule.MappingId != Guid.Empty)
                     {
-                        RuleMapping rule = new RuleMapping(objectId);
-                        rule.Read();
-                        // Read leaves MappingId empty when no row is found; such misses are not
-                        // cached and return null.
-                        if (rule.MappingId != Guid.Empty)
-                        {
-                            RuleMappingDict.Add(objId, rule);
-                        }
-                        else
-                        {
-                            return null;
-                        }
+                        RuleMappingDict.Add(objId, rule);
+                    }
+                    else
+                    {
+                        return null;
                     }
                 }
+                return RuleMappingDict[objId];
             }
-            return RuleMappingDict[objId];
         }
 
         /// <summary>
@@ -432,7 +429,10 @@ namespace Belbeto.SOA
         /// </summary>
         public static void ClearDict()
         {
-            RuleMappingDict.Clear();
+            lock (RuleMappingObject)
+            {
+                RuleMappingDict.Clear();
+            }
         }
 
         private static object RuleMappingObject = new object();
