@@ -12,8 +12,8 @@ using Belbeto.Configuration;
 namespace Belbeto.SOA
 {
     /// <summary>
-    /// Static cache of every row in PortalTrigger, shared by all callers. Writers take lockObj, but
-    /// GetTriggers, GetExistActsId and CheckActsUnique read the list without the lock.
+    /// Static cache of every row in PortalTrigger, shared by all callers. Writers and GetTriggers take
+    /// lockObj, but GetExistActsId and CheckActsUnique read the list without the lock.
     /// </summary>
     public class TriggerFactory
     {
@@ -153,7 +153,10 @@ namespace Belbeto.SOA
             // Only enabled triggers (Flag == 1) for this object are chosen. The object id is
             // matched without regard to case, but the param is matched exactly and is
             // case-sensitive. A null param matches only triggers whose TriggerParam is null.
-            return AllTriggers.Where(t => string.Compare(t.FeatureObjectId, featureObjectId, true) == 0 && t.TriggerParam == param && t.Flag == 1).ToList<TriggerFeature>();
+            lock (lockObj)
+            {
+                return AllTriggers.Where(t => string.Compare(t.FeatureObjectId, featureObjectId, true) == 0 && t.TriggerParam == param && t.Flag == 1).ToList<TriggerFeature>();
+            }
         }
 
         private static TriggerFeature BuildTrigger(DataRow dr)
