@@ -206,6 +206,23 @@ namespace Belbeto.SOA.Workflow
             return null;
         }
 
+        static XmlSerializer partListSerializer;
+        static Type[] partListSerializerTypes;
+        static readonly object partListSerializerLock = new object();
+
+        private static XmlSerializer GetPartListSerializer()
+        {
+            lock (partListSerializerLock)
+            {
+                if (partListSerializer == null || partListSerializerTypes != extraTypes)
+                {
+                    partListSerializer = new XmlSerializer(typeof(List<ParticipantExp>), extraTypes);
+                    partListSerializerTypes = extraTypes;
+                }
+                return partListSerializer;
+            }
+        }
+
         /// <summary>
         /// Extra types let the participant list serializer handle types derived from
         /// ParticipantExp.
@@ -232,11 +249,12 @@ namespace Belbeto.SOA.Workflow
             System.Xml.Serialization.XmlSerializer actSer =
             new XmlSerializer(typeof(ActivityExp));
             System.Xml.Serialization.XmlSerializer partSerl =
-            new System.Xml.Serialization.XmlSerializer(typeof(List<ParticipantExp>), extraTypes);
+            GetPartListSerializer();
 
 
             // An empty wrapper element, or no further content, yields an empty dictionary.
-            if (reader.IsEmptyElement || !reader.Read())
+            bool wasEmpty = reader.IsEmptyElement;
+            if (!reader.Read() || wasEmpty)
             {
                 return;
             }
@@ -284,7 +302,7 @@ namespace Belbeto.SOA.Workflow
             System.Xml.Serialization.XmlSerializer actSer =
                 new System.Xml.Serialization.XmlSerializer(typeof(ActivityExp));
             System.Xml.Serialization.XmlSerializer partSer =
-                new System.Xml.Serialization.XmlSerializer(typeof(List<ParticipantExp>), extraTypes);
+                GetPartListSerializer();
 
             foreach (ActivityExp key in this.Keys)
             {
@@ -341,8 +359,8 @@ namespace Belbeto.SOA.Workflow
                     xmlelem3.Attributes.Append(xmlattr4);
 
                     System.Xml.XmlAttribute xmlattr5 = xmlDoc.CreateAttribute("OrgId");
-                    // OrgId must not be null, since ToString is called on it.
-                    xmlattr5.Value = part.OrgId.ToString();
+                    // OrgId is optional and is written as is.
+                    xmlattr5.Value = part.OrgId;
                     xmlelem3.Attributes.Append(xmlattr5);
 
                     System.Xml.XmlAttribute xmlattr6 = xmlDoc.CreateAttribute("OrgName");
