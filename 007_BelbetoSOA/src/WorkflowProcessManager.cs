@@ -164,6 +164,7 @@ namespace Belbeto.SOA
             // children by parent id.
             this.ParentProcessInstanceId = Convert.ToString(parentProcessInstId).ToUpper();
             this.ParentActivityInstanceId = Convert.ToString(parentActInstId).ToUpper();
+            this.businessId = businessId;
         }
 
         public WorkflowProcessManager(Guid processInstanceId, Guid activityInstanceId)
@@ -592,6 +593,7 @@ namespace Belbeto.SOA
         /// <returns>当前流程实例id</returns>
         public Guid CreateWorkflowProcess(string formId)
         {
+            FormId = formId;
             if (string.IsNullOrEmpty(WorkflowProcessId) || string.IsNullOrEmpty(PackageName))
             {
                 throw new ArgumentException("没有初始化流程定义：PackageName,WorkflowProcessId");
@@ -1254,11 +1256,12 @@ namespace Belbeto.SOA
             {
                 wfmanager.CurrentParticipant = item;
                 wfmanager.CreateSubFlowProcess();
-                // A fresh process instance id is assigned after each row pair is created, so every
+                // Fresh process and activity instance ids are assigned after each row pair is created, so every
                 // participant of the start activity gets its own sub-process instance. All of
                 // those rows gather in this one manager's data set and are written together by the
                 // single Save below.
                 wfmanager.ProcessInstanceId = System.Guid.NewGuid();//子流程复合启动
+                wfmanager.ActivityInstanceId = System.Guid.NewGuid();
             }
 
             // This one call persists every sub-process instance created in the loop. If it fails,
@@ -1277,8 +1280,8 @@ namespace Belbeto.SOA
 
             #region 查询父流程实例所有子流程的状态
             // This loads every child instance of the same parent, not only the one that just
-            // ended. The parent resumes only when none of its children is still Running or Active.
-            string str = string.Format("SELECT PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PARENTPROCESSINSTANCEID={0}", SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
+            // ended. The parent resumes only when none of its other children is still Running or Active.
+            string str = string.Format("SELECT PROCESSINSTANCEID,PROCESSSTATUS FROM WORKFLOWPROCESSINSTANCE WHERE PARENTPROCESSINSTANCEID={0}", SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
             DbCommand cmd = AppConfig.WorkflowDataBase.GetSqlStringCommand(str);
             AppConfig.WorkflowDataBase.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag,
                 DbType.String, pPrcInstId.ToUpper());
@@ -1289,6 +1292,8 @@ namespace Belbeto.SOA
 
             foreach (WorkflowData.WorkflowProcessInstanceRow row in tmpdata.WorkflowProcessInstance)
             {
+                if (string.Compare(row.ProcessInstanceId, data.WorkflowProcessInstance[0].ProcessInstanceId, true) == 0)
+                    continue;//当前结束的子流程
                 if (row.ProcessStatus == (int)ProcessTypeStatus.Running || row.ProcessStatus == (int)ProcessTypeStatus.Active)
                 {
                     // At least one sibling sub-process is still open, so the parent activity stays
