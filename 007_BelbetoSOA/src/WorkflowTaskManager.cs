@@ -983,7 +983,7 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             }
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
-                allStrCondition = string.Format(allStrCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", string.Empty, " AND ROWNUM>=" + start + " AND ROWNUM<=" + end, filter, sort);
+                allStrCondition = string.Format(allStrCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", " ROW_NUMBER() Over(" + sort + ") RNUM,TEMPUNION.", " AND RNUM>=" + start + " AND RNUM<=" + end, filter, sort);
             }
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
@@ -1046,7 +1046,7 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             }
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.Oracle)
             {
-                strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", string.Empty, "AND ROWNUM>=" + start + "AND ROWNUM<=" + end, filter);
+                strallCondition = string.Format(strallCondition, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, "trunc(SYSDATE)>=STARTDATE  AND trunc(SYSDATE)<=ENDDATE", " ROW_NUMBER() Over(" + sort + ") RNUM,TEMPUNION.", "AND RNUM>=" + start + " AND RNUM<=" + end, filter);
             }
             else if (SqlDialectFactory.DBDialectInstance.SqlDialectType == SqlType.MySql)
             {
