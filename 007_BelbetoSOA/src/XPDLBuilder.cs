@@ -165,6 +165,8 @@ namespace Belbeto.SOA
             get
             {
                 // The file list is read once and reused until the watcher clears it.
+                // Touching the instance starts the folder watcher before the list is cached.
+                XPDLBuilder builder = Instance;
                 if (xpdlPackagePathList == null)
                     xpdlPackagePathList =
                         Directory.GetFiles(XPDLStoragePath, "*.xpdl");
