@@ -88,7 +88,7 @@ namespace Belbeto.Framework
             this.displayName = displayName;
             this.columnCode = column;
             this.isShow = true;
-            this.isReadOnly = true;
+            this.isReadOnly = false;
         }
 
         public EntityPropertyAttribute(string displayName, string column, bool show, bool isReadOnly)
