@@ -169,7 +169,7 @@ namespace Belbeto.Framework
         /// <returns>返回XML格式密钥</returns>
         public static string GenerateKey()
         {
-            RSACryptoServiceProvider r = new RSACryptoServiceProvider(1024);
+            RSACryptoServiceProvider r = new RSACryptoServiceProvider(2048);
             return r.ToXmlString(true);
         }
     }
