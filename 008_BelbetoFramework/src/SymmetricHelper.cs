@@ -22,7 +22,7 @@ namespace Belbeto.Framework
 
         public string Encrypt(string src, string keyStr)
         {
-            return Encrypt(src, GetDesKeyBytes(keyStr), GetDesKeyBytes(keyStr));
+            return Encrypt(src, GetKeyBytes(keyStr, key.LegalKeySizes[0].MinSize / 8), GetKeyBytes(keyStr, key.BlockSize / 8));
         }
 
         public string Encrypt(string src, byte[] cryptKey, byte[] cryptIV)
@@ -36,7 +36,7 @@ namespace Belbeto.Framework
 
         public byte[] Encrypt(byte[] sourceByte, string keyStr)
         {
-            return Encrypt(sourceByte, GetDesKeyBytes(keyStr), GetDesKeyBytes(keyStr));
+            return Encrypt(sourceByte, GetKeyBytes(keyStr, key.LegalKeySizes[0].MinSize / 8), GetKeyBytes(keyStr, key.BlockSize / 8));
         }
 
         public byte[] Encrypt(byte[] sourceByte, byte[] cryptKey, byte[] cryptIV)
@@ -60,7 +60,7 @@ namespace Belbeto.Framework
 
         public string Decrypt(string base64Str, string keyStr)
         {
-            return Decrypt(base64Str, GetDesKeyBytes(keyStr), GetDesKeyBytes(keyStr));
+            return Decrypt(base64Str, GetKeyBytes(keyStr, key.LegalKeySizes[0].MinSize / 8), GetKeyBytes(keyStr, key.BlockSize / 8));
         }
 
         /// <summary>
@@ -115,6 +115,14 @@ namespace Belbeto.Framework
             }
             else
                 return Key;
+        }
+
+        private static byte[] GetKeyBytes(string keyStr, int size)
+        {
+            byte[] src = Encoding.UTF8.GetBytes(keyStr);
+            byte[] result = Enumerable.Repeat((byte)'a', size).ToArray();
+            Array.Copy(src, result, Math.Min(src.Length, size));
+            return result;
         }
     }
 }
