@@ -173,7 +173,7 @@ namespace Belbeto.Portal
                 }
                 url = url + argName + "=" + argValue + "&";
             }
-            if (url.IndexOf("bizid") < 0 && level == AccessLevel.Modify)
+            if (url.IndexOf("bizid", StringComparison.OrdinalIgnoreCase) < 0 && level == AccessLevel.Modify)
             {
                 url = url + "bizid" + "=" + this.BusinessObjectId;
             }
@@ -494,6 +494,23 @@ namespace Belbeto.Portal
                         }
                     }
                     ctl.NavigateUrl = row[fieldname].ToString();
+                }
+                else if (control is HtmlTextArea)
+                {
+                    HtmlTextArea ctl = control as HtmlTextArea;
+                    fieldname = ctl.Attributes["Field"];
+                    if (fieldname == null)
+                        continue;
+
+                    tableName = ctl.Attributes["TableName"];
+                    if (BusinessObjectData.Count > 1)
+                    {
+                        if (string.Compare(curTableName, tableName, true) != 0)
+                        {
+                            continue;
+                        }
+                    }
+                    ctl.Value = row[fieldname].Format();
                 }
                 else if (control is Panel || control is HtmlContainerControl)
                 {
@@ -1437,7 +1454,7 @@ namespace Belbeto.Portal
             {
                 action = (int)this.ActionType,
                 bizId = this.BusinessObjectId
-            });
+            }, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml });
             this.ClientScript.RegisterClientScriptBlock(typeof(Page), "JSONBizCtx", "<script>var $bizCtx=" + jsonCtx + ";</script>", false);
         }
     }
