@@ -76,8 +76,13 @@ namespace Belbeto.Portal
         #region 获取资源文件中的资源
         public static object GetRes(this BasePage page, object key)
         {
+            string[] userLanguages = page.Request.UserLanguages;
+            if (userLanguages == null || userLanguages.Length == 0)
+            {
+                return page.GetCnRes(key);
+            }
             return ResourceHelper.GetResValueByLangKey(
-                page.Request.UserLanguages[0], key);
+                userLanguages[0], key);
         }
         public static object GetEnRes(this BasePage page, object key)
         {
