@@ -382,12 +382,13 @@ namespace Belbeto.Portal
                             sel = doc.CreateAttribute(ParamObjectAttributeFlagFlag);
                             sel.Value = node.Attributes[ParamObjectAttributeFlagFlag].Value;
                         }
-                        else
+                        else if (node.Attributes.Count > 2)
                         {
                             sel = doc.CreateAttribute(node.Attributes[2].Name);
                             sel.Value = node.Attributes[2].Value;
                         }
-                        newNode.Attributes.Append(sel);
+                        if (sel != null)
+                            newNode.Attributes.Append(sel);
                     }
                     doc.DocumentElement.AppendChild(newNode);
                 }
