@@ -142,9 +142,10 @@ namespace Belbeto.Portal.Metro
             // ClearBaseViewsCache. It runs one query per metro and one per group.
             get
             {
-                if (baseMetroViews == null)
+                List<MetroView> views = baseMetroViews;
+                if (views == null)
                 {
-                    baseMetroViews = new List<MetroView>();
+                    views = new List<MetroView>();
                     using (IDbConnection connection = AppConfig.PortalDataBase.CreateConnection())
                     {
                         string metroSql = "SELECT * FROM PORTALMETRO ORDER BY SORT";
@@ -152,8 +153,8 @@ namespace Belbeto.Portal.Metro
                         string metroTileSql = SqlDialectFactory.DBDialectInstance.FormatSql("SELECT * FROM PORTALMETROTILE WHERE GROUPID={0} ORDER BY SORT", "id");
                         // Dapper maps columns to properties by name, so the column and property
                         // names must match.
-                        baseMetroViews = connection.Query<MetroView>(metroSql).ToList();
-                        foreach (MetroView metroView in baseMetroViews)
+                        views = connection.Query<MetroView>(metroSql).ToList();
+                        foreach (MetroView metroView in views)
                         {
                             List<MetroGroup> groups = connection.Query<MetroGroup>(metroGroupSql, new { id = metroView.MetroId }).ToList();
                             foreach (MetroGroup grp in groups)
@@ -163,8 +164,9 @@ namespace Belbeto.Portal.Metro
                             metroView.Groups = groups;
                         }
                     }
+                    baseMetroViews = views;
                 }
-                return baseMetroViews;
+                return views;
             }
         }
 
