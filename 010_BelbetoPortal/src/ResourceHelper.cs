@@ -71,17 +71,19 @@ namespace Belbeto.Portal
             // Fresh dictionaries are made before loading, so a reload drops every old entry. If
             // loading fails, the error is only logged and the dictionaries keep what was read
             // before the failure.
+            Dictionary<object, object> cnRes = new Dictionary<object, object>();
+            Dictionary<object, object> enRes = new Dictionary<object, object>();
             try
             {                
-                myRes = new Dictionary<object, object>();
-                myRes4En = new Dictionary<object, object>();
-                GetResByFileName(ResCNFilePath, myRes);//获取默认是中文的文件数据集合
-                GetResByFileName(ResENFilePath, myRes4En);//获取默认是英文的文件数据集合
+                GetResByFileName(ResCNFilePath, cnRes);//获取默认是中文的文件数据集合
+                GetResByFileName(ResENFilePath, enRes);//获取默认是英文的文件数据集合
             }
             catch (Exception e)
             {
                 LogHelper.WriteError(e);
             }
+            myRes = cnRes;
+            myRes4En = enRes;
         }
         /// <summary>
         /// 根据文件名字和数据字典集合取得存在的系统资源数据集合
