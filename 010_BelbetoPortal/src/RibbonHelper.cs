@@ -67,20 +67,22 @@ namespace Belbeto.Portal
             get
             {
                 //为空才加载
-                if (allGroups == null)
+                List<RibbonGroup> groups = allGroups;
+                if (groups == null)
                 {
-                    allGroups = new List<RibbonGroup>();
+                    groups = new List<RibbonGroup>();
 
                     string strSql = "SELECT * FROM PORTALRIBBONGROUP ORDER BY SORT";
                     using (DataTable thisTable = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, strSql).Tables[0])
                     {
                         foreach (DataRow thisRow in thisTable.Rows)
                         {
-                            allGroups.Add(BuildGroup(thisRow));
+                            groups.Add(BuildGroup(thisRow));
                         }
                     }
+                    allGroups = groups;
                 }
-                return allGroups;
+                return groups;
             }
         }
 
