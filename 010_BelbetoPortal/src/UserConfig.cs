@@ -256,7 +256,7 @@ namespace Belbeto.Portal
         /// </summary>
         public override void Save()
         {
-            string strSql = string.Format("SELECT COUNT(*) FROM PortalUserConfig WHERE UserId='{0}'", this.Id);
+            string strSql = string.Format("SELECT COUNT(*) FROM PortalUserConfig WHERE UserId='{0}'", SqlDialectFactory.ConvertGuidToId(this.Id));
             using (var conn = AppConfig.PortalDataBase.CreateConnection())
             {
                 conn.Open();
