@@ -401,14 +401,15 @@ public class AppConfig : BaseConfig
                     {
                         // When no row is stored, the object built with field defaults becomes the
                         // singleton.
-                        instance = new AppConfig();
-                        AppConfig cfgInstance = BuildInstance<AppConfig>(instance.Id);
+                        AppConfig loaded = new AppConfig();
+                        AppConfig cfgInstance = BuildInstance<AppConfig>(loaded.Id);
                         if (cfgInstance != null)
                         {
-                            // Assigned only after the read succeeds, so a failed read leaves a
-                            // defaults object published rather than a null one.
-                            instance = cfgInstance;
+                            // Published only once the stored row has been read, so no reader
+                            // sees the defaults object while the read is still pending.
+                            loaded = cfgInstance;
                         }
+                        instance = loaded;
                     }
                 }
             }
