@@ -908,15 +908,16 @@ namespace Belbeto.XPDL.Standard
 				}
 				else if (BlockSplitBy == Belbeto.XPDL.Common.BlockActivitySplitBy.OwnerOrgId)
 				{
-					if (keyParticipantScope.ContainsKey(p.OwnerOrgId))
+					string orgKey = p.OwnerOrgId ?? string.Empty;
+					if (keyParticipantScope.ContainsKey(orgKey))
 					{
-						object[] objs = keyParticipantScope[p.OwnerOrgId];
+						object[] objs = keyParticipantScope[orgKey];
 						activitySequenceId = System.Convert.ToString(objs[0]).ToUpper();
 						levelCode = objs[1].ToString();
 					}
 					else
 					{
-						keyParticipantScope.Add(p.OwnerOrgId, new object[] { activitySequenceId, levelCode });
+						keyParticipantScope.Add(orgKey, new object[] { activitySequenceId, levelCode });
 						index++;
 					}
 
@@ -1032,8 +1033,8 @@ namespace Belbeto.XPDL.Standard
 					}
 					break;
 				case ParticipantScope.ProjectScope:
-					// Unlike the unit scope branch, BaseOrganizations is not null-checked here.
-					if (Owner.BaseOrganizations.ContainsKey(this.Name))
+					// As in the unit scope branch, BaseOrganizations may be null here.
+					if (Owner.BaseOrganizations != null && Owner.BaseOrganizations.ContainsKey(this.Name))
 					{
 						activityRow.BaseOrganizationId = Owner.BaseOrganizations[this.Name];
 					}
