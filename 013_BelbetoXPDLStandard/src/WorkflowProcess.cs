@@ -484,6 +484,8 @@ namespace Belbeto.XPDL.Standard
                         if (set.Activities[activityId] != null)
                         {
                             transitions = set.Transitions;
+                            activitySetId = set.Id;
+                            activities.ActivitySetOwner = set;
                             break;
                         }
                     }
@@ -506,10 +508,9 @@ namespace Belbeto.XPDL.Standard
                     {
                         if (string.IsNullOrEmpty(activitySetId))
                         {
-                            // In this branch sources are always read from the top-level
-                            // Activities, even when the transitions came from a set. A source that
-                            // exists only inside the set resolves to whatever the indexer returns
-                            // for an unknown id.
+                            // In this branch the transitions are top-level, so sources are read
+                            // from the top-level Activities. An unknown source id resolves to
+                            // whatever the indexer returns for an unknown id.
                             activities.Add(this.Activities[transition.From]);
                         }
                         else
@@ -741,15 +742,17 @@ namespace Belbeto.XPDL.Standard
                         {
                             // A sub-flow instance, one with a parent process id, only raises
                             // OnSubflowEnd. Marking the instance finished is left to the host. The
-                            // top-level flow is completed by End before OnEnd fires. Both events
-                            // are raised without a null check, so a missing subscriber throws.
+                            // top-level flow is completed by End before OnEnd fires. Either event
+                            // is skipped when nothing is subscribed to it.
                             if (!this.WorkflowProcessInstance.WorkflowProcessInstance[0].IsParentProcessInstanceIdNull())
                             {
-                                this.OnSubflowEnd(this, this.DataFields);
+                                if (this.OnSubflowEnd != null)
+                                    this.OnSubflowEnd(this, this.DataFields);
                                 return multiple;
                             }
                             this.End();
-                            this.OnEnd(this, this.DataFields);
+                            if (this.OnEnd != null)
+                                this.OnEnd(this, this.DataFields);
                             return multiple;
                         }
                     }
@@ -988,9 +991,9 @@ namespace Belbeto.XPDL.Standard
                     {
                         if (strArray[i].IndexOf("CONNECTING_ACTIVITY_ID") > -1)
                         {
-                            // Skips the key and one separator character. With
-                            // "CONNECTING_ACTIVITY_ID = Node_1" that leaves " = Node_1" as the id.
-                            string val = strArray[i].Substring("CONNECTING_ACTIVITY_ID".Length + 1);
+                            // Skips the key, then the "=" separator and any spaces around it. With
+                            // "CONNECTING_ACTIVITY_ID = Node_1" that leaves "Node_1" as the id.
+                            string val = strArray[i].Substring(strArray[i].IndexOf("CONNECTING_ACTIVITY_ID") + "CONNECTING_ACTIVITY_ID".Length).Trim().TrimStart('=').Trim();
                             activities.Add(this.Activities[val]);
                         }
                     }
