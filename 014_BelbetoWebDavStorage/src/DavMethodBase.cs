@@ -92,7 +92,7 @@ namespace Belbeto.WebDavStorage
                 if (_davResource == null)
                 {
                     int pos = HttpContext.Request.Path.LastIndexOf('/');
-                    if (HttpContext.Request.Path.LastIndexOf('.') > -1)
+                    if (HttpContext.Request.Path.LastIndexOf('.') > pos)
                     {
                         _davResource = new DavFile();
                         _davResource.IsHidden = "0";
