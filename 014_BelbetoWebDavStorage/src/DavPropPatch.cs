@@ -26,6 +26,7 @@ namespace Belbeto.WebDavStorage
                     XmlElement respEle;
                     XmlDocument xdoc = CreateMultistatusResponse(out respEle);
                     XmlElement propStatEle, propEle, statusEle, descEle;
+                    if (setNode != null)
                     foreach (XmlNode node in setNode.ChildNodes)
                     {
                         propStatEle = xdoc.CreateElement("D:propstat", "DAV:");
