@@ -86,6 +86,10 @@ namespace Belbeto.WebDavStorage
                 options.HttpContext = app.Context;
                 status = options.ProcessRequest();
             }
+            else
+            {
+                status = 501;
+            }
             
 
             // Mono's TransmitFile (GET) sends the headers at once; the status may then not be set again.
