@@ -39,8 +39,7 @@ namespace Belbeto.Portal.BDM
         /// </summary>
         private static void InitDataCons()
         {
-            // An empty list also triggers a reload, so ResetDataCons can clear it first and force
-            // a fresh query.
+            // An empty list also triggers a reload.
             if (allDataCons == null || allDataCons.Count == 0)
             {
                 allDataCons = new List<BDDataCon>();
@@ -54,12 +53,12 @@ namespace Belbeto.Portal.BDM
         /// </summary>
         public static void ResetDataCons()
         {
-            // Only the reset takes the lock; readers of AllDataCons and GetDataCon can see the
-            // list while it is being cleared and refilled.
+            // A fresh list is loaded and then swapped in whole; readers of AllDataCons and
+            // GetDataCon keep the list they already hold, which is never modified.
             lock (SyncRoot)
             {
-                allDataCons.Clear();
-                InitDataCons();
+                string queryStr = string.Format(@"SELECT * FROM BD_DataCon ORDER BY CreateDate");
+                allDataCons = AppConfig.PortalDataBase.Query<BDDataCon>(queryStr, null).ToList();
             }
         }
 
