@@ -296,7 +296,7 @@ namespace Belbeto.Portal.BDM
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
 
             AppConfig.PortalDataBase.AddInParameter(cmd, "exp", DbType.String, xml);
-            AppConfig.PortalDataBase.AddInParameter(cmd, "tableId", DbType.Guid, Id);
+            AppConfig.PortalDataBase.AddInParameter(cmd, "tableId", DbType.String, SqlDialectFactory.ConvertGuidToId(Id));
 
             DataBaseExtend.ExecuteScopeNonQuery(AppConfig.PortalDataBase, cmd);
 
