@@ -541,9 +541,9 @@ namespace Belbeto.Portal.BDM
             if (col.Type == SqlDbType.Decimal.ToString())
             {
                 // For Decimal, Length is the precision and DecimalLength the scale: Length 18,
-                // DecimalLength 2 gives "Decimal(18,2)". A zero length gives "Decimal,2)", because
-                // there is no bracket to trim.
-                dataTypeStr = dataTypeStr.TrimEnd(')') + "," + col.DecimalLength + ")";
+                // DecimalLength 2 gives "Decimal(18,2)". A zero length takes precision 18, as
+                // MySqlXTableBuilder does, so the scale is kept.
+                dataTypeStr = (col.Length != 0 ? dataTypeStr.TrimEnd(')') : dataTypeStr + "(18") + "," + col.DecimalLength + ")";
             }
 
             return dataTypeStr;
