@@ -133,8 +133,8 @@ using Belbeto.Framework;
         public override DataTable GetTableNames(Belbeto.Portal.BDM.DictType dictType)
         {
             var sql = string.Empty;
-            // XTable gets no query here, unlike the SQL Server reader.
-            if (dictType == Belbeto.Portal.BDM.DictType.Table)
+            // XTable is read from USER_TABLES like Table.
+            if (dictType == Belbeto.Portal.BDM.DictType.Table || dictType == Belbeto.Portal.BDM.DictType.XTable)
             {
                 // Table names are returned as stored, without upper().
                 sql = "SELECT TABLE_NAME AS TBNAME FROM USER_TABLES";
