@@ -88,9 +88,9 @@ namespace Belbeto.Portal.BDM
             {
                 string constraint_name = Convert.ToString(dr["CONSTRAINT_NAME"]);
                 string col_str = Convert.ToString(dr["CONSTRAINT_KEYS"]);
-                // CONSTRAINT_KEYS is a comma-separated list, e.g. "A, B" gives "A" and " B"; items
-                // are not trimmed.
-                List<string> column_names = col_str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                // CONSTRAINT_KEYS is a comma-separated list, e.g. "A, B" gives "A" and "B"; items
+                // are trimmed.
+                List<string> column_names = col_str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToList();
                 // Add throws if a constraint name appears twice.
                 dataUniques.Add(constraint_name,column_names);
 
@@ -148,8 +148,8 @@ FROM SYS.FOREIGN_KEYS A INNER JOIN SYS.OBJECTS B ON A.PARENT_OBJECT_ID=B.OBJECT_
 INNER JOIN SYS.FOREIGN_KEY_COLUMNS C ON  A.OBJECT_ID=C.CONSTRAINT_OBJECT_ID
 INNER JOIN SYS.TABLES D ON C.PARENT_OBJECT_ID=D.OBJECT_ID 
 INNER JOIN SYS.TABLES F ON C.REFERENCED_OBJECT_ID=F.OBJECT_ID 
-INNER JOIN SYS.COLUMNS G ON G.OBJECT_ID=D.OBJECT_ID AND G.COLUMN_ID=C.PARENT_COLUMN_ID
-INNER JOIN SYS.COLUMNS H ON H.OBJECT_ID=F.OBJECT_ID AND H.COLUMN_ID=C.REFERENCED_COLUMN_ID
+INNER JOIN SYS.COLUMNS G ON G.OBJECT_ID=F.OBJECT_ID AND G.COLUMN_ID=C.REFERENCED_COLUMN_ID
+INNER JOIN SYS.COLUMNS H ON H.OBJECT_ID=D.OBJECT_ID AND H.COLUMN_ID=C.PARENT_COLUMN_ID
 WHERE B.NAME=@dictCode ORDER BY  A.NAME,C.CONSTRAINT_COLUMN_ID";
 
             var dt = DictDataBase.ExecuteDataSet(CreateCommand(sql, dictCode)).Tables[0];
