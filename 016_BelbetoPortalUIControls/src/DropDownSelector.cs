@@ -239,7 +239,7 @@ namespace Belbeto.Portal.UI.Controls
             string jsonformat = "{{Data:{0},SelectValue:'{1}',IsMutiple:'{2}',ClientClick:{3},PostBack:'{4}',Enabled:'{5}',Type:'{6}'}}";
 
             string jsonData = string.Format(jsonformat
-                  , JsonConvert.SerializeObject(this.DataSource)
+                  , JsonConvert.SerializeObject(this.DataSource, new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeHtml })
                   , HttpUtility.JavaScriptStringEncode(hiValue.Value)//显示当前已选择内容
                   , this.IsMutiple
                   , string.IsNullOrEmpty(this.OnClientClick) ? "null" : this.OnClientClick
