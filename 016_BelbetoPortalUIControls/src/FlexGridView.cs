@@ -199,7 +199,7 @@ namespace Belbeto.Portal.UI.Controls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (ShowGroup)
+            if (ShowGroup && this.Page.Header != null)
             {
                 System.Web.UI.HtmlControls.HtmlLink cssLink1 = new System.Web.UI.HtmlControls.HtmlLink();
                 cssLink1.Attributes.Add("type", "text/css");
@@ -775,18 +775,19 @@ namespace Belbeto.Portal.UI.Controls
             {
                 System.Data.DataRowView dr = dataItem as System.Data.DataRowView;
                 string groupID = dr[GroupId].ToString();
-                string htmlFormat = "<span pid=\"{1}\">{0}" + dr[HeaderShowGroup].ToString() + "</span>";
+                string htmlFormat = "<span pid=\"{1}\">{0}{2}</span>";
+                string headerText = System.Web.HttpUtility.HtmlEncode(dr[HeaderShowGroup].ToString());
                 string ctrId = this.ID + "_" + groupID;
 
                 string images = string.Format(groupImageFormat, ResolveUrl("~/Themes/Images/TreeImages/minus.gif"), ctrId,
                     ClientID);
                 if (!(dr[HeaderShowGroup] == DBNull.Value))
                 {
-                    return string.Format(htmlFormat, images, string.Empty);
+                    return string.Format(htmlFormat, images, string.Empty, headerText);
                 }
                 else
                 {
-                    return string.Format(htmlFormat, string.Empty, ctrId);
+                    return string.Format(htmlFormat, string.Empty, ctrId, headerText);
                 }
             }
             else
