@@ -436,7 +436,7 @@ namespace Belbeto.Portal.UI.Controls
 
             if (XaxisTypeFlag == XaxisType.str)
             {
-                op.BuildXaxisByString(0, XaxisLabelIndexVar, XaxisLabelArrayVar);
+                op.BuildXaxisByString(XaxisLabelIndexVar, XaxisLabelArrayVar);
 
             }
             else if (XaxisTypeFlag == XaxisType.time)
