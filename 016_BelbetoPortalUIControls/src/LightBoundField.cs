@@ -254,7 +254,7 @@ namespace Belbeto.Portal.UI.Controls
                 {
                     // Every value is passed as a quoted JavaScript string, e.g. values 12 and
                     // "A'B" become '12','A\'B'.
-                    dataValuesStr += "'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(dc)) + "',";
+                    dataValuesStr += "'" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(dc))) + "',";
                 }
                 cssClasses.Add(CSS_LINK_DIV);
                 dataValuesStr = dataValuesStr.TrimEnd(',');
