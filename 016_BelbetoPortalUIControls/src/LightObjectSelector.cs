@@ -662,7 +662,9 @@ namespace Belbeto.Portal.UI.Controls
                     }
                     else if (list2.Contains(item))
                     {
-                        filters += ("'" + item + "':'" + newdictObj[item] + "',");
+                        // Encoded twice: for the quoted value in the filter text, then for the
+                        // JS string that holds that text.
+                        filters += ("'" + item + "':'" + HttpUtility.JavaScriptStringEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(newdictObj[item]))) + "',");
                     }
                     else
                     {
