@@ -300,7 +300,7 @@ namespace Belbeto.Portal.UI.Controls
                     ViewState["IsDataEntity"] = false;
                     if (this.DataSource is ICollection)
                     {
-                        List<PropertyInfo> propertyInfoList = this.DataSource.GetType().GetProperties().Where(p => p.PropertyType.BaseType.Name.ToLower() == "baseentity").ToList();
+                        List<PropertyInfo> propertyInfoList = this.DataSource.GetType().GetProperties().Where(p => p.PropertyType.BaseType != null && p.PropertyType.BaseType.Name.ToLower() == "baseentity").ToList();
                         if (propertyInfoList.Count > 0)
                         {
                             ViewState["IsDataEntity"] = true;
@@ -967,7 +967,7 @@ namespace Belbeto.Portal.UI.Controls
         /// <param name="m">原始值</param>
         public string ConvertTextAreaToValue(Match m)
         {
-            string regexValue = @"<textarea[^>]*>|</textarea>";
+            string regexValue = @"<textarea[^>]*>[^<]*</textarea>";
             Regex rxValue = new Regex(regexValue, RegexOptions.ExplicitCapture);
             string oldValue = m.ToString();
             oldValue = rxValue.Match(oldValue).ToString();
@@ -1044,7 +1044,7 @@ namespace Belbeto.Portal.UI.Controls
                 ShowExport = bool.Parse(state[8].ToString());
                 GroupBy = Convert.ToString(state[9]);
                 UseDefaultDataSource = bool.Parse(state[10].ToString());
-                CheckPermission = state[11] as EventHandler;
+                CheckPermission = (state[11] as EventHandler) ?? CheckPermission;
                 ShowExportExcel = bool.Parse(state[12].ToString());
                 ShowExportWord = bool.Parse(state[13].ToString());
             }
@@ -1063,7 +1063,8 @@ namespace Belbeto.Portal.UI.Controls
             state[8] = ShowExport;
             state[9] = GroupBy;
             state[10] = UseDefaultDataSource;
-            state[11] = CheckPermission;
+            // Only handlers without a target (static methods) can be serialised into view state.
+            state[11] = CheckPermission != null && CheckPermission.GetInvocationList().All(d => d.Target == null) ? CheckPermission : null;
             state[12] = ShowExportExcel;
             state[13] = ShowExportWord;
             return state;
@@ -1641,7 +1642,7 @@ namespace Belbeto.Portal.UI.Controls
                     PCNumber = RecordsCount / PageSize;
                     PowerPageCount = RecordsCount % PageSize == 0 ? PCNumber : PCNumber + 1;
 
-                    if (this.IsSort)
+                    if (this.IsSort && (this.DataSource is DataSet || this.DataSource is DataTable || this.DataSource is DataView))
                     {
                         DataTable newData = new DataTable();
                         if (this.DataSource is DataSet)
