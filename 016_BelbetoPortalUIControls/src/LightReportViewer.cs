@@ -116,8 +116,11 @@ namespace Belbeto.Portal.UI.Controls
                         connection.Open();
                         dataSources = new Dictionary<string, DataTable>();
                         DataSetsType datasets=ReportAnalysis.GetDataSets(Report);
+                        try
+                        {
                         foreach (DataSetType dataset in datasets.DataSet)
                         { 
+                          if (dataSources.ContainsKey(dataset.Name)) continue;
                           QueryType query=dataset.Items.FirstOrDefault(s=>s.GetType()==typeof(QueryType)) as QueryType;
                           string sql=ReportAnalysis.GetQuerySql(query);
                           QueryParametersType queryparameters = query.Items.FirstOrDefault(s => s.GetType() == typeof(QueryParametersType)) as QueryParametersType;
@@ -135,11 +138,33 @@ namespace Belbeto.Portal.UI.Controls
                           DataTable datatable = database.ExecuteDataSet(command).Tables[0];
                           dataSources.Add(dataset.Name, datatable);
                         }
+                        }
+                        catch
+                        {
+                            dataSources = null;
+                            throw;
+                        }
                         connection.Close();
                     }
                 }
                 return dataSources;
             }
+        }
+        private DataTable LoadDataSource(Database database, DataSetType dataset)
+        {
+            QueryType query = dataset.Items.FirstOrDefault(s => s.GetType() == typeof(QueryType)) as QueryType;
+            string sql = ReportAnalysis.GetQuerySql(query);
+            QueryParametersType queryparameters = query.Items.FirstOrDefault(s => s.GetType() == typeof(QueryParametersType)) as QueryParametersType;
+            DbCommand command = database.GetSqlStringCommand(sql);
+            if (queryparameters != null)
+            {
+                foreach (QueryParameterType queryparameter in queryparameters.QueryParameter)
+                {
+                    string paramexpression = (queryparameter.Items[0] as StringWithDataTypeAttribute).Value;
+                    database.AddInParameter(command, queryparameter.Name, System.Data.DbType.String, GetFilterValue(paramexpression));
+                }
+            }
+            return database.ExecuteDataSet(command).Tables[0];
         }
         private Dictionary<string, object> paramDefaultValues;
         /// <summary>
@@ -166,7 +191,15 @@ namespace Belbeto.Portal.UI.Controls
                             {
                                  string datasetname=(datasetRef.Items[0]).ToString();
                                  string valfield=ReportAnalysis.GetField((datasetRef.Items[1]).ToString());
-                                 DataTable datatable = DataSources[datasetname];
+                                 // Read from the cache while DataSources is loading, which asks for these
+                                 // defaults; loaded on its own otherwise.
+                                 DataTable datatable;
+                                 if (dataSources == null || !dataSources.TryGetValue(datasetname, out datatable))
+                                 {
+                                     DataSetType refdataset = ReportAnalysis.GetDataSets(Report).DataSet.FirstOrDefault(s => s.Name == datasetname);
+                                     datatable = LoadDataSource(DatabaseFactory.CreateDatabase(), refdataset);
+                                     if (dataSources != null) dataSources.Add(datasetname, datatable);
+                                 }
                                  if (datatable.Rows.Count > 0)
                                  {
                                      if (multival)
@@ -466,7 +499,7 @@ namespace Belbeto.Portal.UI.Controls
             string contentstr=ReportAnalysis.GetContentExpression(contents);
             object colspan=ReportAnalysis.GetColSpan(contents);
             object rowspan = ReportAnalysis.GetRowSpan(contents);
-            contentstr = GetValueByExpression(contentstr, table,column);
+            contentstr = HttpUtility.HtmlEncode(GetValueByExpression(contentstr, table,column));
             TextboxType textbox=ReportAnalysis.GetTextbox(contents);
             ActionInfoType actionInfo=ReportAnalysis.GetActionInfo(textbox);
             if (actionInfo != null)
@@ -480,7 +513,7 @@ namespace Belbeto.Portal.UI.Controls
         {
             CellContentsType contents = ReportAnalysis.GetCellContents(column.Cell);
             string contentstr = ReportAnalysis.GetContentExpression(contents);
-            contentstr = GetValueByExpression(contentstr, dr, column);
+            contentstr = HttpUtility.HtmlEncode(GetValueByExpression(contentstr, dr, column));
             TextboxType textbox = ReportAnalysis.GetTextbox(contents);
             ActionInfoType actionInfo = ReportAnalysis.GetActionInfo(textbox);
             if (actionInfo != null)
@@ -495,7 +528,7 @@ namespace Belbeto.Portal.UI.Controls
         {
             CellContentsType contents = ReportAnalysis.GetCellContents(header);
             string contentstr = ReportAnalysis.GetContentExpression(contents);
-            contentstr = GetValueByExpression(contentstr, table);
+            contentstr = HttpUtility.HtmlEncode(GetValueByExpression(contentstr, table));
             TextboxType textbox = ReportAnalysis.GetTextbox(contents);
             ActionInfoType actionInfo = ReportAnalysis.GetActionInfo(textbox);
             if (actionInfo != null)
@@ -871,6 +904,7 @@ namespace Belbeto.Portal.UI.Controls
                         }
                         else
                         {
+                            SetRowsWithColGroup(currgroup, tempCellIndex);
                             tempCellIndex = tempCellIndex + 1;
                             tempspan++;
                             span++;
@@ -1291,11 +1325,11 @@ namespace Belbeto.Portal.UI.Controls
                                 {
                                     if (paramvalue != null && paramvalue == Convert.ToString(dr[valfield]))
                                     {
-                                        rowsstr.Append("<option value='" + dr[valfield] + "' selected='selected'>" + dr[labelfield] + "</option>");
+                                        rowsstr.Append("<option value='" + HttpUtility.HtmlEncode(Convert.ToString(dr[valfield])) + "' selected='selected'>" + HttpUtility.HtmlEncode(Convert.ToString(dr[labelfield])) + "</option>");
                                     }
                                     else
                                     {
-                                        rowsstr.Append("<option value='" + dr[valfield] + "'>" + dr[labelfield] + "</option>");
+                                        rowsstr.Append("<option value='" + HttpUtility.HtmlEncode(Convert.ToString(dr[valfield])) + "'>" + HttpUtility.HtmlEncode(Convert.ToString(dr[labelfield])) + "</option>");
                                     }
 
                                 }
@@ -1564,7 +1598,7 @@ namespace Belbeto.Portal.UI.Controls
                             {
                                 CellContentsType cellContents = (CellContentsType)cornerCell.Items.FirstOrDefault(s => s.GetType() == typeof(CellContentsType));
                                 string contentstr = ReportAnalysis.GetContentExpression(cellContents);
-                                contentstr = GetValueByExpression(contentstr, datatable);
+                                contentstr = HttpUtility.HtmlEncode(GetValueByExpression(contentstr, datatable));
                                 object colspan = ReportAnalysis.GetColSpan(cellContents);
                                 object rowspan = ReportAnalysis.GetRowSpan(cellContents);
                                 tablixHtmlstr.Append(GetTDStr(colspan, rowspan, contentstr)); 
