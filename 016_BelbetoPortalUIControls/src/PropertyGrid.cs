@@ -377,7 +377,7 @@ namespace Belbeto.Portal.UI.Controls
                                 {
                                     pi.SetValue(viewObject, new Guid(value), null);
                                 }
-                                else
+                                else if (!(ctl is Label) || typeof(IConvertible).IsAssignableFrom(pi.PropertyType))
                                 {
                                     // An empty value sets null, which throws for non-nullable
                                     // value types other than bool and Guid.
@@ -404,7 +404,8 @@ namespace Belbeto.Portal.UI.Controls
                                 }
                                 else if (genericDefinition == typeof(Nullable<>))
                                 {
-                                    pi.SetValue(viewObject, string.IsNullOrEmpty(value) ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(pi.PropertyType)), null);
+                                    Type underlyingType = Nullable.GetUnderlyingType(pi.PropertyType);
+                                    pi.SetValue(viewObject, string.IsNullOrEmpty(value) ? null : underlyingType.IsEnum ? Enum.Parse(underlyingType, value, true) : Convert.ChangeType(value, underlyingType), null);
                                 }
                             }
                         }
