@@ -148,6 +148,11 @@ namespace Belbeto.Portal.UI.Controls
             }
             set
             {
+                if (value == null)
+                {
+                    base.DataSource = null;
+                    return;
+                }
                 // num numbers the root rows from 1 upward.
                 int num = 1;
                 if (value is System.Collections.ICollection)
