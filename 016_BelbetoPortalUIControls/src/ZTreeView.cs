@@ -158,9 +158,8 @@ namespace Belbeto.Portal.UI.Controls
             //1.生成Json数据
             string jsonData = string.IsNullOrEmpty(JsonData) ? Newtonsoft.Json.JsonConvert.Null : JsonData;
             string isLoadCodeJs = "var " + JsonDataVarId + "=" + jsonData + ";";
-            // The script key is fixed, so only the first tree's data script is registered for each
-            // control type.
-            ScriptManager.RegisterStartupScript(this, this.GetType(), "ZTreeData", isLoadCodeJs, true);
+            // The script key includes the ClientID, so each tree's data script is registered.
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "ZTreeData" + ClientID, isLoadCodeJs, true);
             //2.FileTree setting配置
             string callback = null;
             if (!string.IsNullOrEmpty(OnClientClick))
@@ -168,10 +167,10 @@ namespace Belbeto.Portal.UI.Controls
                 callback = "onClick:" + OnClientClick;
             }
             
-            // Uses ID as a jQuery selector, so ID must match the id the ul is rendered with. The
+            // Uses ClientID as a jQuery selector, matching the id the ul is rendered with. The
             // tree settings are built by BuildSetting.
-            string initTreeScript = string.Format(INIT_TREE_FORMAT, this.ID, BuildSetting(), JsonDataVarId);
-            ScriptManager.RegisterStartupScript(this, GetType(), "InitZTree", initTreeScript, true);
+            string initTreeScript = string.Format(INIT_TREE_FORMAT, this.ClientID, BuildSetting(), JsonDataVarId);
+            ScriptManager.RegisterStartupScript(this, GetType(), "InitZTree" + ClientID, initTreeScript, true);
             
             #endregion
         }
