@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using Belbeto.Organization.Standard;
 using Xunit;
 
@@ -38,6 +39,11 @@ namespace Belbeto.Tests
                     html = PortalDb.Post(admin, page, "action", "import", "users", login + "1,导入甲\n" + login + "2\t导入乙");
                     Assert.Contains("<tr><td>" + login + "1</td><td>导入甲</td><td>技术研发部</td></tr>", html);
                     Assert.Contains("<tr><td>" + login + "2</td><td>导入乙</td><td>技术研发部</td></tr>", html);
+                    // A login that exists already is reported; the other lines are still imported.
+                    var content = new FormUrlEncodedContent(new Dictionary<string, string> { { "action", "import" }, { "users", "zhangsan,张三\n" + login + "3,导入丙" } });
+                    using (var response = admin.PostAsync(page, content).Result)
+                        Assert.Contains("ZHANGSAN", response.Content.ReadAsStringAsync().Result);
+                    Assert.Contains("<tr><td>" + login + "3</td><td>导入丙</td><td>技术研发部</td></tr>", PortalDb.Get(admin, page));
 
                     // Two roles in turn, each with its own id; deleting one leaves the other.
                     PortalDb.Post(admin, "Organization.aspx", "action", "createrole", "roleName", login + "A", "roleLevel", "2", "roleScope", "0");
