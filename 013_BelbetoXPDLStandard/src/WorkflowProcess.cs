@@ -950,7 +950,7 @@ namespace Belbeto.XPDL.Standard
 
         /// <summary>
         /// Parses items such as CONNECTING_ACTIVITY_ID=Node_1 from the start attribute and compares
-        /// the id without regard to case. A key with spaces around "=" does not match.
+        /// the id without regard to case. Spaces around "=" are ignored.
         /// </summary>
         public bool IsStartActivity(Activity activity)
         {
@@ -962,7 +962,7 @@ namespace Belbeto.XPDL.Standard
                     foreach (string str in strArray)
                     {
                         string[] strArray2 = str.Split(new char[] { '=' });
-                        if ((strArray2[0] == "CONNECTING_ACTIVITY_ID") && (string.Compare(activity.Id, strArray2[1], true) == 0))
+                        if ((strArray2[0].Trim() == "CONNECTING_ACTIVITY_ID") && (string.Compare(activity.Id, strArray2[1].Trim(), true) == 0))
                         {
                             return true;
                         }
