@@ -48,5 +48,16 @@ namespace Belbeto.Tests
                 TriggerFactory.RemoveTriggerCache(trigger.Id);
             }
         }
+
+        [Fact]
+        public void J15_TransitionRuleMayUseBizIdTwice()
+        {
+            var rule = new TransitionRuleExp
+            {
+                Sql = "SELECT E.Amount, (SELECT COUNT(*) FROM XFormExpenseItem I WHERE I.ExpenseId=@BizId) AS Items FROM XFormExpense E WHERE E.ExpenseId=@BizId",
+                Expression = "Items > 0",
+            };
+            Assert.True(rule.Resolve(new TransitionEventContext { BusinessId = "6D1B1C9E-4C4F-4E55-9F0B-2B7E2C1A0001" }));
+        }
     }
 }
