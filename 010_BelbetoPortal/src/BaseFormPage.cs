@@ -565,7 +565,7 @@ namespace Belbeto.Portal
         /// </summary>
         private void PartOrgRoleLocalized(ParticipantExp partExp)
         {
-            if (CurrentLanguage.Contains("en"))
+            if (CurrentLanguage != null && CurrentLanguage.Contains("en"))
             {
                 partExp.LocalizedOrgName = Convert.ToString(ResourceHelper.GetResValueByLangKey(ResType.EN, partExp.OrgName));
                 partExp.LocalizedRole = Convert.ToString(ResourceHelper.GetResValueByLangKey(ResType.EN, partExp.Role));
