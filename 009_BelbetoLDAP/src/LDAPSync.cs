@@ -109,16 +109,17 @@ namespace Belbeto.LDAP
                     {
                         if (instance == null)
                         {
-                            instance = new LDAPSync();
+                            LDAPSync loaded = new LDAPSync();
 
-                            LDAPSync config = LDAPSync.BuildInstance<LDAPSync>(instance.Id);
+                            LDAPSync config = LDAPSync.BuildInstance<LDAPSync>(loaded.Id);
 
                             // If nothing is stored, the constructor defaults are kept as the
                             // instance.
                             if (config != null)
                             {
-                                instance = config;
+                                loaded = config;
                             }
+                            instance = loaded;
                         }
                     }
                 }
