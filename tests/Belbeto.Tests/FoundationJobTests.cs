@@ -76,6 +76,9 @@ namespace Belbeto.Tests
             Assert.Equal(param.ModuleId, read.ModuleId);
             Assert.Equal(ConfigScope.Module, read.Scope);
             Assert.Equal(new[] { "一", "二" }, read.Items.Select(i => i.Text));
+            // Saved again as read (active items only), the disabled item stays stored.
+            read.Save();
+            Assert.Equal(3, Convert.ToInt32(PortalDb.Scalar("SELECT COUNT(*) FROM PortalParamItem WHERE ParamId=@p0", param.Id.ToString().ToUpper())));
 
             read.Delete();
             var gone = new PortalParam(param.Id);
