@@ -172,6 +172,10 @@ namespace Belbeto.Tests
                 using (var admin = PortalDb.SignIn("admin", "admin"))
                 {
                     string edit = NoticePage + "&actiontype=3&bizId=" + id;
+                    // A client that sends no Accept-Language; the saved page keeps the one mixed-case bizId.
+                    admin.DefaultRequestHeaders.AcceptLanguage.Clear();
+                    using (HttpResponseMessage saved = PortalDb.PostBack(admin, edit, PortalDb.Get(admin, edit), "txtTitle", "改过的通知", "txtContent", "再改的正文", "btnSave", "保存"))
+                        Assert.Contains("\"action\":3,\"bizId\":\"" + id + "\"", saved.Content.ReadAsStringAsync().Result);
                     string list = PortalDb.PostBackHtml(admin, edit, PortalDb.Get(admin, edit), "btnDelete", "删除");
                     Assert.Equal("2", Convert.ToString(PortalDb.Scalar("SELECT FLAG FROM PORTALNOTICE WHERE NOTICEID=@p0", id)));
                     Assert.DoesNotContain("改过的通知", list);
