@@ -34,6 +34,9 @@ namespace Belbeto.Tests
                     Assert.Equal("定稿", client.GetStringAsync(dav).Result);
                     var options = client.SendAsync(new HttpRequestMessage(HttpMethod.Options, dav)).Result;
                     Assert.Equal("1", options.Headers.GetValues("DAV").Single());
+                    var patch = new HttpRequestMessage(new HttpMethod("PROPPATCH"), dav) { Content = new StringContent(
+                        "<D:propertyupdate xmlns:D=\"DAV:\"><D:remove><D:prop><D:author /></D:prop></D:remove></D:propertyupdate>", Encoding.UTF8, "text/xml") };
+                    Assert.Equal(207, (int)client.SendAsync(patch).Result.StatusCode);
                 }
             }
         }
