@@ -37,6 +37,7 @@ namespace Belbeto.Tests
                     var patch = new HttpRequestMessage(new HttpMethod("PROPPATCH"), dav) { Content = new StringContent(
                         "<D:propertyupdate xmlns:D=\"DAV:\"><D:remove><D:prop><D:author /></D:prop></D:remove></D:propertyupdate>", Encoding.UTF8, "text/xml") };
                     Assert.Equal(207, (int)client.SendAsync(patch).Result.StatusCode);
+                    Assert.False(client.DeleteAsync(dav).Result.IsSuccessStatusCode);
                 }
             }
         }
