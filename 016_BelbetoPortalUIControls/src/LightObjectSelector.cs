@@ -700,7 +700,7 @@ namespace Belbeto.Portal.UI.Controls
                             var proStr = GetPropertyValue(keyvalue[1]);
                             // A property that cannot be found leaves the segment's text unchanged.
                             if (proStr != null)
-                                filtersArr[i] = proStr;
+                                filtersArr[i] = HttpUtility.JavaScriptStringEncode(proStr);
                         }
                     }
                 }
