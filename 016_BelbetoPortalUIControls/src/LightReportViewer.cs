@@ -1279,12 +1279,12 @@ namespace Belbeto.Portal.UI.Controls
                                     if(paramvaluesarray.Contains(Convert.ToString(dr[valfield])))
                                     {
                                         rowsstr.AppendFormat(@"<tr><td nowrap='nowrap'><input type='checkbox' value='{0}' checked='checked' />
-                                                                <label>{1}</label></td></tr>",dr[valfield],dr[labelfield]);
+                                                                <label>{1}</label></td></tr>",HttpUtility.HtmlEncode(Convert.ToString(dr[valfield])),HttpUtility.HtmlEncode(Convert.ToString(dr[labelfield])));
                                     }
                                     else
                                     {
                                         rowsstr.AppendFormat(@"<tr><td nowrap='nowrap'><input type='checkbox' value='{0}' />
-                                                                        <label>{1}</label></td></tr>", dr[valfield], dr[labelfield]);
+                                                                        <label>{1}</label></td></tr>", HttpUtility.HtmlEncode(Convert.ToString(dr[valfield])), HttpUtility.HtmlEncode(Convert.ToString(dr[labelfield])));
                                     }
                                 }
                             }
