@@ -269,7 +269,7 @@ namespace Belbeto.Portal.UI.Controls
             }
             jsonTreeList = JsonTreeObjectEntity.Parse(dataSource, null, SelfIdColumn, ParentIdColumn, NameColumn, exAttrs);
 
-            JsonData = JsonConvert.SerializeObject(jsonTreeList);
+            JsonData = JsonConvert.SerializeObject(jsonTreeList, new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeHtml });
 
         }
 
