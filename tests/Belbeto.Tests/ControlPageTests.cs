@@ -121,6 +121,8 @@ namespace Belbeto.Tests
                 Assert.Contains("addEChartsHandler(param,option,null,'Charts.aspx')", html);
                 Assert.Contains("$.plot($('#flotItems_PH'),[{\"lines\":{\"show\":false},\"bars\":{\"show\":true,\"barWidth\":1},\"label\":\"机票\",\"data\":[[0,1200]]}", html);
                 Assert.Contains("var flotItems_Array=[\"机票\",\"住宿\"]", html);
+                // One tick per x value, so each label sits under its own bar.
+                Assert.Contains("xaxis:{tickSize:1,", html);
 
                 string clicked = PortalDb.Get(admin, "Controls/Charts.aspx?echartSeri=" + Uri.EscapeDataString("金额") + "&echartCate=" + Uri.EscapeDataString("机票") + "&echartVal=1200");
                 Assert.Contains("<span id=\"clickedPoint\">金额/机票/1200</span>", clicked);
