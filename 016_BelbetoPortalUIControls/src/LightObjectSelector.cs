@@ -662,7 +662,9 @@ namespace Belbeto.Portal.UI.Controls
                     }
                     else if (list2.Contains(item))
                     {
-                        filters += ("'" + item + "':'" + newdictObj[item] + "',");
+                        // Encoded twice: for the quoted value in the filter text, then for the
+                        // JS string that holds that text.
+                        filters += ("'" + item + "':'" + HttpUtility.JavaScriptStringEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(newdictObj[item]))) + "',");
                     }
                     else
                     {
@@ -698,7 +700,7 @@ namespace Belbeto.Portal.UI.Controls
                             var proStr = GetPropertyValue(keyvalue[1]);
                             // A property that cannot be found leaves the segment's text unchanged.
                             if (proStr != null)
-                                filtersArr[i] = proStr;
+                                filtersArr[i] = HttpUtility.JavaScriptStringEncode(proStr);
                         }
                     }
                 }
