@@ -9,11 +9,11 @@ namespace Belbeto.XFormControls
     {
         void IRepeatInfoUser.RenderItem(ListItemType itemType, int repeatIndex, RepeatInfo repeatInfo, HtmlTextWriter writer)
         {
-            string str = this.UniqueID + this.ClientIDSeparator + repeatIndex.ToString(NumberFormatInfo.InvariantInfo);
+            string clientId = this.UniqueID + this.ClientIDSeparator + repeatIndex.ToString(NumberFormatInfo.InvariantInfo);
             writer.WriteBeginTag("input");
             writer.WriteAttribute("type", "checkbox");
             writer.WriteAttribute("name", this.UniqueID + this.IdSeparator + repeatIndex.ToString(NumberFormatInfo.InvariantInfo));
-            writer.WriteAttribute("id", str);
+            writer.WriteAttribute("id", clientId);
             writer.WriteAttribute("value", this.Items[repeatIndex].Value);
             
             if (this.Items[repeatIndex].Selected)
@@ -21,12 +21,12 @@ namespace Belbeto.XFormControls
                 writer.WriteAttribute("checked", "checked");
             }
             AttributeCollection attributes = this.Items[repeatIndex].Attributes;
-            foreach (string str2 in attributes.Keys)
+            foreach (string key in attributes.Keys)
             {
-                writer.WriteAttribute(str2, attributes[str2]);
+                writer.WriteAttribute(key, attributes[key]);
             }
             writer.Write("/>");
-            writer.Write("<label for='" + str + "'>");
+            writer.Write("<label for='" + clientId + "'>");
             writer.Write(this.Items[repeatIndex].Text);
             writer.Write("</label>");
         }

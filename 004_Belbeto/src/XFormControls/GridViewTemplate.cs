@@ -68,9 +68,9 @@ namespace Belbeto.XFormControls
            switch (templateType)
            {
                case DataControlRowType.Header:
-                   Label label1 = new Label();
-                   label1.Text = columnName;
-                   container.Controls.Add(label1);
+                   Label label = new Label();
+                   label.Text = columnName;
+                   container.Controls.Add(label);
                    break;
                case DataControlRowType.DataRow:
                    Control xformControl = new Control();

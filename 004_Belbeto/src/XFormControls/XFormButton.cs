@@ -8,25 +8,25 @@ namespace Belbeto.XFormControls
     {
         public static Control CreateControl(XmlNode node, XFormType formType, object fieldValue)
         {
-            XFormButton button2 = new XFormButton();
-            button2.ID = node.SelectSingleNode("id").InnerXml;
-            button2.Text = node.SelectSingleNode("value").InnerXml;
-            XFormControlFactory.CreateWebAttribute(button2, "tableid", node);
-            XFormControlFactory.CreateWebAttribute(button2, "tablename", node);
-            XFormControlFactory.CreateWebAttribute(button2, "field", node);
-            XFormControlFactory.CreateWebAttribute(button2, "xformtype", node);
-            XFormControlFactory.CreateWebAttribute(button2, "controltype", node);
-            XFormControlFactory.CreateWebAttribute(button2, "row", node);
-            XFormControlFactory.CreateWebAttribute(button2, "col", node);
+            XFormButton button = new XFormButton();
+            button.ID = node.SelectSingleNode("id").InnerXml;
+            button.Text = node.SelectSingleNode("value").InnerXml;
+            XFormControlFactory.CreateWebAttribute(button, "tableid", node);
+            XFormControlFactory.CreateWebAttribute(button, "tablename", node);
+            XFormControlFactory.CreateWebAttribute(button, "field", node);
+            XFormControlFactory.CreateWebAttribute(button, "xformtype", node);
+            XFormControlFactory.CreateWebAttribute(button, "controltype", node);
+            XFormControlFactory.CreateWebAttribute(button, "row", node);
+            XFormControlFactory.CreateWebAttribute(button, "col", node);
             if (formType == XFormType.FormDesign)
             {
-                button2.CssClass = "cfd_selectbutton";
+                button.CssClass = "cfd_selectbutton";
             }
             else
             {
-                button2.CssClass = "XForm-buttonfree";
+                button.CssClass = "XForm-buttonfree";
             }
-            return button2;
+            return button;
         }
     }
 }

@@ -9,50 +9,50 @@ namespace Belbeto.XFormControls
     {
         public static Control CreateControl(XmlNode node, XFormType formType, object fieldValue)
         {
-            XFormDateTime time2 = new XFormDateTime();
-            time2.Attributes["xformtype"] = "XFormDateTime";
+            XFormDateTime dateBox = new XFormDateTime();
+            dateBox.Attributes["xformtype"] = "XFormDateTime";
             if (node == null)
             {
                 if (formType == XFormType.FormDesign)
                 {
-                    time2.CssClass = "cfd_textbox";
+                    dateBox.CssClass = "cfd_textbox";
                 }
                 else
                 {
-                    time2.CssClass = "XForm-textbox-date";
+                    dateBox.CssClass = "XForm-textbox-date";
                 }
             }
             else
             {
-                time2.ID = node.SelectSingleNode("id").InnerXml;
-                XFormControlFactory.CreateWebAttribute(time2, "tableid", node);
-                XFormControlFactory.CreateWebAttribute(time2, "tablename", node);
-                XFormControlFactory.CreateWebAttribute(time2, "field", node);
-                XFormControlFactory.CreateWebAttribute(time2, "row", node);
-                XFormControlFactory.CreateWebAttribute(time2, "col", node);
+                dateBox.ID = node.SelectSingleNode("id").InnerXml;
+                XFormControlFactory.CreateWebAttribute(dateBox, "tableid", node);
+                XFormControlFactory.CreateWebAttribute(dateBox, "tablename", node);
+                XFormControlFactory.CreateWebAttribute(dateBox, "field", node);
+                XFormControlFactory.CreateWebAttribute(dateBox, "row", node);
+                XFormControlFactory.CreateWebAttribute(dateBox, "col", node);
                 if (node.SelectSingleNode("bindtime") != null)
-                    XFormControlFactory.CreateWebAttribute(time2, "bindtime", node);
+                    XFormControlFactory.CreateWebAttribute(dateBox, "bindtime", node);
                 else
-                    time2.Attributes["bindtime"] = "no";
+                    dateBox.Attributes["bindtime"] = "no";
                 
-                time2.Attributes["controltype"] = "XForm";
+                dateBox.Attributes["controltype"] = "XForm";
                 if (formType == XFormType.FormDesign)
                 {
-                    time2.CssClass = "cfd_textbox";
-                    time2.Attributes.Add("onmousedown", "ControlAttribute(this,'XFormDateTime');");
-                    XFormControlFactory.CreateWebAttribute(time2, "value", node);
+                    dateBox.CssClass = "cfd_textbox";
+                    dateBox.Attributes.Add("onmousedown", "ControlAttribute(this,'XFormDateTime');");
+                    XFormControlFactory.CreateWebAttribute(dateBox, "value", node);
                 }
                 else
                 {
-                    time2.CssClass = "XForm-textbox-date";
-                    if (time2.Attributes["bindtime"] == "now" && (fieldValue == System.DBNull.Value || fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString())))
-                        time2.Text = DateTime.Now.ToString("yyyy-MM-dd");
+                    dateBox.CssClass = "XForm-textbox-date";
+                    if (dateBox.Attributes["bindtime"] == "now" && (fieldValue == System.DBNull.Value || fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString())))
+                        dateBox.Text = DateTime.Now.ToString("yyyy-MM-dd");
                     else
-                        time2.Text = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString())) ? "" : DateTime.Parse(fieldValue.ToString()).ToString("yyyy-MM-dd");
-                    time2.ToolTip = node.SelectSingleNode("value").InnerXml;
+                        dateBox.Text = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString())) ? "" : DateTime.Parse(fieldValue.ToString()).ToString("yyyy-MM-dd");
+                    dateBox.ToolTip = node.SelectSingleNode("value").InnerXml;
                 }
             }
-            return time2;
+            return dateBox;
         }
     }
 }

@@ -9,24 +9,24 @@ namespace Belbeto.XFormControls
     {
         public static Control CreateControl(XmlNode node, XFormType formType, object fieldValue)
         {
-            XFormHidden hidden2 = new XFormHidden();
-            hidden2.Attributes["xformtype"] = "XFormHidden";
-            hidden2.Attributes["controltype"] = "XForm";
+            XFormHidden hidden = new XFormHidden();
+            hidden.Attributes["xformtype"] = "XFormHidden";
+            hidden.Attributes["controltype"] = "XForm";
             if (node == null)
-                return hidden2;
+                return hidden;
 
-            hidden2.ID = node.SelectSingleNode("id").InnerXml;
-            XFormControlFactory.CreateHtmlAttribute(hidden2, "tableid", node);
-            XFormControlFactory.CreateHtmlAttribute(hidden2, "tablename", node);
-            XFormControlFactory.CreateHtmlAttribute(hidden2, "field", node);
-            XFormControlFactory.CreateHtmlAttribute(hidden2, "row", node);
-            XFormControlFactory.CreateHtmlAttribute(hidden2, "col", node);
+            hidden.ID = node.SelectSingleNode("id").InnerXml;
+            XFormControlFactory.CreateHtmlAttribute(hidden, "tableid", node);
+            XFormControlFactory.CreateHtmlAttribute(hidden, "tablename", node);
+            XFormControlFactory.CreateHtmlAttribute(hidden, "field", node);
+            XFormControlFactory.CreateHtmlAttribute(hidden, "row", node);
+            XFormControlFactory.CreateHtmlAttribute(hidden, "col", node);
 
             if (formType != XFormType.FormDesign)
             {
-                hidden2.Value = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null) ? "" : fieldValue.ToString();
+                hidden.Value = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null) ? "" : fieldValue.ToString();
             }
-            return hidden2;
+            return hidden;
         }
     }
 }

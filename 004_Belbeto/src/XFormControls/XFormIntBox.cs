@@ -9,43 +9,43 @@ namespace Belbeto.XFormControls
     {
         public static Control CreateControl(XmlNode node, XFormType formType, object fieldValue)
         {
-            XFormIntBox box2 = new XFormIntBox();
-            box2.Attributes["xformtype"] = "XFormIntBox";			
+            XFormIntBox box = new XFormIntBox();
+            box.Attributes["xformtype"] = "XFormIntBox";			
             if (node == null)
             {
                 if (formType == XFormType.FormDesign)
                 {
-                    box2.CssClass = "cfd_textbox";
+                    box.CssClass = "cfd_textbox";
                 }
                 else
                 {
-                    box2.CssClass = "XForm-textbox";
+                    box.CssClass = "XForm-textbox";
                 }
             }
             else
             {
-                box2.ID = node.SelectSingleNode("id").InnerXml;
-                XFormControlFactory.CreateWebAttribute(box2, "tableid", node);
-                XFormControlFactory.CreateWebAttribute(box2, "tablename", node);
-                XFormControlFactory.CreateWebAttribute(box2, "field", node);
-                XFormControlFactory.CreateWebAttribute(box2, "row", node);
-                XFormControlFactory.CreateWebAttribute(box2, "col", node);
-                box2.Attributes["controltype"] = "XForm";
+                box.ID = node.SelectSingleNode("id").InnerXml;
+                XFormControlFactory.CreateWebAttribute(box, "tableid", node);
+                XFormControlFactory.CreateWebAttribute(box, "tablename", node);
+                XFormControlFactory.CreateWebAttribute(box, "field", node);
+                XFormControlFactory.CreateWebAttribute(box, "row", node);
+                XFormControlFactory.CreateWebAttribute(box, "col", node);
+                box.Attributes["controltype"] = "XForm";
                 if (formType == XFormType.FormDesign)
                 {
-                    box2.CssClass = "cfd_textbox";
-                    box2.Attributes.Add("onmousedown", "ControlAttribute(this,'XFormIntBox');");
-                    XFormControlFactory.CreateWebAttribute(box2, "value", node);
+                    box.CssClass = "cfd_textbox";
+                    box.Attributes.Add("onmousedown", "ControlAttribute(this,'XFormIntBox');");
+                    XFormControlFactory.CreateWebAttribute(box, "value", node);
                 }
                 else
                 {
-                    box2.CssClass = "XForm-textbox";
-                    box2.Text = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null) ? "" : fieldValue.ToString();
-                    box2.ToolTip = node.SelectSingleNode("value").InnerXml;
-                    box2.Attributes.Add("onkeydown", "return IntBox(event);");
+                    box.CssClass = "XForm-textbox";
+                    box.Text = (fieldValue == System.DBNull.Value) ? "" : (fieldValue == null) ? "" : fieldValue.ToString();
+                    box.ToolTip = node.SelectSingleNode("value").InnerXml;
+                    box.Attributes.Add("onkeydown", "return IntBox(event);");
                 }
             }
-            return box2;
+            return box;
         }
     }
 }

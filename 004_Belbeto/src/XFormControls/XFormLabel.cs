@@ -8,42 +8,42 @@ namespace Belbeto.XFormControls
     {
         public static Control CreateControl(XmlNode node, XFormType formType, object fieldValue)
         {
-            XFormTextBox box2 = new XFormTextBox();
-            box2.BorderStyle = BorderStyle.None;
-            box2.Attributes["xformtype"] = "XFormLabel";
+            XFormTextBox box = new XFormTextBox();
+            box.BorderStyle = BorderStyle.None;
+            box.Attributes["xformtype"] = "XFormLabel";
             if (node == null)
             {
                 if (formType == XFormType.FormDesign)
                 {
-                    box2.CssClass = "cfd_lable";
+                    box.CssClass = "cfd_lable";
                 }
                 else
                 {
-                    box2.CssClass = "XForm-lable" ;
+                    box.CssClass = "XForm-lable" ;
                 }
             }
             else
             {
-                box2.ID = node.SelectSingleNode("id").InnerXml;
-                box2.ToolTip = node.SelectSingleNode("value").InnerXml;
-                XFormControlFactory.CreateWebAttribute(box2, "tableid", node);
-                XFormControlFactory.CreateWebAttribute(box2, "tablename", node);
-                XFormControlFactory.CreateWebAttribute(box2, "field", node);
-                XFormControlFactory.CreateWebAttribute(box2, "row", node);
-                XFormControlFactory.CreateWebAttribute(box2, "col", node);
-                XFormControlFactory.CreateWebAttribute(box2, "controltype", node);
-                XFormControlFactory.CreateWebAttribute(box2, "value", node);
-                box2.Attributes["controltype"] = "XForm";
+                box.ID = node.SelectSingleNode("id").InnerXml;
+                box.ToolTip = node.SelectSingleNode("value").InnerXml;
+                XFormControlFactory.CreateWebAttribute(box, "tableid", node);
+                XFormControlFactory.CreateWebAttribute(box, "tablename", node);
+                XFormControlFactory.CreateWebAttribute(box, "field", node);
+                XFormControlFactory.CreateWebAttribute(box, "row", node);
+                XFormControlFactory.CreateWebAttribute(box, "col", node);
+                XFormControlFactory.CreateWebAttribute(box, "controltype", node);
+                XFormControlFactory.CreateWebAttribute(box, "value", node);
+                box.Attributes["controltype"] = "XForm";
                 if (formType == XFormType.FormDesign)
                 {
-                    box2.Attributes.Add("onmousedown", "ControlAttribute(this,'XFormLabel');");
+                    box.Attributes.Add("onmousedown", "ControlAttribute(this,'XFormLabel');");
                 }
                 else
                 {
-                    box2.Text = node.SelectSingleNode("value").InnerXml;
+                    box.Text = node.SelectSingleNode("value").InnerXml;
                 }
             }
-            return box2;
+            return box;
         }
     }
 }
