@@ -70,7 +70,7 @@ namespace Belbeto.LDAP
             try
             {
                 // An empty unit name counts as existing and maps to the CN=Users container.
-                if (ExitOU(organizeName) && user != null)
+                if (ExistOU(organizeName) && user != null)
                 {
                     de = new DirectoryEntry(GetOrganizeNamePath(organizeName), adminUser, adminPwd, AuthenticationTypes.Secure);
                     var newuser = de.Children.Add("CN=" + user.UserName, "user");
@@ -135,7 +135,7 @@ namespace Belbeto.LDAP
             DirectoryEntry de = null;
             try
             {
-                if (ExitOU(organizeName) && loginId != null)
+                if (ExistOU(organizeName) && loginId != null)
                 {
                     de = new DirectoryEntry(GetOrganizeNamePath(organizeName), adminUser, adminPwd, AuthenticationTypes.Secure);
                     DirectoryEntry theUser = this.FindObject("user", loginId);
@@ -455,19 +455,19 @@ namespace Belbeto.LDAP
         /// <returns>true-成功;false-失败</returns>
         public bool AddUserToGroup(string userName, string groupName, string groupPath)
         {
-            DirectoryEntry de2 = null;
-            DirectoryEntry de3 = null;
+            DirectoryEntry groupEntry = null;
+            DirectoryEntry userEntry = null;
 
             try
             {
-                de2 = ExitGroup(groupName, groupPath);
-                de3 = ExitUser(userName);
-                if (de2 != null && de3 != null)
+                groupEntry = ExistGroup(groupName, groupPath);
+                userEntry = ExistUser(userName);
+                if (groupEntry != null && userEntry != null)
                 {
                     // The user is linked through its distinguishedName in the group's member
                     // attribute.
-                    de2.Properties["member"].Add(de3.Properties["distinguishedName"].Value);
-                    de2.CommitChanges();
+                    groupEntry.Properties["member"].Add(userEntry.Properties["distinguishedName"].Value);
+                    groupEntry.CommitChanges();
                     return true;
                 }
                 return false;
@@ -600,7 +600,7 @@ namespace Belbeto.LDAP
         /// </summary>
         /// <param name="userName">登录ID/账户全称</param>
         /// <returns></returns>
-        private List<string> AccsesADQuery(string userName)
+        private List<string> AccessADQuery(string userName)
         {
             //查询开始位置
             DirectoryEntry entry = new DirectoryEntry(GetDomainPath(), adminUser, adminPwd);//GetDomainPath()==_ldapIdentity+_suffixPath
@@ -660,7 +660,7 @@ namespace Belbeto.LDAP
         /// </summary>
         /// <param name="userName">登录ID</param>
         /// <returns>返回DirectoryEntry</returns>
-        private DirectoryEntry ExitUser(string userName)
+        private DirectoryEntry ExistUser(string userName)
         {
             try
             {
@@ -687,7 +687,7 @@ namespace Belbeto.LDAP
         /// <param name="groupName">组名</param>
         /// <param name="groupPath">组路径</param>
         /// <returns>DirectoryEntry</returns>
-        private DirectoryEntry ExitGroup(string groupName, string groupPath)
+        private DirectoryEntry ExistGroup(string groupName, string groupPath)
         {
             DirectoryEntry de = null;
             try
@@ -714,7 +714,7 @@ namespace Belbeto.LDAP
         /// </summary>
         /// <param name="organizeName">组织单位路径</param>
         /// <returns>true-存在,false-不存在</returns>
-        private bool ExitOU(string organizeName)
+        private bool ExistOU(string organizeName)
         {
             if (string.IsNullOrEmpty(organizeName))
             {
