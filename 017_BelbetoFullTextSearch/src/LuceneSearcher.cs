@@ -90,49 +90,49 @@ namespace Belbeto.FullTextSearch
 
                 for (int i = 0; i < hits.ScoreDocs.Length; i++)
                 {
-                    IndexFile mailData = new IndexFile();
+                    IndexFile indexFile = new IndexFile();
 
                     Document doc = indexSearcher.Doc(hits.ScoreDocs[i].Doc);
                     string strName = doc.Get("name");
                     string strContent = doc.Get("content");
 
-                    mailData.Id = doc.Get("id");
-                    mailData.Content = strContent;
-                    mailData.Path = doc.Get("path");
-                    mailData.Storage = doc.Get("storage");
-                    mailData.Name = strName;
+                    indexFile.Id = doc.Get("id");
+                    indexFile.Content = strContent;
+                    indexFile.Path = doc.Get("path");
+                    indexFile.Storage = doc.Get("storage");
+                    indexFile.Name = strName;
 
                     // If the stored time does not parse, TryParse sets dt to DateTime.MinValue,
                     // not to now. The earlier assignment is overwritten either way.
                     DateTime dt = DateTime.Now;
                     DateTime.TryParse(doc.Get("time"), out dt);
-                    mailData.Time = dt;
+                    indexFile.Time = dt;
 
 
                     // The highlighter gets the escaped raw search text, not the parsed query. If
                     // no segmented term appears in the text, it returns an empty fragment.
-                    string bestFragment = highlighter.GetBestFragment(QueryParser.Escape(searchStr), strName);
-                    string bestFragment1 = highlighter.GetBestFragment(QueryParser.Escape(searchStr), strContent);
-                    if (!string.IsNullOrEmpty(bestFragment))
+                    string titleFragment = highlighter.GetBestFragment(QueryParser.Escape(searchStr), strName);
+                    string contentFragment = highlighter.GetBestFragment(QueryParser.Escape(searchStr), strContent);
+                    if (!string.IsNullOrEmpty(titleFragment))
                     {
-                        mailData.Title = bestFragment;
+                        indexFile.Title = titleFragment;
                     }
                     else
                     {
-                        mailData.Title = strName;
+                        indexFile.Title = strName;
                     }
-                    if (!string.IsNullOrEmpty(bestFragment1))
+                    if (!string.IsNullOrEmpty(contentFragment))
                     {
-                        mailData.Abstract = bestFragment1;
+                        indexFile.Abstract = contentFragment;
                     }
                     else
                     {
                         // Content shorter than 200 characters is used whole. Longer content is cut
                         // to fragmentSize characters. For example, 500 characters with
                         // fragmentSize 100 gives the first 100, and 150 characters gives all 150.
-                        mailData.Abstract = strContent.Substring(0, strContent.Length >= 200 ? Math.Min(fragmentSize, strContent.Length) : strContent.Length);
+                        indexFile.Abstract = strContent.Substring(0, strContent.Length >= 200 ? Math.Min(fragmentSize, strContent.Length) : strContent.Length);
                     }
-                    result.Add(mailData);
+                    result.Add(indexFile);
                 }
                 // IndexSearcher has no Close in Lucene.Net 4.8; the cached reader stays open for the next search.
                 return result;
