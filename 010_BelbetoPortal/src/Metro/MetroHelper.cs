@@ -54,17 +54,17 @@ namespace Belbeto.Portal.Metro
                                 mac.MetroId = Convert.ToString(dt["METROID"]);
                                 List<Metro.GroupAcl> galist = new List<GroupAcl>();
                                 //可能某一个metro相应的有多个组
-                                foreach (DataRow dt1 in GetMETROACL(typeof(Metro.GroupAcl).Name, accessLevel, userId, mac.MetroId).Rows)
+                                foreach (DataRow groupRow in GetMETROACL(typeof(Metro.GroupAcl).Name, accessLevel, userId, mac.MetroId).Rows)
                                 {
                                     Metro.GroupAcl gmac = new GroupAcl();
-                                    gmac.GroupId = Convert.ToString(dt1["GROUPID"]);
+                                    gmac.GroupId = Convert.ToString(groupRow["GROUPID"]);
 
                                     List<Metro.TileAcl> tactmp = new List<TileAcl>();
                                     //组下面可以有多个磁贴
-                                    foreach (DataRow dt2 in GetMETROACL(typeof(Metro.TileAcl).Name, accessLevel, userId, gmac.GroupId).Rows)
+                                    foreach (DataRow tileRow in GetMETROACL(typeof(Metro.TileAcl).Name, accessLevel, userId, gmac.GroupId).Rows)
                                     {
                                         Metro.TileAcl tac = new TileAcl();
-                                        tac.TileID = Convert.ToString(dt2["TILEID"]);
+                                        tac.TileID = Convert.ToString(tileRow["TILEID"]);
                                         tactmp.Add(tac);
                                     }
                                     gmac.TileAcl = tactmp;
