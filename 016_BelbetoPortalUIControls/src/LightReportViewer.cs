@@ -1191,18 +1191,18 @@ namespace Belbeto.Portal.UI.Controls
                         TablixMembersType childMebers = ReportAnalysis.GetTablixMembers(member);
                         int childindex = 0;
                         StringBuilder rowhtmlstr = new StringBuilder();
-                        int grouprowstr = 0;
+                        int grouprowspan = 0;
                         foreach (TablixMemberType childmember in childMebers.TablixMember)
                         {
-                            int childgrouprowstr = 0;
-                            rowhtmlstr.Append(RenderRowHierarchy(childmember, ref rowindex,ref childgrouprowstr, depth, temptable, childindex == 0));
-                            grouprowstr = grouprowstr + childgrouprowstr;
+                            int childgrouprowspan = 0;
+                            rowhtmlstr.Append(RenderRowHierarchy(childmember, ref rowindex,ref childgrouprowspan, depth, temptable, childindex == 0));
+                            grouprowspan = grouprowspan + childgrouprowspan;
                             childindex++;
                         }
-                        grouprownum = grouprownum + grouprowstr;
+                        grouprownum = grouprownum + grouprowspan;
                         if (header != null)
                         {
-                            htmlstr.Append(GetHeaderStr(header, temptable, grouprowstr, currentcellnum));
+                            htmlstr.Append(GetHeaderStr(header, temptable, grouprowspan, currentcellnum));
                         }
                         htmlstr.Append(rowhtmlstr);
                         groupindex++;
@@ -1610,12 +1610,12 @@ namespace Belbeto.Portal.UI.Controls
                 tablixHtmlstr.Append("</tr>");
                 rownum++;
             }
-            int tmprow = 0;
+            int rowindex = 0;
             foreach(TablixMemberType rowmember in RowMebers.TablixMember)
             {
-                int rowindex=0;
+                int grouprownum=0;
                 int depth=0;
-                tablixHtmlstr.Append(RenderRowHierarchy(rowmember, ref tmprow, ref rowindex,depth, datatable, false));
+                tablixHtmlstr.Append(RenderRowHierarchy(rowmember, ref rowindex, ref grouprownum,depth, datatable, false));
             }
             if (!ExportingExcel && !ExportingWord)
             {
