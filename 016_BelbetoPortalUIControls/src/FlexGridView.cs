@@ -537,7 +537,7 @@ namespace Belbeto.Portal.UI.Controls
             }
             if (Fields != null)
             {
-                List<string> lprs = new List<string>(Fields.Count);
+                List<string> disableDragNames = new List<string>(Fields.Count);
                 DataControlFieldCollection dynmicColumns = new DataControlFieldCollection();
                 foreach (DataControlField dcf in this.Columns)
                 {
@@ -564,17 +564,17 @@ namespace Belbeto.Portal.UI.Controls
 
                         if (!Fields[i].IsDrag)
                         {
-                            lprs.Add(Fields[i].HeaderText);
+                            disableDragNames.Add(Fields[i].HeaderText);
                         }
                     }
                     else
                     {
-                        lprs.Add(Fields[i].HeaderText);
+                        disableDragNames.Add(Fields[i].HeaderText);
                     }
 
 
                 }
-                DisableDragColumnName = lprs.ToArray();
+                DisableDragColumnName = disableDragNames.ToArray();
             }
         }
         protected override void OnInit(EventArgs e)
