@@ -282,7 +282,6 @@ namespace Belbeto.Portal.UI.Controls
                 }
                 string loadScript = string.Format(LoadScriptFormat, this.ClientID,
                     FlexHeight == 0 ? "'auto'" : FlexHeight.ToString(), ShowColumnBtn.ToString().ToLower(), onDragCol, onChangeSize, dragOption);
-                DataControlFieldCollection dcfc = this.Columns;
                 if (ScriptManager.GetCurrent(this.Page) != null)
                 {
                     ScriptManager.RegisterStartupScript(this.Page, this.GetType(), this.ClientID,
