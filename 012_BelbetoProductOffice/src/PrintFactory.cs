@@ -10,14 +10,14 @@ namespace Belbeto.Product.Office
         public void ListPrinter()
         {
             PrintDocument pd = new PrintDocument();
-            string df = pd.PrinterSettings.PrinterName;
+            string defaultPrinter = pd.PrinterSettings.PrinterName;
             // The name match is exact and case sensitive.
-            if (df != "Adobe PDF")
+            if (defaultPrinter != "Adobe PDF")
             {
                 bool bl = false;
-                foreach (string sPrint in System.Drawing.Printing.PrinterSettings.InstalledPrinters)
+                foreach (string printer in System.Drawing.Printing.PrinterSettings.InstalledPrinters)
                 {
-                    if (sPrint == "Adobe PDF")
+                    if (printer == "Adobe PDF")
                     {
                         // Only this local PrintDocument is changed, so the system default printer
                         // and other print jobs are unaffected.
