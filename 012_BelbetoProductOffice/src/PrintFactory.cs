@@ -14,7 +14,6 @@ namespace Belbeto.Product.Office
             // The name match is exact and case sensitive.
             if (defaultPrinter != "Adobe PDF")
             {
-                bool bl = false;
                 foreach (string printer in System.Drawing.Printing.PrinterSettings.InstalledPrinters)
                 {
                     if (printer == "Adobe PDF")
@@ -22,7 +21,6 @@ namespace Belbeto.Product.Office
                         // Only this local PrintDocument is changed, so the system default printer
                         // and other print jobs are unaffected.
                         pd.PrinterSettings.PrinterName = "Adobe PDF";
-                        bl = true;
                         break;
                     }
                 }
