@@ -662,11 +662,11 @@ namespace Belbeto.XPDL.Standard
 				{
 					if (this.Performer != null)
 					{
-						this.participant = (Participant)Owner.Participants.GetParticipantById(this.Performer.Value);
+						this.participant = Owner.Participants.GetParticipantById(this.Performer.Value);
 					}
 					else
 					{
-						this.participant = (Participant)Owner.Participants.GetParticipantById(this.ExtendedAttributes["JaWE_GRAPH_PARTICIPANT_ID"].Value);
+						this.participant = Owner.Participants.GetParticipantById(this.ExtendedAttributes["JaWE_GRAPH_PARTICIPANT_ID"].Value);
 					}
 					this.participant.Owner = this;
 				}
