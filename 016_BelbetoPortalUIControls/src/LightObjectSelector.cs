@@ -861,14 +861,14 @@ namespace Belbeto.Portal.UI.Controls
             if (type == typeof(string))
             {
                 if (commonObjs.Count > 0)
-                    return (T)(commonObjs[0].ExAttr as Dictionary<string, object>)[attrName];
+                    return (T)commonObjs[0].ExAttr[attrName];
             }
             else if (type == typeof(List<string>))
             {
                 List<string> list = new List<string>();
-                foreach(var item in commonObjs as List<CommonObject>)
+                foreach(var item in commonObjs)
                 {
-                    var temp =(string)(item.ExAttr as Dictionary<string, object>)[attrName];
+                    var temp =(string)item.ExAttr[attrName];
                     list.Add(temp);
                 }
 
