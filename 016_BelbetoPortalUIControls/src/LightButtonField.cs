@@ -189,7 +189,7 @@ namespace Belbeto.Portal.UI.Controls
             get
             {
                 return this.ViewState["BindGridJsFunc"] == null
-                    ? "null" : (string)ViewState["BindGridJsFunc"].ToString();
+                    ? "null" : ViewState["BindGridJsFunc"].ToString();
             }
             set
             {
