@@ -674,8 +674,8 @@ namespace Belbeto.SOA
             inst.PriorityLevel = PriorityLevel;
             inst.SecretLevel = 0;
             inst.StartDateTime = startDateTime;
-            inst.CreatorId = ((Participant)CurrentParticipant).Id;
-            inst.CreatorName = ((Participant)CurrentParticipant).Name;
+            inst.CreatorId = CurrentParticipant.Id;
+            inst.CreatorName = CurrentParticipant.Name;
             inst.CreatorOrganizationId = CurrentParticipant.OwnerOrgId;
             inst.CreatorOrganizationName = CurrentParticipant.OwnerOrgName;
             inst.BusinessId = this.BusinessId;
@@ -710,8 +710,8 @@ namespace Belbeto.SOA
             // id.
             act.ActivitySequenceId = SqlDialectFactory.ConvertGuidToId(Guid.NewGuid());
             act.ActivityStatus = (int)ActivityStatus.Open_running;
-            act.PartId = ((Participant)CurrentParticipant).Id;
-            act.PartName = ((Participant)CurrentParticipant).Name;
+            act.PartId = CurrentParticipant.Id;
+            act.PartName = CurrentParticipant.Name;
             act.PartOrganizationId = CurrentParticipant.OwnerOrgId;
             act.PartOrganizationName = CurrentParticipant.OwnerOrgName;
             act.BaseOrganizationId = CurrentParticipant.OwnerOrgId;
