@@ -502,7 +502,7 @@ namespace Belbeto.Portal
             {
                 
                 ActivityStatus status = (ActivityStatus)(int.Parse(statusStr));
-                WorkflowTaskManager.SetProcessItemStatus(new Guid((string)itemId), status);
+                WorkflowTaskManager.SetProcessItemStatus(new Guid(itemId), status);
             }
             catch
             {
