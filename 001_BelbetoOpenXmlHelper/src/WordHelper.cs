@@ -755,7 +755,7 @@ namespace Belbeto.OpenXmlHelper
             // Bookmark names are compared without regard to case. The body is searched first, then
             // headers, then footers, and the first match wins; a name found in the body hides the
             // same name in a header.
-            var tmpbms = mainPart.Document.Body.Descendants<BookmarkStart>().Where(bm => ((string)bm.Name).ToString().ToLower() == markname.ToLower());
+            var tmpbms = mainPart.Document.Body.Descendants<BookmarkStart>().Where(bm => ((string)bm.Name).ToLower() == markname.ToLower());
             BookmarkStart bms = null;
             if (tmpbms.Count() > 0)
             {
@@ -765,7 +765,7 @@ namespace Belbeto.OpenXmlHelper
             {
                 foreach (HeaderPart headerPart in mainPart.HeaderParts)
                 {
-                    var tmpHeadList = headerPart.Header.Descendants<BookmarkStart>().Where(bm => ((string)bm.Name).ToString().ToLower() == markname.ToLower());
+                    var tmpHeadList = headerPart.Header.Descendants<BookmarkStart>().Where(bm => ((string)bm.Name).ToLower() == markname.ToLower());
                     if (tmpHeadList.Count() > 0)
                     {
                         bms = tmpHeadList.First();
@@ -777,7 +777,7 @@ namespace Belbeto.OpenXmlHelper
                 {
                     foreach (FooterPart footerPart in mainPart.FooterParts)
                     {
-                        var tmpFootList = footerPart.Footer.Descendants<BookmarkStart>().Where(bm => ((string)bm.Name).ToString().ToLower() == markname.ToLower());
+                        var tmpFootList = footerPart.Footer.Descendants<BookmarkStart>().Where(bm => ((string)bm.Name).ToLower() == markname.ToLower());
                         if (tmpFootList.Count() > 0)
                         {
                             bms = tmpFootList.First();
