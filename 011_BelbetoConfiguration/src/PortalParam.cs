@@ -87,7 +87,7 @@ namespace Belbeto.Configuration
                 this.Scope = (ConfigScope)Enum.Parse(typeof(ConfigScope), Convert.ToString(row["ParamScope"]), true);
 
                 PortalParam.Item item;
-                Int32 Flag;
+                Int32 flag;
                 foreach (DataRow itemRow in itemTable.Rows)
                 {
                     item = new PortalParam.Item();
@@ -95,9 +95,9 @@ namespace Belbeto.Configuration
                     item.Text = Convert.ToString(itemRow["ItemText"]);
                     item.Value = Convert.ToString(itemRow["ItemValue"]);
                     item.Sort = Convert.ToInt32(itemRow["Sort"]);
-                    Flag = Convert.ToInt32(itemRow["flag"]);
+                    flag = Convert.ToInt32(itemRow["flag"]);
                     // Flag 1 means active (Efficacy); any other stored value counts as disabled.
-                    if (Flag == 1)
+                    if (flag == (Int32)Belbeto.Framework.PortalDataFlag.Efficacy)
                         item.Flag = Belbeto.Framework.PortalDataFlag.Efficacy;
                     else
                         item.Flag = Belbeto.Framework.PortalDataFlag.Failure;
