@@ -19,12 +19,6 @@ namespace Belbeto.XPDL.Standard
     [XmlRoot("WorkflowProcess", Namespace="http://www.wfmc.org/2002/XPDL1.0", IsNullable=false)]
     public class WorkflowProcess : XPDLBaseElement
     {
-        /// <summary>
-        /// Value written to the instance row's ProcessStatus by End to mark the instance as
-        /// completed.
-        /// </summary>
-        private const int ProcessStatusCompleted = 7;
-
         private ProcessHeader processHeaderField;
         private RedefinableHeader redefinableHeaderField;
         private FormalParameters formalParametersField;
@@ -912,7 +906,7 @@ namespace Belbeto.XPDL.Standard
         {
             WorkflowData.WorkflowProcessInstanceRow prow = this.WorkflowProcessInstance.WorkflowProcessInstance[0];
             prow.FinishDateTime = DateTime.Now;
-            prow.ProcessStatus = ProcessStatusCompleted;
+            prow.ProcessStatus = (int)ProcessTypeStatus.Completed;
             foreach (WorkflowData.ProcessActivityInstanceRow row in this.WorkflowProcessInstance.ProcessActivityInstance.Rows)
             {
                 if (row.ActivityStatus == (int)ActivityStatus.Active)
