@@ -111,7 +111,7 @@ namespace Belbeto.Portal
 
         protected string GetJSONResult(bool flag, string msg)
         {
-            ActionResult result = new ActionResult { ErrCode = (flag ? 0 : 1), Msg = msg };
+            ActionResult result = new ActionResult { ErrCode = (flag ? ActionResult.NO_ERROR : 1), Msg = msg };
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(result);
         }
