@@ -370,8 +370,7 @@ namespace Belbeto.Portal.ACL
                         INNER JOIN PortalPages P ON T.PageId=P.PageId 
                         INNER JOIN PORTALMODULE M ON P.MODULEID= M.MODULEID ORDER BY MODULENAME,P.SORT", Belbeto.SqlDialect.SqlDialectFactory.ConvertGuidToId(userId));
 
-            DataTable tbl = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
-            return tbl;
+            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
         }
 
         /// <summary>
@@ -413,8 +412,7 @@ namespace Belbeto.Portal.ACL
                         INNER JOIN WorkflowFormDefinition W
                         ON T.ObjectId=W.ObjectId ORDER BY FORMTYPE,W.SORT", Belbeto.SqlDialect.SqlDialectFactory.ConvertGuidToId(userId));
 
-            DataTable tbl = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
-            return tbl;
+            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
         }
 
         /// <summary>
@@ -437,8 +435,7 @@ namespace Belbeto.Portal.ACL
                             INNER JOIN PortalPages P ON R.PageId=P.PageId 
                             INNER JOIN PORTALMODULE M ON P.MODULEID= M.MODULEID ORDER BY MODULENAME,P.SORT", Belbeto.SqlDialect.SqlDialectFactory.ConvertGuidToId(operId));
 
-            DataTable tbl = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
-            return tbl;
+            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
         }
 
         /// <summary>
@@ -459,8 +456,7 @@ namespace Belbeto.Portal.ACL
                         SELECT R.AccessLevel,R.AclMark,W.* FROM R
                         INNER JOIN WorkflowFormDefinition w ON w.ObjectId= r.ObjectId ORDER BY FormType,w.SORT", Belbeto.SqlDialect.SqlDialectFactory.ConvertGuidToId(operId));
 
-            DataTable tbl = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
-            return tbl;
+            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sqlStr).Tables[0];
         }
 
         /// <summary>
