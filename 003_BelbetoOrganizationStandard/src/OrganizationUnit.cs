@@ -181,8 +181,7 @@ namespace Belbeto.Organization.Standard
             // The same user can come back once per matching role. Duplicates are dropped by UserId
             // plus GroupCode, so one user in two groups is kept twice.
             result = result.Distinct(new DistinctUser()).ToList();
-            var members = new Users(result);
-            return members;
+            return new Users(result);
         }
 
         /// <summary>
@@ -198,8 +197,7 @@ namespace Belbeto.Organization.Standard
             // id.
             List<User> result = database.Query<User>("P_OU_GETUSERSBYROLE", new { p_roleName = roleName, p_userOrgId = UnitId }, CommandType.StoredProcedure).ToList();
             result = result.Distinct(new DistinctUser()).ToList();
-            var members = new Users(result);
-            return members;
+            return new Users(result);
         }
 
 
@@ -392,8 +390,7 @@ namespace Belbeto.Organization.Standard
 
             public int GetHashCode(User obj)
             {
-                var hashCode = (obj.UserId + "|" + obj.GroupCode).GetHashCode();
-                return hashCode;
+                return (obj.UserId + "|" + obj.GroupCode).GetHashCode();
             }
         }
 
