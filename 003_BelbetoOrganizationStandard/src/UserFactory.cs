@@ -290,8 +290,7 @@ namespace Belbeto.Organization.Standard
 
             DbCommand cmd = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             AppConfig.PortalDataBase.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, "%" + keyword.ToUpper() + "%");
-            DataTable dt = AppConfig.PortalDataBase.ExecuteDataSet(cmd).Tables[0];
-            return dt;
+            return AppConfig.PortalDataBase.ExecuteDataSet(cmd).Tables[0];
         }
     }
 }
