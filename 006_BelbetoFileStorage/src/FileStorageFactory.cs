@@ -99,8 +99,7 @@ namespace Belbeto.FileStorage
         {
             string path = GetTempFileName(tempFileId);
             // Opened read/write with default sharing; the caller disposes it.
-            FileStream fs = File.Open(path, FileMode.Open);
-            return fs;
+            return File.Open(path, FileMode.Open);
         }
 
         /// <summary>
@@ -313,8 +312,7 @@ namespace Belbeto.FileStorage
             dialect.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String,
                 SqlDialectFactory.ConvertGuidToId(anyFileId));
 
-            string retVal = Convert.ToString(dialect.ExecuteScalar(cmd));
-            return retVal;
+            return Convert.ToString(dialect.ExecuteScalar(cmd));
         }
 
         /// <summary>
@@ -335,8 +333,7 @@ namespace Belbeto.FileStorage
                 SqlDialectFactory.ConvertGuidToId(anyFileId));
 
             // An unknown id gives an empty string, not null.
-            string retVal = Convert.ToString(dialect.ExecuteScalar(cmd));
-            return retVal;
+            return Convert.ToString(dialect.ExecuteScalar(cmd));
         }
 
         /// <summary>
