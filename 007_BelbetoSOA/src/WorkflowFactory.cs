@@ -88,16 +88,14 @@ namespace Belbeto.SOA
         /// <returns></returns>
         public static List<WorkflowForm> GetWorkflowByDict(Guid dictId)
         {
-            var forms = AllWorkflows.Where(w => w.DictId == dictId).ToList();
-            return forms;
+            return AllWorkflows.Where(w => w.DictId == dictId).ToList();
         }
 
         public static string BuildActivityUrl(string appPath, string acl, string formId, string actInstId, string wfInstId, string isRead)
         {
             var path = Path.Combine(appPath, "FormDetail.aspx");
             // The link is relative to FormDetail.aspx itself; the combined path is not used in it.
-            var url = string.Format("{0}?actionType={1}&formId={2}&actInstId={3}&wfInstId={4}&isRead={5}", "FormDetail.aspx", acl, formId, actInstId, wfInstId, isRead);
-            return url;
+            return string.Format("{0}?actionType={1}&formId={2}&actInstId={3}&wfInstId={4}&isRead={5}", "FormDetail.aspx", acl, formId, actInstId, wfInstId, isRead);
         }
 
         public static string BuildNewProcessUrl(WorkflowForm wf, string appPath, string acl)
@@ -107,8 +105,7 @@ namespace Belbeto.SOA
 
             //获取版本号，用于打开表单时加载该版本的XPDL数据
             var verid = wf.PrimaryVersion + "|" + wf.MinorVersion;
-            var url = string.Format("{0}?actionType={1}&packageName={2}&xpdlId={3}&formId={4}&ver={5}", path, acl, wf.PackageName, wf.XPDLID, wf.FormID, verid);
-            return url;
+            return string.Format("{0}?actionType={1}&packageName={2}&xpdlId={3}&formId={4}&ver={5}", path, acl, wf.PackageName, wf.XPDLID, wf.FormID, verid);
         }
 
         #region 表单权限
@@ -145,8 +142,7 @@ namespace Belbeto.SOA
             var sql = @"SELECT DISTINCT S.*,W.ModuleId FROM WorkflowFormDefinition W INNER JOIN WorkflowScopeRelation F 
                         ON W.ObjectId=F.FormObjectId INNER JOIN WorkFlowFormScope S 
                         ON S.ScopeId=F.ScopeId ";
-            var allModuleScopes = AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0];
-            return allModuleScopes;
+            return AppConfig.PortalDataBase.ExecuteDataSet(CommandType.Text, sql).Tables[0];
         }
 
         /// <summary>
@@ -208,8 +204,7 @@ namespace Belbeto.SOA
         public static string GetPrcInstId(string exAtts)
         {
             string attName = "PID";
-            var pid = ResolveExAtts(exAtts, attName);
-            return pid;
+            return ResolveExAtts(exAtts, attName);
         }
 
         /// <summary>
@@ -220,8 +215,7 @@ namespace Belbeto.SOA
         public static string GetFormId(string exAtts)
         {
             string attName = "FID";
-            var pid = ResolveExAtts(exAtts, attName);
-            return pid;
+            return ResolveExAtts(exAtts, attName);
         }
 
         private static string ResolveExAtts(string exAtts, string attName)
