@@ -1232,8 +1232,7 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             DbCommand cmd = db.GetSqlStringCommand(strCmd);
             db.AddInParameter(cmd, "partId", DbType.String, SqlDialectFactory.ConvertGuidToId(userId));
             db.AddInParameter(cmd, "prcId", DbType.String, SqlDialectFactory.ConvertGuidToId(prcId));
-            DataTable dt = db.ExecuteDataSet(cmd).Tables[0];
-            return dt;
+            return db.ExecuteDataSet(cmd).Tables[0];
         }
 
         /// <summary>
@@ -1322,8 +1321,7 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
         {
             bizId = SqlDialectFactory.ConvertGuidToId(new Guid(bizId));
             string filter = string.Format(" AND BusinessId='{0}'", bizId);
-            DataTable dt = this.GetToDoList(userId, filter);
-            return dt;
+            return this.GetToDoList(userId, filter);
         }
 
         /// <summary>
@@ -1370,8 +1368,7 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             {
                 AppConfig.WorkflowDataBase.AddInParameter(cmd, SqlDialectFactory.DBDialectInstance.GetParameterFlag("bizId"), DbType.String, bizId);
             }
-            DataTable dt = AppConfig.WorkflowDataBase.ExecuteDataSet(cmd).Tables[0];
-            return dt;
+            return AppConfig.WorkflowDataBase.ExecuteDataSet(cmd).Tables[0];
         }
         #endregion
 
@@ -1521,8 +1518,7 @@ WHERE P.ReadDateTime IS NULL AND W.PROCESSSTATUS<>3 AND W.PROCESSSTATUS<>0 AND R
             string sql = AppConfig.WfDBDialect.FormatSql(@"SELECT PROCESSINSTANCEID,ActivityInstanceId,ActivityStatus,WorkTime,PreAlert FROM ProcessActivityInstance WHERE ActivityInstanceId In {0}",
                 "id");
             var result = SqlDialectDapper.Query<ActivityInstance>(AppConfig.WfDBDialect, sql, new { id = actInstId });
-            List<ActivityInstance> actInstList = result.ToList();
-            return actInstList;
+            return result.ToList();
         }
 
         /// <summary>
