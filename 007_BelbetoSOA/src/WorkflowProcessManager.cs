@@ -1467,8 +1467,7 @@ namespace Belbeto.SOA
         public static ProcessInstance GetProcessInstance(string prcInstId)
         {
             string sql = AppConfig.WfDBDialect.FormatSql("SELECT PROCESSINSTANCEID,FormId FROM WorkflowProcessInstance WHERE ProcessInstanceId={0}", "id");
-            var prcInst = Belbeto.SqlDialect.SqlDialectDapper.Query<ProcessInstance>(AppConfig.WfDBDialect, sql, new { id = prcInstId }).FirstOrDefault();
-            return prcInst;
+            return Belbeto.SqlDialect.SqlDialectDapper.Query<ProcessInstance>(AppConfig.WfDBDialect, sql, new { id = prcInstId }).FirstOrDefault();
         }
 
         /// <summary>
