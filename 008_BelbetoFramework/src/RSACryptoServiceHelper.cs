@@ -119,8 +119,7 @@ namespace Belbeto.Framework
                 }
             }
 
-            String decryptStr = Encoding.UTF8.GetString(plainbytes);
-            return decryptStr;
+            return Encoding.UTF8.GetString(plainbytes);
         }
 
         /// <summary>
