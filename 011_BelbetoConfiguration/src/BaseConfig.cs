@@ -119,8 +119,7 @@ namespace Belbeto.Configuration
             string cfgXml = GetXmlById(configId);
             if(!string.IsNullOrEmpty(cfgXml))
             {
-                T cfgInstance = (T)SerializeObjectWrapper.DesializeFromXml(cfgXml, typeof(T));
-                return cfgInstance;
+                return (T)SerializeObjectWrapper.DesializeFromXml(cfgXml, typeof(T));
             }
             
             return default(T);
