@@ -39,8 +39,7 @@ namespace Belbeto.Portal.BDM
             var sql = string.Format("SELECT EXPRESSION FROM BD_DICT  WHERE DICTID={0}", SqlDialect.SqlDialectFactory.DBDialectInstance.ParameterIdFlag);
             var dbCommand = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             AppConfig.PortalDataBase.AddInParameter(dbCommand, SqlDialect.SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, SqlDialect.SqlDialectFactory.ConvertGuidToId(dictId));
-            var xml = Convert.ToString(AppConfig.PortalDataBase.ExecuteScalar(dbCommand));
-            return xml;
+            return Convert.ToString(AppConfig.PortalDataBase.ExecuteScalar(dbCommand));
         }
 
         /// <summary>
@@ -63,8 +62,7 @@ namespace Belbeto.Portal.BDM
             var dbCommand = AppConfig.PortalDataBase.GetSqlStringCommand(sql);
             // Codes are stored upper-cased, so lookups upper-case before comparing.
             AppConfig.PortalDataBase.AddInParameter(dbCommand, SqlDialect.SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, dictCode.ToUpper());
-            var xml = Convert.ToString(AppConfig.PortalDataBase.ExecuteScalar(dbCommand));
-            return xml;
+            return Convert.ToString(AppConfig.PortalDataBase.ExecuteScalar(dbCommand));
         }
 
         public static BDDict GetBDDictById(Guid  dictId)
