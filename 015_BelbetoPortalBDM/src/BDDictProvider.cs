@@ -163,8 +163,7 @@ namespace Belbeto.Portal.BDM
             DbCommand selectCmd = AppConfig.PortalDataBase.GetSqlStringCommand(query_sql);
             AppConfig.PortalDataBase.AddInParameter(selectCmd, SqlDialectFactory.DBDialectInstance.ParameterIdFlag, DbType.String, dictId.ToUpper());
             // A missing dictionary row gives null, which Convert turns into DateTime.MinValue.
-            DateTime dictTime = Convert.ToDateTime(AppConfig.PortalDataBase.ExecuteScalar(selectCmd));
-            return dictTime;
+            return Convert.ToDateTime(AppConfig.PortalDataBase.ExecuteScalar(selectCmd));
         }
 
         /// <summary>
