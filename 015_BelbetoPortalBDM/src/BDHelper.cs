@@ -26,8 +26,7 @@ namespace Belbeto.Portal.BDM
             if (form != null && !string.IsNullOrEmpty(form.BDDataSource))
             {
                 var dataSource = (BDDataSource)SerializeObjectWrapper.DesializeFromXml(form.BDDataSource, typeof(BDDataSource));
-                var mainDs = dataSource.DataSources.FirstOrDefault(s => s.DataSourceType == DataSourceType.MainTable.ToString());
-                return mainDs;
+                return dataSource.DataSources.FirstOrDefault(s => s.DataSourceType == DataSourceType.MainTable.ToString());
             }
             return null;
         }
