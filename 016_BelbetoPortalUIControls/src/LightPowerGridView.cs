@@ -1999,8 +1999,7 @@ namespace Belbeto.Portal.UI.Controls
         public static UpdateData BuildUpdateData(string jsonString)
         {
             JavaScriptSerializer jss = new JavaScriptSerializer();
-            var updateData = jss.Deserialize<UpdateData>(jsonString);
-            return updateData;
+            return jss.Deserialize<UpdateData>(jsonString);
         }
         #endregion
 
