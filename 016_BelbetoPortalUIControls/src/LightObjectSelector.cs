@@ -868,8 +868,7 @@ namespace Belbeto.Portal.UI.Controls
                 List<string> list = new List<string>();
                 foreach(var item in commonObjs)
                 {
-                    var temp =(string)item.ExAttr[attrName];
-                    list.Add(temp);
+                    list.Add((string)item.ExAttr[attrName]);
                 }
 
                 return (T)(object)list;
