@@ -398,8 +398,7 @@ namespace Belbeto.Portal.UI.Controls
                                         // Splitting on the characters of "\r\n" with empty entries
                                         // removed also drops blank lines; for example "a\r\n\r\nb"
                                         // gives ["a","b"].
-                                        List<string> lstrslt = value.Split(splitMark.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
-                                        pi.SetValue(viewObject, lstrslt, null);
+                                        pi.SetValue(viewObject, value.Split(splitMark.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList(), null);
                                     }
                                 }
                                 else if (genericDefinition == typeof(Nullable<>))
