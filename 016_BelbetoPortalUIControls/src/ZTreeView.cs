@@ -157,9 +157,9 @@ namespace Belbeto.Portal.UI.Controls
             #region 写入与Json相关数据
             //1.生成Json数据
             string jsonData = string.IsNullOrEmpty(JsonData) ? Newtonsoft.Json.JsonConvert.Null : JsonData;
-            string isLoadCodeJs = "var " + JsonDataVarId + "=" + jsonData + ";";
+            string jsonDataScript = "var " + JsonDataVarId + "=" + jsonData + ";";
             // The script key includes the ClientID, so each tree's data script is registered.
-            ScriptManager.RegisterStartupScript(this, this.GetType(), "ZTreeData" + ClientID, isLoadCodeJs, true);
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "ZTreeData" + ClientID, jsonDataScript, true);
             //2.FileTree setting配置
             string callback = null;
             if (!string.IsNullOrEmpty(OnClientClick))
