@@ -131,7 +131,7 @@ namespace Belbeto.Portal.UI.Controls
         #endregion
 
         /// <summary>
-        /// 页级别:1为只读,2为编辑,3为增加,4为删除
+        /// 页级别:1为只读,2为增加,3为编辑,4为删除
         /// </summary>
         public int AccessLevel
         {
