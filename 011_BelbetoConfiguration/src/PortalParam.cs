@@ -225,7 +225,7 @@ namespace Belbeto.Configuration
                     foreach (DataRow row in itemTable.Rows)
                     {
                         List<Item> list = this.Items.FindAll(s => s.Id == new Guid(Convert.ToString(row["ItemId"])));
-                        if ((list == null || list.Count == 0) && Convert.ToInt32(row["Flag"]) == 1)
+                        if ((list == null || list.Count == 0) && Convert.ToInt32(row["Flag"]) == (Int32)Belbeto.Framework.PortalDataFlag.Efficacy)
                         {
                             itemSql = @"DELETE FROM PortalParamItem  WHERE ItemId={0}";
                             itemSql = SqlDialectFactory.DBDialectInstance.FormatSql(itemSql, "itemId");
