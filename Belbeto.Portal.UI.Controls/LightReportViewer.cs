@@ -121,22 +121,7 @@ namespace Belbeto.Portal.UI.Controls
                         foreach (DataSetType dataset in datasets.DataSet)
                         { 
                           if (dataSources.ContainsKey(dataset.Name)) continue;
-                          QueryType query=dataset.Items.FirstOrDefault(s=>s.GetType()==typeof(QueryType)) as QueryType;
-                          string sql=ReportAnalysis.GetQuerySql(query);
-                          QueryParametersType queryparameters = query.Items.FirstOrDefault(s => s.GetType() == typeof(QueryParametersType)) as QueryParametersType;
-                          DbCommand command = database.GetSqlStringCommand(sql);
-                          if (queryparameters != null)
-                          {
-                              foreach (QueryParameterType queryparameter in queryparameters.QueryParameter)
-                              {
-                                  string paramname = queryparameter.Name;
-                                  string paramexpression = (queryparameter.Items[0] as StringWithDataTypeAttribute).Value;
-                                  string paramvalue = GetFilterValue(paramexpression);
-                                  database.AddInParameter(command, paramname, System.Data.DbType.String, paramvalue);
-                              }
-                          }
-                          DataTable datatable = database.ExecuteDataSet(command).Tables[0];
-                          dataSources.Add(dataset.Name, datatable);
+                          dataSources.Add(dataset.Name, LoadDataSource(database, dataset));
                         }
                         }
                         catch
