@@ -215,9 +215,9 @@ namespace Belbeto.Portal
         #region Override Method
         protected override void OnInit(EventArgs e)
         {
-            DoServerMethod();//处理ajax调用的后台处理方法
-
             CheckPermission();
+
+            DoServerMethod();//处理ajax调用的后台处理方法
             ClientScript.RegisterOnSubmitStatement(GetType(), "KPMSValidate", "if (!validateForm()) return false;");
 
             if (Header != null)
@@ -1013,6 +1013,14 @@ namespace Belbeto.Portal
 
         protected virtual object InvokeMethod(object[] ajaxParams)
         {
+            // 只调用标记为 WebMethod 的方法
+            MemberInfo[] methods = this.GetType().GetMember(CallbackMethodName, MemberTypes.Method,
+                BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (methods.Length == 0 || !methods.All(m => m.IsDefined(typeof(System.Web.Services.WebMethodAttribute), true)))
+            {
+                Response.StatusCode = 403;
+                Response.End();
+            }
             return this.GetType().InvokeMember(CallbackMethodName,
                 BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance,
                 null,

@@ -31,6 +31,9 @@ namespace Belbeto.Tests
                 try
                 {
                     Assert.Equal("您没有权限访问此页面。", PortalDb.Get(lisi, AclAdmin).Trim());
+                    // A server call is checked like the page, and only a WebMethod may be called.
+                    Assert.Equal("您没有权限访问此页面。", PortalDb.Get(lisi, AclAdmin + "&asyfunc=ToString").Trim());
+                    Assert.Equal(HttpStatusCode.Forbidden, admin.GetAsync(AclAdmin + "&asyfunc=ToString").Result.StatusCode);
                     // Without secid the page answers its own security object; the denial says it is UTF-8.
                     using (var denied = lisi.GetAsync("AclAdmin.aspx").Result)
                     {
