@@ -371,13 +371,18 @@ namespace Belbeto.Portal.UI.Controls
                 object[] os = (object[])savedState;
                 base.LoadViewState(os[0]);
                 DisableDragColumnName = (string[])os[1];
+                if (os[2] != null)
+                {
+                    this.Fields = GetFields((string)os[2]);
+                }
             }
         }
         protected override object SaveViewState()
         {
-            object[] os = new object[2];
+            object[] os = new object[3];
             os[0] = base.SaveViewState();
             os[1] = DisableDragColumnName;
+            os[2] = Fields == null ? null : GetFieldsXml();
             return os;
         }
         protected override void OnRowCreated(GridViewRowEventArgs e)
@@ -578,10 +583,6 @@ namespace Belbeto.Portal.UI.Controls
         }
         protected override void OnInit(EventArgs e)
         {
-            if (!string.IsNullOrEmpty(ColsFieldsXml))
-            {
-                this.Fields = GetFields(ColsFieldsXml);
-            }
             base.OnInit(e);
         }
 

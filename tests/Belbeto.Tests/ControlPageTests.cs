@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
@@ -88,6 +89,12 @@ namespace Belbeto.Tests
                 string grouped = Table(PortalDb.Get(admin, "Controls/FlexGrid.aspx?fgUsers_HiGroup=ORGUNITNAME"), "fgUsers");
                 Assert.Contains("综合管理部:2</span>", grouped);
                 Assert.Contains("技术研发部:1</span>", grouped);
+                // The columns come back from the view state: a column the posted XML adds is not grouped on.
+                string page = PortalDb.Get(admin, "Controls/FlexGrid.aspx");
+                string xml = WebUtility.HtmlDecode(Regex.Match(page, "name=\"fgUsers_HiFieldsXml\"[^>]*value=\"([^\"]*)\"").Groups[1].Value);
+                Assert.Contains("USERNAME", xml);
+                Assert.DoesNotContain("name='LOGINID'", PortalDb.PostBackHtml(admin, "Controls/FlexGrid.aspx", page,
+                    "fgUsers_HiFieldsXml", xml.Replace("USERNAME", "LOGINID"), "fgUsers_HiGroup", "LOGINID"));
 
                 // The Ajax pager's call: page 2 of the units as HTML with the counts.
                 string ajax = PortalDb.Get(admin, "Controls/Grids.aspx?dgv=1");
