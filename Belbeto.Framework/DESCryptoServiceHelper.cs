@@ -8,19 +8,22 @@ namespace Belbeto.Framework
 {
     public class DESCryptoServiceHelper
     {
-        private static readonly string DesKey = "DES_KEY_PLACEHOLDER";
+        /// <summary>
+        /// 默认密钥及初始化向量取自配置 appSettings 的 DesKey、DesIV
+        /// </summary>
+        private static readonly string DesKey = System.Configuration.ConfigurationManager.AppSettings["DesKey"];
 
-        private static readonly string DesIV = "DES_IV_PLACEHOLDER";
+        private static readonly string DesIV = System.Configuration.ConfigurationManager.AppSettings["DesIV"];
 
         /// <summary>
         /// 加密密钥字节数组
         /// </summary>
-        private static readonly byte[] KEY = GetDesKeyBytes(DesKey);
+        private static byte[] KEY { get { return GetDesKeyBytes(DesKey); } }
 
         /// <summary>
         /// 加密初始化向量字节数组
         /// </summary>
-        private static readonly byte[] IV = GetDesKeyBytes(DesIV);
+        private static byte[] IV { get { return GetDesKeyBytes(DesIV); } }
 
         /// <summary>
         /// 得到密钥字符串的字节数组
