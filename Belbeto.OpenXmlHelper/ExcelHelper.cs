@@ -154,18 +154,8 @@ namespace Belbeto.OpenXmlHelper
                     ExcelHtmlConverter converter = new ExcelHtmlConverter(document);
                     _Workbook sheet = converter.Parse(htmlString, titles, false);
                 }
-                MemoryStream innerStream = new MemoryStream();
-                using (FileStream file = System.IO.File.Open(System.IO.Path.GetTempPath() + "\\test.xls", FileMode.OpenOrCreate))
-                {
-                    // SetLength sizes the buffer before Read, so GetBuffer returns an array large
-                    // enough to hold the whole file.
-                    innerStream.SetLength(file.Length);
-                    // The WPS branch returns the bytes of the temporary file rather than the
-                    // stream the SpreadsheetDocument above was created on.
-                    file.Read(innerStream.GetBuffer(), 0, (int)file.Length);
-                }
-                innerStream.Seek(0, SeekOrigin.Begin);
-                return innerStream;
+                ms.Seek(0, SeekOrigin.Begin);
+                return ms;
             }
             else
             {
