@@ -398,7 +398,7 @@ namespace Belbeto.OpenXmlHelper
         /// </summary>
         /// <param name="path"></param>
         /// <param name="hashtable"></param>
-        /// <param name="sizes"></param>
+        /// <param name="sizes">图片大小，按键的序数顺序与键一一对应</param>
         /// <param name="isTemplet"></param>
         /// <returns></returns>
         public static MemoryStream SetWordBookMarkPicture(string path, Hashtable hashtable, List<Size> sizes, bool isTemplet = false, RunProperties runProperties = null)
@@ -418,10 +418,9 @@ namespace Belbeto.OpenXmlHelper
                 {
                     var mainPart = wordFileObj.MainDocumentPart;//① 设置关键词操作，对Hashtabel中的每一项操作
                     int i = 0;
-                    // Sizes are matched to keys by enumeration position. Because Hashtable order
-                    // is not fixed, which size goes with which key can vary, and a sizes list
-                    // shorter than the key count throws.
-                    foreach (string key in hashtable.Keys)
+                    // Sizes are matched to the keys in ordinal key order (Hashtable order is not
+                    // fixed), and a sizes list shorter than the key count throws.
+                    foreach (string key in hashtable.Keys.Cast<string>().OrderBy(k => k, StringComparer.Ordinal))
                     {
                         var size = Size.Empty;
                         if (sizes != null)

@@ -1,9 +1,12 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.IO;
 using System.Net.Http;
 using System.Text;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
+using Belbeto.OpenXmlHelper;
 using Xunit;
 
 namespace Belbeto.Tests
@@ -35,6 +38,22 @@ namespace Belbeto.Tests
                     Assert.Contains("机票", text);
                 }
             }
+        }
+
+        [Fact]
+        public void J33_PictureSizesGoWithTheBookmarksInKeyOrder()
+        {
+            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../web/App_Data/Templates/Expense.docx");
+            string stamp = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            using (var bmp = new System.Drawing.Bitmap(8, 8)) bmp.Save(stamp, System.Drawing.Imaging.ImageFormat.Png);
+            var marks = new[] { "Amount", "Category", "ExpenseDate", "ItemText", "Title" };
+            var pictures = new Hashtable();
+            foreach (string mark in marks) pictures[mark] = stamp;
+            var sizes = marks.Select((m, i) => new System.Drawing.Size(10 + i, 10 + i)).ToList();
+            using (var word = WordprocessingDocument.Open(WordHelper.SetWordBookMarkPicture(template, pictures, sizes, true), false))
+                foreach (var start in word.MainDocumentPart.Document.Descendants<BookmarkStart>().Where(b => marks.Contains(b.Name.Value)))
+                    Assert.Equal(10 + Array.IndexOf(marks, start.Name.Value), start.PreviousSibling<Run>().Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent>().Single().Cx / 9525);
+            File.Delete(stamp);
         }
 
         [Fact]
