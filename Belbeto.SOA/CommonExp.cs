@@ -70,38 +70,6 @@ namespace Belbeto.SOA
 
             DataTable table = context.Table;
 
-            #region 替换表单数据
-
-            MatchCollection mat1 = Regex.Matches(exp, filedPattern);
-            foreach (Match match in mat1)
-            {
-                object val = null;
-                DataColumn column = table.Columns[match.Groups["p"].Value];
-                    if (column != null)
-                    {
-                        if (column.ColumnName.Contains("-"))
-                        {
-                            column.ColumnName = column.ColumnName.Replace("-", "_");
-                        }
-                        System.Type t = column.DataType;
-
-                        if (table != null && table.Rows.Count > 0)
-                        {
-                            val = table.Rows[0][column];
-                            if (column.ColumnName.Contains("ExtendedAttribute"))
-                            {
-                                val = Convert.ToString(val).Replace("'", "\"");
-                            }
-                        }
-                        ReplaceVal(ref exp, match.Value, val, t);
-                    }
-                    else
-                    {
-                        ReplaceVal(ref exp, match.Value, val, typeof(string));
-                    }
-            }
-            #endregion
-
             #region 替换Avg()函数
 
             MatchCollection mat = Regex.Matches(exp, avgPattern);
@@ -159,6 +127,38 @@ namespace Belbeto.SOA
                     val = table.Compute("Min(" + match.Groups["p"].Value + ")", null);
                 }
                 ReplaceVal(ref exp, match.Value, val, t);
+            }
+            #endregion
+
+            #region 替换表单数据
+
+            MatchCollection mat1 = Regex.Matches(exp, filedPattern);
+            foreach (Match match in mat1)
+            {
+                object val = null;
+                DataColumn column = table.Columns[match.Groups["p"].Value];
+                    if (column != null)
+                    {
+                        if (column.ColumnName.Contains("-"))
+                        {
+                            column.ColumnName = column.ColumnName.Replace("-", "_");
+                        }
+                        System.Type t = column.DataType;
+
+                        if (table != null && table.Rows.Count > 0)
+                        {
+                            val = table.Rows[0][column];
+                            if (column.ColumnName.Contains("ExtendedAttribute"))
+                            {
+                                val = Convert.ToString(val).Replace("'", "\"");
+                            }
+                        }
+                        ReplaceVal(ref exp, match.Value, val, t);
+                    }
+                    else
+                    {
+                        ReplaceVal(ref exp, match.Value, val, typeof(string));
+                    }
             }
             #endregion
 

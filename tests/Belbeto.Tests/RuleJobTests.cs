@@ -59,5 +59,16 @@ namespace Belbeto.Tests
             };
             Assert.True(rule.Resolve(new TransitionEventContext { BusinessId = "6D1B1C9E-4C4F-4E55-9F0B-2B7E2C1A0001" }));
         }
+
+        [Fact]
+        public void J15_ExpressionSumsAFieldOverTheBusinessTable()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Amount", typeof(decimal));
+            table.Rows.Add(300m);
+            table.Rows.Add(500m);
+            var exp = new CommonExp { Expression = "Sum(Fields!Amount.Value) - Fields!Amount.Value" };
+            Assert.Equal("500", Convert.ToString(exp.Resolve(new CommonExpContext { Table = table })));
+        }
     }
 }
