@@ -37,6 +37,9 @@ namespace Belbeto.Tests
                     var patch = new HttpRequestMessage(new HttpMethod("PROPPATCH"), dav) { Content = new StringContent(
                         "<D:propertyupdate xmlns:D=\"DAV:\"><D:remove><D:prop><D:author /></D:prop></D:remove></D:propertyupdate>", Encoding.UTF8, "text/xml") };
                     Assert.Equal(207, (int)client.SendAsync(patch).Result.StatusCode);
+                    var find = new HttpRequestMessage(new HttpMethod("PROPFIND"), dav) { Content = new StringContent(
+                        "<D:propfind xmlns:D=\"DAV:\" xmlns:c=\"urn:schemas-microsoft-com:office:office\"><D:prop><c:displayname /></D:prop></D:propfind>", Encoding.UTF8, "text/xml") };
+                    Assert.Contains("<D:displayname>plan.txt</D:displayname>", client.SendAsync(find).Result.Content.ReadAsStringAsync().Result);
                     Assert.False(client.DeleteAsync(dav).Result.IsSuccessStatusCode);
                 }
             }
