@@ -154,7 +154,7 @@ namespace Belbeto.WebDavStorage
             FileEntity fe = null;
             if (DavResource.DavType == ResourceType.Resource)
             {
-                if (logic.IsTemp)
+                if (logic.IsTemp && File.Exists(storeFactory.GetTempFileName(logic.ResourceId)))
                 {
                     string tempFileName = storeFactory.GetTempFileName(logic.ResourceId);
                     FileInfo fi = new FileInfo(tempFileName);

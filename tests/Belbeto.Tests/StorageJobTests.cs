@@ -40,6 +40,8 @@ namespace Belbeto.Tests
                     var find = new HttpRequestMessage(new HttpMethod("PROPFIND"), dav) { Content = new StringContent(
                         "<D:propfind xmlns:D=\"DAV:\" xmlns:c=\"urn:schemas-microsoft-com:office:office\"><D:prop><c:displayname /></D:prop></D:propfind>", Encoding.UTF8, "text/xml") };
                     Assert.Contains("<D:displayname>plan.txt</D:displayname>", client.SendAsync(find).Result.Content.ReadAsStringAsync().Result);
+                    // With no temporary file left, a temp address reads the stored file, as GET does.
+                    Assert.Contains("<D:getcontentlength>6</D:getcontentlength>", client.SendAsync(new HttpRequestMessage(new HttpMethod("PROPFIND"), dav.Replace("$/", "_Temp$/"))).Result.Content.ReadAsStringAsync().Result);
                     Assert.False(client.DeleteAsync(dav).Result.IsSuccessStatusCode);
                 }
             }
