@@ -22,48 +22,45 @@ namespace Belbeto.Configuration
         /// <returns></returns>
         public static PortalParam GetPortalParam<T>(T param)
         {
-            // The unlocked check reads a Dictionary that may be written under the lock by another
-            // thread at the same moment.
-            if (!PortalParamDict.ContainsKey(param))
+            lock (ParamObject)
             {
-                lock (ParamObject)
+                if (!PortalParamDict.ContainsKey(param))
                 {
-                    if (!PortalParamDict.ContainsKey(param))
+                    Type t0 = typeof(T);
+                    PortalParam portalParam = null;
+                    // Only string and Guid keys are supported; any other type returns null and
+                    // is not cached, so it is rebuilt and rejected on every call.
+                    if (t0 == typeof(String))
                     {
-                        Type t0 = typeof(T);
-                        PortalParam portalParam = null;
-                        // Only string and Guid keys are supported; any other type returns null and
-                        // is not cached, so it is rebuilt and rejected on every call.
-                        if (t0 == typeof(String))
-                        {
-                            portalParam = new PortalParam(param.ToString());
-                        }
-                        else if (t0 == typeof(Guid))
-                        {
-                            portalParam = new PortalParam(new Guid(param.ToString()));
-                        }
+                        portalParam = new PortalParam(param.ToString());
+                    }
+                    else if (t0 == typeof(Guid))
+                    {
+                        portalParam = new PortalParam(new Guid(param.ToString()));
+                    }
 
-                        if (portalParam != null)
-                        {
-                            // Read runs before the entry is added, so if it throws, nothing is
-                            // cached and the next call tries again.
-                            portalParam.Read();
-                            PortalParamDict.Add(param, portalParam);
-                        }
-                        else
-                        {
-                            return null;
-                        }
+                    if (portalParam != null)
+                    {
+                        // Read runs before the entry is added, so if it throws, nothing is
+                        // cached and the next call tries again.
+                        portalParam.Read();
+                        PortalParamDict.Add(param, portalParam);
+                    }
+                    else
+                    {
+                        return null;
                     }
                 }
+                return PortalParamDict[param];
             }
-            return PortalParamDict[param];
         }
 
         public static void ClearDict()
         {
-            // Not taken under ParamObject, so it can run while GetPortalParam is adding an entry.
-            PortalParamDict.Clear();
+            lock (ParamObject)
+            {
+                PortalParamDict.Clear();
+            }
         }
     }
 }
