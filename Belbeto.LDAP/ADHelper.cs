@@ -44,11 +44,13 @@ namespace Belbeto.LDAP
         public ADHelper()
         {
             this.LDAPPath = SSOLDAPPath;
+            RootDE = new DirectoryEntry(this.LDAPPath);
         }
 
         public ADHelper(string path)
         {
             this.LDAPPath = path;
+            RootDE = new DirectoryEntry(path);
         }
 
         public ADHelper(LDAPSync config)
