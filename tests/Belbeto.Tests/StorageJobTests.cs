@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -20,11 +21,11 @@ namespace Belbeto.Tests
                 var upload = new MultipartFormDataContent
                 {
                     { new StringContent("upload"), "action" },
-                    { new ByteArrayContent(Encoding.UTF8.GetBytes("初稿")), "file", "plan.txt" },
+                    { new ByteArrayContent(Encoding.UTF8.GetBytes("初稿")), "file", "R&D plan.txt" },
                 };
                 string page = admin.PostAsync("Files.aspx?source=" + source, upload).Result.Content.ReadAsStringAsync().Result;
                 Assert.Contains("已保存", page);
-                string dav = Regex.Match(page, "href=\"(/exedav/[^\"]+)\"").Groups[1].Value;
+                string dav = WebUtility.HtmlDecode(Regex.Match(page, "href=\"(/exedav/[^\"]+)\"").Groups[1].Value);
 
                 using (var client = new HttpClient { BaseAddress = new Uri(PortalDb.BaseUrl) })
                 {
@@ -39,7 +40,7 @@ namespace Belbeto.Tests
                     Assert.Equal(207, (int)client.SendAsync(patch).Result.StatusCode);
                     var find = new HttpRequestMessage(new HttpMethod("PROPFIND"), dav) { Content = new StringContent(
                         "<D:propfind xmlns:D=\"DAV:\" xmlns:c=\"urn:schemas-microsoft-com:office:office\"><D:prop><c:displayname /></D:prop></D:propfind>", Encoding.UTF8, "text/xml") };
-                    Assert.Contains("<D:displayname>plan.txt</D:displayname>", client.SendAsync(find).Result.Content.ReadAsStringAsync().Result);
+                    Assert.Contains("<D:displayname>R&amp;D plan.txt</D:displayname>", client.SendAsync(find).Result.Content.ReadAsStringAsync().Result);
                     // With no temporary file left, a temp address reads the stored file, as GET does.
                     Assert.Contains("<D:getcontentlength>6</D:getcontentlength>", client.SendAsync(new HttpRequestMessage(new HttpMethod("PROPFIND"), dav.Replace("$/", "_Temp$/"))).Result.Content.ReadAsStringAsync().Result);
                     Assert.False(client.DeleteAsync(dav).Result.IsSuccessStatusCode);
