@@ -581,11 +581,6 @@ namespace Belbeto.Portal.UI.Controls
                 DisableDragColumnName = disableDragNames.ToArray();
             }
         }
-        protected override void OnInit(EventArgs e)
-        {
-            base.OnInit(e);
-        }
-
         public override void PagingData()
         {
             BuildGridColumns();
