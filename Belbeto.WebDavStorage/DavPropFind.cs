@@ -62,7 +62,8 @@ namespace Belbeto.WebDavStorage
                         nodes = RequestXml.SelectNodes("//c:displayname", manager);
                         if (nodes.Count > 0)
                         {
-                            HttpContext.Response.Write(string.Format(PropFindPathFormat, HttpContext.Request.Url + "/", string.Format("{0:R}", DateTime.UtcNow), System.Security.SecurityElement.Escape(DavResource.DisplayName), string.Format("{0:R}", DateTime.UtcNow), "'" + logic.LinkId + "'"));
+                            string now = string.Format("{0:R}", DateTime.UtcNow);
+                            HttpContext.Response.Write(string.Format(PropFindPathFormat, HttpContext.Request.Url + "/", now, System.Security.SecurityElement.Escape(DavResource.DisplayName), now, "'" + logic.LinkId + "'"));
                             return status;
                         }
                     }
